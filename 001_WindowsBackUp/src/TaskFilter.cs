@@ -1,0 +1,10 @@
+/// <summary>
+/// Filter for task lists: all, user imports, backups or restores; All is zero.
+/// </summary>
+public enum TaskFilter : int
+{
+    All = 0,
+    UserImport = 1,
+    Backup = 2,
+    Restore = 3,
+}

@@ -1,0 +1,9 @@
+namespace ObvoTia.Helpers
+{
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    public class ProcessAdminStarter
+    {
+    }
+}

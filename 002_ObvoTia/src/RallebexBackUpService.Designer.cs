@@ -1,0 +1,24 @@
+using System.ServiceProcess;
+
+namespace ObvoTia
+{
+    partial class RallebexBackUpService
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            components = new System.ComponentModel.Container();
+            this.ServiceName = "RallebexBackUpService";
+        }
+    }
+}
