@@ -1,0 +1,11 @@
+// Stand-in for the maker's TS / TS.Json library (not served by any registry): the JSON extension
+// methods that the service and the client call, handed on to Newtonsoft.Json.
+using Newtonsoft.Json;
+
+namespace TS
+{
+    public static class JsonExtensions
+    {
+        public static string ToJson(this object value) => JsonConvert.SerializeObject(value);
+    }
+}

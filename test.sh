@@ -1,0 +1,22 @@
+#!/usr/bin/env bash
+# Builds everything and runs all tests under Mono; ends with the line "N passed, N failed".
+set -uo pipefail
+cd "$(dirname "$0")"
+export MONO_IOMAP=all
+dotnet build Backup.sln -nologo -v:q || exit 1
+runner="$(find "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48" -name xunit.console.exe | head -n 1)"
+passed=0; failed=0; rc=0
+for dll in tests/*/bin/Debug/net48/*Tests.dll; do
+  out="$(mono "$runner" "$dll" -noshadow 2>&1)"; code=$?
+  echo "$out"
+  line="$(echo "$out" | grep -E 'Total: [0-9]+' | tail -n 1)"
+  total="$(echo "$line" | sed -E 's/.*Total: ([0-9]+).*/\1/')"
+  fails="$(echo "$line" | sed -E 's/.*Failed: ([0-9]+).*/\1/')"
+  errs="$(echo "$line" | sed -E 's/.*Errors: ([0-9]+).*/\1/')"
+  skips="$(echo "$line" | sed -E 's/.*Skipped: ([0-9]+).*/\1/')"
+  [ -n "$line" ] || { fails=1; total=1; errs=0; skips=0; }
+  passed=$((passed + total - fails - errs - skips)); failed=$((failed + fails + errs))
+  [ $code -eq 0 ] || rc=1
+done
+echo "$passed passed, $failed failed"
+[ $rc -eq 0 ] && [ $failed -eq 0 ]
