@@ -210,7 +210,7 @@ public sealed class AppInfo : IGABase
     public static void SendReport(TrackingEvent category, PageEvent action, string label)
     {
         // The log line is written outside the try, so it is recorded even when the report fails.
-        FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.GetString(249304235), category, action, label));
+        AppLogger3.LogInfo(string.Format(ExecutionGuard.GetString(249304235), category, action, label));
         try
         {
             string actionName = action.ToString();
@@ -233,7 +233,7 @@ public sealed class AppInfo : IGABase
     [SecurityCritical]
     public static void SendMultiLabelReport(TrackingEvent category, PageEvent action, Dictionary<string, string> labels)
     {
-        FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.GetString(249304235), category, action, SerializableHelper.SerializeJson(labels)));
+        AppLogger3.LogInfo(string.Format(ExecutionGuard.GetString(249304235), category, action, SerializableHelper.SerializeJson(labels)));
         try
         {
             string actionName = action.ToString();

@@ -6,6 +6,7 @@
 using System;
 using NLog;
 using TS.Base;
+using LogLevel = TS.Base.LogLevel;
 
 /// <summary>
 /// 日志

@@ -45,6 +45,11 @@ public static partial class AppLogger3
         catch { }
     }
 
+    private static bool IsStaleFile(string file)
+    {
+        return File.GetAttributes(file).HasFlag(FileAttributes.ReadOnly);
+    }
+
     /// <summary>
     /// 记录系统内存信息
     /// </summary>
@@ -56,7 +61,7 @@ public static partial class AppLogger3
             // The native memory query and the process size are all byte counts, hence
             // SizeUnit.Byte on every FormatSize call.
             SystemMemoryInfo memory = NativeMethods.GetMemoryStatus();
-            builder.Append("Process memory: " + UnitFormatter.FormatSize(SystemInfo.GetProcessMemory(), 0, SizeUnit.Byte, true));
+            builder.Append("Process memory: " + UnitFormatter.FormatSize(SystemInfo.GetWorkingSetSize(), 0, SizeUnit.Byte, true));
             builder.Append(" Total physical: " + UnitFormatter.FormatSize(memory.totalPhysical, 0, SizeUnit.Byte, true));
             builder.Append(" Available physical: " + UnitFormatter.FormatSize(memory.availablePhysical, 0, SizeUnit.Byte, true));
             builder.Append(" Total page file: " + UnitFormatter.FormatSize(memory.totalPageFile, 0, SizeUnit.Byte, true));

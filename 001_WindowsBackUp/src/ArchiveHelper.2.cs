@@ -56,7 +56,7 @@ public static class ArchiveHelper
         }
         catch(Exception ex)
         {
-            FileCleanupLogger.LogError(ex);
+            AppLogger3.LogError(ex);
         }
         return false;
     }
@@ -103,14 +103,14 @@ public static class ArchiveHelper
                 writeOptions.ArchiveEncoding.Default = Encoding.UTF8;
                 using (var writer = WriterFactory.Open(stream, archiveType, writeOptions))
                 {
-                    writer.WriteAll(sourcepath, "*.*", filedExpression, SearchOption.AllDirectories);
+                    writer.WriteAll(sourcepath, "*.*", filedExpression?.Compile(), SearchOption.AllDirectories);
                 }
 
                 return true;
             }
         } catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ex);
+            AppLogger3.LogError(ex);
         }
 
         return false;
@@ -138,7 +138,7 @@ public static class ArchiveHelper
         }catch{} return false;
     }
 
-    public static bool CopyFilesPreservingTree(string sourcePath, string destinationPath)
+    public static bool CopyDirectoryTree(string sourcePath, string destinationPath)
     {
         try
         {
@@ -177,7 +177,7 @@ public static class ArchiveHelper
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ex);
+            AppLogger3.LogError(ex);
         }
 
         return false;

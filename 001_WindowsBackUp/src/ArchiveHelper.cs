@@ -106,7 +106,7 @@ public static class ArchiveHelper
                 {
                     // A null fileSearchFunc adds every file in every subfolder; otherwise only the
                     // paths it accepts are added.
-                    writer.WriteAll(sourceDirectory, SearchPattern.All, fileSearchFunc, SearchOption.AllDirectories);
+                    writer.WriteAll(sourceDirectory, SearchPattern.All, fileSearchFunc?.Compile(), SearchOption.AllDirectories);
                 }
             }
             return true;

@@ -7,4 +7,5 @@ public enum ArchiveSource : int
     Archive = 1,
     Task = 2,
     Else = 3,
+    None = 4,
 }

@@ -63,9 +63,9 @@ public static class AutoClearHelper
 			{
 				return;
 			}
-			// Oldest first by DocumentId; with 7 documents and CleanRetainMaxCount 5, the two
+			// Oldest first by Archive_Id; with 7 documents and CleanRetainMaxCount 5, the two
 			// lowest ids are removed.
-			list = list.OrderBy((SuccessDocument a) => a.DocumentId).ToList();
+			list = list.OrderBy((SuccessDocument a) => a.Archive_Id).ToList();
 			IEnumerable<SuccessDocument> enumerable = list.Take(list.Count() - taskExecutePlanInfo.CleanRetainMaxCount);
 			List<AutoClearPathInfo> list2 = new List<AutoClearPathInfo>();
 			foreach (SuccessDocument item in enumerable)

@@ -40,7 +40,7 @@ public sealed partial class AutoClearWorker : IDisposable
 		catch (Exception)
 		{
 			string p = ExecutionGuard.GetString(249354267);
-			FileCleanupLogger.LogInfo(p);
+			AppLogger3.LogInfo(p);
 		}
 	}
 
@@ -51,7 +51,7 @@ public sealed partial class AutoClearWorker : IDisposable
 	{
 		if (action == null)
 		{
-			FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249311851));
+			AppLogger3.LogInfo(ExecutionGuard.GetString(249311851));
 			return;
 		}
 		_queue.Enqueue(action);
@@ -78,7 +78,7 @@ public sealed partial class AutoClearWorker : IDisposable
 					}
 					catch (Exception ex)
 					{
-						FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249354483) + ex.Message);
+						AppLogger3.LogInfo(ExecutionGuard.GetString(249354483) + ex.Message);
 					}
 				}
 				if (_queue.IsEmpty)
@@ -91,18 +91,18 @@ public sealed partial class AutoClearWorker : IDisposable
 					}
 					catch (AggregateException ex4)
 					{
-						FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249354450) + ex4.Message);
+						AppLogger3.LogInfo(ExecutionGuard.GetString(249354450) + ex4.Message);
 					}
 				}
 			}
 		}
 		catch (OperationCanceledException ex2)
 		{
-			FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249311962) + ex2.Message);
+			AppLogger3.LogInfo(ExecutionGuard.GetString(249311962) + ex2.Message);
 		}
 		catch (Exception ex3)
 		{
-			FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249311931) + ex3.Message);
+			AppLogger3.LogInfo(ExecutionGuard.GetString(249311931) + ex3.Message);
 		}
 	}
 
@@ -147,7 +147,7 @@ public sealed partial class AutoClearWorker : IDisposable
 			if (string.IsNullOrWhiteSpace(path))
 			{
 				string text = ExecutionGuard.GetString(249354370);
-				FileCleanupLogger.LogInfo(text);
+				AppLogger3.LogInfo(text);
 				return true;
 			}
 			int num = 3;
@@ -159,11 +159,11 @@ public sealed partial class AutoClearWorker : IDisposable
 					if (Directory.Exists(path))
 					{
 						Directory.Delete(path, recursive: true);
-						FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249354597) + path);
+						AppLogger3.LogInfo(ExecutionGuard.GetString(249354597) + path);
 					}
 					else
 					{
-						FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249354570) + path);
+						AppLogger3.LogInfo(ExecutionGuard.GetString(249354570) + path);
 					}
 					// The database update is started but not awaited. Its outcome is not observed,
 					// and a folder already gone is still recorded as cleared.
@@ -174,7 +174,7 @@ public sealed partial class AutoClearWorker : IDisposable
 				catch (Exception ex)
 				{
 					num2++;
-					FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249354542) + path + ExecutionGuard.GetString(249354513) + ex.Message);
+					AppLogger3.LogInfo(ExecutionGuard.GetString(249354542) + path + ExecutionGuard.GetString(249354513) + ex.Message);
 					if (num2 < num)
 					{
 						try
@@ -183,7 +183,7 @@ public sealed partial class AutoClearWorker : IDisposable
 						}
 						catch (AggregateException ex2)
 						{
-							FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249354745) + ex2.Message);
+							AppLogger3.LogInfo(ExecutionGuard.GetString(249354745) + ex2.Message);
 						}
 					}
 				}
@@ -192,7 +192,7 @@ public sealed partial class AutoClearWorker : IDisposable
 		catch (Exception ex3)
 		{
 			string p = ExecutionGuard.GetString(249354542) + ex3.Message;
-			FileCleanupLogger.LogInfo(p);
+			AppLogger3.LogInfo(p);
 		}
 		return result;
 	}

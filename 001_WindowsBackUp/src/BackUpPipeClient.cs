@@ -152,7 +152,7 @@ public sealed class BackUpPipeClient
             // OS, not from the disk, and a version not listed below leaves Windows_version unset.
             if (partInfo.Is_system_partition)
             {
-                switch (SystemInfo.GetWindowsVersion())
+                switch (SystemInfo.GetWindowsVersionCode())
                 {
                     case WindowsVersion.WIN_10:
                         backPartitionInfo.Windows_version = "10.10.None.None";

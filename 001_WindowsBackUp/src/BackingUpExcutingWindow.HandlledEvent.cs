@@ -13,19 +13,12 @@ using RegisterAndLog;
 using TS.Common.Communacation;
 using TS.Common.JsonModels;
 using WindowsBackUp;
-using WindowsBackUp.ShowMessageWindowCmds;
 using WindowsBackUp.Models;
 using WindowsBackUp.Models.BackupBindingData;
 using WindowsBackUp.Manager;
-using WindowsBackUp.Manger;
-using WindowsBackUp.PageCmds;
 using TS.Common;
-using WindowsBackUp.ShellCommands;
-using WindowsBackUp.Models.API.Cmd;
 using WindowsBackUp.Models.Enums;
 using WindowsBackUp.Models.PipeMsgModels;
-using WindowsBackUp.SMardCores;
-using WindowsBackUp.UITool;
 using UpdateCom;
 
 public sealed partial class BackupViewModel2 : DiskViewModel
@@ -51,12 +44,12 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             // Only the Id values found in the collection at this point are deleted.
             var ids = logs.Select(x => x.Id).ToList();
             var delCount = BackupLogManager.Instance.DeleteLogsByIds(ids);
-            FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.ExcutingString(249343089), delCount));
+            AppLogger3.LogInfo(string.Format(ExecutionGuard.ExcutingString(249343089), delCount));
             return delCount;
         }
         catch (Exception e)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.ExcutingString(249343042) + e.Message);
+            AppLogger3.LogError(ExecutionGuard.ExcutingString(249343042) + e.Message);
             return -1;
         }
     }
@@ -72,12 +65,12 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             // Returns -1 on failure, so callers can tell a failure apart from having nothing to
             // delete.
             var delCount = BackupLogManager.Instance.DeleteLogsByStatus(BackupLogType.UserImport);
-            FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.ExcutingString(249343009), delCount));
+            AppLogger3.LogInfo(string.Format(ExecutionGuard.ExcutingString(249343009), delCount));
             return delCount;
         }
         catch (Exception e)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.ExcutingString(249343214) + e.Message);
+            AppLogger3.LogError(ExecutionGuard.ExcutingString(249343214) + e.Message);
             return -1;
         }
     }
@@ -91,12 +84,12 @@ public sealed partial class BackupViewModel2 : DiskViewModel
         {
             // Returns -1 on failure, otherwise the count reported by the log manager.
             var delCount = BackupLogManager.Instance.DeleteLogsByTaskId(taskId);
-            FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.ExcutingString(249343177), taskId, delCount));
+            AppLogger3.LogInfo(string.Format(ExecutionGuard.ExcutingString(249343177), taskId, delCount));
             return delCount;
         }
         catch (Exception e)
         {
-            FileCleanupLogger.LogError(string.Format(ExecutionGuard.ExcutingString(249343118), taskId, e.Message));
+            AppLogger3.LogError(string.Format(ExecutionGuard.ExcutingString(249343118), taskId, e.Message));
             return -1;
         }
     }
@@ -116,7 +109,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 // The timer is already cycling, so only the display is refreshed and scrollIndex
                 // is kept.
                 ShowCurrentTask(excutingTasks);
-                FileCleanupLogger.LogDebug(string.Format(ExecutionGuard.ExcutingString(249343323), excutingTasks.Count));
+                AppLogger3.LogDebug(string.Format(ExecutionGuard.ExcutingString(249343323), excutingTasks.Count));
                 return;
             }
 
@@ -149,11 +142,11 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 dispatcherTimer.Start();
             }
 
-            FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.ExcutingString(249343270), excutingTasks.Count));
+            AppLogger3.LogInfo(string.Format(ExecutionGuard.ExcutingString(249343270), excutingTasks.Count));
         }
         catch (Exception e)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.ExcutingString(249343479) + e.Message);
+            AppLogger3.LogError(ExecutionGuard.ExcutingString(249343479) + e.Message);
         }
     }
 
@@ -177,11 +170,11 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             }
 
             scrollIndex = 0;
-            FileCleanupLogger.LogInfo(ExecutionGuard.ExcutingString(249343442));
+            AppLogger3.LogInfo(ExecutionGuard.ExcutingString(249343442));
         }
         catch (Exception e)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.ExcutingString(249343419) + e.Message);
+            AppLogger3.LogError(ExecutionGuard.ExcutingString(249343419) + e.Message);
         }
     }
 
@@ -216,7 +209,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.ExcutingString(249343382) + ex.Message);
+            AppLogger3.LogError(ExecutionGuard.ExcutingString(249343382) + ex.Message);
         }
     }
 
@@ -239,13 +232,13 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             // position.
             CurrentTaskCounter = string.Format(ExecutionGuard.ExcutingString(249305268), currentTask.TaskIndex,
                 excutingTasks.Count);
-            FileCleanupLogger.LogDebug(ExecutionGuard.ExcutingString(249343601) + CurrentScrollingTaskName +
+            AppLogger3.LogDebug(ExecutionGuard.ExcutingString(249343601) + CurrentScrollingTaskName +
                                        ExecutionGuard.ExcutingString(249351674) +
                                        CurrentTaskCounter + ExecutionGuard.ExcutingString(249316964));
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.ExcutingString(249343574) + ex.Message);
+            AppLogger3.LogError(ExecutionGuard.ExcutingString(249343574) + ex.Message);
         }
     }
 
@@ -273,7 +266,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 {
                     // Partitions are matched by start offset only, against every supported
                     // partition of this one disk, whichever message disk the partition came from.
-                    var matchPartition = ALlPartitions.FirstOrDefault(p => p.Item1 == msgBackupPartition.Start_addr);
+                    var matchPartition = ALlPartitions.FirstOrDefault(p => p.Item1 == msgBackupPartition.Offset);
                     if (matchPartition != null)
                     {
                         // This overwrites Used_size on the message object itself, so the caller's
@@ -294,7 +287,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
         catch (Exception e)
         {
             // On an exception the sum gathered so far is returned, not zero.
-            FileCleanupLogger.LogError(ExecutionGuard.ExcutingString(249343504) + e.Message);
+            AppLogger3.LogError(ExecutionGuard.ExcutingString(249343504) + e.Message);
         }
 
         return totalSize;
@@ -323,7 +316,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             var diskBackupInfos = new List<BackupContentDiskInfo>();
             foreach (var optDisk in diskbackupLibRes.Data.Disk_infos)
             {
-                var matchDiskInfo = diskInfoSyses.FirstOrDefault(x => x.Disk_num == optDisk.Disk_num);
+                var matchDiskInfo = diskInfoSyses.FirstOrDefault(x => x.Index == optDisk.Disk_num);
                 if (matchDiskInfo == null || matchDiskInfo.Partitions == null ||
                     diskbackupLibRes?.Data?.Disk_infos == null)
                 {
@@ -350,7 +343,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 foreach (var parInfo in optDisk.Part_infos)
                 {
                     var matchPartition =
-                        allSupportedMatchPartitions.FirstOrDefault(p => p.Disk_offset == parInfo.Start_addr);
+                        allSupportedMatchPartitions.FirstOrDefault(p => p.Disk_offset == parInfo.Offset);
                     if (matchPartition == null)
                     {
                         return false;
@@ -383,7 +376,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
         }
         catch (Exception e)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.ExcutingString(249343537) + e.Message);
+            AppLogger3.LogError(ExecutionGuard.ExcutingString(249343537) + e.Message);
             return false;
         }
     }
@@ -427,7 +420,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                     .ToList();
                 foreach (var msgBackupPartition in msgDataPipeLine.Part_infos)
                 {
-                    var matchPartition = allPartitions.FirstOrDefault(p => p.Item1 == msgBackupPartition.Start_addr);
+                    var matchPartition = allPartitions.FirstOrDefault(p => p.Item1 == msgBackupPartition.Offset);
                     if (matchPartition != null)
                     {
                         msgBackupPartition.Used_size = matchPartition.Item3;
@@ -441,7 +434,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
         }
         catch (Exception e)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.ExcutingString(249343504) + e.Message);
+            AppLogger3.LogError(ExecutionGuard.ExcutingString(249343504) + e.Message);
         }
 
         return totalSize;
@@ -459,29 +452,29 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             // An empty path means no folder is known for this task type, so nothing is deleted.
             if (string.IsNullOrWhiteSpace(tmpDir))
             {
-                FileCleanupLogger.LogWarn(ExecutionGuard.ExcutingString(249343628));
+                AppLogger3.LogWarn(ExecutionGuard.ExcutingString(249343628));
                 return;
             }
 
             if (!Directory.Exists(tmpDir))
             {
-                FileCleanupLogger.LogWarn(ExecutionGuard.ExcutingString(249343855) + tmpDir);
+                AppLogger3.LogWarn(ExecutionGuard.ExcutingString(249343855) + tmpDir);
                 return;
             }
 
             // This allows up to 5 attempts, 1000 ms apart.
             if (TryDeleteDirectory(tmpDir, 5, 1000))
             {
-                FileCleanupLogger.LogInfo(ExecutionGuard.ExcutingString(249343834) + tmpDir);
+                AppLogger3.LogInfo(ExecutionGuard.ExcutingString(249343834) + tmpDir);
             }
             else
             {
-                FileCleanupLogger.LogError(ExecutionGuard.ExcutingString(249343805) + tmpDir);
+                AppLogger3.LogError(ExecutionGuard.ExcutingString(249343805) + tmpDir);
             }
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.ExcutingString(249343776) + ex.Message);
+            AppLogger3.LogError(ExecutionGuard.ExcutingString(249343776) + ex.Message);
         }
     }
 
@@ -538,7 +531,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             }
             catch (Exception ex)
             {
-                FileCleanupLogger.LogWarn(string.Format(ExecutionGuard.ExcutingString(249343757), i + 1, attempts, ex.Message));
+                AppLogger3.LogWarn(string.Format(ExecutionGuard.ExcutingString(249343757), i + 1, attempts, ex.Message));
 
                 if (i != attempts - 1)
                 {
@@ -546,7 +539,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 }
                 else
                 {
-                    FileCleanupLogger.LogError(ExecutionGuard.ExcutingString(249343966) + path);
+                    AppLogger3.LogError(ExecutionGuard.ExcutingString(249343966) + path);
                     return false;
                 }
             }

@@ -327,7 +327,7 @@ public sealed class BackupArchiveManageViewModel : DiskViewModel
     protected override void OnPageUnloaded()
     {
         /* 在这里注销相关这里对其它模块接受的消息进行的注册 */
-        Messenger.Default.Unregister<BaseLibCommunicationInfo<string>>(this, TaskKind.BackUpAndRestore);
+        Messenger.Default.Unregister<BaseLibCommunicationInfo<string>>(this, BackupScenario.BackUpAndRestore);
 
         // This runs after unregistering and clears the static fields, so the next load records
         // fresh baselines through the property setters.
@@ -384,12 +384,12 @@ public sealed class BackupArchiveManageViewModel : DiskViewModel
         if (FilePath.Length >= 260)
         {
             //提示选择的路径过长
-            DialogService.StartAsyncDialog(LanguageManager.Translate("UI_Customize_Tips"), LanguageManager.Translate("NR_Backup_Cannot_Restore_TooLongPath"), null, MessageKind.Warning);
+            DialogService.StartAsyncDialog(LanguageManager.Translate("UI_Customize_Tips"), LanguageManager.Translate("NR_Backup_Cannot_Restore_TooLongPath"), null, MessageLevel.Warning);
             return;
         }
 
         //注销当前的消息监听通道
-        Messenger.Default.Unregister<BaseLibCommunicationInfo<string>>(this, TaskKind.BackUpAndRestore);
+        Messenger.Default.Unregister<BaseLibCommunicationInfo<string>>(this, BackupScenario.BackUpAndRestore);
 
         // The page stays unregistered from the BackUpAndRestore channel while the modal dialog
         // below is open, so messages sent during that time are not handled here. Afterwards
@@ -400,7 +400,7 @@ public sealed class BackupArchiveManageViewModel : DiskViewModel
         var dialogResult = DialogService.ShowCustomDialog(FilePath, false);
 
         //重新登记消息监听通道
-        Messenger.Default.Register<BaseLibCommunicationInfo<string>>(this, TaskKind.BackUpAndRestore, ImportFileProcess, true);
+        Messenger.Default.Register<BaseLibCommunicationInfo<string>>(this, BackupScenario.BackUpAndRestore, ImportFileProcess, true);
 
         // Only system and disk backups go on to the restore page. Any other type, or a cancelled
         // dialog, ends here with the handler already registered again.
@@ -548,7 +548,7 @@ public sealed class BackupArchiveManageViewModel : DiskViewModel
         {
             if (SuccessDocumentData != null)
             {
-                if (!DialogService.ShowSyncBoolDialog(LanguageManager.Translate("UI_Backup_Archive_Delete_Button"), LanguageManager.Translate("UI_Backup_Archive_Delete_Warning"), LanguageManager.Translate("UI_Customize_Delete"), MessageKind.Warning))
+                if (!DialogService.ShowSyncBoolDialog(LanguageManager.Translate("UI_Backup_Archive_Delete_Button"), LanguageManager.Translate("UI_Backup_Archive_Delete_Warning"), LanguageManager.Translate("UI_Customize_Delete"), MessageLevel.Warning))
                 {
                     return;
                 }
@@ -686,7 +686,7 @@ public sealed class BackupArchiveManageViewModel : DiskViewModel
         // null state.
         ArchiveManageInvokeType = BackupArchiveManageInvokeType.NullStateImport;
         //注册消息接收监听通道
-        Messenger.Default.Register<BaseLibCommunicationInfo<string>>(this, TaskKind.BackUpAndRestore, RetryIgnoreErrorProcess, true);
+        Messenger.Default.Register<BaseLibCommunicationInfo<string>>(this, BackupScenario.BackUpAndRestore, RetryIgnoreErrorProcess, true);
         // RetryIgnoreErrorProcess is registered on every call, and ImportBackUpFile later swaps it
         // for ImportFileProcess.
         switch (ArchiveManageInovkeParameter.PageInovkeType)
@@ -859,7 +859,7 @@ public sealed class BackupArchiveManageViewModel : DiskViewModel
     public void ChooseArchiveFileForTask(long Archive_Id)
     {
         Logger.Info("用户直接点击的文件丢失的备份存档的重新导入");
-        if (!DialogService.ShowSyncBoolDialog(LanguageManager.Translate("UI_Backup_Archive_Error_Import_Button"), LanguageManager.Translate("UI_Backup_Archive_Error_Warning"), LanguageManager.Translate("UI_Customize_Modify"), MessageKind.Warning))
+        if (!DialogService.ShowSyncBoolDialog(LanguageManager.Translate("UI_Backup_Archive_Error_Import_Button"), LanguageManager.Translate("UI_Backup_Archive_Error_Warning"), LanguageManager.Translate("UI_Customize_Modify"), MessageLevel.Warning))
         {
             return;
         }
@@ -894,7 +894,7 @@ public sealed class BackupArchiveManageViewModel : DiskViewModel
         if (FilePath.Length >= 260)
         {
             //提示选择的路径过长
-            DialogService.StartAsyncDialog(LanguageManager.Translate("UI_Customize_Tips"), LanguageManager.Translate("NR_Backup_Cannot_Restore_TooLongPath"), null, MessageKind.Warning);
+            DialogService.StartAsyncDialog(LanguageManager.Translate("UI_Customize_Tips"), LanguageManager.Translate("NR_Backup_Cannot_Restore_TooLongPath"), null, MessageLevel.Warning);
             return;
         }
 
@@ -1063,25 +1063,25 @@ public sealed class BackupArchiveManageViewModel : DiskViewModel
 
                     // This dialog is shown once the GUID matched, whether or not the database
                     // update above succeeded.
-                    DialogService.StartAsyncDialog(LanguageManager.Translate("NR_Backup_Archive_Replace_Succeeded"), LanguageManager.Translate("UI_Customize_Tips"), string.Empty, MessageKind.Success);
+                    DialogService.StartAsyncDialog(LanguageManager.Translate("NR_Backup_Archive_Replace_Succeeded"), LanguageManager.Translate("UI_Customize_Tips"), string.Empty, MessageLevel.Success);
                 }
                 else
                 {
                     Logger.Info("没有匹配到当前的Guid处理项 Guid = " + FilePath);
-                    DialogService.StartAsyncDialog(LanguageManager.Translate("NR_Backup_Archive_Replace_Failed"), LanguageManager.Translate("UI_Customize_Tips"), string.Empty, MessageKind.Error);
+                    DialogService.StartAsyncDialog(LanguageManager.Translate("NR_Backup_Archive_Replace_Failed"), LanguageManager.Translate("UI_Customize_Tips"), string.Empty, MessageLevel.Error);
                 }
             }
             else
             {
                 Logger.Info("存档文件重新还原文件逻辑执行失败");
-                DialogService.StartAsyncDialog(LanguageManager.Translate("NR_Backup_Archive_Replace_Failed"), LanguageManager.Translate("UI_Customize_Tips"), string.Empty, MessageKind.Error);
+                DialogService.StartAsyncDialog(LanguageManager.Translate("NR_Backup_Archive_Replace_Failed"), LanguageManager.Translate("UI_Customize_Tips"), string.Empty, MessageLevel.Error);
 
             }
         }
         catch (Exception exp)
         {
             Logger.Info("重新还原存档文件逻辑发生异常:" + exp.Message);
-            DialogService.StartAsyncDialog(LanguageManager.Translate("NR_Backup_Archive_Replace_Failed"), LanguageManager.Translate("UI_Customize_Tips"), string.Empty, MessageKind.Error);
+            DialogService.StartAsyncDialog(LanguageManager.Translate("NR_Backup_Archive_Replace_Failed"), LanguageManager.Translate("UI_Customize_Tips"), string.Empty, MessageLevel.Error);
         }
     }
 
@@ -1203,7 +1203,7 @@ public sealed class BackupArchiveManageViewModel : DiskViewModel
     /// <returns></returns>
     private string GetDefaultDiskByMaxStorageSpace()
     {
-        var DiskInfo = DiskScanService.GetSingleton().CloneDisks();
+        var DiskInfo = PipeClient.GetInstance().CloneDisks();
         var xInitDiskName = string.Empty;
         if (DiskInfo != null && CollectionHelpers.HasItems(DiskInfo))
         {
@@ -1240,14 +1240,14 @@ public sealed class BackupArchiveManageViewModel : DiskViewModel
     /// <param name="CurrentTaskBackupContentInfo"></param>
     private void UpdateToPartitionEntityDataCollection(List<BackupContentDiskInfo> CurrentTaskBackupContentInfo)
     {
-        List<DiskInfo> xAllRealAttatcedDisks = DiskScanService.GetSingleton().CloneDisks();
+        List<DiskInfo> xAllRealAttatcedDisks = PipeClient.GetInstance().CloneDisks();
         if (xAllRealAttatcedDisks != null)
         {
             foreach (var x in CurrentTaskBackupContentInfo)
             {
                 // Disks are matched by serial number and partitions by mount point against the
                 // live scan. Entries with no live match keep their stored values.
-                var xInfo = xAllRealAttatcedDisks.FirstOrDefault(p => p.Disk_Serial_Number == x.Disk_Serial_Number);
+                var xInfo = xAllRealAttatcedDisks.FirstOrDefault(p => p.Serial_number == x.Disk_Serial_Number);
 
                 //只用实时的来计算
                 if (xInfo != null)
@@ -1511,13 +1511,13 @@ public sealed class BackupArchiveManageViewModel : DiskViewModel
         {
             Request_cmd = 20,
             Control_cmd = ControlCommand.StartPreviewBackupFile,
-            Module_id = TaskKind.BackUpAndRestore,
+            Module_id = BackupScenario.BackUpAndRestore,
             Has_data = true,
             Data_size = System.Text.Encoding.Default.GetByteCount(JsonStr),
             Data = xSendData,
         };
 
-        Task.Run(() => SetTaskCancel());
+        Task.Run(() => SharedMemoryPipeClient.GetInstance().SendSucceeded(info));
         // A finished reply stops this timer in CommunicationInfoProcess, whatever its error code.
         StartTimer(10 * 1000);
     }
@@ -1540,7 +1540,7 @@ public sealed class BackupArchiveManageViewModel : DiskViewModel
             if (20 == a.Request_cmd)
             {
                 //判断任务是不是完成了
-                if (a.Status != ExecutionPhase.Finish)
+                if (a.Status != ExecutionStage.Finish)
                 {
                     return;
                 }

@@ -46,13 +46,13 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             Reset();
 
             // 获取分区信息
-            var disklist = DiskService.GetInstance().DiskListInformation();
+            var disklist = PipeClient.GetInstance().CloneDisks();
             if (disklist != null)
             {
-                // Only the first disk whose Sys flag is set becomes SystemDiskInfo. If no disk is
+                // Only the first disk with Is_system_disk set becomes SystemDiskInfo. If no disk is
                 // flagged it stays null, the partition defaults below are skipped, and the full
                 // disk list is still bound to the view.
-                SystemDiskInfo = disklist.FirstOrDefault(d => d.Sys);
+                SystemDiskInfo = disklist.FirstOrDefault(d => d.Is_system_disk);
                 if (SystemDiskInfo != null)
                 {
                     AppLogger3.LogInfo("源文件提取的系统磁盘信息：" + SystemDiskInfo.Name);
@@ -297,10 +297,10 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             #region 加载分区数据
 
             // 获取系统盘的分区信息
-            var allLocalDisks = DiskService.GetInstance().DiskListInformation();
-            // A null disk list and a list without a Sys disk both end in the error branch below.
+            var allLocalDisks = PipeClient.GetInstance().CloneDisks();
+            // A null disk list and a list without a system disk both end in the error branch below.
             // SystemDiskInfo and the estimates are then left untouched.
-            DiskInfo newSysDiskInfo = allLocalDisks?.FirstOrDefault(d => d.Sys);
+            DiskInfo newSysDiskInfo = allLocalDisks?.FirstOrDefault(d => d.Is_system_disk);
             if (newSysDiskInfo != null)
             {
                 AppLogger3.LogInfo("开始处理磁盘信息: " + newSysDiskInfo.Name);

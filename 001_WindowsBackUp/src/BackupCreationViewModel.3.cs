@@ -1,12 +1,13 @@
 /*
  * Chooses where new system, disk and file backups are saved and what they are named, and builds
  * the JSON pipe request that starts a full system-partition image backup. GetBackupTargetPath gets
- * every disk from DiskService and lets GetDefaultSaveDisk pick a partition. It then fills the base
+ * every disk from PipeClient and lets GetDefaultSaveDisk pick a partition. It then fills the base
  * folder for the backup type only while that folder is still empty, so a folder set earlier
  * survives later calls. GenerateUniqueFolderName uses SanitizeFileName to turn a typed or default
  * name into one that no folder or zip in the target directory already uses. BuildDiskBackupMessage
  * combines the disk description from BuildBackDiskInfo with the split size from GetFileSplitSize.
  */
+using AppGlobals = WindowsBackUp.Views;
 using BugSplatDotNet;
 using CommonRegister;
 using Newtonsoft.Json;
@@ -32,9 +33,7 @@ using WindowsBackUp.Manager;
 using WindowsBackUp.Models;
 using WindowsBackUp.Models.Enums;
 using WindowsBackUp.Models.PipeMsgModels;
-using WindowsBackUp.Models.PipeMsgModels.Req;
 using WindowsBackUp.Properties;
-using WindowsBackUp.Tool_View.Views;
 
 public sealed partial class BackupCreationViewModel : ViewModelBase2
 {
@@ -48,7 +47,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         // instead of a path, so callers must test for that value rather than for null or empty.
         try
         {
-            var alldisk = DiskService.GetInstance().GetWindowsAllDisk();
+            var alldisk = PipeClient.GetInstance().CloneDisks();
 
             if (alldisk == null || !alldisk.Any())
             {
@@ -493,21 +492,21 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             if (partition.Is_system_partition)
             {
                 // A Windows version not matched below leaves Windows_version unset.
-                switch (SystemInfo.GetWindowsVersion())
+                switch (SystemInfo.GetWindowsVersionCode())
                 {
-                    case WindowsVersion.Vista:
+                    case global::WindowsVersion.Vista:
                         partInfo.Windows_version = LanguageKey.Windows_Vista;
                         break;
-                    case WindowsVersion.Win7:
+                    case global::WindowsVersion.Win7:
                         partInfo.Windows_version = LanguageKey.Windows_Seven;
                         break;
-                    case WindowsVersion.Win8:
+                    case global::WindowsVersion.Win8:
                         partInfo.Windows_version = LanguageKey.Windows_Eight;
                         break;
-                    case WindowsVersion.Win10:
+                    case global::WindowsVersion.Win10:
                         partInfo.Windows_version = LanguageKey.WINDOWS_TEN;
                         break;
-                    case WindowsVersion.Win11:
+                    case global::WindowsVersion.Win11:
                         partInfo.Windows_version = LanguageKey.Windows_Eleven;
                         break;
                     default:

@@ -143,7 +143,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                     TotalItemSize = EstimatedSize,
                     TotalSelectCount = SystemDiskInfo.Partitions.Count(item => item.IsSelectedCheck == true),
                     TargetDirPath = storageAddress,
-                    WindowsVersion = SystemInfo.ent(),
+                    WindowsVersion = SystemInfo.GetWindowsVersionName(),
                     IsOnlyCheckSystem = SystemDiskInfo.Partitions.Any(item => item.IsSelectedCheck == false) ? 0 : 1,
                     BackupMsgSendInfo = msg
                 };
@@ -154,7 +154,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                 // catch below never sees its exceptions.
                 if (!string.IsNullOrEmpty(pendingBackupName))
                 {
-                    Task.Run(async () => await SavePlanSettings(taskId));
+                    Task.Run(() => SavePlanSettings(taskId));
                 }
 
                 BackupLogManager.Instance.AddCreateBackupLog(taskId, totalStorageAddress, (long)EstimatedSize);

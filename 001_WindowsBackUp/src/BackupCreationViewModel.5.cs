@@ -82,7 +82,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             // across all disks, the destination, and the default task name. For example, two disks
             // with 1 and 2 selected children give a count of 3.
             string planname = string.Format(Localizer.fwb(StringResources.eco(1379942256)),
-                DiskPartitionInfoCollection.SelectMany(a => a.ChildInfos).Count(a => a.IsSelected),
+                DiskPartitionInfoCollection.SelectMany(a => a.Partitions).Count(a => a.IsSelected),
                 DiskbackupStorageLocation,
                 BackupDataAccessHelper.Instance.GenerateDefaultTaskName(BackupType.Disk, DiskBackupName));
             // If the user declines, the method returns with nothing stored; only the outcome of
@@ -180,7 +180,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                 {
                     TaskId = TaskId,
                     TotalItemSize = DiskEstimatedSize,//预估大小
-                    TotalSelectCount = DiskPartitionInfoCollection.SelectMany(a => a.ChildInfos).Count(a => a.IsSelectedLastStatus),//选中分区数量
+                    TotalSelectCount = DiskPartitionInfoCollection.SelectMany(a => a.Partitions).Count(a => a.IsSelectedLastStatus),//选中分区数量
                     TargetDirPath = newBackupFolder,
                     BackupMsgSendInfo = msgSendInfo,
                 };
@@ -461,6 +461,17 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
     }
 
     /// <summary>
+    /// 文件备份源转换为管道消息条目
+    /// </summary>
+    private static FileEntry ToPipeMsg(FileBackupSource source)
+    {
+        var entry = new FileEntry();
+        entry.FullPath = source.FullPath;
+        entry.IsFolder = source.IsFolder;
+        return entry;
+    }
+
+    /// <summary>
     /// 选择文件备份目录
     /// </summary>
     private void SelectFileBackupFolder()
@@ -535,7 +546,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         // Only the one resource string compared here sorts by size; any other parameter sorts by
         // name, ignoring case.
         IEnumerable<FileBackupSource> sortedResults = string.Equals(parameter, StringResources.eco(1380028344), StringComparison.OrdinalIgnoreCase)
-            ? (!isInitialized ? FileBackupSources.OrderByDescending(p => p.Size) : FileBackupSources.OrderBy(p => p.Size))
+            ? (!isInitialized ? FileBackupSources.OrderByDescending(p => p.SizeBytes) : FileBackupSources.OrderBy(p => p.SizeBytes))
             : (!isInitialized ? FileBackupSources.OrderByDescending(p => p.Name, StringComparer.OrdinalIgnoreCase) : FileBackupSources.OrderBy(p => p.Name, StringComparer.OrdinalIgnoreCase));
 
         // The query is deferred and reads FileBackupSources, so it must be materialized before
@@ -576,13 +587,13 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         // Unknown sizes are negative. Sizes 100, 200 and -1 give a sum of 299 with hasUnknownSize
         // true, so 299 goes to the dialog, the space check and the log, while -1 is recorded as
         // the estimate.
-        long estimatedBackupSize = FileBackupSources.Sum(source => source.Size);
-        bool hasUnknownSize = FileBackupSources.Any(source => source.Size < 0);
+        long estimatedBackupSize = FileBackupSources.Sum(source => source.SizeBytes);
+        bool hasUnknownSize = FileBackupSources.Any(source => source.SizeBytes < 0);
         long estimatedBackupSizeShow = hasUnknownSize ? -1 : estimatedBackupSize;
 
-        // Every source that is not IsFile counts as a folder.
-        int countBackupFile = FileBackupSources.Count(source => source.IsFile);
-        int countBackupFolder = FileBackupSources.Count(source => !source.IsFile);
+        // Every source that is not IsFolder counts as a file.
+        int countBackupFile = FileBackupSources.Count(source => !source.IsFolder);
+        int countBackupFolder = FileBackupSources.Count(source => source.IsFolder);
 
         bool backupNameNotEmpty = !string.IsNullOrWhiteSpace(FileBackupName);
 

@@ -43,7 +43,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
     /// </summary>
     private BackupType viewType = BackupType.System;
 
-    private string windowsVersion = SystemInfo.ent();
+    private string windowsVersion = SystemInfo.GetWindowsVersionName();
 
     private string estimatedTime;
 
@@ -58,7 +58,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
     /// runs.
     /// </summary>
     private ObservableCollection<DiskInfo> diskPartitionInfos =
-        new ObservableCollection<DiskInfo>(DiskService.dps().ifb());
+        new ObservableCollection<DiskInfo>(PipeClient.GetInstance().CloneDisks());
 
     private double diskEstimatedSize;
 
@@ -677,9 +677,9 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         }
     }
 
-    public DelegateCommand ExcuteBackToMainCommand => new DelegateCommand(BackToMain);
+    public DelegateCommand ExcuteBackToMainCommand => new DelegateCommand(BackMainPage);
 
-    public DelegateCommand SelectFolderCommand => new DelegateCommand(SelectFolder);
+    public DelegateCommand SelectFolderCommand => new DelegateCommand(SelectBackupDestination);
 
     public DelegateCommand StartBackupCommand => new DelegateCommand(StartSystemBackup);
 
@@ -687,7 +687,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
     /// Handlers are wired by delegate: ExecuteSelectAll runs OnDiskChecked, and
     /// ExecuteDiskPartitionSelected runs OnDiskUnchecked.
     /// </summary>
-    public DelegateCommand<object> PartitionCheckChangeCommand => new DelegateCommand<object>(OnPartitionCheckChanged);
+    public DelegateCommand<object> PartitionCheckChangeCommand => new DelegateCommand<object>(PartitionSelectionChanged);
 
     public DelegateCommand<object> ExecuteSelectAll => new DelegateCommand<object>(OnDiskChecked);
 
@@ -715,7 +715,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         // The base class runs first, then backup info is refreshed, before a UI refresh is
         // scheduled.
         base.OnLoaded();
-        RefreshBackupInfo();
+        LoadPartitionList();
         ScheduleUiRefresh();
         // Re-raises the same dependent notification as FileBackupStorageLocation, so bindings that
         // read the location re-evaluate after loading even if the location never changed.

@@ -3,7 +3,7 @@
  * AppLogger2.clq with a numeric usage category and UI event. Most of the older methods fill a
  * dictionary whose keys are resource strings fetched through StringResources.eco. The newer
  * methods join text fields with a shared separator or a format string instead. Disk details come
- * from DiskService.dps().ifb(), and task history comes from BackupDataAccessHelper through
+ * from PipeClient.GetInstance().CloneDisks(), and task history comes from BackupDataAccessHelper through
  * synchronous waits. The shared static state is the page history, the last check result and a
  * lock-guarded progress cache: RecordTaskProgress fills it, RemoveTaskProgress empties it and
  * ResolveTaskProgress reads it when progress and update reports are logged.
@@ -56,17 +56,17 @@ public static class BackupEventLogger
     private static readonly Dictionary<long, TaskProgress> taskProgress = new Dictionary<long, TaskProgress>();
 
     /// <summary>
-    /// Emits one record about the machine: a yes/no value from SystemInfo.ihp, then the system
-    /// disk's used and total size, its media type and the SystemInfo.iho value. If the disk list is
+    /// Emits one record about the machine: a yes/no value from SystemInfo.IsOnAcPower, then the system
+    /// disk's used and total size, its media type and the SystemInfo.CountInstalledPrograms value. If the disk list is
     /// null or no disk is flagged as system disk, nothing is logged, not even the first entry
     /// already built.
     /// </summary>
     public static void LogSystemInfo()
     {
         Dictionary<string, string> extra = new Dictionary<string, string>();
-        extra.Add(StringResources.eco(1379992438), SystemInfo.ihp() ? StringResources.eco(1380021819) : StringResources.eco(1380021770));
+        extra.Add(StringResources.eco(1379992438), SystemInfo.IsOnAcPower() ? StringResources.eco(1380021819) : StringResources.eco(1380021770));
 
-        var disks = DiskService.dps().ifb();
+        var disks = PipeClient.GetInstance().CloneDisks();
         DiskInfo disk = disks?.FirstOrDefault(q => q.Is_system_disk);
         if (disk != null)
         {
@@ -82,7 +82,7 @@ public static class BackupEventLogger
             // separator strings. Dictionary.Add throws on a repeated key, so each entry must use a
             // distinct resource key.
             extra.Add(StringResources.eco(1379992417), usedSize + StringResources.eco(1380022215) + totalSize + StringResources.eco(1379993592) + disk_type);
-            extra.Add(StringResources.eco(1379994331), string.Format(StringResources.eco(1380007575), SystemInfo.iho()));
+            extra.Add(StringResources.eco(1379994331), string.Format(StringResources.eco(1380007575), SystemInfo.CountInstalledPrograms()));
             AppLogger2.clq((UsageEventType)1, (UiEventType)3, extra);
         }
     }
@@ -116,7 +116,7 @@ public static class BackupEventLogger
     public static void LogBackupStarted(string fileName, BackupType backupType)
     {
         Dictionary<string, string> extra = new Dictionary<string, string>();
-        var disks = DiskService.dps().ifb();
+        var disks = PipeClient.GetInstance().CloneDisks();
         DiskInfo disk = disks?.FirstOrDefault(q => q.Is_system_disk);
 
         // The first entry counts partitions flagged Is_system_partion and partitions flagged
@@ -250,7 +250,7 @@ public static class BackupEventLogger
         // Looks up the target disk again by Disk_number in a fresh disk list. When it is not
         // found, the media/size entry is left out. The size here uses SizeUnit.Round instead of
         // Auto.
-        var targetDisk = DiskService.dps().ifb().FirstOrDefault(_ => _.Disk_number == disk.Disk_number);
+        var targetDisk = PipeClient.GetInstance().CloneDisks().FirstOrDefault(_ => _.Index == disk.Index);
         if (targetDisk != null)
         {
             switch (targetDisk.Disk_type)
@@ -459,9 +459,9 @@ public static class BackupEventLogger
         extra.Add(StringResources.eco(1379992438), string.Format(StringResources.eco(1380007575), success.BackupTaskCompleteInfo.SuccessDocuments?.Count ?? 0));
         var time = StringResources.eco(1380001782);
         // The earliest document is found by sorting on SuccessTime. The interval keeps the default
-        // string when the list fails the CollectionHelper.byh check, when that time is not
+        // string when the list fails the CollectionHelpers.HasItems check, when that time is not
         // positive, or when it lies after DateTime.Now.
-        if (success.BackupTaskCompleteInfo.SuccessDocuments != null && CollectionHelper.byh(success.BackupTaskCompleteInfo.SuccessDocuments))
+        if (success.BackupTaskCompleteInfo.SuccessDocuments != null && CollectionHelpers.HasItems(success.BackupTaskCompleteInfo.SuccessDocuments))
         {
             var model = success.BackupTaskCompleteInfo.SuccessDocuments.OrderBy(q => q.SuccessTime).First();
             if (model.SuccessTime > 0)
@@ -511,7 +511,7 @@ public static class BackupEventLogger
         extra.Add(StringResources.eco(1379992417), UnitFormatter.FormatSize((object)task.BackupTaskCompleteInfo.DiskTaskInfo.TotalItemSize, 0, SizeUnit.Auto, false));
 
         // 第三个值：是否为外置硬盘
-        var targetDisk = DiskService.dps().ifb().FirstOrDefault(_ => _.Disk_number == task.BackupTaskCompleteInfo.DiskTaskInfo.TargetInfo.TargetDisk);
+        var targetDisk = PipeClient.GetInstance().CloneDisks().FirstOrDefault(_ => _.Index == task.BackupTaskCompleteInfo.DiskTaskInfo.TargetInfo.TargetDisk);
         // When the target disk number is not in the current disk list, the third entry is omitted,
         // so the record may carry only two entries.
         if (targetDisk != null)
@@ -546,7 +546,7 @@ public static class BackupEventLogger
                         }.Any(ext => backupPipe.backup_disk_format_str.IndexOf(ext, StringComparison.OrdinalIgnoreCase) >= 0);
 
         // 是否有外置硬盘  
-        var disks = DiskService.dps().ifb().Where(q => q.Is_external);
+        var disks = PipeClient.GetInstance().CloneDisks().Where(q => q.Is_external);
 
         // 结果存储容器
         Dictionary<string, string> extra = new Dictionary<string, string>();
@@ -1397,7 +1397,7 @@ public static class BackupEventLogger
             if (string.IsNullOrWhiteSpace(rootPath))
                 return StringResources.eco(1380021798);
 
-            DiskInfo disk = DiskService.dps().ifb()?.FirstOrDefault(q =>
+            DiskInfo disk = PipeClient.GetInstance().CloneDisks()?.FirstOrDefault(q =>
                 q.Partitions?.Any(p => string.Equals((p.Mount_point ?? string.Empty).TrimEnd('\\'), rootPath.TrimEnd('\\'), StringComparison.OrdinalIgnoreCase)) == true);
             if (disk == null)
                 return StringResources.eco(1380021798);

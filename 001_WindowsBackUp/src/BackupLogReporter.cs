@@ -1,3 +1,4 @@
+using AppResources = WindowsBackUp.Views;
 using System;
 using System.IO;
 using System.Linq;
@@ -5,6 +6,7 @@ using System.Text;
 
 using WindowsBackUp.Manager;
 using WindowsBackUp.Models;
+using BackupBindingData = WindowsBackUp.Models.BackupBindingData;
 using WindowsBackUp.Models.Enums;
 using WindowsBackUp.Views;
 
@@ -116,7 +118,7 @@ public sealed class BackupLogReporter
         }
         catch (System.Exception ex)
         {
-            FileCleanupLogger.LogInfo(ExecutionGuard.aup(249306529) + ex.Message);
+            AppLogger3.LogInfo(ExecutionGuard.aup(249306529) + ex.Message);
         }
     }
 
@@ -202,12 +204,12 @@ public sealed class BackupLogReporter
 
             // This runs only after the using block has disposed the writer, so the file is flushed
             // and closed before success is logged.
-            FileCleanupLogger.LogInfo(ExecutionGuard.aup(249306695) + filePath);
+            AppLogger3.LogInfo(ExecutionGuard.aup(249306695) + filePath);
             return true;
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.aup(249306662) + ex.Message);
+            AppLogger3.LogError(ExecutionGuard.aup(249306662) + ex.Message);
             return false;
         }
     }
@@ -251,12 +253,12 @@ public sealed class BackupLogReporter
                 writer.WriteLine(ListReportFooter);
             }
 
-            FileCleanupLogger.LogInfo(ExecutionGuard.aup(249306629) + filePath);
+            AppLogger3.LogInfo(ExecutionGuard.aup(249306629) + filePath);
             return true;
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.aup(249306848) + ex.Message);
+            AppLogger3.LogError(ExecutionGuard.aup(249306848) + ex.Message);
             return false;
         }
     }

@@ -1538,19 +1538,19 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
     }
 
     /// <summary>
-    /// Refreshes stored partition entries with live data from DiskService.dps().ifb(), matching
+    /// Refreshes stored partition entries with live data from PipeClient.GetInstance().CloneDisks(), matching
     /// disks by Disk_guid and partitions by Partition_guid; entries without a match keep their
     /// stored values, and the list is assigned even when no disks come back.
     /// </summary>
     private void UpdateBackupContentDiskInfo(List<BackupContentDiskInfo> backupContentDiskInfo)
     {
-        var disks = DiskService.dps().ifb();
+        var disks = PipeClient.GetInstance().CloneDisks();
 
         if (disks != null)
         {
             foreach (var diskInfo in backupContentDiskInfo)
             {
-                var disk = disks.FirstOrDefault(item => item.Disk_guid == diskInfo.Disk_Guid);
+                var disk = disks.FirstOrDefault(item => item.Guid == diskInfo.Disk_Guid);
                 if (disk == null)
                 {
                     continue;
@@ -2054,9 +2054,9 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
 
             List<List<string>> sourcePathGroups;
             var selectedPaths = sendInfo?.Data?.Selected_source_paths;
-            // Selected_source_paths is used when it is present and CollectionHelper.byh accepts
+            // Selected_source_paths is used when it is present and CollectionHelpers.HasItems accepts
             // it; otherwise all Source_paths groups are flattened.
-            if (selectedPaths != null && CollectionHelper.byh(selectedPaths))
+            if (selectedPaths != null && CollectionHelpers.HasItems(selectedPaths))
             {
                 sourcePathGroups = new List<List<string>> { sendInfo.Data.Selected_source_paths };
             }
@@ -2158,7 +2158,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
         // The send runs on the thread pool, so the UI thread does not wait on the pipe.
         Task.Run(() => SharedMemoryPipeClient.GetInstance().SendSucceeded(sendInfo));
 
-        __n584bdb7b63141d40f7612e22(10000);
+        StartTimer(10000);
     }
 
     /// <summary>
@@ -2192,7 +2192,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
                         NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore
                     });
 
-                    bxl();
+                    CloseTimer();
 
                     if (receiveData != null)
                     {
@@ -2231,7 +2231,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
                 else
                 {
                     Logger.Info("备份历史文件预览读取数据文件失败");
-                    bxl();
+                    CloseTimer();
                     ReplaceDocumentFilePath(string.Empty, false);
                 }
             }

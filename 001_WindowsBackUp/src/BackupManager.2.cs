@@ -101,7 +101,7 @@ public sealed partial class BackupManager : ViewModelBase2
             // The index starts at 1 and only rises to the highest number parsed from earlier
             // successful task names; names that fail to parse give 0 and are ignored.
             int taskIndex = 1;
-            if (successTask != null && CollectionHelper.byh(successTask))
+            if (successTask != null && CollectionHelpers.HasItems(successTask))
             {
                 foreach (var document in successTask)
                 {
@@ -226,7 +226,8 @@ public sealed partial class BackupManager : ViewModelBase2
 
     /// <summary>
     /// The handler is only queued on the UI thread, so the catch covers the scheduling and not
-    /// exceptions thrown later by TaskStopRequested subscribers.
+    /// the run. The id is marked for task tips instead of dialogs, then the task starts as an
+    /// ExcuteBackupList request starts it.
     /// </summary>
     void UpdateTaskOnUi(long taskId)
     {
@@ -234,7 +235,11 @@ public sealed partial class BackupManager : ViewModelBase2
         {
             DispatcherHelper.AsyncRunOnUI(() =>
             {
-                this.TaskStopRequested?.Invoke(taskId);
+                if (!TaskTipTaskIds.Contains(taskId))
+                {
+                    TaskTipTaskIds.Add(taskId);
+                }
+                ExecuteBackupTask(taskId, false);
             });
 
         }
@@ -393,7 +398,7 @@ public sealed partial class BackupManager : ViewModelBase2
                         return false;
                     }
                 }
-                else if (!EnsureSavePathExists(savePath))
+                else if (!HasSufficientSpace(savePath))
                 {
                     // Each refusal below follows one pattern. If the id is in TaskTipTaskIds, a
                     // task tip is shown and the id is removed, so the tip appears once. Otherwise
@@ -411,7 +416,7 @@ public sealed partial class BackupManager : ViewModelBase2
                     return false;
                 }
                 //判断当前路径是否可以备份，获取空间不足信息
-                else if (!HasEnoughSpace(savePath, task))
+                else if (!HasSufficientSpace(savePath, task))
                 {
                     if (TaskTipTaskIds.Contains(taskId))
                     {
@@ -466,12 +471,12 @@ public sealed partial class BackupManager : ViewModelBase2
                 if (sysPara != null)
                 {
                     // The stored disk request is checked against the current partitions from
-                    // DiskService before it is rebuilt. The system request is rebuilt with no such
+                    // PipeClient before it is rebuilt. The system request is rebuilt with no such
                     // check.
                     switch (task.BackupTaskCompleteInfo.Task.TaskType)
                     {
                         case BackupType.Disk:
-                            if (!CacheDiskPartitions(DiskService.dps().ifb(), sysPara, task.BackupTaskCompleteInfo.Task.TaskId))
+                            if (!CacheDiskPartitions(PipeClient.GetInstance().CloneDisks(), sysPara, task.BackupTaskCompleteInfo.Task.TaskId))
                             {
                                 if (TaskTipTaskIds.Contains(taskId))
                                 {
@@ -582,7 +587,7 @@ public sealed partial class BackupManager : ViewModelBase2
                                 BackupEventLogger.LogDiskBackupMessage(diskPara, task);
                                 break;
                             case BackupType.System:
-                                BackupEventLogger.LogDiskBackupMessage(diskPara, task, DiskService.dps().ifb().FirstOrDefault(d => d.IsSystem));
+                                BackupEventLogger.LogDiskBackupMessage(diskPara, task, PipeClient.GetInstance().CloneDisks().FirstOrDefault(d => d.Is_system_disk));
                                 break;
                         }
                     }

@@ -47,7 +47,7 @@ public sealed partial class BackupManager : ViewModelBase2
         // Source_paths groups. Blank entries are dropped and duplicates are removed without regard
         // to case, keeping the first one seen. For example, [["C:\A","c:\a"],[" "]] gives
         // ["C:\A"].
-        var flatSources = (sourcePaths != null && CollectionHelper.byh<string>(sourcePaths) ? (IEnumerable<string>)sendBaseInfo.Data.Selected_source_paths : (sendBaseInfo.Data.Source_paths ?? new List<List<string>>()).SelectMany(paths => (IEnumerable<string>)paths)).Where(path => !string.IsNullOrWhiteSpace(path)).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
+        var flatSources = (sourcePaths != null && CollectionHelpers.HasItems<string>(sourcePaths) ? (IEnumerable<string>)sendBaseInfo.Data.Selected_source_paths : (sendBaseInfo.Data.Source_paths ?? new List<List<string>>()).SelectMany(paths => (IEnumerable<string>)paths)).Where(path => !string.IsNullOrWhiteSpace(path)).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
         // If no usable source path is left, the request is refused rather than starting an empty
         // backup.
         if (flatSources.Count == 0)
@@ -355,7 +355,7 @@ public sealed partial class BackupManager : ViewModelBase2
                     BackupEventLogger.LogTaskUpdate(lastSuccessTime, taskId, totalSelectCount, totalItemSize, savePath, backupMsgSendInfo);
                     break;
                 case BackupType.System:
-                    BackupEventLogger.epq(task);
+                    BackupEventLogger.LogSuccessDocuments(task);
                     break;
             }
 

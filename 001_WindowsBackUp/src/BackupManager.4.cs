@@ -127,7 +127,7 @@ public sealed partial class BackupManager : ViewModelBase2
                                                                 SerializableHelper.CanDeserializableJson($@"{responseResult.Data}"))
                         {
                             var result =
-                                SerializableHelper.DeserializeJsonCaseName<StopResult>(
+                                SerializableHelper.DerializeJson<StopResult>(
                                     $@"{responseResult.Data}");
                             // A stop is accepted only when the returned guid matches this task's
                             // guid. On success the Cancelled state and CancelledBackupGuid are

@@ -10,20 +10,16 @@
 using CommonRegister.Interface;
 using System;
 using System.Collections.Generic;
-using WindowsBackUp.Common.Utility;
 using WindowsBackUp.Views;
 using System.Collections.ObjectModel;
 using WindowsBackUp.Manager;
 using System.Linq;
-using WindowsBackUp.Common.UserControls;
 using WindowsBackUp.Models.BackupDataBase;
 using System.Threading.Tasks;
 using WindowsBackUp.Models.Enums;
 using System.Windows;
 using WindowsBackUp.Models.BackupBindingData;
-using WindowsBackUp.Common.Agents;
 using System.Windows.Forms;
-using WindowsBackUp.Common.PagePresenters;
 using System.Threading;
 using System.IO;
 

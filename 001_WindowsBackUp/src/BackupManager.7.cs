@@ -18,29 +18,13 @@ using System.Windows;
 using System.Windows.Forms;
 using TS.VistaHelper;
 using UpdateCom;
-using WindowsBackUp.Language;
 using WindowsBackUp.Manager;
 using WindowsBackUp.Models;
-using WindowsBackUp.Models.AgentModels;
 using WindowsBackUp.Models.BackupBindingData;
 using WindowsBackUp.Models.Enums;
 using WindowsBackUp.Models.PipeMsgModels;
-using WindowsBackUp.Models.ProjectSetting;
-using WindowsBackUp.Pipes;
-using WindowsBackUp.Tools;
 using WindowsBackUp.Views;
-using WindowsBackUp.Views.Hwnds;
-using WindowsBackUp.Views.Hwnds.ExcuteBackupTaskWind;
-using WindowsBackUp.Views.UserControls;
-using WindowsBackUp.Views.UserControls.DeviceAndDBackup;
-using WindowsBackUp.Views.UserControls.DBackup;
-using WindowsBackUp.Views.UserControls.DDevice;
-using WindowsBackUp.Views.UserControls.FilesAndFolder;
-using WindowsBackUp.Views.UserControls.RightMenuControl;
 using TS.Language;
-using WindowsBackUp.Models.BackupBindingData.ControlData;
-using static WindowsBackUp.Models.BackupBindingData.OperateLogModel;
-using WindowsBackUp.Models.Upload;
 
 public sealed partial class BackupManager : ViewModelBase2
 {
@@ -304,7 +288,7 @@ public sealed partial class BackupManager : ViewModelBase2
                         // A partition without a match keeps the Used_size it already had and is
                         // still counted.
                         var item = backedPartList.FirstOrDefault(p =>
-                            p.Item1() == backPartitionInfo.Index && p.Item2() == backPartitionInfo.Disk_offset);
+                            p.Item1() == backPartitionInfo.Index && p.Item2() == backPartitionInfo.Offset);
                         if (item != null)
                         {
                             //recovery partition source size is Used size
@@ -347,7 +331,7 @@ public sealed partial class BackupManager : ViewModelBase2
                 // The live disk is looked up by Disk_Index; a null diskInfoList throws here, which
                 // the catch turns into false.
                 rightDiskInfo =
-                    diskInfoList.FirstOrDefault(p => p.Disk_Index == backDiskInfo.Disk_Index);
+                    diskInfoList.FirstOrDefault(p => p.Index == backDiskInfo.Disk_Index);
 
                 // Any disk or partition that cannot be matched aborts the whole method with false.
                 // Because the cache is only written at the end, a failed call never leaves a
@@ -382,7 +366,7 @@ public sealed partial class BackupManager : ViewModelBase2
                     var rightPart =
                          all_partition_info.FirstOrDefault(p => p.Index == part.Index &&
                                                                            p.Disk_offset ==
-                                                                           part.Disk_offset);
+                                                                           part.Offset);
                     if (rightPart == null)
                     {
                         return false;
@@ -452,7 +436,7 @@ public sealed partial class BackupManager : ViewModelBase2
                 {
                     continue;
                 }
-                var diskInfo = windiskInfos.FirstOrDefault(p => p.Disk_Index == backDiskInfo.Disk_Index);
+                var diskInfo = windiskInfos.FirstOrDefault(p => p.Index == backDiskInfo.Disk_Index);
                 if (diskInfo == null)
                 {
                     continue;
@@ -465,7 +449,7 @@ public sealed partial class BackupManager : ViewModelBase2
                 foreach (var backPartitionInfo in backDiskInfo.Part_infos)
                 {
                     var item_ = all_partition_info.FirstOrDefault(p =>
-                        p.Item1() == backPartitionInfo.Index && p.Item2() == backPartitionInfo.Disk_offset);
+                        p.Item1() == backPartitionInfo.Index && p.Item2() == backPartitionInfo.Offset);
                     if (item_ != null)
                     {
                         //recovery partition source size is Used size

@@ -8,6 +8,7 @@
  * types match, ObjectValue wraps a nullable value-type box, and ArrayFieldInitializer forwards to
  * RuntimeHelpers.InitializeArray.
  */
+using AppGlobals = WindowsBackUp.Views;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -404,6 +405,8 @@ public sealed partial class BackupManager : ViewModelBase2
 		public Func<BackupTaskModel, bool> Filter;
 	}
 
+	private delegate void FileHandler(BackupFileTaskInfo fileTaskInfo);
+
 	private sealed class FileTaskHolder
 	{
 		public BackupFileTaskInfo FileTaskInfo;
@@ -472,6 +475,8 @@ public sealed partial class BackupManager : ViewModelBase2
 	}
 }
 
+// Obfuscator runtime residue, called by nothing: left out of the build (README).
+#if RESIDUE
 internal static class TypeMatcher
 {
 	/// <summary>
@@ -699,3 +704,4 @@ internal sealed class ModuleTagAttribute : Attribute
 		this.Version = version;
 	}
 }
+#endif

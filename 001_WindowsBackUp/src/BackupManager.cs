@@ -488,7 +488,7 @@ public sealed partial class BackupManager : ViewModelBase2
             // The base library is loaded before any subscription; subscriptions are then made with
             // this instance as recipient, routing BackUpAndRestore, AddScheduledTask and
             // FileBackupSizeCalculated messages to their three handlers.
-            DiskService.GetInstance().LoadBaseLibrary();
+            PipeClient.GetInstance().LoadBaseLibrary();
             Messenger.Default.Register<BaseLibCommunicationInfo<string>>(this, BackupScenario.BackUpAndRestore, new Action<BaseLibCommunicationInfo<string>>(OnRegisterInfoReceived), true);
             //允许从设备列表添加新的备份和还原任务
             Messenger.Default.Register<long>(this,MsgType.AddScheduledTask,new Action<long>(OnTaskIdReceived), true);

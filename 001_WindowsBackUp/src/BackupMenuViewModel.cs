@@ -119,7 +119,7 @@ public sealed class BackupMenuViewModel : DiskViewModel
         // message before the file is parsed.
         if (file.Length >= 260)
         {
-            DialogService.StartAsyncDialog(LanguageManager.Translate("MaxFileNameSize"), LanguageManager.Translate("MessageUpdateTitle"), null, MessageKind.One);
+            DialogService.StartAsyncDialog(LanguageManager.Translate("MaxFileNameSize"), LanguageManager.Translate("MessageUpdateTitle"), null, MessageLevel.One);
             return;
         }
 

@@ -27,7 +27,7 @@ public static class BackupReports
         messageData.Add("b53a06", SystemInfo.IsOnAcPower() ? "1" : "0");
         // Only the first HDD is used. If there is none, nothing is sent, not even the power-state
         // value.
-        var diskInfo = DiskScanService.GetSingleton().CloneDisks()?.FirstOrDefault(x => x.Disk_type == DiskMediaType.HDD);
+        var diskInfo = PipeClient.GetInstance().CloneDisks()?.FirstOrDefault(x => x.Disk_type == DiskMediaType.HDD);
         if (diskInfo != null)
         {
             var utilization = SizeFormatter.FormatAdaptive(diskInfo.Partitions.Sum(x => x.Utilization), 0, FormatFlags.Compact, false);
@@ -58,7 +58,7 @@ public static class BackupReports
     {
         var messageData = new Dictionary<string, string>();
         // This reports the first non-external disk. If there is no such disk, nothing is sent.
-        var diskInfo = DiskScanService.GetSingleton().CloneDisks()?.FirstOrDefault(x => x.Is_external == false);
+        var diskInfo = PipeClient.GetInstance().CloneDisks()?.FirstOrDefault(x => x.Is_external == false);
         if (diskInfo != null)
         {
             // The value is "recovery/other" partition counts.
@@ -87,7 +87,7 @@ public static class BackupReports
         AddPlanInfo(messageData, planJson);
 
         // The target is matched by exact disk name. If no disk matches, "b64dd1" is left out.
-        DiskInfo targetDisk = DiskScanService.GetSingleton().CloneDisks().FirstOrDefault(x => x.Name == targetText);
+        DiskInfo targetDisk = PipeClient.GetInstance().CloneDisks().FirstOrDefault(x => x.Name == targetText);
         if (targetDisk != null)
         {
             switch (targetDisk.Disk_type)
@@ -290,7 +290,7 @@ public static class BackupReports
 
         // The target's physical disk is found by sharing a partition with ToDiskInfo. If no disk
         // matches, "p0oi00" is left out.
-        var diskInfo = DiskScanService.GetSingleton().CloneDisks().FirstOrDefault(x => x.Partitions.Any(p => backupTask.ToDiskInfo != null && backupTask.ToDiskInfo.Partitions.Contains(p)));
+        var diskInfo = PipeClient.GetInstance().CloneDisks().FirstOrDefault(x => x.Partitions.Any(p => backupTask.ToDiskInfo != null && backupTask.ToDiskInfo.Partitions.Contains(p)));
         if (diskInfo != null)
         {
             messageData.Add("p0oi00", diskInfo.Is_external ? "External" : "Internal");
@@ -325,7 +325,7 @@ public static class BackupReports
 
         // The source disks are every scanned disk other than the backup target. The label is
         // "internal/external" counts of those disks.
-        var sourceDisks = DiskScanService.GetSingleton().CloneDisks().Where(x => x != backupTask.ToDiskInfo);
+        var sourceDisks = PipeClient.GetInstance().CloneDisks().Where(x => x != backupTask.ToDiskInfo);
         if (sourceDisks != null && sourceDisks.Any())
         {
             messageData.Add("fevp8v", string.Format("{0}/{1}", sourceDisks.Count(x => !x.Is_external), sourceDisks.Count(x => x.Is_external)));

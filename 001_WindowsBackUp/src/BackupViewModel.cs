@@ -11,7 +11,6 @@ using TS.Language.mLib;
 using TS.MvvmLight.Command;
 using TS.MvvmLight.Messaging;
 using TS.MvvmLight.Threading;
-using WindowsBackUp.DynamicResource.WarnConfirm;
 using WindowsBackUp.Helper;
 using WindowsBackUp.Manager;
 using WindowsBackUp.Models;
@@ -35,7 +34,7 @@ public sealed class BackupViewModel : DiskViewModel
     private string backupStorageLocation = string.Empty;
     private string backupName;
     private string taskExecutePlanInfo = string.Empty;
-    private ObservableCollection<DiskInfo> diskPartitionInfoCollection = new ObservableCollection<DiskInfo>(DiskScanService.GetSingleton().CloneDisks());
+    private ObservableCollection<DiskInfo> diskPartitionInfoCollection = new ObservableCollection<DiskInfo>(PipeClient.GetInstance().CloneDisks());
     private double diskEstimatedSize = 0;
     private string diskBackupBaseFolder = string.Empty;
     private string diskbackupStorageLocation = string.Empty;
@@ -56,7 +55,7 @@ public sealed class BackupViewModel : DiskViewModel
                     isSaveLog = false;
                 }
 
-                FileCleanupLogger.LogInfo($@"BackupType Value changed from:{viewType} to new Value :{value}");
+                AppLogger3.LogInfo($@"BackupType Value changed from:{viewType} to new Value :{value}");
                 //2025/7/20 如果更换备份类型则重新初始化
                 taskExecutePlanInfo = string.Empty;
                 viewType = value;
@@ -73,7 +72,7 @@ public sealed class BackupViewModel : DiskViewModel
         {
             if (systemDiskInfo != value)
             {
-                FileCleanupLogger.LogInfo($"SystemDiskInfo changed to {value?.Name ?? string.Empty}");
+                AppLogger3.LogInfo($"SystemDiskInfo changed to {value?.Name ?? string.Empty}");
                 systemDiskInfo = value;
                 RaisePropertyChanged("SystemDiskInfo");
             }
@@ -87,7 +86,7 @@ public sealed class BackupViewModel : DiskViewModel
         {
             if (windowsVersion != value)
             {
-                FileCleanupLogger.LogInfo($"WindowsVersion changed from {windowsVersion} to {value ?? string.Empty}");
+                AppLogger3.LogInfo($"WindowsVersion changed from {windowsVersion} to {value ?? string.Empty}");
                 windowsVersion = value;
                 RaisePropertyChanged("WindowsVersion");
             }
@@ -101,7 +100,7 @@ public sealed class BackupViewModel : DiskViewModel
         {
             if (estimatedSize != value)
             {
-                FileCleanupLogger.LogInfo($"EstimatedSize changed to {value}");
+                AppLogger3.LogInfo($"EstimatedSize changed to {value}");
                 estimatedSize = value;
                 RaisePropertyChanged("EstimatedSize");
             }
@@ -115,7 +114,7 @@ public sealed class BackupViewModel : DiskViewModel
         {
             if (estimatedTime != value)
             {
-                FileCleanupLogger.LogInfo($"EstimatedTime changed from {estimatedTime} to {value ?? string.Empty}");
+                AppLogger3.LogInfo($"EstimatedTime changed from {estimatedTime} to {value ?? string.Empty}");
                 estimatedTime = value;
                 RaisePropertyChanged("EstimatedTime");
             }
@@ -129,7 +128,7 @@ public sealed class BackupViewModel : DiskViewModel
         {
             if (backupBaseFolder != value)
             {
-                FileCleanupLogger.LogInfo($"BackupBaseFolder changed to {value ?? string.Empty}");
+                AppLogger3.LogInfo($"BackupBaseFolder changed to {value ?? string.Empty}");
                 backupBaseFolder = value;
                 RaisePropertyChanged("BackupBaseFolder");
             }
@@ -143,7 +142,7 @@ public sealed class BackupViewModel : DiskViewModel
         {
             if (backupStorageLocation != value)
             {
-                FileCleanupLogger.LogInfo($"BackupStorageLocation changed to {value ?? string.Empty}");
+                AppLogger3.LogInfo($"BackupStorageLocation changed to {value ?? string.Empty}");
                 backupStorageLocation = value;
                 RaisePropertyChanged("BackupStorageLocation");
             }
@@ -170,7 +169,7 @@ public sealed class BackupViewModel : DiskViewModel
                 // so it follows the default name.
                 if (string.IsNullOrWhiteSpace(value))
                 {
-                    FileCleanupLogger.LogInfo("Attempted to set empty backup name");
+                    AppLogger3.LogInfo("Attempted to set empty backup name");
                     backupName = string.Empty;
                     RaisePropertyChanged("BackupName");
                     //2025/7/14 按下label中的创建备份，在没有输入备份名称情况下，备份名称要刷新。
@@ -182,7 +181,7 @@ public sealed class BackupViewModel : DiskViewModel
                 // previous values, and no change is raised.
                 if (FileNameValidator.IsValidFileName(value))
                 {
-                    FileCleanupLogger.LogInfo($"BackupName changed to {value}");
+                    AppLogger3.LogInfo($"BackupName changed to {value}");
                     backupName = value;
                     RaisePropertyChanged("BackupName");
                     //2025/7/14 按下label中的创建备份，在没有输入备份名称情况下，备份名称要刷新。
@@ -190,12 +189,12 @@ public sealed class BackupViewModel : DiskViewModel
                 }
                 else
                 {
-                    FileCleanupLogger.LogWarn($"Invalid backup name rejected: {value}");
+                    AppLogger3.LogWarn($"Invalid backup name rejected: {value}");
                 }
             }
             catch (Exception ex)
             {
-                FileCleanupLogger.LogError($"Error setting backup name: {ex.Message}");
+                AppLogger3.LogError($"Error setting backup name: {ex.Message}");
             }
         }
     }
@@ -209,7 +208,7 @@ public sealed class BackupViewModel : DiskViewModel
             {
                 int oldCount = diskPartitionInfoCollection?.Count ?? 0;
                 int newCount = value?.Count ?? 0;
-                FileCleanupLogger.LogInfo($"DiskPartitionInfoCollection changed from {oldCount} to {newCount} disks");
+                AppLogger3.LogInfo($"DiskPartitionInfoCollection changed from {oldCount} to {newCount} disks");
                 diskPartitionInfoCollection = value;
                 RaisePropertyChanged("DiskPartitionInfoCollection");
             }
@@ -223,7 +222,7 @@ public sealed class BackupViewModel : DiskViewModel
         {
             if (diskEstimatedSize != value)
             {
-                FileCleanupLogger.LogInfo($"DiskEstimatedSize changed to {value}");
+                AppLogger3.LogInfo($"DiskEstimatedSize changed to {value}");
                 diskEstimatedSize = value;
                 RaisePropertyChanged("DiskEstimatedSize");
             }
@@ -237,7 +236,7 @@ public sealed class BackupViewModel : DiskViewModel
         {
             if (diskBackupBaseFolder != value)
             {
-                FileCleanupLogger.LogInfo($"DiskBackupBaseFolder changed to {value ?? string.Empty}");
+                AppLogger3.LogInfo($"DiskBackupBaseFolder changed to {value ?? string.Empty}");
                 diskBackupBaseFolder = value;
                 RaisePropertyChanged("DiskBackupBaseFolder");
             }
@@ -251,7 +250,7 @@ public sealed class BackupViewModel : DiskViewModel
         {
             if (diskbackupStorageLocation != value)
             {
-                FileCleanupLogger.LogInfo($"DiskbackupStorageLocation changed to {value ?? string.Empty}");
+                AppLogger3.LogInfo($"DiskbackupStorageLocation changed to {value ?? string.Empty}");
                 diskbackupStorageLocation = value;
                 RaisePropertyChanged("DiskbackupStorageLocation");
             }
@@ -273,7 +272,7 @@ public sealed class BackupViewModel : DiskViewModel
 
                 if (string.IsNullOrWhiteSpace(value))
                 {
-                    FileCleanupLogger.LogInfo("Attempted to set empty disk backup name");
+                    AppLogger3.LogInfo("Attempted to set empty disk backup name");
                     diskBackupName = string.Empty;
                     RaisePropertyChanged("DiskBackupName");
                     //2025/7/14 按下label中的创建备份，在没有输入备份名称情况下，备份名称要刷新。
@@ -283,7 +282,7 @@ public sealed class BackupViewModel : DiskViewModel
 
                 if (FileNameValidator.IsValidFileName(value))
                 {
-                    FileCleanupLogger.LogInfo($"DiskBackupName changed to {value}");
+                    AppLogger3.LogInfo($"DiskBackupName changed to {value}");
                     diskBackupName = value;
                     RaisePropertyChanged("DiskBackupName");
                     //2025/7/14 按下label中的创建备份，在没有输入备份名称情况下，备份名称要刷新。
@@ -291,12 +290,12 @@ public sealed class BackupViewModel : DiskViewModel
                 }
                 else
                 {
-                    FileCleanupLogger.LogWarn($"Invalid disk backup name rejected: {value}");
+                    AppLogger3.LogWarn($"Invalid disk backup name rejected: {value}");
                 }
             }
             catch (Exception ex)
             {
-                FileCleanupLogger.LogError($"Error setting disk backup name: {ex.Message}");
+                AppLogger3.LogError($"Error setting disk backup name: {ex.Message}");
             }
         }
     }
@@ -380,7 +379,7 @@ public sealed class BackupViewModel : DiskViewModel
     #endregion
 
     #region --接口实现--
-    protected override void CanUpdateDisk()
+    protected new void CanUpdateDisk()
     {
         base.CanUpdateDisk();
         // The system disk is refreshed synchronously. The disk list is rebuilt later on the UI
@@ -393,7 +392,7 @@ public sealed class BackupViewModel : DiskViewModel
     {
         try
         {
-            FileCleanupLogger.LogInfo("OnLoaded called, clearing previous backup settings");
+            AppLogger3.LogInfo("OnLoaded called, clearing previous backup settings");
             // Clearing is not a plain reset. BackupName = "" runs the name setter, which calls
             // BuildBackupTargetPath. Because BackupBaseFolder was emptied just before, that call
             // fills it again from the best partition. So BackupStorageLocation is usually not
@@ -401,36 +400,36 @@ public sealed class BackupViewModel : DiskViewModel
             ClearBackupSettings();
 
             // 获取所有磁盘，专门用于磁盘备份
-            List<DiskInfo> diskInfos = DiskScanService.GetSingleton().CloneDisks();
+            List<DiskInfo> diskInfos = PipeClient.GetInstance().CloneDisks();
             if (diskInfos != null)
             {
                 SystemDiskInfo = diskInfos.FirstOrDefault(x => x.Is_system_disk);
                 if (SystemDiskInfo != null)
                 {
-                    FileCleanupLogger.LogInfo($"Found system disk: {SystemDiskInfo.Name}");
+                    AppLogger3.LogInfo($"Found system disk: {SystemDiskInfo.Name}");
                     // Null entries are dropped, and the collection is replaced so that every later
                     // loop can dereference its items.
                     List<PartitionInfo> partitions = SystemDiskInfo.Partitions?.Where(x => x != null).ToList();
                     if (partitions != null)
                     {
                         SystemDiskInfo.Partitions = new ObservableCollection<PartitionInfo>(partitions);
-                        FileCleanupLogger.LogInfo($"SystemDiskInfo.Partitions {partitions.Count}");
+                        AppLogger3.LogInfo($"SystemDiskInfo.Partitions {partitions.Count}");
                         foreach (var item in SystemDiskInfo.Partitions)
                         {
                             // On first load, partitions with Boot_indicator set are also checked,
                             // in addition to the system partition, ESP and MSR.
                             item.IsChecked = item.Is_system_partition || item.Partition_type == PartitionType.ESP || item.Partition_type == PartitionType.MSR || item.Boot_indicator;
-                            FileCleanupLogger.LogDebug($"Partition {item.Mount_point} IsChecked: {item.IsChecked}");
+                            AppLogger3.LogDebug($"Partition {item.Mount_point} IsChecked: {item.IsChecked}");
                         }
                     }
                     else
                     {
-                        FileCleanupLogger.LogWarn("System disk has no partitions");
+                        AppLogger3.LogWarn("System disk has no partitions");
                     }
                 }
                 else
                 {
-                    FileCleanupLogger.LogError("System disk not found");
+                    AppLogger3.LogError("System disk not found");
                 }
 
                 // 筛选掉系统盘
@@ -438,21 +437,21 @@ public sealed class BackupViewModel : DiskViewModel
                 // The system disk is shown only in the system view. Disk backup lists every other
                 // disk.
                 DiskPartitionInfoCollection = new ObservableCollection<DiskInfo>(otherDisks);
-                FileCleanupLogger.LogInfo($"Loaded {otherDisks.Count} disks for disk backup");
+                AppLogger3.LogInfo($"Loaded {otherDisks.Count} disks for disk backup");
                 BackupReports.ReportDiskUsage(string.Format("{0}", parameter));
             }
             else
             {
-                FileCleanupLogger.LogError("No disk information available");
+                AppLogger3.LogError("No disk information available");
             }
 
             base.OnLoaded(parameter);
-            FileCleanupLogger.LogInfo("OnLoaded completed");
+            AppLogger3.LogInfo("OnLoaded completed");
             isSaveLog = true;
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"Exception in OnLoaded: {ex.Message}");
+            AppLogger3.LogError($"Exception in OnLoaded: {ex.Message}");
         }
     }
 
@@ -460,7 +459,7 @@ public sealed class BackupViewModel : DiskViewModel
     {
         try
         {
-            FileCleanupLogger.LogInfo("Clearing backup data");
+            AppLogger3.LogInfo("Clearing backup data");
             EstimatedSize = 0;
             EstimatedTime = string.Empty;
             BackupBaseFolder = string.Empty;
@@ -473,11 +472,11 @@ public sealed class BackupViewModel : DiskViewModel
             DiskbackupStorageLocation = string.Empty;
             DiskBackupName = string.Empty;
             taskExecutePlanInfo = string.Empty;
-            FileCleanupLogger.LogInfo("Backup data cleared successfully");
+            AppLogger3.LogInfo("Backup data cleared successfully");
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"Error clearing backup data: {ex.Message}");
+            AppLogger3.LogError($"Error clearing backup data: {ex.Message}");
         }
     }
 
@@ -485,12 +484,12 @@ public sealed class BackupViewModel : DiskViewModel
     {
         try
         {
-            FileCleanupLogger.LogInfo("Backup page unloaded");
+            AppLogger3.LogInfo("Backup page unloaded");
             base.OnPageUnloaded();
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"Error while unloading backup page: {ex.Message}");
+            AppLogger3.LogError($"Error while unloading backup page: {ex.Message}");
         }
     }
 
@@ -499,16 +498,16 @@ public sealed class BackupViewModel : DiskViewModel
         try
         {
             AppInfo.SendReport(TrackingEvent.BackupAndRestore, PageEvent.RefreshDisk, "Disk Check");
-            FileCleanupLogger.LogInfo("Refreshing disk information");
+            AppLogger3.LogInfo("Refreshing disk information");
             base.OnRefreshDisk();
             // The message type is also used as the token, so only receivers registered for
             // MsgType.RefreshDisk get it.
             Messenger.Default.Send<MsgType>(MsgType.RefreshDisk, MsgType.RefreshDisk);
-            FileCleanupLogger.LogInfo("Disk refresh message sent");
+            AppLogger3.LogInfo("Disk refresh message sent");
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"Error refreshing disk information: {ex.Message}");
+            AppLogger3.LogError($"Error refreshing disk information: {ex.Message}");
         }
     }
     #endregion
@@ -521,7 +520,7 @@ public sealed class BackupViewModel : DiskViewModel
     {
         try
         {
-            FileCleanupLogger.LogInfo("Refreshing system disk partitions");
+            AppLogger3.LogInfo("Refreshing system disk partitions");
             Dictionary<long, bool> checkedStates = new Dictionary<long, bool>();
             Dictionary<long, string> mountPoints = new Dictionary<long, string>();
 
@@ -535,22 +534,22 @@ public sealed class BackupViewModel : DiskViewModel
                     mountPoints[partition.Disk_offset] = partition.Mount_point ?? string.Empty;
                 }
 
-                FileCleanupLogger.LogDebug($"Saved check states of {checkedStates.Count} partitions");
+                AppLogger3.LogDebug($"Saved check states of {checkedStates.Count} partitions");
             }
 
-            DiskInfo systemDisk = DiskScanService.GetSingleton().CloneDisks()?.FirstOrDefault(x => x.Is_system_disk);
+            DiskInfo systemDisk = PipeClient.GetInstance().CloneDisks()?.FirstOrDefault(x => x.Is_system_disk);
             if (systemDisk == null)
             {
-                FileCleanupLogger.LogError("System disk not found");
+                AppLogger3.LogError("System disk not found");
                 return;
             }
 
-            FileCleanupLogger.LogInfo($"Found system disk: {systemDisk.Name}");
+            AppLogger3.LogInfo($"Found system disk: {systemDisk.Name}");
             List<PartitionInfo> partitions = systemDisk.Partitions?.Where(x => x != null).ToList();
             if (partitions != null)
             {
                 systemDisk.Partitions = new ObservableCollection<PartitionInfo>(partitions);
-                FileCleanupLogger.LogInfo($"System disk has {partitions.Count} partitions");
+                AppLogger3.LogInfo($"System disk has {partitions.Count} partitions");
 
                 int restoredCount = 0;
                 foreach (var partition in systemDisk.Partitions)
@@ -566,12 +565,12 @@ public sealed class BackupViewModel : DiskViewModel
                         if (wasChecked && oldMountPoint != newMountPoint)
                         {
                             partition.IsChecked = false;
-                            FileCleanupLogger.LogDebug($"Partition {partition.Mount_point} mount point changed from {oldMountPoint} to {newMountPoint}");
+                            AppLogger3.LogDebug($"Partition {partition.Mount_point} mount point changed from {oldMountPoint} to {newMountPoint}");
                         }
                         else
                         {
                             partition.IsChecked = wasChecked;
-                            FileCleanupLogger.LogDebug($"Partition {partition.Mount_point} restored IsChecked: {wasChecked}");
+                            AppLogger3.LogDebug($"Partition {partition.Mount_point} restored IsChecked: {wasChecked}");
                         }
 
                         restoredCount++;
@@ -582,7 +581,7 @@ public sealed class BackupViewModel : DiskViewModel
                         // OnLoaded also checks Boot_indicator partitions, so a refresh can give a
                         // different default from a fresh load.
                         partition.IsChecked = partition.Partition_type == PartitionType.ESP || partition.Partition_type == PartitionType.MSR || partition.Is_system_partition;
-                        FileCleanupLogger.LogDebug($"Partition {partition.Mount_point} default IsChecked: {partition.IsChecked}");
+                        AppLogger3.LogDebug($"Partition {partition.Mount_point} default IsChecked: {partition.IsChecked}");
                     }
 
                     // ESP, MSR and the system partition are locked in the UI, so their checked
@@ -590,7 +589,7 @@ public sealed class BackupViewModel : DiskViewModel
                     partition.IsEnabled = partition.Partition_type != PartitionType.ESP && partition.Partition_type != PartitionType.MSR && !partition.Is_system_partition;
                 }
 
-                FileCleanupLogger.LogInfo($"Restored check states of {restoredCount} of {systemDisk.Partitions.Count} partitions");
+                AppLogger3.LogInfo($"Restored check states of {restoredCount} of {systemDisk.Partitions.Count} partitions");
             }
 
             // The fresh clone replaces the old SystemDiskInfo, so size and time must be
@@ -598,11 +597,11 @@ public sealed class BackupViewModel : DiskViewModel
             SystemDiskInfo = systemDisk;
             GetEstimatedSize();
             EstimatedTime = GetEstimatedTimeText();
-            FileCleanupLogger.LogInfo("System disk partitions refreshed");
+            AppLogger3.LogInfo("System disk partitions refreshed");
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"Error refreshing system disk partitions: {ex.Message}");
+            AppLogger3.LogError($"Error refreshing system disk partitions: {ex.Message}");
         }
     }
 
@@ -610,10 +609,10 @@ public sealed class BackupViewModel : DiskViewModel
     {
         try
         {
-            List<DiskInfo> diskInfos = DiskScanService.GetSingleton().CloneDisks();
+            List<DiskInfo> diskInfos = PipeClient.GetInstance().CloneDisks();
             if (diskInfos == null || !CollectionHelpers.HasItems(diskInfos))
             {
-                FileCleanupLogger.LogWarn("No valid task data found");
+                AppLogger3.LogWarn("No valid task data found");
                 return string.Empty;
             }
 
@@ -621,7 +620,7 @@ public sealed class BackupViewModel : DiskViewModel
 
             if (partition == null)
             {
-                FileCleanupLogger.LogWarn("No valid partition found for generating backup path");
+                AppLogger3.LogWarn("No valid partition found for generating backup path");
                 return string.Empty;
             }
 
@@ -665,13 +664,13 @@ public sealed class BackupViewModel : DiskViewModel
                     break;
             }
 
-            FileCleanupLogger.LogInfo($"The storage path generated for the most suitable partition is : {storagePath}");
+            AppLogger3.LogInfo($"The storage path generated for the most suitable partition is : {storagePath}");
 
             return storagePath;
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"An error occurred while get task's StorageLocation, exception message :{ex.Message}");
+            AppLogger3.LogError($"An error occurred while get task's StorageLocation, exception message :{ex.Message}");
             return string.Empty;
         }
     }
@@ -692,7 +691,7 @@ public sealed class BackupViewModel : DiskViewModel
 
             if (!CollectionHelpers.HasItems(collectionResult))
             {
-                FileCleanupLogger.LogWarn("No partition is available as backup target");
+                AppLogger3.LogWarn("No partition is available as backup target");
                 return null;
             }
 
@@ -704,7 +703,7 @@ public sealed class BackupViewModel : DiskViewModel
             if (CollectionHelpers.HasItems(firstChoices))
             {
                 PartitionInfo first = firstChoices.OrderByDescending(t => t.CurPartitionInfo.Free_size).First().CurPartitionInfo;
-                FileCleanupLogger.LogInfo($"select partition first choice is :{first.Mount_point}, free size : {FormatFileSize(first.Free_size)}");
+                AppLogger3.LogInfo($"select partition first choice is :{first.Mount_point}, free size : {FormatFileSize(first.Free_size)}");
                 return first;
             }
 
@@ -712,18 +711,18 @@ public sealed class BackupViewModel : DiskViewModel
             if (CollectionHelpers.HasItems(secondChoices))
             {
                 PartitionInfo second = secondChoices.OrderByDescending(t => t.CurPartitionInfo.Free_size).First().CurPartitionInfo;
-                FileCleanupLogger.LogInfo($"select partition second choice is :{second.Mount_point}, free size : {FormatFileSize(second.Free_size)}");
+                AppLogger3.LogInfo($"select partition second choice is :{second.Mount_point}, free size : {FormatFileSize(second.Free_size)}");
                 return second;
             }
 
             PartitionInfo result = collectionResult.OrderByDescending(t => t.CurPartitionInfo.Free_size).First().CurPartitionInfo;
-            FileCleanupLogger.LogWarn($"select partition last choice is :{result.Mount_point}, free size : {FormatFileSize(result.Free_size)}");
+            AppLogger3.LogWarn($"select partition last choice is :{result.Mount_point}, free size : {FormatFileSize(result.Free_size)}");
 
             return result;
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"Ooh，An error occurred while get backupPartition, exception msg:{ex.Message}");
+            AppLogger3.LogError($"Ooh，An error occurred while get backupPartition, exception msg:{ex.Message}");
             return null;
         }
     }
@@ -780,13 +779,13 @@ public sealed class BackupViewModel : DiskViewModel
                 newDefaultName = string.Format("{0}_{1}", name, ++count);
             }
 
-            FileCleanupLogger.LogInfo($"Generate New Task Name is :{newDefaultName}");
+            AppLogger3.LogInfo($"Generate New Task Name is :{newDefaultName}");
 
             return newDefaultName;
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"When generating a new task name, an error occurred ,exception message:{ex.Message}");
+            AppLogger3.LogError($"When generating a new task name, an error occurred ,exception message:{ex.Message}");
             // On failure this returns a timestamped name with no suffix and no existence check,
             // such as NewTask_20240101093000 in yyyyMMddHHmmss form.
             return string.Format("{0}_{1:yyyyMMddHHmmss}", defaultName, DateTime.Now);
@@ -834,7 +833,7 @@ public sealed class BackupViewModel : DiskViewModel
             {
                 Request_cmd = 1,
                 Control_cmd = ControlCommand.CONTROL_CMD_BACKUP_CREATE,
-                Module_id = TaskKind.BackUpAndRestore,
+                Module_id = BackupScenario.BackUpAndRestore,
                 Has_data = true,
             };
 
@@ -915,7 +914,7 @@ public sealed class BackupViewModel : DiskViewModel
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"检查FAT分区容量失败: {ex.Message}");
+            AppLogger3.LogError($"检查FAT分区容量失败: {ex.Message}");
         }
 
         // 其他文件系统不限制大小
@@ -1053,20 +1052,20 @@ public sealed class BackupViewModel : DiskViewModel
                 isSaveLog = false;
             }
 
-            FileCleanupLogger.LogInfo("Starting backup process");
+            AppLogger3.LogInfo("Starting backup process");
             BackupReports.ReportTaskPlan(!string.IsNullOrEmpty(BackupName), SystemDiskInfo, taskExecutePlanInfo, DiskbackupStorageLocation);
 
             // An empty location is rejected before the confirmation dialog, so the user is never
             // asked to confirm a backup with no target.
             if (string.IsNullOrEmpty(BackupStorageLocation))
             {
-                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.LBLSTR_SELECTED_A_FILE), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageKind.Warning);
+                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.LBLSTR_SELECTED_A_FILE), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageLevel.Warning);
                 return;
             }
 
             // The order is confirm, then registration, then folder, then free space. Each step can
             // end the command on its own.
-            if (!DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxSYSTEM_BACKUP_TIPS), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), LanguageManager.Translate(ResAutoHelper.MsgBoxCANCEL), MessageKind.Warning))
+            if (!DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxSYSTEM_BACKUP_TIPS), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), LanguageManager.Translate(ResAutoHelper.MsgBoxCANCEL), MessageLevel.Warning))
             {
                 AppInfo.SendReport(TrackingEvent.BackupAndRestore, PageEvent.ConfirmBackup, "Cancel");
                 return;
@@ -1113,7 +1112,7 @@ public sealed class BackupViewModel : DiskViewModel
                 // lengthens it.
                 if (!FileSearch.IsValidPath(fullFileName))
                 {
-                    DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxBLACKUP_TASK_TIPS_04), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageKind.Warning);
+                    DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxBLACKUP_TASK_TIPS_04), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageLevel.Warning);
                     return;
                 }
 
@@ -1121,7 +1120,7 @@ public sealed class BackupViewModel : DiskViewModel
                 if (!Directory.Exists(fullFileName))
                 {
                     Directory.CreateDirectory(BackupStorageLocation);
-                    FileCleanupLogger.LogInfo($"The target directory is ensured: {BackupStorageLocation}");
+                    AppLogger3.LogInfo($"The target directory is ensured: {BackupStorageLocation}");
                 }
 
                 // 创建备份任务
@@ -1160,7 +1159,7 @@ public sealed class BackupViewModel : DiskViewModel
 
                 // 创建备份系统任务
                 BackupDataAccessHelper.Instance.CreateOrUpdateSystemTaskInfoAsync(backupSystemTaskInfo).GetAwaiter().GetResult();
-                FileCleanupLogger.LogInfo($"Backup task created,backup_task_id: {backup_task_id}");
+                AppLogger3.LogInfo($"Backup task created,backup_task_id: {backup_task_id}");
 
                 //执行时间计划Json写入Backup_Task
                 if (!string.IsNullOrEmpty(taskExecutePlanInfo))
@@ -1194,13 +1193,13 @@ public sealed class BackupViewModel : DiskViewModel
             }
             catch (Exception ex)
             {
-                FileCleanupLogger.LogError($"Backup creation failed: {ex.Message}");
-                DialogService.StartAsyncDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxCISSUE_NO) + "，原因是：" + ex.Message, LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageKind.Warning);
+                AppLogger3.LogError($"Backup creation failed: {ex.Message}");
+                DialogService.StartAsyncDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxCISSUE_NO) + "，原因是：" + ex.Message, LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageLevel.Warning);
             }
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"Backup creation failed: {ex.Message}");
+            AppLogger3.LogError($"Backup creation failed: {ex.Message}");
         }
     }
 
@@ -1215,26 +1214,26 @@ public sealed class BackupViewModel : DiskViewModel
             // lets the backup carry on. Any exception counts as unregistered.
             if (!NewRegisterBuyHelper.IsRegisted)
             {
-                FileCleanupLogger.LogInfo("Not registered, showing register dialog");
+                AppLogger3.LogInfo("Not registered, showing register dialog");
                 DialogService.ShowSingleInstanceDialog(target);
                 if (!NewRegisterBuyHelper.IsRegisted)
                 {
-                    FileCleanupLogger.LogInfo("no register ，cancel");
+                    AppLogger3.LogInfo("no register ，cancel");
                     return false;
                 }
 
-                FileCleanupLogger.LogInfo("Registered after showing register dialog");
+                AppLogger3.LogInfo("Registered after showing register dialog");
             }
             else
             {
-                FileCleanupLogger.LogInfo("Already registered");
+                AppLogger3.LogInfo("Already registered");
             }
 
             return true;
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"check registration ,exception message is : {ex.Message}");
+            AppLogger3.LogError($"check registration ,exception message is : {ex.Message}");
             return false;
         }
     }
@@ -1243,13 +1242,13 @@ public sealed class BackupViewModel : DiskViewModel
     {
         try
         {
-            FileCleanupLogger.LogInfo("Back to main page");
+            AppLogger3.LogInfo("Back to main page");
             Messenger.Default.Send(string.Empty, MsgType.BackMainPage);
         }
         catch (Exception ex)
         {
             string exceptionMsg = $"ExecuteBackToMain while an error occurred: {ex.Message}";
-            FileCleanupLogger.LogError(exceptionMsg);
+            AppLogger3.LogError(exceptionMsg);
         }
     }
 
@@ -1270,17 +1269,17 @@ public sealed class BackupViewModel : DiskViewModel
                 isSaveLog = false;
             }
 
-            FileCleanupLogger.LogDebug($"Partition {curPartition.Mount_point} check changed to: {curPartition.IsChecked}");
+            AppLogger3.LogDebug($"Partition {curPartition.Mount_point} check changed to: {curPartition.IsChecked}");
 
             // 重新计算预计大小和时间
             GetEstimatedSize();
             EstimatedTime = GetEstimatedTimeText();
 
-            FileCleanupLogger.LogDebug($"Updated estimated size: {EstimatedSize}, time: {EstimatedTime}");
+            AppLogger3.LogDebug($"Updated estimated size: {EstimatedSize}, time: {EstimatedTime}");
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"Error handling partition check change: {ex.Message}");
+            AppLogger3.LogError($"Error handling partition check change: {ex.Message}");
         }
     }
 
@@ -1311,21 +1310,21 @@ public sealed class BackupViewModel : DiskViewModel
                     totalSize += partitionSize;
                     totalCount++;
 
-                    FileCleanupLogger.LogDebug($"Partition {partition.Mount_point}, counted by {(useTotalSize ? "total size" : "used size")} : {FormatFileSize(partitionSize)}");
+                    AppLogger3.LogDebug($"Partition {partition.Mount_point}, counted by {(useTotalSize ? "total size" : "used size")} : {FormatFileSize(partitionSize)}");
                 }
 
-                FileCleanupLogger.LogInfo($"Total do system partition IsChecked {totalCount} param,file estimated size: {FormatFileSize(totalSize)} ");
+                AppLogger3.LogInfo($"Total do system partition IsChecked {totalCount} param,file estimated size: {FormatFileSize(totalSize)} ");
             }
             else
             {
-                FileCleanupLogger.LogWarn("No selected partitions of system disk to backup!");
+                AppLogger3.LogWarn("No selected partitions of system disk to backup!");
             }
 
             EstimatedSize = totalSize;
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"GetEstimatedSize exception: {ex.Message}");
+            AppLogger3.LogError($"GetEstimatedSize exception: {ex.Message}");
         }
     }
 
@@ -1364,7 +1363,7 @@ public sealed class BackupViewModel : DiskViewModel
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"Error calculating backup time: {ex.Message}");
+            AppLogger3.LogError($"Error calculating backup time: {ex.Message}");
             return LanguageManager.Translate(ResAutoHelper.LBLSTR_CALCULATING_);
         }
     }
@@ -1431,7 +1430,7 @@ public sealed class BackupViewModel : DiskViewModel
                 isSaveLog = false;
             }
 
-            FileCleanupLogger.LogInfo("Executing folder selection");
+            AppLogger3.LogInfo("Executing folder selection");
 
             using (FolderBrowserDialog dialog = new FolderBrowserDialog())
             {
@@ -1441,7 +1440,7 @@ public sealed class BackupViewModel : DiskViewModel
                 if (dialog.ShowDialog() == DialogResult.OK)
                 {
                     string selectedPath = dialog.SelectedPath;
-                    FileCleanupLogger.LogInfo($"User selected folder: {selectedPath}");
+                    AppLogger3.LogInfo($"User selected folder: {selectedPath}");
 
                     if (!CheckSelectFolder(selectedPath))
                     {
@@ -1451,10 +1450,10 @@ public sealed class BackupViewModel : DiskViewModel
                     // 检查目标路径是否和系统盘位于同一个分区，如果是则提示用户
                     if (IsSamePartitionAsCurrentDisk(selectedPath))
                     {
-                        FileCleanupLogger.LogWarn($"The target path is the same as the currently selected disk！{selectedPath}");
-                        if (!DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.LBLSTR_THE_SELECTED_PATH), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), LanguageManager.Translate(ResAutoHelper.MsgBoxCANCEL), MessageKind.Warning))
+                        AppLogger3.LogWarn($"The target path is the same as the currently selected disk！{selectedPath}");
+                        if (!DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.LBLSTR_THE_SELECTED_PATH), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), LanguageManager.Translate(ResAutoHelper.MsgBoxCANCEL), MessageLevel.Warning))
                         {
-                            FileCleanupLogger.LogInfo("User cancelled after warning about same partition");
+                            AppLogger3.LogInfo("User cancelled after warning about same partition");
                             return;
                         }
                     }
@@ -1465,17 +1464,17 @@ public sealed class BackupViewModel : DiskViewModel
                     // final unique suffix is added only when the backup starts.
                     string backupPath = Path.Combine(BackupBaseFolder, string.IsNullOrEmpty(BackupName) ? BackupDataAccessHelper.Instance.GenerateDefaultTaskName(BackupType.System, BackupName) : BackupName);
                     BackupStorageLocation = backupPath;
-                    FileCleanupLogger.LogInfo($"Backup path set to: {BackupStorageLocation}");
+                    AppLogger3.LogInfo($"Backup path set to: {BackupStorageLocation}");
                 }
                 else
                 {
-                    FileCleanupLogger.LogInfo("Folder selection canceled by user");
+                    AppLogger3.LogInfo("Folder selection canceled by user");
                 }
             }
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"Error executing folder selection: {ex.Message}");
+            AppLogger3.LogError($"Error executing folder selection: {ex.Message}");
         }
     }
 
@@ -1531,7 +1530,7 @@ public sealed class BackupViewModel : DiskViewModel
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"An error occurred while checking partitions on the same disk: {ex.Message}");
+            AppLogger3.LogError($"An error occurred while checking partitions on the same disk: {ex.Message}");
             return false; // 出错时默认允许继续
         }
     }
@@ -1547,14 +1546,14 @@ public sealed class BackupViewModel : DiskViewModel
         {
             if (string.IsNullOrWhiteSpace(selectedPath))
             {
-                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxPLEASE_SELECT), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageKind.Warning);
+                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxPLEASE_SELECT), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageLevel.Warning);
                 return false;
             }
 
             // 检查是否是有效的本地路径
             if (!Path.IsPathRooted(selectedPath))
             {
-                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxPLEASE_SELECT), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageKind.Warning);
+                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxPLEASE_SELECT), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageLevel.Warning);
                 return false;
             }
 
@@ -1562,7 +1561,7 @@ public sealed class BackupViewModel : DiskViewModel
             char[] invalidChars = Path.GetInvalidPathChars();
             if (selectedPath.Any(c => invalidChars.Contains(c)))
             {
-                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxPLEASE_SELECT), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageKind.Warning);
+                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxPLEASE_SELECT), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageLevel.Warning);
                 return false;
             }
 
@@ -1570,14 +1569,14 @@ public sealed class BackupViewModel : DiskViewModel
             string root = Path.GetPathRoot(selectedPath);
             if (string.IsNullOrEmpty(root))
             {
-                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxPLEASE_SELECT), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageKind.Warning);
+                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxPLEASE_SELECT), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageLevel.Warning);
                 return false;
             }
 
             // 不支持网络路径
             if (root.StartsWith("\\"))
             {
-                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxPLEASE_SELECT), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageKind.Warning);
+                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxPLEASE_SELECT), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageLevel.Warning);
                 return false;
             }
 
@@ -1589,14 +1588,14 @@ public sealed class BackupViewModel : DiskViewModel
                 // other DriveInfo properties would throw on it.
                 if (!drive.IsReady)
                 {
-                    DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.LBLSTR_DRIVE_OFFLINE), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageKind.Warning);
+                    DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.LBLSTR_DRIVE_OFFLINE), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageLevel.Warning);
                     return false;
                 }
             }
             catch (Exception ex)
             {
-                FileCleanupLogger.LogError($"An error occurred while checking the drive information ：{ex.Message}");
-                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxPLEASE_SELECT), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageKind.Warning);
+                AppLogger3.LogError($"An error occurred while checking the drive information ：{ex.Message}");
+                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxPLEASE_SELECT), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageLevel.Warning);
                 return false;
             }
 
@@ -1604,8 +1603,8 @@ public sealed class BackupViewModel : DiskViewModel
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"An error occurred while checking the backup directory ：{ex.Message}");
-            DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.LBLSTR_ERROR_MESSAGE01), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageKind.Warning);
+            AppLogger3.LogError($"An error occurred while checking the backup directory ：{ex.Message}");
+            DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.LBLSTR_ERROR_MESSAGE01), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageLevel.Warning);
             return false;
         }
     }
@@ -1621,7 +1620,7 @@ public sealed class BackupViewModel : DiskViewModel
         {
             if (string.IsNullOrWhiteSpace(selectPath))
             {
-                FileCleanupLogger.LogError("Backup path is empty or whitespace");
+                AppLogger3.LogError("Backup path is empty or whitespace");
                 return false;
             }
 
@@ -1629,7 +1628,7 @@ public sealed class BackupViewModel : DiskViewModel
             string root = Path.GetPathRoot(selectPath);
             if (string.IsNullOrEmpty(root))
             {
-                FileCleanupLogger.LogError($"Cannot get drive information for path: {selectPath}");
+                AppLogger3.LogError($"Cannot get drive information for path: {selectPath}");
                 return false;
             }
 
@@ -1637,8 +1636,8 @@ public sealed class BackupViewModel : DiskViewModel
             DriveInfo drive = new DriveInfo(root);
             if (!drive.IsReady)
             {
-                FileCleanupLogger.LogWarn($"Drive is not ready: {root}");
-                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.LBLSTR_DRIVE_OFFLINE), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageKind.Warning);
+                AppLogger3.LogWarn($"Drive is not ready: {root}");
+                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.LBLSTR_DRIVE_OFFLINE), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageLevel.Warning);
                 return false;
             }
 
@@ -1650,23 +1649,23 @@ public sealed class BackupViewModel : DiskViewModel
             // of 40 GiB needs at least 50 GiB free on the target drive.
             long bufferSize = (long)10 * 1024 * 1024 * 1024; // 添加10GB缓冲
 
-            FileCleanupLogger.LogInfo($"Disk space check: Available space={FormatFileSize(availableFreeSpace)}, Required space={FormatFileSize(requiredSize)},Buffer space={FormatFileSize(bufferSize)}");
+            AppLogger3.LogInfo($"Disk space check: Available space={FormatFileSize(availableFreeSpace)}, Required space={FormatFileSize(requiredSize)},Buffer space={FormatFileSize(bufferSize)}");
 
             // An exact match passes. A 0-byte estimate still needs the full 10 GiB buffer.
             bool result = requiredSize + bufferSize <= availableFreeSpace;
 
             if (!result)
             {
-                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.LBLSTR_TARGET_DISK), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageKind.Warning);
-                FileCleanupLogger.LogWarn($"There is not enough space on the target disk: {selectPath} Required space: {FormatFileSize(requiredSize)}, available: {FormatFileSize(availableFreeSpace)}");
+                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.LBLSTR_TARGET_DISK), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageLevel.Warning);
+                AppLogger3.LogWarn($"There is not enough space on the target disk: {selectPath} Required space: {FormatFileSize(requiredSize)}, available: {FormatFileSize(availableFreeSpace)}");
             }
 
             return result;
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"An error occurred while checking disk space: {ex.Message}");
-            DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.LBLSTR_ERROR_MESSAGE01), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageKind.Warning);
+            AppLogger3.LogError($"An error occurred while checking disk space: {ex.Message}");
+            DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.LBLSTR_ERROR_MESSAGE01), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageLevel.Warning);
             return false;
         }
     }
@@ -1686,11 +1685,11 @@ public sealed class BackupViewModel : DiskViewModel
                 if (dialog.ShowDialog() == DialogResult.OK)
                 {
                     string selectedPath = dialog.SelectedPath;
-                    FileCleanupLogger.LogInfo($"Disk backup: User selected folder: {selectedPath}");
+                    AppLogger3.LogInfo($"Disk backup: User selected folder: {selectedPath}");
 
                     if (!CheckSelectFolder(selectedPath))
                     {
-                        FileCleanupLogger.LogWarn($"Disk backup: the selected folder is not valid: {selectedPath}");
+                        AppLogger3.LogWarn($"Disk backup: the selected folder is not valid: {selectedPath}");
                         return;
                     }
 
@@ -1698,10 +1697,10 @@ public sealed class BackupViewModel : DiskViewModel
                     if (!CheckDiskBackupDestSameAsSource(selectedPath, DiskPartitionInfoCollection))
                     {
                         // 如果在同一磁盘上显示警告
-                        FileCleanupLogger.LogWarn($"The target path is the same as the currently selected disk！{selectedPath}");
-                        if (!DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.LBLSTR_THE_SELECTED_PATH), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), LanguageManager.Translate(ResAutoHelper.MsgBoxCANCEL), MessageKind.Warning))
+                        AppLogger3.LogWarn($"The target path is the same as the currently selected disk！{selectedPath}");
+                        if (!DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.LBLSTR_THE_SELECTED_PATH), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), LanguageManager.Translate(ResAutoHelper.MsgBoxCANCEL), MessageLevel.Warning))
                         {
-                            FileCleanupLogger.LogInfo("Disk backup: User canceled after warning about selecting the source disk");
+                            AppLogger3.LogInfo("Disk backup: User canceled after warning about selecting the source disk");
                             return;
                         }
                     }
@@ -1711,17 +1710,17 @@ public sealed class BackupViewModel : DiskViewModel
                     // default>.
                     string backupPath = Path.Combine(DiskBackupBaseFolder, string.IsNullOrEmpty(DiskBackupName) ? BackupDataAccessHelper.Instance.GenerateDefaultTaskName(BackupType.Disk, DiskBackupName) : DiskBackupName);
                     DiskbackupStorageLocation = backupPath;
-                    FileCleanupLogger.LogInfo($"The target path is validated and upload to interface : {DiskbackupStorageLocation}");
+                    AppLogger3.LogInfo($"The target path is validated and upload to interface : {DiskbackupStorageLocation}");
                 }
                 else
                 {
-                    FileCleanupLogger.LogInfo("Disk backup : no selected path quit ");
+                    AppLogger3.LogInfo("Disk backup : no selected path quit ");
                 }
             }
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"Error while selecting backup folder: {ex.Message}");
+            AppLogger3.LogError($"Error while selecting backup folder: {ex.Message}");
         }
     }
 
@@ -1808,7 +1807,7 @@ public sealed class BackupViewModel : DiskViewModel
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"An error occurred while building the backup partition data: {ex.Message}");
+            AppLogger3.LogError($"An error occurred while building the backup partition data: {ex.Message}");
             return string.Empty;
         }
     }
@@ -1987,7 +1986,7 @@ public sealed class BackupViewModel : DiskViewModel
     {
         try
         {
-            FileCleanupLogger.LogInfo("Opening task plan setting dialog");
+            AppLogger3.LogInfo("Opening task plan setting dialog");
 
             // -1 is passed as the task id because no task exists yet. A cancelled dialog keeps the
             // plan chosen earlier.
@@ -1996,16 +1995,16 @@ public sealed class BackupViewModel : DiskViewModel
             {
                 // The result is kept as text and parsed only when a backup is created.
                 taskExecutePlanInfo = string.Format("{0}", result.ResultData);
-                FileCleanupLogger.LogInfo("Task plan setting updated");
+                AppLogger3.LogInfo("Task plan setting updated");
             }
             else
             {
-                FileCleanupLogger.LogInfo("Task plan setting canceled");
+                AppLogger3.LogInfo("Task plan setting canceled");
             }
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"An error occurred while opening the task plan setting: {ex.Message}");
+            AppLogger3.LogError($"An error occurred while opening the task plan setting: {ex.Message}");
         }
     }
 
@@ -2019,13 +2018,13 @@ public sealed class BackupViewModel : DiskViewModel
                 isSaveLog = false;
             }
 
-            FileCleanupLogger.LogInfo("Executing disk backup folder selection");
+            AppLogger3.LogInfo("Executing disk backup folder selection");
 
             SelectDiskBackupFolder();
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"An error occurred while executing disk backup folder selection: {ex.Message}");
+            AppLogger3.LogError($"An error occurred while executing disk backup folder selection: {ex.Message}");
         }
     }
 
@@ -2038,7 +2037,7 @@ public sealed class BackupViewModel : DiskViewModel
             {
                 Request_cmd = 1,
                 Control_cmd = ControlCommand.CONTROL_CMD_BACKUP_CREATE,
-                Module_id = TaskKind.BackUpAndRestore,
+                Module_id = BackupScenario.BackUpAndRestore,
                 Has_data = true,
             };
 
@@ -2080,12 +2079,12 @@ public sealed class BackupViewModel : DiskViewModel
             }
 
             BackupReports.ReportDiskTaskPlan(!string.IsNullOrEmpty(DiskBackupName), DiskPartitionInfoCollection, taskExecutePlanInfo);
-            FileCleanupLogger.LogInfo("The disk backup process starts");
+            AppLogger3.LogInfo("The disk backup process starts");
 
             if (string.IsNullOrEmpty(DiskbackupStorageLocation))
             {
-                FileCleanupLogger.LogError("The target save path is empty");
-                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.LBLSTR_SELECTED_A_FILE), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageKind.Warning);
+                AppLogger3.LogError("The target save path is empty");
+                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.LBLSTR_SELECTED_A_FILE), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageLevel.Warning);
                 return;
             }
 
@@ -2093,8 +2092,8 @@ public sealed class BackupViewModel : DiskViewModel
             // disk has at least one checked partition.
             if (DiskPartitionInfoCollection == null || DiskPartitionInfoCollection.All(d => d.IsSelectedCheck == false))
             {
-                FileCleanupLogger.LogError("No disk is selected for disk backup");
-                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.LBLSTR_SELECTED_A_FILE), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageKind.Warning);
+                AppLogger3.LogError("No disk is selected for disk backup");
+                DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.LBLSTR_SELECTED_A_FILE), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageLevel.Warning);
                 return;
             }
 
@@ -2102,7 +2101,7 @@ public sealed class BackupViewModel : DiskViewModel
             int backupDirCount = DiskPartitionInfoCollection.SelectMany(c => c.Partitions).Count(c => c.IsSelectedCheck == true);
             // The placeholders are filled in order: the number of checked partitions, the target
             // location, and the default task name.
-            if (!DialogService.ShowSyncBoolDialog(string.Format(tipsFormat, backupDirCount, DiskbackupStorageLocation, BackupDataAccessHelper.Instance.GenerateDefaultTaskName(BackupType.Disk, DiskBackupName)), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), LanguageManager.Translate(ResAutoHelper.MsgBoxCANCEL), MessageKind.Warning))
+            if (!DialogService.ShowSyncBoolDialog(string.Format(tipsFormat, backupDirCount, DiskbackupStorageLocation, BackupDataAccessHelper.Instance.GenerateDefaultTaskName(BackupType.Disk, DiskBackupName)), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), LanguageManager.Translate(ResAutoHelper.MsgBoxCANCEL), MessageLevel.Warning))
             {
                 AppInfo.SendReport(TrackingEvent.BackupAndRestore, PageEvent.ConfirmDiskBackup, "Cancel");
                 return;
@@ -2143,7 +2142,7 @@ public sealed class BackupViewModel : DiskViewModel
 
                 if (!FileSearch.IsValidPath(fullFileName))
                 {
-                    DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxBLACKUP_TASK_TIPS_04), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageKind.Warning);
+                    DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxBLACKUP_TASK_TIPS_04), LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageLevel.Warning);
                     return;
                 }
 
@@ -2151,7 +2150,7 @@ public sealed class BackupViewModel : DiskViewModel
                 if (!Directory.Exists(fullFileName))
                 {
                     Directory.CreateDirectory(DiskbackupStorageLocation);
-                    FileCleanupLogger.LogInfo($"The target directory is ensured: {DiskbackupStorageLocation}");
+                    AppLogger3.LogInfo($"The target directory is ensured: {DiskbackupStorageLocation}");
                 }
 
                 // 创建备份任务
@@ -2185,7 +2184,7 @@ public sealed class BackupViewModel : DiskViewModel
                 };
 
                 BackupDataAccessHelper.Instance.CreateOrUpdateDiskTaskInfoAsync(backupDiskOrPartInfo).GetAwaiter().GetResult();
-                FileCleanupLogger.LogInfo($"Backup task created,backup_task_id: {backup_task_id}");
+                AppLogger3.LogInfo($"Backup task created,backup_task_id: {backup_task_id}");
 
                 // 添加备份日志
                 BackupLogManager.Instance.AddCreateBackupLog(backup_task_id, fullFileName, (long)DiskEstimatedSize);
@@ -2214,13 +2213,13 @@ public sealed class BackupViewModel : DiskViewModel
             }
             catch (Exception ex)
             {
-                FileCleanupLogger.LogError($"Backup creation failed: {ex.Message}");
-                DialogService.StartAsyncDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxCISSUE_NO) + "，原因是：" + ex.Message, LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageKind.Warning);
+                AppLogger3.LogError($"Backup creation failed: {ex.Message}");
+                DialogService.StartAsyncDialog(LanguageManager.Translate(ResAutoHelper.MsgBoxCISSUE_NO) + "，原因是：" + ex.Message, LanguageManager.Translate(ResAutoHelper.MsgBoxINFORMATION), null, MessageLevel.Warning);
             }
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"Backup creation failed: {ex.Message}");
+            AppLogger3.LogError($"Backup creation failed: {ex.Message}");
         }
     }
     #endregion
@@ -2238,7 +2237,7 @@ public sealed class BackupViewModel : DiskViewModel
     /// </summary>
     private void RefreshDiskList()
     {
-        Logger.Info($"Refreshing disk list, current disk count : {DiskScanService.GetSingleton().CloneDisks()?.Count ?? 0}");
+        Logger.Info($"Refreshing disk list, current disk count : {PipeClient.GetInstance().CloneDisks()?.Count ?? 0}");
 
         // Disks whose state is false are left out on purpose. When they come back in
         // RestoreDiskSelection they are treated as new, so all their partitions are reset to
@@ -2248,7 +2247,7 @@ public sealed class BackupViewModel : DiskViewModel
 
         Logger.Info($"Previously selected disks : {previousDisks.Count}, selected partitions : {selectedPartitions.Count}");
 
-        List<DiskInfo> currentDisks = DiskScanService.GetSingleton().CloneDisks() ?? new List<DiskInfo>();
+        List<DiskInfo> currentDisks = PipeClient.GetInstance().CloneDisks() ?? new List<DiskInfo>();
         DiskPartitionInfoCollection = new ObservableCollection<DiskInfo>(currentDisks.Where(d => !d.Is_system_disk).Select(d => RestoreDiskSelection(d, previousDisks)));
         RecalculateDiskSelectedPartitionSize();
     }

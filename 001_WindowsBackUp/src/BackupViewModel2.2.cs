@@ -24,7 +24,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
     {
         // Nothing happens until the user confirms. Declining returns before the loading indicator
         // is turned on.
-        if (!DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.GetString(249332086)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), LanguageManager.Translate(ExecutionGuard.GetString(249326176)), MessageKind.Warning))
+        if (!DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.GetString(249332086)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), LanguageManager.Translate(ExecutionGuard.GetString(249326176)), MessageLevel.Warning))
         {
             return;
         }
@@ -37,16 +37,16 @@ public sealed partial class BackupViewModel2 : DiskViewModel
         }
         try
         {
-            FileCleanupLogger.LogInfo($"SystemInfo ---> Backup ---> TaskPauseAsync ---> TaskName :{taskModel.BackupTaskCompleteInfo?.Task?.TaskName} ---> TaskId :{taskModel.BackupTaskCompleteInfo?.Task?.TaskId}");
+            AppLogger3.LogInfo($"SystemInfo ---> Backup ---> TaskPauseAsync ---> TaskName :{taskModel.BackupTaskCompleteInfo?.Task?.TaskName} ---> TaskId :{taskModel.BackupTaskCompleteInfo?.Task?.TaskId}");
             // Only tasks that are not Failed are sent to the service. A Failed task has no running
             // job to stop, so it is only reset locally to Ready and the lists are redrawn.
-            if (taskModel.BackupTaskExcuteType != BackupTaskState.Failed)
+            if (taskModel.BackupTaskExcuteType != TaskStatus2.Failed)
             {
                 var communicationSend = new BaseLibCommunicationSendInfo<StopMessage>
                 {
                     Request_cmd = 1,
                     Control_cmd = ControlCommand.Pause,
-                    Module_id = TaskKind.BackUpAndRestore,
+                    Module_id = BackupScenario.BackUpAndRestore,
                     Has_data = true
                 };
                 StopMessage message = new StopMessage
@@ -67,19 +67,19 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 Thread.Sleep(200);
                 // The command is sent only for Paused or Running tasks. Every other state just
                 // clears the loading indicator.
-                if (taskModel.BackupTaskExcuteType == BackupTaskState.Paused || taskModel.BackupTaskExcuteType == BackupTaskState.Running)
+                if (taskModel.BackupTaskExcuteType == TaskStatus2.Paused || taskModel.BackupTaskExcuteType == TaskStatus2.Running)
                 {
                     // The model shows Cancelled as soon as the command goes out, even though the
                     // control command is Pause. The result of SendCommand does not change this
                     // state.
-                    taskModel.BackupTaskExcuteType = BackupTaskState.Cancelled;
-                    PipeClient2.GetInstance().SendCommand(communicationSend);
+                    taskModel.BackupTaskExcuteType = TaskStatus2.Cancelled;
+                    SharedMemoryPipeClient.GetInstance().SendSucceeded(communicationSend);
                 }
                 else
                 {
                     Messenger.Default.Send(false, MsgType.Load);
                 }
-                FileCleanupLogger.LogInfo($"SystemInfo ---> Backup ---> TaskPauseAsync ---> {taskModel.BackupTaskCompleteInfo?.Task?.TaskName}");
+                AppLogger3.LogInfo($"SystemInfo ---> Backup ---> TaskPauseAsync ---> {taskModel.BackupTaskCompleteInfo?.Task?.TaskName}");
 
             }
             else
@@ -88,12 +88,12 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 // status view are refreshed.
                 UpdateTaskPaused(taskModel);
                 RefreshBackupTaskList();
-                RefShowViewBackTaskStatus();
+                UpdateTaskComboxStatus();
             }
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"SystemInfo ---> Backup ---> TaskPaused ---> {ex.Message}");
+            AppLogger3.LogError($"SystemInfo ---> Backup ---> TaskPaused ---> {ex.Message}");
             return;
         }
     }
@@ -108,17 +108,17 @@ public sealed partial class BackupViewModel2 : DiskViewModel
         // and clears the loading indicator.
         try
         {
-            backTask.BackupTaskExcuteType = BackupTaskState.Ready;
+            backTask.BackupTaskExcuteType = TaskStatus2.Ready;
             backTask.Progress = 0;
             backTask.BackupedSize = 0;
             backTask.ElapsedTime = TimeSpan.Zero;
             backTask.RemainingTime = TimeSpan.Zero;
             Messenger.Default.Send(false, MsgType.Load);
-            FileCleanupLogger.LogInfo($"SystemInfo ---> Backup ---> UpdateTaskPaused ---> {backTask.BackupTaskCompleteInfo?.Task?.TaskName}");
+            AppLogger3.LogInfo($"SystemInfo ---> Backup ---> UpdateTaskPaused ---> {backTask.BackupTaskCompleteInfo?.Task?.TaskName}");
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"SystemInfo ---> Backup ---> UpdateTaskPaused ---> {ex.Message}");
+            AppLogger3.LogError($"SystemInfo ---> Backup ---> UpdateTaskPaused ---> {ex.Message}");
             return;
         }
     }
@@ -144,30 +144,30 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                         // The path is quoted so that a folder with spaces reaches Explorer as one
                         // argument.
                         Process.Start("explorer.exe", $"\"{path}\"");
-                        FileCleanupLogger.LogInfo($"SystemInfo ---> Backup ---> OpenTaskPath: {path}");
+                        AppLogger3.LogInfo($"SystemInfo ---> Backup ---> OpenTaskPath: {path}");
                     }
                     else
                     {
-                        FileCleanupLogger.LogError($"SystemInfo ---> Backup ---> OpenTaskPath: Backup task path does not exist: {path}");
-                        DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249332280)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageKind.Warning);
+                        AppLogger3.LogError($"SystemInfo ---> Backup ---> OpenTaskPath: Backup task path does not exist: {path}");
+                        DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249332280)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageLevel.Warning);
                     }
                 }
                 else
                 {
-                    FileCleanupLogger.LogError($"SystemInfo ---> Backup ---> OpenTaskPath: Backup task path is empty, please set backup task storage path!");
-                    DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249332280)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageKind.Warning);
+                    AppLogger3.LogError($"SystemInfo ---> Backup ---> OpenTaskPath: Backup task path is empty, please set backup task storage path!");
+                    DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249332280)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageLevel.Warning);
                 }
 
             }
             else
             {
-                FileCleanupLogger.LogError($"SystemInfo ---> Backup ---> OpenTaskPath: Task Parameter is empty!");
+                AppLogger3.LogError($"SystemInfo ---> Backup ---> OpenTaskPath: Task Parameter is empty!");
             }
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"SystemInfo ---> Backup ---> OpenTaskPath: {ex.Message}");
-            DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249332597)) + ExecutionGuard.GetString(249332555) + ex.Message, LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageKind.Warning);
+            AppLogger3.LogError($"SystemInfo ---> Backup ---> OpenTaskPath: {ex.Message}");
+            DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249332597)) + ExecutionGuard.GetString(249332555) + ex.Message, LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageLevel.Warning);
         }
     }
 
@@ -176,9 +176,9 @@ public sealed partial class BackupViewModel2 : DiskViewModel
     {
         try
         {
-            if (!DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.GetString(249332546)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), LanguageManager.Translate(ExecutionGuard.GetString(249326176)), MessageKind.Warning))
+            if (!DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.GetString(249332546)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), LanguageManager.Translate(ExecutionGuard.GetString(249326176)), MessageLevel.Warning))
             {
-                FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249332499));
+                AppLogger3.LogInfo(ExecutionGuard.GetString(249332499));
                 return;
             }
             var task = obj as BackupTaskModel;
@@ -187,9 +187,9 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 long taskId = (long)task.BackupTaskCompleteInfo.Task.TaskId;
                 // Only Failed or Cancelled tasks may be resubmitted. Any other state is refused
                 // with a warning.
-                if (task.BackupTaskExcuteType == BackupTaskState.Failed || task.BackupTaskExcuteType == BackupTaskState.Cancelled)
+                if (task.BackupTaskExcuteType == TaskStatus2.Failed || task.BackupTaskExcuteType == TaskStatus2.Cancelled)
                 {
-                    FileCleanupLogger.LogInfo($"{Consts.LangModel.Backup.SystemInfo} ---> Backup ---> {string.Format(Consts.LangModel.Backup.PleaseFirstDeleteTaskAndReExecute, taskId, task.BackupTaskCompleteInfo.Task.TaskName)}!");
+                    AppLogger3.LogInfo($"{Consts.LangModel.Backup.SystemInfo} ---> Backup ---> {string.Format(Consts.LangModel.Backup.PleaseFirstDeleteTaskAndReExecute, taskId, task.BackupTaskCompleteInfo.Task.TaskName)}!");
                     // Progress, size, times and the failure code are cleared before submitting, so
                     // the view starts from zero. They stay cleared even if the submit fails.
                     task.Progress = 0;
@@ -200,29 +200,29 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                     // failure the previous Failed or Cancelled state remains.
                     if (StartBackupTask(taskId, false))
                     {
-                        task.BackupTaskExcuteType = BackupTaskState.Running;
-                        FileCleanupLogger.LogInfo(string.Format(Consts.LangModel.Backup.SubmitResumeTaskSucceeded, taskId));
+                        task.BackupTaskExcuteType = TaskStatus2.Running;
+                        AppLogger3.LogInfo(string.Format(Consts.LangModel.Backup.SubmitResumeTaskSucceeded, taskId));
                     }
                     else
                     {
-                        FileCleanupLogger.LogError(string.Format(Consts.LangModel.Backup.SubmitResumeTaskFailed, taskId));
+                        AppLogger3.LogError(string.Format(Consts.LangModel.Backup.SubmitResumeTaskFailed, taskId));
                     }
                 }
                 else
                 {
-                    FileCleanupLogger.LogInfo(string.Format(Consts.LangModel.Backup.ThisTaskCanNotBeProcessed, taskId, task.BackupTaskExcuteType));
-                    DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249338938)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageKind.Warning);
+                    AppLogger3.LogInfo(string.Format(Consts.LangModel.Backup.ThisTaskCanNotBeProcessed, taskId, task.BackupTaskExcuteType));
+                    DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249338938)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageLevel.Warning);
                 }
             }
             else
             {
-                FileCleanupLogger.LogError(ExecutionGuard.GetString(249338888));
+                AppLogger3.LogError(ExecutionGuard.GetString(249338888));
             }
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.GetString(249339104) + ex.Message);
-            DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249339061)) + ExecutionGuard.GetString(249332555) + ex.Message, LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageKind.Warning);
+            AppLogger3.LogError(ExecutionGuard.GetString(249339104) + ex.Message);
+            DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249339061)) + ExecutionGuard.GetString(249332555) + ex.Message, LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageLevel.Warning);
         }
     }
 
@@ -237,20 +237,20 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             {
                 var taskId = (long)deleteTask.BackupTaskCompleteInfo.Task.TaskId;
                 string name = deleteTask.BackupTaskCompleteInfo.Task.TaskName;
-                if (!DialogService.ShowSyncBoolDialog(string.Format(LanguageManager.Translate(ExecutionGuard.GetString(249339020)), name), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), LanguageManager.Translate(ExecutionGuard.GetString(249326176)), MessageKind.Warning))
+                if (!DialogService.ShowSyncBoolDialog(string.Format(LanguageManager.Translate(ExecutionGuard.GetString(249339020)), name), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), LanguageManager.Translate(ExecutionGuard.GetString(249326176)), MessageLevel.Warning))
                 {
                     return;
                 }
-                FileCleanupLogger.LogInfo($"SystemInfo ---> Backup ---> TaskDelete ---> TaskId:{taskId}---> TaskName:{name}");
+                AppLogger3.LogInfo($"SystemInfo ---> Backup ---> TaskDelete ---> TaskId:{taskId}---> TaskName:{name}");
                 // Reported before any deletion, while the task still exists.
                 BackupReports.ReportSuccessAge(deleteTask);
                 // Running or Paused tasks are stopped first. CancelBackupTask asks for its own
                 // confirmation. Declining it skips the stop command, but the deletion below still
                 // goes ahead.
-                if (deleteTask.BackupTaskExcuteType == BackupTaskState.Running || deleteTask.BackupTaskExcuteType == BackupTaskState.Paused)
+                if (deleteTask.BackupTaskExcuteType == TaskStatus2.Running || deleteTask.BackupTaskExcuteType == TaskStatus2.Paused)
                 {
                     CancelBackupTask(obj);
-                    FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249339182).Length >= 0 ? string.Format(ExecutionGuard.GetString(249339182), taskId) : string.Empty);
+                    AppLogger3.LogInfo(ExecutionGuard.GetString(249339182).Length >= 0 ? string.Format(ExecutionGuard.GetString(249339182), taskId) : string.Empty);
                 }
                 // Blocks the calling thread until the soft delete finishes. Nothing else changes
                 // unless this returns true.
@@ -272,7 +272,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                     try
                     {
                         var cout = DeleteLogsForTask((int)taskId);
-                        FileCleanupLogger.LogInfo($"SystemInfo ---> Backup ---> SoftDeleteBackupLogByTaskIdAsync ---> TaskId:{taskId}---> Count:{cout}");
+                        AppLogger3.LogInfo($"SystemInfo ---> Backup ---> SoftDeleteBackupLogByTaskIdAsync ---> TaskId:{taskId}---> Count:{cout}");
                         if (IsBackupLog)
                         {
                             CloseBackupTaskLog();
@@ -280,7 +280,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                     }
                     catch (Exception ex)
                     {
-                        FileCleanupLogger.LogError($"SystemInfo ---> Backup ---> SoftDeleteBackupLogByTaskIdAsync ---> {ex.Message}");
+                        AppLogger3.LogError($"SystemInfo ---> Backup ---> SoftDeleteBackupLogByTaskIdAsync ---> {ex.Message}");
                     }
                     try
                     {
@@ -290,31 +290,31 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                     }
                     catch (Exception ex)
                     {
-                        FileCleanupLogger.LogError($"SystemInfo ---> Backup ---> SoftDeleteTaskExecutePlanByTaskIdAsync ---> {ex.Message}");
+                        AppLogger3.LogError($"SystemInfo ---> Backup ---> SoftDeleteTaskExecutePlanByTaskIdAsync ---> {ex.Message}");
                     }
                     // The list, status view and summary are all refreshed so that counts drop the
                     // deleted task.
                     RefreshBackupTaskList();
-                    RefShowViewBackTaskStatus();
+                    UpdateTaskComboxStatus();
                     RefreshBackupSummary();
-                    FileCleanupLogger.LogInfo(string.Format(Consts.LangModel.Backup.SoftDeleteBackupTaskAsync, taskId));
-                    DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249339505)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageKind.Success);
+                    AppLogger3.LogInfo(string.Format(Consts.LangModel.Backup.SoftDeleteBackupTaskAsync, taskId));
+                    DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249339505)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageLevel.Success);
                 }
                 else
                 {
-                    FileCleanupLogger.LogError(string.Format(Consts.LangModel.Backup.SoftDeleteBackupTaskFailed, taskId));
-                    DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249339427)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageKind.Warning);
+                    AppLogger3.LogError(string.Format(Consts.LangModel.Backup.SoftDeleteBackupTaskFailed, taskId));
+                    DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249339427)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageLevel.Warning);
                 }
             }
             else
             {
-                FileCleanupLogger.LogError($"{Consts.LangModel.Backup.SystemInfo} ---> Backup ---> TaskDelete ---> ParamData Error!");
+                AppLogger3.LogError($"{Consts.LangModel.Backup.SystemInfo} ---> Backup ---> TaskDelete ---> ParamData Error!");
             }
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"{Consts.LangModel.Backup.SystemInfo} ---> Backup --->TaskDelete ---> {Consts.LangModel.Backup.DeleteTaskFailed}" + ex.Message);
-            DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249339570)) + ExecutionGuard.GetString(249332555) + ex.Message, LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageKind.Warning);
+            AppLogger3.LogError($"{Consts.LangModel.Backup.SystemInfo} ---> Backup --->TaskDelete ---> {Consts.LangModel.Backup.DeleteTaskFailed}" + ex.Message);
+            DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249339570)) + ExecutionGuard.GetString(249332555) + ex.Message, LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageLevel.Warning);
         }
 
     }
@@ -336,7 +336,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 //备份类型
                 var backupType = reBackupTask.BackupTaskCompleteInfo.Task.TaskType;
                 CanNoneBackupType canBackupType = CanNoneBackupType.None;
-                FileCleanupLogger.LogInfo($"{Consts.LangModel.Backup.SystemInfo} ---> {Consts.LangModel.Backup.Task} ---> {Consts.LangModel.Backup.BackupAgain} ---> TaskId:{taskId} ---> TaskName:{name}");
+                AppLogger3.LogInfo($"{Consts.LangModel.Backup.SystemInfo} ---> {Consts.LangModel.Backup.Task} ---> {Consts.LangModel.Backup.BackupAgain} ---> TaskId:{taskId} ---> TaskName:{name}");
 
                 // Disk maps to DiskPart. Any task type other than Disk, System or Files is passed
                 // on as None.
@@ -363,18 +363,18 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                     Task_ID = taskId
                 };
                 Messenger.Default.Send(pageParameter, MsgType.BackupRestoreAllType);
-                FileCleanupLogger.LogInfo($"{Consts.LangModel.Backup.SystemInfo} ---> Backup ---> ReBackupTask ---> TaskId: {taskId}!");
+                AppLogger3.LogInfo($"{Consts.LangModel.Backup.SystemInfo} ---> Backup ---> ReBackupTask ---> TaskId: {taskId}!");
             }
             else
             {
-                FileCleanupLogger.LogError($"{Consts.LangModel.Backup.SystemInfo} ---> Backup ---> ReBackupTask ---> ParamData Error!");
-                DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249339659)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageKind.Warning);
+                AppLogger3.LogError($"{Consts.LangModel.Backup.SystemInfo} ---> Backup ---> ReBackupTask ---> ParamData Error!");
+                DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249339659)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageLevel.Warning);
             }
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError($"{Consts.LangModel.Backup.SystemInfo} ---> Backup ---> ReBackupTask ---> {Consts.LangModel.Backup.ReBackupTaskFailed}!" + ex.Message);
-            DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249339835)) + ExecutionGuard.GetString(249332555) + ex.Message, LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageKind.Warning);
+            AppLogger3.LogError($"{Consts.LangModel.Backup.SystemInfo} ---> Backup ---> ReBackupTask ---> {Consts.LangModel.Backup.ReBackupTaskFailed}!" + ex.Message);
+            DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249339835)) + ExecutionGuard.GetString(249332555) + ex.Message, LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageLevel.Warning);
             return;
         }
     }
@@ -392,37 +392,37 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             // true. A failed send leaves the flag false, so the next call tries again.
             if (!IsBaseLibraryStarted)
             {
-                FileCleanupLogger.LogInfo(Consts.LangModel.Backup.BackupStartService);
+                AppLogger3.LogInfo(Consts.LangModel.Backup.BackupStartService);
                 data = new BaseLibCommunicationSendInfo<string>
                 {
                     Request_cmd = 1,
                     Control_cmd = ControlCommand.Start,
-                    Module_id = TaskKind.BackUpAndRestore,
+                    Module_id = BackupScenario.BackUpAndRestore,
                     Has_data = false,
                     Data = string.Empty
                 };
                 // The flag takes the result of SendCommand directly, so it becomes true only on a
                 // successful send.
-                IsBaseLibraryStarted = PipeClient2.GetInstance().SendCommand<string>(data);
+                IsBaseLibraryStarted = SharedMemoryPipeClient.GetInstance().SendSucceeded<string>(data);
                 if (IsBaseLibraryStarted)
                 {
-                    FileCleanupLogger.LogInfo(Consts.LangModel.Backup.BackupStartService + "" + Consts.LangModel.Backup.Succeeded);
+                    AppLogger3.LogInfo(Consts.LangModel.Backup.BackupStartService + "" + Consts.LangModel.Backup.Succeeded);
                 }
                 else
                 {
-                    FileCleanupLogger.LogError(Consts.LangModel.Backup.BackupStartService + "" + Consts.LangModel.Backup.Failed);
+                    AppLogger3.LogError(Consts.LangModel.Backup.BackupStartService + "" + Consts.LangModel.Backup.Failed);
                 }
                 return IsBaseLibraryStarted;
             }
             else
             {
-                FileCleanupLogger.LogDebug(Consts.LangModel.Backup.IsBaseLibraryStarted);
+                AppLogger3.LogDebug(Consts.LangModel.Backup.IsBaseLibraryStarted);
             }
             return true;
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(Consts.LangModel.Backup.StartServiceFailed + "" + ex.Message);
+            AppLogger3.LogError(Consts.LangModel.Backup.StartServiceFailed + "" + ex.Message);
             // An exception returns false and leaves IsBaseLibraryStarted unchanged.
             return false;
         }

@@ -71,15 +71,15 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                         {
                             // This reply always marks the task Paused. Resume replies arrive as
                             // Continue.
-                            needSetProgressTask.BackupTaskExcuteType = BackupTaskState.Paused; //暂停
+                            needSetProgressTask.BackupTaskExcuteType = TaskStatus2.Paused; //暂停
                             RefreshBackupTaskList();
-                            UpdateExcutingTaskList();
+                            UpdateExecutingBackupTasks(BackupTasks.ToList());
                             Messenger.Default.Send<bool>(false, MsgType.Load); //发送隐藏加载框信息
 
                             // Any() is required because All() is true on an empty list. The pause
                             // text shows only when at least one task runs and every one of them is
                             // paused.
-                            if (ExcutingBackupTasks != null && ExcutingBackupTasks.Any() && ExcutingBackupTasks.All(x => x.BackupTaskExcuteType == BackupTaskState.Paused))
+                            if (ExcutingBackupTasks != null && ExcutingBackupTasks.Any() && ExcutingBackupTasks.All(x => x.BackupTaskExcuteType == TaskStatus2.Paused))
                             {
                                 IsShowPauseText = true;
                             }
@@ -99,9 +99,9 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                         BackupTaskModel needSetProgressTask = BackupTasks.FirstOrDefault(x => x.TaskId == continueInfo.Task_id);
                         if (needSetProgressTask != null)
                         {
-                            needSetProgressTask.BackupTaskExcuteType = BackupTaskState.Running; //开始备份
+                            needSetProgressTask.BackupTaskExcuteType = TaskStatus2.Running; //开始备份
                             RefreshBackupTaskList();
-                            UpdateExcutingTaskList();
+                            UpdateExecutingBackupTasks(BackupTasks.ToList());
                             RefreshExecutingTasks();
                         }
 
@@ -131,7 +131,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                                 // A cancelled task keeps its Cancelled state, and its result
                                 // becomes Stop, so the log and report record a stop instead of the
                                 // engine's error code.
-                                if (needSetProgressTask.BackupTaskExcuteType == BackupTaskState.Cancelled)
+                                if (needSetProgressTask.BackupTaskExcuteType == TaskStatus2.Cancelled)
                                 {
                                     needSetProgressTask.FailedResult = ErrorCode.Stop;
                                     SetBackupLogFlag(needSetProgressTask);
@@ -140,7 +140,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                                 {
                                     // Any other task is marked Failed and keeps the engine's own
                                     // error code as its result.
-                                    needSetProgressTask.BackupTaskExcuteType = BackupTaskState.Failed;
+                                    needSetProgressTask.BackupTaskExcuteType = TaskStatus2.Failed;
                                     needSetProgressTask.FailedResult = msgInfo.Error_code;
                                     IsWaitCheck = true;
                                 }
@@ -153,7 +153,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                                         BackupLogManager.Instance.AddBackupFailedLog(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskId, Path.Combine(needSetProgressTask.BackupTaskCompleteInfo.DiskTaskInfo.TargetDirPath, needSetProgressTask.BackupTaskCompleteInfo.DiskTaskInfo.TargetDirPath.GetCurComputerName()) + ".bsb", needSetProgressTask.TotalSize, needSetProgressTask.FailedResult, new List<string>() { string.Format("{0}:[{1}]-[{2}]", pipeFailReceiveInfo?.Failed_part_letter, "磁盘偏移", pipeFailReceiveInfo?.Failed_part_offset) });
                                         break;
                                     case BackupType.System:
-                                        BackupReports.ReportSystemBackupCompletion(needSetProgressTask.FailedResult, needSetProgressTask, has);
+                                        BackupReports.ReportBackupCompletion(needSetProgressTask.FailedResult, needSetProgressTask, has);
                                         BackupLogManager.Instance.AddBackupFailedLog(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskId, Path.Combine(needSetProgressTask.BackupTaskCompleteInfo.SystemTaskInfo.TargetDirPath, needSetProgressTask.BackupTaskCompleteInfo.SystemTaskInfo.TargetDirPath.GetCurComputerName()) + ".bsb", needSetProgressTask.TotalSize, needSetProgressTask.FailedResult, null);
                                         break;
                                     default:
@@ -173,7 +173,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                                 // and executing lists see the task's new state.
                                 RetryOrResetTask(needSetProgressTask);
                                 RefreshBackupTaskList();
-                                UpdateExcutingTaskList();
+                                UpdateExecutingBackupTasks(BackupTasks.ToList());
                                 CleanUpTaskTarget(needSetProgressTask);
                                 // HandleTaskCompletion receives taskBackupIds while this task's id
                                 // is still in it. The id is removed only on the next line, so
@@ -187,7 +187,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                             }
                             else //任务成功则调用添加文档的方法添加文档
                             {
-                                needSetProgressTask.BackupTaskExcuteType = BackupTaskState.Completed;
+                                needSetProgressTask.BackupTaskExcuteType = TaskStatus2.Completed;
                                 SuccessDocument successDocument = new SuccessDocument()
                                 {
                                     TaskId = needSetProgressTask.BackupTaskCompleteInfo.Task.TaskId,
@@ -214,7 +214,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                                                 try
                                                 {
 
-                                                    long document_id = successDocument.Id;
+                                                    long document_id = successDocument.Archive_Id;
                                                     ErrorCode errorCode = ErrorCode.SystemUnknow;
                                                     // The existing backup GUID is reused only when quick
                                                     // upload is allowed and the file size exceeds
@@ -251,7 +251,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                                     case BackupType.System:
                                         successDocument.Name = needSetProgressTask.BackupTaskCompleteInfo.SystemTaskInfo.TargetDirPath.GetCurComputerName();
                                         successDocument.FilePath = Path.Combine(needSetProgressTask.BackupTaskCompleteInfo.SystemTaskInfo.TargetDirPath, successDocument.Name) + ".bsb";
-                                        BackupReports.ReportSystemBackupCompletion(msgInfo.Error_code, needSetProgressTask, has);
+                                        BackupReports.ReportBackupCompletion(msgInfo.Error_code, needSetProgressTask, has);
                                         break;
                                     default:
                                         break;
@@ -272,17 +272,17 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                                     backupTask.LastSuccessTime = FileNameValidator.UnixTimeNow();
                                     if (BackupDataAccessHelper.Instance.UpdateBackupTaskAsync(backupTask).ConfigureAwait(false).GetAwaiter().GetResult())
                                     {
-                                        FileCleanupLogger.LogInfo($"更新备份任务表,ID - {backupTask.TaskId}  lastTime - {backupTask.LastSuccessTime}");
+                                        AppLogger3.LogInfo($"更新备份任务表,ID - {backupTask.TaskId}  lastTime - {backupTask.LastSuccessTime}");
                                     }
                                     else
                                     {
-                                        FileCleanupLogger.LogError($"更新备份任务失败,ID - {backupTask.TaskId}");
+                                        AppLogger3.LogError($"更新备份任务失败,ID - {backupTask.TaskId}");
                                     }
 
                                 }
                                 catch (Exception ex)
                                 {
-                                    FileCleanupLogger.LogError($"更新备份任务失败 - {ex.Message}");
+                                    AppLogger3.LogError($"更新备份任务失败 - {ex.Message}");
                                 }
 
                                 // The success log uses the document id returned by the insert.
@@ -302,7 +302,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                                 taskBackupIds.Remove(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskId);
                                 RetryOrResetTask(needSetProgressTask);
                                 RefreshBackupTaskList();
-                                UpdateExcutingTaskList();
+                                UpdateExecutingBackupTasks(BackupTasks.ToList());
                                 RefreshBackupSummary();
                                 ReleaseBackupModuleIfIdle();
                                 HandleShutdownRequest();
@@ -327,18 +327,18 @@ public sealed partial class BackupViewModel2 : DiskViewModel
     {
         // Only Completed and Failed count as idle, so running, ready, paused or cancelled tasks
         // keep the module alive. An empty list also passes All() and sends Exit.
-        if (ExcutingBackupTasks.All(x => x.BackupTaskExcuteType == BackupTaskState.Completed || x.BackupTaskExcuteType == BackupTaskState.Failed))
+        if (ExcutingBackupTasks.All(x => x.BackupTaskExcuteType == TaskStatus2.Completed || x.BackupTaskExcuteType == TaskStatus2.Failed))
         {
             BaseLibCommunicationSendInfo<string> sendInfo = new BaseLibCommunicationSendInfo<string>()
             {
                 Request_cmd = 1,
                 Control_cmd = ControlCommand.Exit,
-                Module_id = TaskKind.BackUpAndRestore,
+                Module_id = BackupScenario.BackUpAndRestore,
                 Has_data = false
             };
             // The payload is set to an empty string even though Has_data is false.
             sendInfo.Data = string.Empty;
-            PipeClient2.GetInstance().SendCommand<string>(sendInfo);
+            SharedMemoryPipeClient.GetInstance().SendSucceeded<string>(sendInfo);
             // Once Exit is sent, nothing is marked as executing and the base library is marked as
             // not started.
             IsExcuting = false;
@@ -353,7 +353,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
         if (ExcutingBackupTasks != null && ExcutingBackupTasks.Any() && IsShutDown && !isPageLoaded)
         {
             // If every task completed, the flow goes straight to the shutdown prompt.
-            if (ExcutingBackupTasks.All(x => x.BackupTaskExcuteType == BackupTaskState.Completed))
+            if (ExcutingBackupTasks.All(x => x.BackupTaskExcuteType == TaskStatus2.Completed))
             {
                 ShutdownSystem();
                 return;
@@ -361,14 +361,14 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 
             // When the tasks are mixed, for example 2 completed and 1 failed, the user is first
             // asked with a failed count of 1. If every task failed, no shutdown is offered.
-            if (ExcutingBackupTasks.All(x => x.BackupTaskExcuteType == BackupTaskState.Completed || x.BackupTaskExcuteType == BackupTaskState.Failed))
+            if (ExcutingBackupTasks.All(x => x.BackupTaskExcuteType == TaskStatus2.Completed || x.BackupTaskExcuteType == TaskStatus2.Failed))
             {
-                if (ExcutingBackupTasks.Any(x => x.BackupTaskExcuteType == BackupTaskState.Failed))
+                if (ExcutingBackupTasks.Any(x => x.BackupTaskExcuteType == TaskStatus2.Failed))
                 {
-                    if (ExcutingBackupTasks.Any(x => x.BackupTaskExcuteType == BackupTaskState.Completed))
+                    if (ExcutingBackupTasks.Any(x => x.BackupTaskExcuteType == TaskStatus2.Completed))
                     {
-                        int failedCount = ExcutingBackupTasks.Count(x => x.BackupTaskExcuteType == BackupTaskState.Failed);
-                        if (DialogService.ShowSyncBoolDialog(string.Format(LanguageManager.Translate(ExecutionGuard.aup(249338127)), failedCount), LanguageManager.Translate(ExecutionGuard.aup(249312246)), LanguageManager.Translate(ExecutionGuard.aup(249326176)), MessageKind.Warning))
+                        int failedCount = ExcutingBackupTasks.Count(x => x.BackupTaskExcuteType == TaskStatus2.Failed);
+                        if (DialogService.ShowSyncBoolDialog(string.Format(LanguageManager.Translate(ExecutionGuard.aup(249338127)), failedCount), LanguageManager.Translate(ExecutionGuard.aup(249312246)), LanguageManager.Translate(ExecutionGuard.aup(249326176)), MessageLevel.Warning))
                         {
                             ShutdownSystem();
                             return;
@@ -386,9 +386,9 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             // isPageLoaded stays true while the prompt is open, so completions that arrive
             // meanwhile do not open a second shutdown prompt through HandleShutdownRequest.
             isPageLoaded = true;
-            if (DialogService.ShowSyncIntDialog(LanguageManager.Translate(ExecutionGuard.aup(249338315)), LanguageManager.Translate(ExecutionGuard.aup(249326176)), LanguageManager.Translate(ExecutionGuard.aup(249353370)), MessageKind.Warning, 60))
+            if (DialogService.ShowSyncIntDialog(LanguageManager.Translate(ExecutionGuard.aup(249338315)), LanguageManager.Translate(ExecutionGuard.aup(249326176)), LanguageManager.Translate(ExecutionGuard.aup(249353370)), MessageLevel.Warning, 60))
             {
-                FileCleanupLogger.LogInfo(ExecutionGuard.aup(249338287));
+                AppLogger3.LogInfo(ExecutionGuard.aup(249338287));
                 AppInfo.SendReportSync(TrackingEvent.Backup, PageEvent.ShutdownAfterBackup, ExecutionGuard.aup(249323360));
                 Process.Start(new ProcessStartInfo()
                 {
@@ -403,7 +403,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.aup(249338465) + ex.Message);
+            AppLogger3.LogError(ExecutionGuard.aup(249338465) + ex.Message);
         }
     }
 
@@ -469,7 +469,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             // or more characters are rejected with a warning.
             if (filePath.Length >= 260)
             {
-                DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.aup(249353421)), LanguageManager.Translate(ExecutionGuard.aup(249353370)), null, MessageKind.Warning);
+                DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.aup(249353421)), LanguageManager.Translate(ExecutionGuard.aup(249353370)), null, MessageLevel.Warning);
                 return;
             }
 
@@ -514,16 +514,16 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             // An empty task list also empties the executing list, so the two never disagree.
             if (BackupTasks == null || BackupTasks.Count == 0)
             {
-                FileCleanupLogger.LogDebug(ExecutionGuard.aup(249338391));
+                AppLogger3.LogDebug(ExecutionGuard.aup(249338391));
                 if (ExcutingBackupTasks != null)
                 {
                     ExcutingBackupTasks.Clear();
-                    FileCleanupLogger.LogDebug(ExecutionGuard.aup(249338368));
+                    AppLogger3.LogDebug(ExecutionGuard.aup(249338368));
                 }
                 return;
             }
 
-            FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.aup(249338583), BackupTasks.Count));
+            AppLogger3.LogInfo(string.Format(ExecutionGuard.aup(249338583), BackupTasks.Count));
             // A sorted copy is numbered from 1. For example, three tasks get TaskIndex 1, 2 and 3
             // in CompareBackupTasks order.
             List<BackupTaskModel> tasks = BackupTasks.ToList();
@@ -542,11 +542,11 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                     BackupTasks.Add(task);
                 }
             });
-            FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.aup(249338529), tasks.Count));
+            AppLogger3.LogInfo(string.Format(ExecutionGuard.aup(249338529), tasks.Count));
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.aup(249338721) + ex.Message);
+            AppLogger3.LogError(ExecutionGuard.aup(249338721) + ex.Message);
         }
     }
 
@@ -561,44 +561,44 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 
             // Only these six states count as executing, and a task in any other state is left out
             // of the executing list.
-            List<BackupTaskModel> excutingTasks = tasks.Where(x => x.BackupTaskExcuteType == BackupTaskState.Running
-                || x.BackupTaskExcuteType == BackupTaskState.Ready
-                || x.BackupTaskExcuteType == BackupTaskState.Paused
-                || x.BackupTaskExcuteType == BackupTaskState.Cancelled
-                || x.BackupTaskExcuteType == BackupTaskState.Completed
-                || x.BackupTaskExcuteType == BackupTaskState.Failed).ToList();
+            List<BackupTaskModel> excutingTasks = tasks.Where(x => x.BackupTaskExcuteType == TaskStatus2.Running
+                || x.BackupTaskExcuteType == TaskStatus2.Ready
+                || x.BackupTaskExcuteType == TaskStatus2.Paused
+                || x.BackupTaskExcuteType == TaskStatus2.Cancelled
+                || x.BackupTaskExcuteType == TaskStatus2.Completed
+                || x.BackupTaskExcuteType == TaskStatus2.Failed).ToList();
             // The executing list is rebuilt in place, so its instance stays the same.
             ExcutingBackupTasks.Clear();
             foreach (BackupTaskModel task in excutingTasks)
             {
                 ExcutingBackupTasks.Add(task);
             }
-            FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.aup(249338661), excutingTasks.Count));
+            AppLogger3.LogInfo(string.Format(ExecutionGuard.aup(249338661), excutingTasks.Count));
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.aup(249338862) + ex.Message);
+            AppLogger3.LogError(ExecutionGuard.aup(249338862) + ex.Message);
         }
     }
 
     /// <summary>
     /// These codes do not follow state order: Ready maps to 8 and 2 is never returned.
     /// </summary>
-    private int MapTaskStateToCode(BackupTaskState type)
+    private int MapTaskStateToCode(TaskStatus2 type)
     {
         switch (type)
         {
-            case BackupTaskState.Running:   //正在执行
+            case TaskStatus2.Running:   //正在执行
                 return 1;   //开始备份
-            case BackupTaskState.Ready:    //准备
+            case TaskStatus2.Ready:    //准备
                 return 8;   //排队中
-            case BackupTaskState.Paused:   //暂停
+            case TaskStatus2.Paused:   //暂停
                 return 3;   //暂停
-            case BackupTaskState.Cancelled:    //取消
+            case TaskStatus2.Cancelled:    //取消
                 return 4;   //取消中
-            case BackupTaskState.Completed:    //完成
+            case TaskStatus2.Completed:    //完成
                 return 5;   //备份成功
-            case BackupTaskState.Failed:   //失败
+            case TaskStatus2.Failed:   //失败
                 return 6;   //备份失败
             default:
                 break;

@@ -29,7 +29,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             if (BackupTasks == null || BackupTasks.Count == 0)
             {
                 TaskComboxStatu = TaskRunState.None;
-                FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249338823));
+                AppLogger3.LogInfo(ExecutionGuard.GetString(249338823));
                 return;
             }
             // 2️⃣ 统计状态
@@ -47,7 +47,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             int Faild = backhaveerr + backerrhz + bakminus;
 
 
-            FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.GetString(249338776),type,outType,excuteingType,bakminus,backhaveerr,backerrhz));
+            AppLogger3.LogInfo(string.Format(ExecutionGuard.GetString(249338776),type,outType,excuteingType,bakminus,backhaveerr,backerrhz));
 
             // Reaches AllComplete only when nothing is Common or Executeing, no MinusOne or
             // OtherInfo failures exist, and every task that is not WaitToExecute failed with a VSS
@@ -60,7 +60,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 // The condition above requires bakminus to be 0, so this branch always sets
                 // FailTaskCount to 0.
                 FailTaskCount = bakminus;
-                FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.GetString(249336865),bakminus));
+                AppLogger3.LogInfo(string.Format(ExecutionGuard.GetString(249336865),bakminus));
             }
             else if(Excuting > 0 && Faild > 0)
             {
@@ -68,7 +68,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 IsExcuting = true;
                 FailTaskCount = 0;
                 RefreshExecutingTasks();
-                FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249337032));
+                AppLogger3.LogInfo(ExecutionGuard.GetString(249337032));
             }
             else if(Excuting >0 && Faild == 0)
             {
@@ -76,19 +76,19 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 IsExcuting = true;
                 FailTaskCount = 0;
                 RefreshExecutingTasks();
-                FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249337215));
+                AppLogger3.LogInfo(ExecutionGuard.GetString(249337215));
             }
             else
             {
                 TaskComboxStatu = TaskRunState.None;
                 IsExcuting = false;
                 FailTaskCount = 0;
-                FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249337160));
+                AppLogger3.LogInfo(ExecutionGuard.GetString(249337160));
             }
         }
         catch (Exception e)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.GetString(249337111)+e.Message);
+            AppLogger3.LogError(ExecutionGuard.GetString(249337111)+e.Message);
         }
     }
     private void ReturnToTaskList()
@@ -178,28 +178,28 @@ public sealed partial class BackupViewModel2 : DiskViewModel
     {
         try
         {
-            FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249337310));
+            AppLogger3.LogInfo(ExecutionGuard.GetString(249337310));
             // Clearing the existing collections keeps the same instances, so anything bound to
             // them sees the change.
             if (BackLogTasks == null)
             {
                 BackLogTasks = new ObservableCollection<BackupLogTaskInfo>();
-                FileCleanupLogger.LogDebug(ExecutionGuard.GetString(249337263));
+                AppLogger3.LogDebug(ExecutionGuard.GetString(249337263));
             }
             else
             {
                 BackLogTasks.Clear();
-                FileCleanupLogger.LogDebug(ExecutionGuard.GetString(249337217));
+                AppLogger3.LogDebug(ExecutionGuard.GetString(249337217));
             }
             if (BackLogModels == null)
             {
                 BackLogModels = new ObservableCollection<BackupLogModel>();
-                FileCleanupLogger.LogDebug(ExecutionGuard.GetString(249337422));
+                AppLogger3.LogDebug(ExecutionGuard.GetString(249337422));
             }
             else
             {
                 BackLogModels.Clear();
-                FileCleanupLogger.LogDebug(ExecutionGuard.GetString(249337375));
+                AppLogger3.LogDebug(ExecutionGuard.GetString(249337375));
             }
             // 先加入特殊任务
             var allTask = new BackupLogTaskInfo
@@ -210,7 +210,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 Type = 2
             };
             BackLogTasks.Add(allTask);
-            FileCleanupLogger.LogDebug(ExecutionGuard.GetString(249337569));
+            AppLogger3.LogDebug(ExecutionGuard.GetString(249337569));
 
             var optTask = new BackupLogTaskInfo
             {
@@ -220,7 +220,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 Type = 1
             };
             BackLogTasks.Add(optTask);
-            FileCleanupLogger.LogDebug(ExecutionGuard.GetString(249337542));
+            AppLogger3.LogDebug(ExecutionGuard.GetString(249337542));
 
             // 再加入数据库中的任务
             var tasks = BackupDataAccessHelper.Instance.GetAllBackupTasksAsync().ConfigureAwait(false).GetAwaiter().GetResult();
@@ -229,7 +229,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 // This compares the enum ordinals, so it depends on every failed or finished
                 // status being numbered at or above Executefail.
                 var execTasks = tasks.Where(t => t.TaskStatus >= (int)TaskExecuteStatus.Executefail).ToList();
-                FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.GetString(249337507),execTasks.Count));
+                AppLogger3.LogInfo(string.Format(ExecutionGuard.GetString(249337507),execTasks.Count));
                 foreach (var task in execTasks)
                 {
                     try
@@ -248,13 +248,13 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                     }
                     catch (Exception ex)
                     {
-                        FileCleanupLogger.LogError(string.Format(ExecutionGuard.GetString(249337703),task.TaskId,ex.Message));
+                        AppLogger3.LogError(string.Format(ExecutionGuard.GetString(249337703),task.TaskId,ex.Message));
                     }
                 }
             }
             else
             {
-                FileCleanupLogger.LogInfo( ExecutionGuard.GetString(249337651));
+                AppLogger3.LogInfo( ExecutionGuard.GetString(249337651));
             }
             // 一次性拿到全部日志
             BackupLogManager.Instance.RefreshAsync().GetAwaiter();
@@ -266,11 +266,11 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 {
                     BackLogModels.Add(log);
                 }
-                FileCleanupLogger.LogDebug(string.Format(ExecutionGuard.GetString(249337604),logs.Count));
+                AppLogger3.LogDebug(string.Format(ExecutionGuard.GetString(249337604),logs.Count));
             }
             else
             {
-                FileCleanupLogger.LogDebug(ExecutionGuard.GetString(249337819));
+                AppLogger3.LogDebug(ExecutionGuard.GetString(249337819));
             }
             // The default selection is the real task (Type 0) with the newest run time. If there
             // is none, it falls back to the first entry, which is always the -1 "all" entry added
@@ -283,11 +283,11 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             // selection.
             ShowTaskLogs();
 
-            FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.GetString(249337784),BackLogTasks.Count,BackLogModels.Count));
+            AppLogger3.LogInfo(string.Format(ExecutionGuard.GetString(249337784),BackLogTasks.Count,BackLogModels.Count));
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.GetString(249335912) + ex.Message);
+            AppLogger3.LogError(ExecutionGuard.GetString(249335912) + ex.Message);
         }
     }
     private void ShowTaskLogs() 
@@ -314,9 +314,9 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             switch (SelectLogTask.TaskId)
             {
                 case -2: // 特殊任务：查看运行中的日志
-                    // The -2 entry filters by BackupPackState, not by task id.
+                    // The -2 entry filters by the task status of each log, not by task id.
                     filteredLogs = logCol
-                        .Where(log => log.BackupPackState == (int)BackupTaskStatus.Executeing).ToList();
+                        .Where(log => log.TaskInfo?.TaskStatus == (int)BackupTaskStatus.Executeing).ToList();
                     break;
                 case -1: // 特殊任务：查看所有任务日志
                     filteredLogs = logCol.ToList();
@@ -328,8 +328,8 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                     break;
             }
 
-            // Sorted newest first by LastModificationTime.
-            filteredLogs = filteredLogs.OrderByDescending(log => log.LastModificationTime).ToList();
+            // Sorted newest first by OperateTime.
+            filteredLogs = filteredLogs.OrderByDescending(log => log.OperateTime).ToList();
 
             foreach (var log in filteredLogs)
             {
@@ -337,11 +337,11 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             }
 
 
-            FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.GetString(249335852),SelectLogTask.TaskName,BackLogModels.Count));
+            AppLogger3.LogInfo(string.Format(ExecutionGuard.GetString(249335852),SelectLogTask.TaskName,BackLogModels.Count));
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.GetString(249336051) + ex.Message);
+            AppLogger3.LogError(ExecutionGuard.GetString(249336051) + ex.Message);
         }
     }
 
@@ -355,7 +355,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
         {
             if (SelectLogTask == null)
             {
-                DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249336002)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageKind.Warning);
+                DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249336002)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageLevel.Warning);
                 return;
             }
 
@@ -389,26 +389,26 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             bool ret=false;
 
             // Settings are loaded before any export call uses them.
-            BackupLogReporter.LoadSettings();
+            LogReportWriter.LoadLabelOverrides();
             switch (SelectLogTask.TaskId)
             {
                 case -2: // 特殊任务：查看运行中的日志
-                    ret=BackupLogReporter.ExportCollectionLogs(dbCopyPath);
+                    ret=LogReportWriter.ExportFilteredLogs(dbCopyPath);
                     break;
                 case -1: // 特殊任务：查看所有任务日志
-                    ret=BackupLogReporter.ExportAllLogs(dbCopyPath);
+                    ret=LogReportWriter.ExportAllLogs(dbCopyPath);
                     break;
                 default:
-                    ret=BackupLogReporter.ExportTaskLogs(SelectLogTask.TaskId, dbCopyPath);
+                    ret=LogReportWriter.ExportTaskLogs(SelectLogTask.TaskId, dbCopyPath);
                     break;
             }
             if (ret)
             {
-                DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249336120)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageKind.Success);
+                DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249336120)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageLevel.Success);
             }
             else 
             {
-                DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249336075)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)),null,MessageKind.Warning);
+                DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249336075)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)),null,MessageLevel.Warning);
             }
             // 打开文件所在目录
             if (!string.IsNullOrEmpty(dbCopyPath))
@@ -435,8 +435,8 @@ public sealed partial class BackupViewModel2 : DiskViewModel
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.GetString(249336239) + ex.Message);
-            DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249336075)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageKind.Warning);
+            AppLogger3.LogError(ExecutionGuard.GetString(249336239) + ex.Message);
+            DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249336075)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageLevel.Warning);
         }
     }
 
@@ -477,7 +477,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
         {
             if (SelectLogTask == null)
             {
-                DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249336439)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)),null,MessageKind.Warning);
+                DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249336439)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)),null,MessageLevel.Warning);
                 return;
             }
             string datastr = string.Empty;
@@ -497,9 +497,9 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 
             // Only an explicit true proceeds; cancelling or closing the dialog takes the else
             // branch.
-            if (DialogService.ShowSyncBoolDialog(datastr, LanguageManager.Translate(ExecutionGuard.GetString(249312246)), LanguageManager.Translate(ExecutionGuard.GetString(249326176)), MessageKind.Warning) == true)
+            if (DialogService.ShowSyncBoolDialog(datastr, LanguageManager.Translate(ExecutionGuard.GetString(249312246)), LanguageManager.Translate(ExecutionGuard.GetString(249326176)), MessageLevel.Warning) == true)
             {
-                FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.GetString(249336469),tastName,SelectLogTask.TaskId));
+                AppLogger3.LogInfo(string.Format(ExecutionGuard.GetString(249336469),tastName,SelectLogTask.TaskId));
 
                 // 清理日志
                 int count=0;
@@ -520,22 +520,22 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 if (count >= 0)
                 {
                     ShowTaskLogs();
-                    FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.GetString(249336670),count));
-                    DialogService.StartAsyncDialog(string.Format(LanguageManager.Translate(ExecutionGuard.GetString(249336635)),count), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageKind.Success);
+                    AppLogger3.LogInfo(string.Format(ExecutionGuard.GetString(249336670),count));
+                    DialogService.StartAsyncDialog(string.Format(LanguageManager.Translate(ExecutionGuard.GetString(249336635)),count), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageLevel.Success);
                 }
-                else { FileCleanupLogger.LogError(ExecutionGuard.GetString(249336584)); DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249336821)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageKind.Warning); }
+                else { AppLogger3.LogError(ExecutionGuard.GetString(249336584)); DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249336821)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageLevel.Warning); }
             }
             else
             {
-                FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249336766));
+                AppLogger3.LogInfo(ExecutionGuard.GetString(249336766));
             }
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.GetString(249339344)+ex.Message);
+            AppLogger3.LogError(ExecutionGuard.GetString(249339344)+ex.Message);
 
             // The raw exception message is appended after the translated text.
-            DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249336739)) +ExecutionGuard.GetString(249332555)+ ex.Message, LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageKind.Warning);
+            DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.GetString(249336739)) +ExecutionGuard.GetString(249332555)+ ex.Message, LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageLevel.Warning);
         }
     }
     #endregion

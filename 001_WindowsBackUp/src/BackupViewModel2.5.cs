@@ -46,7 +46,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             }
             catch (Exception ex)
             {
-                FileCleanupLogger.LogWarn($"设置文件 {file} 可写失败: {ex.Message}");
+                AppLogger3.LogWarn($"设置文件 {file} 可写失败: {ex.Message}");
             }
         }
     }
@@ -55,36 +55,36 @@ public sealed partial class BackupViewModel2 : DiskViewModel
     {
         try
         {
-            FileCleanupLogger.LogInfo(ExecutionGuard.aup(249343918));
+            AppLogger3.LogInfo(ExecutionGuard.aup(249343918));
             // This list includes deleted tasks. Only TotalMissions filters them out; the last
             // backup time and archive lookups use every task.
             var allTasks = BackupDataAccessHelper.Instance.GetAllBackupTasksContainDeleteAsync().ConfigureAwait(false).GetAwaiter().GetResult();
 
             if (allTasks != null && CollectionHelpers.HasItems(allTasks))
             {
-                TotalMissions = allTasks.Count(task => !task.IsDelete);
-                FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.aup(249343875), TotalMissions, allTasks.Count));
+                TotalMissions = allTasks.Count(task => task.IsDeleted == 0);
+                AppLogger3.LogInfo(string.Format(ExecutionGuard.aup(249343875), TotalMissions, allTasks.Count));
 
                 // Max over nullable values skips nulls and returns null when no task has an
                 // EndTime, so the else branch handles that case without throwing.
                 long? lastEndTime = allTasks.Where(task => task.EndTime.HasValue).Max(task => task.EndTime);
                 if (lastEndTime.HasValue)
                 {
-                    DateTime lastTime = gmt(lastEndTime.Value);
+                    DateTime lastTime = TimeStampToDateTime(lastEndTime.Value);
                     LastBackupTime = lastTime.ToString(ExecutionGuard.aup(249342026));
-                    FileCleanupLogger.LogInfo(ExecutionGuard.aup(249342002) + LastBackupTime);
+                    AppLogger3.LogInfo(ExecutionGuard.aup(249342002) + LastBackupTime);
                 }
                 else
                 {
                     LastBackupTime = LanguageManager.Translate(ExecutionGuard.aup(249341964));
-                    FileCleanupLogger.LogInfo(ExecutionGuard.aup(249342189));
+                    AppLogger3.LogInfo(ExecutionGuard.aup(249342189));
                 }
             }
             else
             {
                 TotalMissions = 0;
                 LastBackupTime = LanguageManager.Translate(ExecutionGuard.aup(249341964));
-                FileCleanupLogger.LogInfo(ExecutionGuard.aup(249342151));
+                AppLogger3.LogInfo(ExecutionGuard.aup(249342151));
             }
 
             var successDocuments = new List<SuccessDocument>();
@@ -104,7 +104,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                     }
                     catch (Exception ex)
                     {
-                        FileCleanupLogger.LogError(string.Format(ExecutionGuard.aup(249342123), task.TaskId, ex.Message));
+                        AppLogger3.LogError(string.Format(ExecutionGuard.aup(249342123), task.TaskId, ex.Message));
                     }
                 }
             }
@@ -112,13 +112,13 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             if (successDocuments != null && CollectionHelpers.HasItems(successDocuments))
             {
                 ArchiveCount = successDocuments.Count();
-                FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.aup(249342332), ArchiveCount));
+                AppLogger3.LogInfo(string.Format(ExecutionGuard.aup(249342332), ArchiveCount));
 
                 double totalSize = 0d;
                 // Size is summed once per distinct task, not per document. Three documents from
                 // one task give ArchiveCount 3 but add that task's size only once.
                 var taskIds = successDocuments.Select(document => document.TaskId).Distinct().ToList();
-                FileCleanupLogger.LogDebug(string.Format(ExecutionGuard.aup(249342294), taskIds.Count));
+                AppLogger3.LogDebug(string.Format(ExecutionGuard.aup(249342294), taskIds.Count));
 
                 foreach (long taskId in taskIds)
                 {
@@ -137,25 +137,25 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                     }
                     catch (Exception ex)
                     {
-                        FileCleanupLogger.LogError(string.Format(ExecutionGuard.aup(249342250), taskId, ex.Message));
+                        AppLogger3.LogError(string.Format(ExecutionGuard.aup(249342250), taskId, ex.Message));
                     }
                 }
 
                 TotalBackupSize = FormatFileSize(totalSize);
-                FileCleanupLogger.LogInfo(ExecutionGuard.aup(249342446) + TotalBackupSize);
+                AppLogger3.LogInfo(ExecutionGuard.aup(249342446) + TotalBackupSize);
             }
             else
             {
                 ArchiveCount = 0;
                 TotalBackupSize = ExecutionGuard.aup(249342409);
-                FileCleanupLogger.LogInfo(ExecutionGuard.aup(249342399));
+                AppLogger3.LogInfo(ExecutionGuard.aup(249342399));
             }
 
-            FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.aup(249342368), TotalMissions, LastBackupTime, TotalBackupSize, ArchiveCount));
+            AppLogger3.LogInfo(string.Format(ExecutionGuard.aup(249342368), TotalMissions, LastBackupTime, TotalBackupSize, ArchiveCount));
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ExecutionGuard.aup(249342533) + ex.Message);
+            AppLogger3.LogError(ExecutionGuard.aup(249342533) + ex.Message);
             TotalMissions = 0;
             LastBackupTime = LanguageManager.Translate(ExecutionGuard.aup(249341964));
             TotalBackupSize = ExecutionGuard.aup(249342409);
@@ -233,18 +233,18 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                     };
                 }
             }
-            FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.aup(249342477), savedStates.Count));
+            AppLogger3.LogInfo(string.Format(ExecutionGuard.aup(249342477), savedStates.Count));
         }
 
         if (BackupTasks == null)
         {
             BackupTasks = new ObservableCollection<BackupTaskModel>();
-            FileCleanupLogger.LogInfo(ExecutionGuard.aup(249342690));
+            AppLogger3.LogInfo(ExecutionGuard.aup(249342690));
         }
         else
         {
             BackupTasks.Clear();
-            FileCleanupLogger.LogInfo(ExecutionGuard.aup(249342648));
+            AppLogger3.LogInfo(ExecutionGuard.aup(249342648));
         }
 
         var allTasks = BackupDataAccessHelper.Instance.GetAllBackupTasksAsync().ConfigureAwait(false).GetAwaiter().GetResult();
@@ -252,8 +252,8 @@ public sealed partial class BackupViewModel2 : DiskViewModel
         {
             // Deleted tasks are still filtered out here, and the log reports valid tasks against
             // the total.
-            var validTasks = allTasks.Where(task => !task.IsDelete).ToList();
-            FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.aup(249343875), validTasks.Count, allTasks.Count));
+            var validTasks = allTasks.Where(task => task.IsDeleted == 0).ToList();
+            AppLogger3.LogInfo(string.Format(ExecutionGuard.aup(249343875), validTasks.Count, allTasks.Count));
 
             foreach (var task in validTasks)
             {
@@ -267,7 +267,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                         var taskModel = new BackupTaskModel
                         {
                             BackupTaskCompleteInfo = completeInfo,
-                            BackupTaskExcuteType = BackupTaskState.Ready,
+                            BackupTaskExcuteType = TaskStatus2.Ready,
                             Progress = 0,
                             BackupedSize = 0L,
                             TotalSize = GetTaskTotalItemSize(completeInfo),
@@ -288,25 +288,25 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                             taskModel.RemainingTime = state.RemainingTime;
                             taskModel.Backup_Guid = state.BackupGuid;
                             taskModel.StartTime = state.StartTime;
-                            FileCleanupLogger.LogDebug(string.Format(ExecutionGuard.aup(249342601), task.TaskId));
+                            AppLogger3.LogDebug(string.Format(ExecutionGuard.aup(249342601), task.TaskId));
                         }
 
                         BackupTasks.Add(taskModel);
                     }
                     else
                     {
-                        FileCleanupLogger.LogWarn(string.Format(ExecutionGuard.aup(249342813), task.TaskId));
+                        AppLogger3.LogWarn(string.Format(ExecutionGuard.aup(249342813), task.TaskId));
                     }
                 }
                 catch (Exception ex)
                 {
-                    FileCleanupLogger.LogError(string.Format(ExecutionGuard.aup(249342766), task.TaskId, ex.Message));
+                    AppLogger3.LogError(string.Format(ExecutionGuard.aup(249342766), task.TaskId, ex.Message));
                 }
             }
         }
         else
         {
-            FileCleanupLogger.LogInfo(ExecutionGuard.aup(249342973));
+            AppLogger3.LogInfo(ExecutionGuard.aup(249342973));
         }
     }
 
@@ -329,7 +329,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 
     private void OnRefreshRequested(object parameter)
     {
-        zs();
+        RefreshTaskPlanStates();
     }
 
     private bool IsSelectedLog(BackupLogModel log)

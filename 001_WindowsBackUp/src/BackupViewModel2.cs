@@ -9,26 +9,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using WindowsBackUp.Api;
 using WindowsBackUp.Models;
 using WindowsBackUp.Models.BackupBindingData;
 using WindowsBackUp.Models.BackupDataBase;
-using WindowsBackUp.Models.BackupJsonModels;
 using WindowsBackUp.Models.Enums;
-using WindowsBackUp.Models.MsgModels;
 using WindowsBackUp.Models.PageInvokeParameter;
 using WindowsBackUp.Models.PipeMsgModels;
-using WindowsBackUp.Models.ViewBackupParamModels;
-using WindowsBackUp.Models.ViewModel;
-using WindowsBackUp.Models.ViewModelBasicModels;
-using WindowsBackUp.Resources.Localization;
-using WindowsBackUp.Utilities;
-using WindowsBackUp.Utilities.CenterMsgBox;
-using WindowsBackUp.Utilities.EstimateRemainingTime;
-using WindowsBackUp.Utilities.FunctionComponents;
-using WindowsBackUp.Utilities.SerializeUtility;
-using WindowsBackUp.ViewModel;
-using WindowsBackUp.ViewModel.BackupPageViewModel;
 using WindowsBackUp.Views;
 
 public sealed partial class BackupViewModel2 : DiskViewModel {
@@ -332,7 +318,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel {
             if (selectLogTask != value) {
                 selectLogTask = value;
                 RaisePropertyChanged(ExecutionGuard.aup(249335159));
-                LoadSelectedTaskLogs();
+                ShowTaskLogs();
             }
         }
     }
@@ -391,7 +377,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel {
 
     public TS.MvvmLight.Command.DelegateCommand<object> TaskRestoreCommand {
         get {
-            return new TS.MvvmLight.Command.DelegateCommand<object>(new System.Action<object>(RestoreBackupTask));
+            return new TS.MvvmLight.Command.DelegateCommand<object>(new System.Action<object>(TaskReStart));
         }
     }
 
@@ -421,13 +407,13 @@ public sealed partial class BackupViewModel2 : DiskViewModel {
 
     public TS.MvvmLight.Command.DelegateCommand TaskListDropDownOpenCommand {
         get {
-            return new TS.MvvmLight.Command.DelegateCommand(new System.Action(OnTaskListDropDownOpened));
+            return new TS.MvvmLight.Command.DelegateCommand(new System.Action(ReturnToTaskList));
         }
     }
 
     public TS.MvvmLight.Command.DelegateCommand TaskListMouseDownCommand {
         get {
-            return new TS.MvvmLight.Command.DelegateCommand(new System.Action(OnTaskListMouseDown));
+            return new TS.MvvmLight.Command.DelegateCommand(new System.Action(ReportIdleTaskList));
         }
     }
 
@@ -439,25 +425,25 @@ public sealed partial class BackupViewModel2 : DiskViewModel {
 
     public TS.MvvmLight.Command.DelegateCommand ExecuteExportTaskLogsCommand {
         get {
-            return new TS.MvvmLight.Command.DelegateCommand(new System.Action(ExportTaskLogs));
+            return new TS.MvvmLight.Command.DelegateCommand(new System.Action(OpenLogPath));
         }
     }
 
     public TS.MvvmLight.Command.DelegateCommand<object> ExecuteOpenFloderPathBackupSucCommand {
         get {
-            return new TS.MvvmLight.Command.DelegateCommand<object>(new System.Action<object>(OpenSuccessBackupFolder));
+            return new TS.MvvmLight.Command.DelegateCommand<object>(new System.Action<object>(OpenLogFileFolder));
         }
     }
 
     public TS.MvvmLight.Command.DelegateCommand DeleteCurrentTaskLogsCommand {
         get {
-            return new TS.MvvmLight.Command.DelegateCommand(new System.Action(DeleteCurrentTaskLogs));
+            return new TS.MvvmLight.Command.DelegateCommand(new System.Action(ClearTaskLog));
         }
     }
 
     public TS.MvvmLight.Command.DelegateCommand<object> ExcuteBackupTaskSettingCommand {
         get {
-            return new TS.MvvmLight.Command.DelegateCommand<object>(new System.Action<object>(OpenBackupTaskSetting));
+            return new TS.MvvmLight.Command.DelegateCommand<object>(new System.Action<object>(EditTaskPlan));
         }
     }
 
@@ -468,69 +454,69 @@ public sealed partial class BackupViewModel2 : DiskViewModel {
     /// </summary>
     public override void OnLoaded(object obj) {
         try {
-            FileCleanupLogger.LogInfo(ExecutionGuard.aup(249335139));
+            AppLogger3.LogInfo(ExecutionGuard.aup(249335139));
             base.OnLoaded(obj);
-            DiskScanService diskScanService = DiskScanService.GetSingleton();
-            diskScanService.ScanDisksAsync();
-            TS.MvvmLight.Messaging.Messenger.Default.Register<WindowsBackUp.Models.PipeMsgModels.BaseLibCommunicationInfo<string>>(this, TaskKind.BackUpAndRestore, new System.Action<WindowsBackUp.Models.PipeMsgModels.BaseLibCommunicationInfo<string>>(HandleStringMessage), true);
+            PipeClient diskScanService = PipeClient.GetInstance();
+            diskScanService.LoadDisksAsync();
+            TS.MvvmLight.Messaging.Messenger.Default.Register<WindowsBackUp.Models.PipeMsgModels.BaseLibCommunicationInfo<string>>(this, BackupScenario.BackUpAndRestore, new System.Action<WindowsBackUp.Models.PipeMsgModels.BaseLibCommunicationInfo<string>>(HandleStringMessage), true);
             TS.MvvmLight.Messaging.Messenger.Default.Register<long>(this, WindowsBackUp.Models.Enums.MsgType.AddScheduledTask, new System.Action<long>(HandleLongMessage), true);
             WindowsBackUp.Models.PageInvokeParameter.BackupSystemParamer backupSystemParamer1 = obj as WindowsBackUp.Models.PageInvokeParameter.BackupSystemParamer;
             // Without a BackupSystemParamer the view type and task list are left as they were, but
             // the refresh timer still starts.
             if (backupSystemParamer1 == null) {
-                FileCleanupLogger.LogInfo(ExecutionGuard.aup(249335491));
+                AppLogger3.LogInfo(ExecutionGuard.aup(249335491));
             } else {
-                FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.aup(249335097), backupSystemParamer1.InvokeType, backupSystemParamer1.Task_ID));
+                AppLogger3.LogInfo(string.Format(ExecutionGuard.aup(249335097), backupSystemParamer1.InvokeType, backupSystemParamer1.Task_ID));
                 switch (backupSystemParamer1.InvokeType) {
                     case WindowsBackUp.Models.Enums.BackupSystemInvokeType.NormalBackupList: {
-                        FileCleanupLogger.LogInfo(ExecutionGuard.aup(249335040));
+                        AppLogger3.LogInfo(ExecutionGuard.aup(249335040));
                         ViewType = WindowsBackUp.Models.Enums.SystemBackupViewType.TaskList;
                         ResetBackupState();
-                        LoadTaskOverview();
+                        UpdateTaskComboxStatus();
                         break;
                     }
                     case WindowsBackUp.Models.Enums.BackupSystemInvokeType.ExcuteBackupList: {
-                        FileCleanupLogger.LogInfo(ExecutionGuard.aup(249335263));
+                        AppLogger3.LogInfo(ExecutionGuard.aup(249335263));
                         ViewType = WindowsBackUp.Models.Enums.SystemBackupViewType.TaskList;
                         ResetBackupState();
                         // A Task_ID of -1 or below means no task to start. The state is still
                         // reset and the overview still loaded.
                         if (backupSystemParamer1.Task_ID <= (long)-1) {
-                            FileCleanupLogger.LogWarn(ExecutionGuard.aup(249335198));
+                            AppLogger3.LogWarn(ExecutionGuard.aup(249335198));
                         } else {
-                            FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.aup(249335229), backupSystemParamer1.Task_ID));
+                            AppLogger3.LogInfo(string.Format(ExecutionGuard.aup(249335229), backupSystemParamer1.Task_ID));
                             // Tasks started here pass false as the second argument. Tasks arriving
                             // from backup creation pass true.
                             StartBackupTask(backupSystemParamer1.Task_ID, false);
                         }
-                        LoadTaskOverview();
+                        UpdateTaskComboxStatus();
                         break;
                     }
                     case WindowsBackUp.Models.Enums.BackupSystemInvokeType.FromCreateBackup: {
-                        FileCleanupLogger.LogInfo(ExecutionGuard.aup(249335413));
+                        AppLogger3.LogInfo(ExecutionGuard.aup(249335413));
                         ViewType = WindowsBackUp.Models.Enums.SystemBackupViewType.TaskList;
                         ResetBackupState();
                         if (backupSystemParamer1.Task_ID <= (long)-1) {
-                            FileCleanupLogger.LogWarn(ExecutionGuard.aup(249335325));
+                            AppLogger3.LogWarn(ExecutionGuard.aup(249335325));
                         } else {
-                            FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.aup(249335360), backupSystemParamer1.Task_ID));
+                            AppLogger3.LogInfo(string.Format(ExecutionGuard.aup(249335360), backupSystemParamer1.Task_ID));
                             StartBackupTask(backupSystemParamer1.Task_ID, true);
                         }
-                        LoadTaskOverview();
+                        UpdateTaskComboxStatus();
                         break;
                     }
                     // Unknown invoke types change nothing but the log. The view type and task data
                     // keep their earlier values.
                     default: {
-                        FileCleanupLogger.LogWarn(string.Format(ExecutionGuard.aup(249335536), backupSystemParamer1.InvokeType));
+                        AppLogger3.LogWarn(string.Format(ExecutionGuard.aup(249335536), backupSystemParamer1.InvokeType));
                         break;
                     }
                 }
             }
             StartRefreshTimer();
-            FileCleanupLogger.LogInfo(ExecutionGuard.aup(249335454));
+            AppLogger3.LogInfo(ExecutionGuard.aup(249335454));
         } catch (System.Exception ex) {
-            FileCleanupLogger.LogError(string.Concat(ExecutionGuard.aup(249335666), ex.Message));
+            AppLogger3.LogError(string.Concat(ExecutionGuard.aup(249335666), ex.Message));
         }
     }
 
@@ -539,7 +525,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel {
     /// </summary>
     protected override void OnPageUnloaded() {
         base.OnPageUnloaded();
-        ReleasePageResources();
+        StopRefreshTimer();
     }
 
     /// <summary>
@@ -550,7 +536,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel {
         switch (ViewType) {
             case WindowsBackUp.Models.Enums.SystemBackupViewType.TaskList: {
                 if (IsExcuting) {
-                    DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249335623)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), null, MessageKind.Warning);
+                    DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249335623)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), null, MessageLevel.Warning);
                 }
                 return !IsExcuting;
             }
@@ -570,31 +556,31 @@ public sealed partial class BackupViewModel2 : DiskViewModel {
         bool flag;
         try {
             if (string.IsNullOrEmpty(text)) {
-                FileCleanupLogger.LogError(ExecutionGuard.aup(249335583));
+                AppLogger3.LogError(ExecutionGuard.aup(249335583));
                 flag = false;
             } else if (backupTaskModel == null) {
-                FileCleanupLogger.LogError(ExecutionGuard.aup(249335804));
+                AppLogger3.LogError(ExecutionGuard.aup(249335804));
                 flag = false;
             } else {
                 string pathRoot = System.IO.Path.GetPathRoot(text);
                 if (string.IsNullOrEmpty(pathRoot)) {
-                    FileCleanupLogger.LogError(ExecutionGuard.aup(249335774) + text);
+                    AppLogger3.LogError(ExecutionGuard.aup(249335774) + text);
                     flag = false;
                 } else {
                     DriveInfo driveInfo = new DriveInfo(pathRoot);
                     if (!driveInfo.IsReady) {
-                        FileCleanupLogger.LogError(ExecutionGuard.aup(249335725) + pathRoot);
+                        AppLogger3.LogError(ExecutionGuard.aup(249335725) + pathRoot);
                         flag = false;
                     } else {
                         long availableFreeSpace = driveInfo.AvailableFreeSpace;
                         long num = backupTaskModel.TotalSize;
-                        FileCleanupLogger.LogInfo(string.Concat(ExecutionGuard.aup(249335698), FormatFileSize((double)availableFreeSpace), ExecutionGuard.aup(249333862), FormatFileSize((double)num)));
+                        AppLogger3.LogInfo(string.Concat(ExecutionGuard.aup(249335698), FormatFileSize((double)availableFreeSpace), ExecutionGuard.aup(249333862), FormatFileSize((double)num)));
                         flag = availableFreeSpace >= num;
                     }
                 }
             }
         } catch (System.Exception exception) {
-            FileCleanupLogger.LogError(string.Concat(ExecutionGuard.aup(249333843), exception.Message));
+            AppLogger3.LogError(string.Concat(ExecutionGuard.aup(249333843), exception.Message));
             flag = false;
         }
         return flag;
@@ -612,26 +598,26 @@ public sealed partial class BackupViewModel2 : DiskViewModel {
                 if (!string.IsNullOrEmpty(pathRoot)) {
                     DriveInfo driveInfo = new DriveInfo(pathRoot);
                     if (!driveInfo.IsReady) {
-                        FileCleanupLogger.LogWarn(ExecutionGuard.aup(249333787) + pathRoot);
+                        AppLogger3.LogWarn(ExecutionGuard.aup(249333787) + pathRoot);
                         flag = false;
                     } else if (System.IO.Directory.Exists(pathRoot)) {
                         long availableFreeSpace = driveInfo.AvailableFreeSpace;
-                        FileCleanupLogger.LogInfo(string.Concat(ExecutionGuard.aup(249333957), text, ExecutionGuard.aup(249333938), pathRoot, ExecutionGuard.aup(249333910), FormatFileSize((double)availableFreeSpace)));
+                        AppLogger3.LogInfo(string.Concat(ExecutionGuard.aup(249333957), text, ExecutionGuard.aup(249333938), pathRoot, ExecutionGuard.aup(249333910), FormatFileSize((double)availableFreeSpace)));
                         flag = true;
                     } else {
-                        FileCleanupLogger.LogWarn(ExecutionGuard.aup(249334007) + pathRoot);
+                        AppLogger3.LogWarn(ExecutionGuard.aup(249334007) + pathRoot);
                         flag = false;
                     }
                 } else {
-                    FileCleanupLogger.LogError(ExecutionGuard.aup(249335774) + text);
+                    AppLogger3.LogError(ExecutionGuard.aup(249335774) + text);
                     flag = false;
                 }
             } else {
-                FileCleanupLogger.LogError(ExecutionGuard.aup(249335583));
+                AppLogger3.LogError(ExecutionGuard.aup(249335583));
                 flag = false;
             }
         } catch (System.Exception exception) {
-            FileCleanupLogger.LogError(ExecutionGuard.aup(249334141) + exception.Message);
+            AppLogger3.LogError(ExecutionGuard.aup(249334141) + exception.Message);
             flag = false;
         }
         return flag;
@@ -656,11 +642,11 @@ public sealed partial class BackupViewModel2 : DiskViewModel {
         try {
             if (string.IsNullOrEmpty(text)) {
                 text = string.Format(ExecutionGuard.aup(249334081), item, DateTime.Now);
-                FileCleanupLogger.LogInfo(ExecutionGuard.aup(249334058) + text);
+                AppLogger3.LogInfo(ExecutionGuard.aup(249334058) + text);
             }
             text = SanitizeFileName(text);
             if (string.IsNullOrEmpty(str)) {
-                FileCleanupLogger.LogError(ExecutionGuard.aup(249334264));
+                AppLogger3.LogError(ExecutionGuard.aup(249334264));
                 str3 = string.Format(ExecutionGuard.aup(249311317), item, DateTime.Now);
             } else {
                 // The counter starts at 1 and becomes the highest number found among the existing
@@ -688,11 +674,11 @@ public sealed partial class BackupViewModel2 : DiskViewModel {
                     num1++;
                     str4 = string.Format(ExecutionGuard.aup(249324873), text, num1);
                 }
-                FileCleanupLogger.LogInfo(ExecutionGuard.aup(249334219) + str4);
+                AppLogger3.LogInfo(ExecutionGuard.aup(249334219) + str4);
                 str3 = str4;
             }
         } catch (System.Exception exception) {
-            FileCleanupLogger.LogError(ExecutionGuard.aup(249334181) + exception.Message);
+            AppLogger3.LogError(ExecutionGuard.aup(249334181) + exception.Message);
             str3 = string.Format(ExecutionGuard.aup(249311317), item, DateTime.Now);
         }
         return str3;

@@ -30,7 +30,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 		string result;
 		if (flag)
 		{
-			FileCleanupLogger.LogInfo("[BackupTaskList] [(\u0005E<4o\r4C<a\u000ef]1\u0016天冴啮帴姴夯塇\u2005");
+			AppLogger3.LogInfo("[BackupTaskList] [(\u0005E<4o\r4C<a\u000ef]1\u0016天冴啮帴姴夯塇\u2005");
 			result = text;
 		}
 		else
@@ -55,13 +55,13 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 				if (flag2)
 				{
 					a = text;
-					FileCleanupLogger.LogInfo("[BackupTaskList] [(\u0004\u0004E<4i+K>a\u000ef-\u000b[n6牷ｋ嚍夥塑。");
+					AppLogger3.LogInfo("[BackupTaskList] [(\u0004\u0004E<4i+K>a\u000ef-\u000b[n6牷ｋ嚍夥塑。");
 				}
 				result = a;
 			}
 			catch (Exception ex)
 			{
-				FileCleanupLogger.LogError("[BackupTaskList] [SanitizeFileName]: " + ex.Message);
+				AppLogger3.LogError("[BackupTaskList] [SanitizeFileName]: " + ex.Message);
 				result = text;
 			}
 		}
@@ -111,25 +111,30 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 		}
 		catch (Exception ex)
 		{
-			FileCleanupLogger.LogError("[BackupTaskList] [GetFileSystemType]: " + ex.Message);
+			AppLogger3.LogError("[BackupTaskList] [GetFileSystemType]: " + ex.Message);
 		}
 		return long.MaxValue;
 	}
 
 	private void NotifyTotalSizeOnUi(long a)
 	{
-		TaskSearchContext context = new TaskSearchContext();
-		context.Owner = this;
-		context.Offset = a;
 		try
 		{
-			// Posted without waiting. A failure to post is only logged, and the total is not
-			// shown.
-			DispatcherHelper.AsyncRunOnUI(new Action(context.aec));
+			// Posted without waiting. The id is marked so that StartBackupTask and the run's end
+			// show task tips instead of dialogs, then the task starts as the task list's start
+			// does. A failure to post is only logged, and the task is not started.
+			DispatcherHelper.AsyncRunOnUI(() =>
+			{
+				if (!this.completedTaskIds.Contains(a))
+				{
+					this.completedTaskIds.Add(a);
+				}
+				this.StartBackupTask(a, false);
+			});
 		}
 		catch (Exception ex)
 		{
-			FileCleanupLogger.LogError(string.Format(ExecutionGuard.aup(249334430), context.Offset, ex.Message));
+			AppLogger3.LogError(string.Format(ExecutionGuard.aup(249334430), a, ex.Message));
 		}
 	}
 
@@ -172,22 +177,22 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 	{
 		try
 		{
-			FileCleanupLogger.LogInfo("[TaskManager] [ResetBackupingBackupTask]: (\u0004\u0004E,f(K<I9i!P>p!Q$\u001f$d%X>c.\u00017t)T:r?Y>\u007f.\u00017x?^;r\u000bY=pi");
+			AppLogger3.LogInfo("[TaskManager] [ResetBackupingBackupTask]: (\u0004\u0004E,f(K<I9i!P>p!Q$\u001f$d%X>c.\u00017t)T:r?Y>\u007f.\u00017x?^;r\u000bY=pi");
 			// Blocks until the reload finishes on the UI thread, so the refreshes in finally see
 			// the reloaded tasks.
 			DispatcherHelper.SyncRunOnUI(new Action(this.ReloadBackupTasks));
 		}
 		catch (Exception ex)
 		{
-			FileCleanupLogger.LogError("[TaskManager] [ResetBackupingBackupTask]: " + ex.Message);
+			AppLogger3.LogError("[TaskManager] [ResetBackupingBackupTask]: " + ex.Message);
 		}
 		finally
 		{
 			this.RefreshBackupTaskList();
-			this.zn();
+			this.UpdateTaskComboxStatus();
 			this.RefreshBackupSummary();
 			this.isRefreshing = false;
-			FileCleanupLogger.LogInfo("[TaskManager] [ResetBackupingBackupTask]: (\u0004\u0004E,f(K<I9i!P>p!Q$\u001f$d%X>c.\u00017t)T:r?Y>\u007f.\u00017x?^;r\u000bYT{");
+			AppLogger3.LogInfo("[TaskManager] [ResetBackupingBackupTask]: (\u0004\u0004E,f(K<I9i!P>p!Q$\u001f$d%X>c.\u00017t)T:r?Y>\u007f.\u00017x?^;r\u000bYT{");
 		}
 	}
 
@@ -211,7 +216,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			bool flag2 = backupTaskModel == null;
 			if (flag2)
 			{
-				FileCleanupLogger.LogError(string.Format(ExecutionGuard.aup(249333017), a));
+				AppLogger3.LogError(string.Format(ExecutionGuard.aup(249333017), a));
 				return false;
 			}
 			bool flag3 = this.EnsureRegistered(string.Format(ExecutionGuard.aup(249320048), NavigationTarget.TaskListRun));
@@ -253,8 +258,8 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 					this.completedTaskIds.Remove(a);
 					return false;
 				}
-				DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.aup(249334734)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), null, MessageKind.Warning);
-				FileCleanupLogger.LogError("[BackupTaskList] [(\u0005E<#.K\n4Td]K9o\u0004\u0016祶塍渧呎佔挃⒘垡夯e" + text);
+				DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.aup(249334734)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), null, MessageLevel.Warning);
+				AppLogger3.LogError("[BackupTaskList] [(\u0005E<#.K\n4Td]K9o\u0004\u0016祶塍渧呎佔挃⒘垡夯e" + text);
 				return false;
 			}
 			bool flag6 = !this.HasEnoughDiskSpace(text, backupTaskModel);
@@ -267,14 +272,14 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 					this.completedTaskIds.Remove(a);
 					return false;
 				}
-				DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.aup(249334660)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), null, MessageKind.Warning);
-				FileCleanupLogger.LogError(ExecutionGuard.aup(249332836) + text);
+				DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.aup(249334660)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), null, MessageLevel.Warning);
+				AppLogger3.LogError(ExecutionGuard.aup(249332836) + text);
 				return false;
 			}
 			// Paused and BeingCompressed tasks do not count toward the limit. With 4 logical
 			// processors and 4 other tasks in any other state, the start is refused; with 3 it
 			// goes ahead.
-			bool flag8 = this.ExcutingBackupTasks != null && this.ExcutingBackupTasks.Count((BackupTaskModel x) => x.BackupTaskExcuteType != BackupTaskState.Paused && x.BackupTaskExcuteType != BackupTaskState.BeingCompressed) >= Environment.ProcessorCount;
+			bool flag8 = this.ExcutingBackupTasks != null && this.ExcutingBackupTasks.Count((BackupTaskModel x) => x.BackupTaskExcuteType != TaskStatus2.Paused && x.BackupTaskExcuteType != TaskStatus2.BeingCompressed) >= Environment.ProcessorCount;
 			if (flag8)
 			{
 				bool flag9 = this.completedTaskIds.Contains(a);
@@ -284,8 +289,8 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 					this.completedTaskIds.Remove(a);
 					return false;
 				}
-				DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.aup(249332791)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), null, MessageKind.Warning);
-				FileCleanupLogger.LogError(string.Format(ExecutionGuard.aup(249332755), this.ExcutingBackupTasks.Count));
+				DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.aup(249332791)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), null, MessageLevel.Warning);
+				AppLogger3.LogError(string.Format(ExecutionGuard.aup(249332755), this.ExcutingBackupTasks.Count));
 				return false;
 			}
 			BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo> baseLibCommunicationSendInfo = null;
@@ -315,7 +320,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 				{
 				case BackupType.Disk:
 				{
-					bool flag11 = !this.TryBuildBackupContent(DiskScanService.GetSingleton().CloneDisks(), storedSendInfo, backupTaskModel.BackupTaskCompleteInfo.Task.TaskId);
+					bool flag11 = !this.TryBuildBackupContent(PipeClient.GetInstance().CloneDisks(), storedSendInfo, backupTaskModel.BackupTaskCompleteInfo.Task.TaskId);
 					if (flag11)
 					{
 						bool flag12 = this.completedTaskIds.Contains(a);
@@ -326,7 +331,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 							return false;
 						}
 						AppInfo.SendReport(TrackingEvent.Error, PageEvent.SourceLayoutChanged, ExecutionGuard.aup(249362913));
-						DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.aup(249332934)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), null, MessageKind.Warning);
+						DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.aup(249332934)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), null, MessageLevel.Warning);
 						return false;
 					}
 					baseLibCommunicationSendInfo = this.zf(backupTaskModel, storedSendInfo);
@@ -347,8 +352,8 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 						return false;
 					}
 					AppInfo.SendReport(TrackingEvent.Error, PageEvent.SourceLayoutChanged, ExecutionGuard.aup(249362891));
-					DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.aup(249332904)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), null, MessageKind.Warning);
-					FileCleanupLogger.LogWarn(ExecutionGuard.aup(249333107));
+					DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.aup(249332904)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), null, MessageLevel.Warning);
+					AppLogger3.LogWarn(ExecutionGuard.aup(249333107));
 					return false;
 				}
 			}
@@ -373,14 +378,14 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			// The model is marked Running and its counters are cleared before the pipe command is
 			// sent, so the list shows the new state even if sending then returns false.
 			this.StartBaseLibrary();
-			backupTaskModel.BackupTaskExcuteType = BackupTaskState.Running;
+			backupTaskModel.BackupTaskExcuteType = TaskStatus2.Running;
 			backupTaskModel.Progress = 0;
 			backupTaskModel.BackupedSize = 0L;
 			backupTaskModel.ElapsedTime = TimeSpan.Zero;
 			backupTaskModel.Backup_Guid = baseLibCommunicationSendInfo?.Data?.Backup_guid;
 			this.RefreshBackupTaskList();
-			this.zn();
-			FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.aup(249333050), a));
+			this.UpdateTaskComboxStatus();
+			AppLogger3.LogInfo(string.Format(ExecutionGuard.aup(249333050), a));
 			bool flag15 = baseLibCommunicationSendInfo != null;
 			if (flag15)
 			{
@@ -407,7 +412,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 						BackupReports.ReportDiskBackupResult(baseLibCommunicationSendInfo, backupTaskModel);
 						break;
 					case BackupType.System:
-						BackupReports.cfl(baseLibCommunicationSendInfo, backupTaskModel, DiskScanService.GetSingleton().CloneDisks().FirstOrDefault((DiskInfo x) => x.Current_Part_ID == 1));
+						BackupReports.cfl(baseLibCommunicationSendInfo, backupTaskModel, PipeClient.GetInstance().CloneDisks().FirstOrDefault((DiskInfo x) => x.Current_Part_ID == 1));
 						break;
 					}
 				}
@@ -419,7 +424,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 						this.pendingTaskIds.Add(a);
 					}
 				}
-				result = PipeClient2.GetInstance().SendCommand<DiskBackUpPipeMsgSendInfo>(baseLibCommunicationSendInfo);
+				result = SharedMemoryPipeClient.GetInstance().SendSucceeded<DiskBackUpPipeMsgSendInfo>(baseLibCommunicationSendInfo);
 			}
 			else
 			{
@@ -428,7 +433,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 		}
 		catch (Exception ex)
 		{
-			FileCleanupLogger.LogError("[BackupTaskList] [ExcuteTaskModel]: " + ex.Message);
+			AppLogger3.LogError("[BackupTaskList] [ExcuteTaskModel]: " + ex.Message);
 			result = false;
 		}
 		return result;
@@ -448,7 +453,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			bool isBackupLog = this.IsBackupLog;
 			if (isBackupLog)
 			{
-				this.zt();
+				this.RefreshLogs();
 			}
 		}
 	}
@@ -461,28 +466,28 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			bool flag = backupTaskModel == null;
 			if (flag)
 			{
-				FileCleanupLogger.LogError("[BackupTaskList] [BtnBackupTaskOperation_PreventBackgroundCancelClick]: a is not an BackupTaskModel type");
+				AppLogger3.LogError("[BackupTaskList] [BtnBackupTaskOperation_PreventBackgroundCancelClick]: a is not an BackupTaskModel type");
 				return;
 			}
 			bool flag2 = backupTaskModel.BackupTaskCompleteInfo?.Task == null;
 			if (flag2)
 			{
-				FileCleanupLogger.LogError(ExecutionGuard.aup(249333195));
+				AppLogger3.LogError(ExecutionGuard.aup(249333195));
 				return;
 			}
-			FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.aup(249333148), backupTaskModel.BackupTaskCompleteInfo.Task.TaskId, backupTaskModel.BackupTaskCompleteInfo.Task.TaskName));
+			AppLogger3.LogInfo(string.Format(ExecutionGuard.aup(249333148), backupTaskModel.BackupTaskCompleteInfo.Task.TaskId, backupTaskModel.BackupTaskCompleteInfo.Task.TaskName));
 			switch (backupTaskModel.BackupTaskCompleteInfo.Task.TaskType)
 			{
 			case BackupType.Disk:
 				BackupReports.ReportDiskBackupStatus(backupTaskModel);
 				break;
 			case BackupType.System:
-				BackupReports.cfm(backupTaskModel);
+				BackupReports.ReportSuccessAge(backupTaskModel);
 				break;
 			}
 			// Declining still sends a retry report, using a different value from the one sent when
 			// accepting.
-			bool flag3 = DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249333366)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), LanguageManager.Translate(ExecutionGuard.aup(249326176)), MessageKind.Warning);
+			bool flag3 = DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249333366)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), LanguageManager.Translate(ExecutionGuard.aup(249326176)), MessageLevel.Warning);
 			if (flag3)
 			{
 				switch (backupTaskModel.BackupTaskCompleteInfo.Task.TaskType)
@@ -494,14 +499,14 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 					AppInfo.SendReport(TrackingEvent.Backup, PageEvent.SystemBackupRetry, ExecutionGuard.aup(249363626));
 					break;
 				}
-				BackupTaskState backupTaskExcuteType = backupTaskModel.BackupTaskExcuteType;
+				TaskStatus2 backupTaskExcuteType = backupTaskModel.BackupTaskExcuteType;
 				// Only Failed or Cancelled tasks are reset to Ready with cleared progress, size,
 				// time and error. Other states go to StartBackupTask unchanged.
-				bool flag4 = backupTaskModel.BackupTaskExcuteType == BackupTaskState.Failed || backupTaskModel.BackupTaskExcuteType == BackupTaskState.Cancelled;
+				bool flag4 = backupTaskModel.BackupTaskExcuteType == TaskStatus2.Failed || backupTaskModel.BackupTaskExcuteType == TaskStatus2.Cancelled;
 				if (flag4)
 				{
-					FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.aup(249333335), backupTaskExcuteType));
-					backupTaskModel.BackupTaskExcuteType = BackupTaskState.Ready;
+					AppLogger3.LogInfo(string.Format(ExecutionGuard.aup(249333335), backupTaskExcuteType));
+					backupTaskModel.BackupTaskExcuteType = TaskStatus2.Ready;
 					backupTaskModel.Progress = 0;
 					backupTaskModel.BackupedSize = 0L;
 					backupTaskModel.ResetTimeInfo();
@@ -512,12 +517,12 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 				bool flag5 = !this.StartBackupTask(backupTaskModel.BackupTaskCompleteInfo.Task.TaskId, false);
 				if (flag5)
 				{
-					FileCleanupLogger.LogWarn(string.Format(ExecutionGuard.aup(249333290), backupTaskExcuteType));
+					AppLogger3.LogWarn(string.Format(ExecutionGuard.aup(249333290), backupTaskExcuteType));
 					backupTaskModel.BackupTaskExcuteType = backupTaskExcuteType;
 				}
 				return;
 			}
-			FileCleanupLogger.LogInfo(ExecutionGuard.aup(249333475));
+			AppLogger3.LogInfo(ExecutionGuard.aup(249333475));
 			switch (backupTaskModel.BackupTaskCompleteInfo.Task.TaskType)
 			{
 			case BackupType.Disk:
@@ -530,7 +535,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 		}
 		catch (Exception ex)
 		{
-			FileCleanupLogger.LogError("[BackupTaskList] [BtnBackupTaskOperation_PreventBackgroundCancelClick]: " + ex.Message);
+			AppLogger3.LogError("[BackupTaskList] [BtnBackupTaskOperation_PreventBackgroundCancelClick]: " + ex.Message);
 		}
 	}
 
@@ -538,17 +543,17 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 	{
 		try
 		{
-			bool flag = DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249333589)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), LanguageManager.Translate(ExecutionGuard.aup(249326176)), MessageKind.Warning);
+			bool flag = DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249333589)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), LanguageManager.Translate(ExecutionGuard.aup(249326176)), MessageLevel.Warning);
 			if (!flag)
 			{
-				FileCleanupLogger.LogInfo("[BackupTaskList] [BtnBackupTaskOperation_BackgroundRenewClick]: 取消备份任务");
+				AppLogger3.LogInfo("[BackupTaskList] [BtnBackupTaskOperation_BackgroundRenewClick]: 取消备份任务");
 				return;
 			}
 			BackupTaskModel model = a as BackupTaskModel;
 			bool flag2 = model == null;
 			if (flag2)
 			{
-				FileCleanupLogger.LogError("[BackupTaskList] [BtnBackupTaskOperation_BackgroundRenewClick]: a is not an BackupTaskModel type");
+				AppLogger3.LogError("[BackupTaskList] [BtnBackupTaskOperation_BackgroundRenewClick]: a is not an BackupTaskModel type");
 				return;
 			}
 			BackupStopContext context = new BackupStopContext();
@@ -556,10 +561,10 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			bool flag3 = string.IsNullOrEmpty(model.Backup_Guid);
 			if (flag3)
 			{
-				FileCleanupLogger.LogError("[TaskManager] [BtnBackupTaskOperation_BackgroundRenewClick]: model.Backup_Guid没有值");
+				AppLogger3.LogError("[TaskManager] [BtnBackupTaskOperation_BackgroundRenewClick]: model.Backup_Guid没有值");
 				return;
 			}
-			FileCleanupLogger.LogInfo("[BackupTaskList] [BtnBackupTaskOperation_BackgroundRenewClick]: 处理对应的备份任务," + model.Backup_Guid);
+			AppLogger3.LogInfo("[BackupTaskList] [BtnBackupTaskOperation_BackgroundRenewClick]: 处理对应的备份任务," + model.Backup_Guid);
 			// The loading indicator is raised here, after the guid check, so the earlier returns
 			// need not clear it. Every later path must send false unless the stop action runs.
 			Messenger.Default.Send<bool>(true, MsgType.Load);
@@ -567,7 +572,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			{
 				Request_cmd = 1,
 				Control_cmd = ControlCommand.TaskControl,
-				Module_id = TaskKind.BackUpAndRestore,
+				Module_id = BackupScenario.BackUpAndRestore,
 				Has_data = true
 			};
 			StopMessage stopMessage = new StopMessage
@@ -583,7 +588,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			Thread.Sleep(200);
 			// A stop is sent only for a Running task. Otherwise the loading indicator is cleared
 			// and nothing is sent.
-			bool flag4 = model.BackupTaskExcuteType == BackupTaskState.Running;
+			bool flag4 = model.BackupTaskExcuteType == TaskStatus2.Running;
 			if (flag4)
 			{
 				// Trigger_control 2 here versus 3 in ResumeBackupTask is the only field that
@@ -594,11 +599,11 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			{
 				Messenger.Default.Send<bool>(false, MsgType.Load);
 			}
-			FileCleanupLogger.LogInfo("[BackupTaskList] [BtnBackupTaskOperation_BackgroundRenewClick]: 后台续做的备份任务," + model.Backup_Guid);
+			AppLogger3.LogInfo("[BackupTaskList] [BtnBackupTaskOperation_BackgroundRenewClick]: 后台续做的备份任务," + model.Backup_Guid);
 		}
 		catch (Exception ex)
 		{
-			FileCleanupLogger.LogError("[BackupTaskList] [BtnBackupTaskOperation_BackgroundRenewClick]: " + ex.Message);
+			AppLogger3.LogError("[BackupTaskList] [BtnBackupTaskOperation_BackgroundRenewClick]: " + ex.Message);
 			Messenger.Default.Send<bool>(false, MsgType.Load);
 		}
 	}
@@ -611,7 +616,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			bool flag = model == null;
 			if (flag)
 			{
-				FileCleanupLogger.LogError("[BackupTaskList] [BtnBackupTaskOperation_BackgroundSuspendClick]: a is not an BackupTaskModel type");
+				AppLogger3.LogError("[BackupTaskList] [BtnBackupTaskOperation_BackgroundSuspendClick]: a is not an BackupTaskModel type");
 				return;
 			}
 			BackupResumeContext context = new BackupResumeContext();
@@ -619,15 +624,15 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			bool flag2 = string.IsNullOrEmpty(model.Backup_Guid);
 			if (flag2)
 			{
-				FileCleanupLogger.LogError("[TaskManager] [BtnBackupTaskOperation_BackgroundSuspendClick]: model.Backup_Guid没有值");
+				AppLogger3.LogError("[TaskManager] [BtnBackupTaskOperation_BackgroundSuspendClick]: model.Backup_Guid没有值");
 				return;
 			}
-			FileCleanupLogger.LogInfo("[BackupTaskList] [BtnBackupTaskOperation_BackgroundSuspendClick]: 向activeWinPid窗口发送" + model.Backup_Guid);
+			AppLogger3.LogInfo("[BackupTaskList] [BtnBackupTaskOperation_BackgroundSuspendClick]: 向activeWinPid窗口发送" + model.Backup_Guid);
 			context.StopInfo = new BaseLibCommunicationSendInfo<StopMessage>
 			{
 				Request_cmd = 1,
 				Control_cmd = ControlCommand.TaskControl,
-				Module_id = TaskKind.BackUpAndRestore,
+				Module_id = BackupScenario.BackUpAndRestore,
 				Has_data = true
 			};
 			StopMessage stopMessage = new StopMessage
@@ -640,7 +645,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			context.StopInfo.Data = stopMessage;
 			// A resume is sent only for a Paused task. Unlike stop, there is no confirmation
 			// dialog and no loading indicator is raised first.
-			bool flag3 = model.BackupTaskExcuteType == BackupTaskState.Paused;
+			bool flag3 = model.BackupTaskExcuteType == TaskStatus2.Paused;
 			if (flag3)
 			{
 				Task.Run(new Action(context.abg));
@@ -652,7 +657,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 		}
 		catch (Exception ex)
 		{
-			FileCleanupLogger.LogError("[BackupTaskList] [BtnBackupTaskOperation_BackgroundSuspendClick]: " + ex.Message);
+			AppLogger3.LogError("[BackupTaskList] [BtnBackupTaskOperation_BackgroundSuspendClick]: " + ex.Message);
 		}
 	}
 }

@@ -37,15 +37,15 @@ try {
 // The pipe is kept in a field so the Stop methods can dispose it and break a blocked
 // WaitForConnection, which then surfaces in the catch below.
 using(commandPipe=new System.IO.Pipes.NamedPipeServerStream(ExecutionGuard.aup(249356000),System.IO.Pipes.PipeDirection.In,-1,System.IO.Pipes.PipeTransmissionMode.Byte,System.IO.Pipes.PipeOptions.Asynchronous)) {
-FileCleanupLogger.LogInfo(ExecutionGuard.aup(249355967));
+AppLogger3.LogInfo(ExecutionGuard.aup(249355967));
 commandPipe.WaitForConnection();
-FileCleanupLogger.LogInfo(ExecutionGuard.aup(249355928));
+AppLogger3.LogInfo(ExecutionGuard.aup(249355928));
 using(System.IO.StreamReader reader=new System.IO.StreamReader(commandPipe)) {
 // Each connection delivers one line, a JSON array of job numbers; anything after the first line is
 // ignored.
 string line=await reader.ReadLineAsync();
 System.Collections.Generic.List<long> taskIds=SerializableHelper.DerializeJson<System.Collections.Generic.List<long>>(line);
-BackgroundTaskQueue.GetInstance().EnqueueTasks(taskIds);
+ScheduledTaskRunner.GetInstance().EnqueueTaskIds(taskIds);
 }
 }
 commandPipe.Dispose();
@@ -54,7 +54,7 @@ commandPipe=null;
 catch(System.Exception ex) {
 commandPipe?.Dispose();
 commandPipe=null;
-FileCleanupLogger.LogInfo(ExecutionGuard.aup(249356154)+ex.Message);
+AppLogger3.LogInfo(ExecutionGuard.aup(249356154)+ex.Message);
 }
 // Runs after every connection, whether it succeeded or failed, so a loop that keeps failing
 // retries every two seconds instead of spinning.
@@ -62,12 +62,12 @@ System.Threading.Thread.Sleep(2000);
 }
 }
 catch(System.Exception ex) {
-FileCleanupLogger.LogInfo(ExecutionGuard.aup(249356122)+ex.Message);
+AppLogger3.LogInfo(ExecutionGuard.aup(249356122)+ex.Message);
 }
 },System.Threading.Tasks.TaskCreationOptions.LongRunning);
 }
 catch(System.Exception ex) {
-FileCleanupLogger.LogInfo(ExecutionGuard.aup(249354361)+ex.Message);
+AppLogger3.LogInfo(ExecutionGuard.aup(249354361)+ex.Message);
 }
 }
 public void StartActivationListener() {
@@ -77,15 +77,15 @@ try {
 while(!activationCancellation.IsCancellationRequested) {
 try {
 using(activationPipe=new System.IO.Pipes.NamedPipeServerStream(ExecutionGuard.aup(249323048),System.IO.Pipes.PipeDirection.In,-1,System.IO.Pipes.PipeTransmissionMode.Byte,System.IO.Pipes.PipeOptions.Asynchronous)) {
-FileCleanupLogger.LogInfo(ExecutionGuard.aup(249356082));
+AppLogger3.LogInfo(ExecutionGuard.aup(249356082));
 activationPipe.WaitForConnection();
-FileCleanupLogger.LogInfo(ExecutionGuard.aup(249356046));
+AppLogger3.LogInfo(ExecutionGuard.aup(249356046));
 using(System.IO.StreamReader reader=new System.IO.StreamReader(activationPipe)) {
 string line=await reader.ReadLineAsync();
-FileCleanupLogger.LogInfo(ExecutionGuard.aup(249356275)+line);
+AppLogger3.LogInfo(ExecutionGuard.aup(249356275)+line);
 // Any other line is logged and otherwise ignored.
 if(line==ExecutionGuard.aup(249323014)) {
-FileCleanupLogger.LogInfo(ExecutionGuard.aup(249356251));
+AppLogger3.LogInfo(ExecutionGuard.aup(249356251));
 // The message is sent with itself as the token, so a receiver must register with that same token
 // to get it.
 TS.MvvmLight.Messaging.Messenger.Default.Send<WindowsBackUp.Models.Enums.MsgType>(WindowsBackUp.Models.Enums.MsgType.OnOpenThisApp,(object)WindowsBackUp.Models.Enums.MsgType.OnOpenThisApp);
@@ -98,18 +98,18 @@ activationPipe=null;
 catch(System.Exception ex) {
 activationPipe?.Dispose();
 activationPipe=null;
-FileCleanupLogger.LogInfo(ExecutionGuard.aup(249356223)+ex.Message);
+AppLogger3.LogInfo(ExecutionGuard.aup(249356223)+ex.Message);
 }
 System.Threading.Thread.Sleep(2000);
 }
 }
 catch(System.Exception ex) {
-FileCleanupLogger.LogInfo(ExecutionGuard.aup(249356194)+ex.Message);
+AppLogger3.LogInfo(ExecutionGuard.aup(249356194)+ex.Message);
 }
 },System.Threading.Tasks.TaskCreationOptions.LongRunning);
 }
 catch(System.Exception ex) {
-FileCleanupLogger.LogInfo(ExecutionGuard.aup(249354326)+ex.Message);
+AppLogger3.LogInfo(ExecutionGuard.aup(249354326)+ex.Message);
 }
 }
 public void StopCommandListener() {
@@ -123,6 +123,6 @@ activationPipe?.Dispose();
 public void Dispose() {
 StopCommandListener();
 StopActivationListener();
-FileCleanupLogger.LogInfo(ExecutionGuard.aup(249354290));
+AppLogger3.LogInfo(ExecutionGuard.aup(249354290));
 }
 }

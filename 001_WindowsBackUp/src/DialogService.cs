@@ -15,12 +15,12 @@ public static partial class DialogService
 	/// <summary>
 	/// Set to true only while ShowCustomDialog's window is open, and reset in its finally block.
 	/// </summary>
-	public static bool IsDialogOpen;
+	public static bool BackGrayActive;
 
 	/// <summary>
 	/// Keeps the last prompt window so its DialogResult can be read after ShowDialog returns.
 	/// </summary>
-	private static PromptWindow promptWindow;
+	private static RegisterPromptWindow promptWindow;
 
 	/// <summary>
 	/// Stops ShowPromptDialog from opening a second prompt while one is already open.
@@ -32,14 +32,14 @@ public static partial class DialogService
 	private static bool isTaskTipOpen;
 
 	/// <summary>
-	/// Shows MainDialogWindow modally without dimming the main window; any exception from building
+	/// Shows AboutWindow modally without dimming the main window; any exception from building
 	/// or showing it is ignored.
 	/// </summary>
 	public static void ShowMainDialog()
 	{
 		try
 		{
-			new MainDialogWindow
+			new AboutWindow
 			{
 				Owner = System.Windows.Application.Current.MainWindow
 			}.ShowDialog();
@@ -125,8 +125,8 @@ public static partial class DialogService
 	}
 
 	/// <summary>
-	/// The level is passed through to MessageBoxWindow.ShowConfirm, and the result defaults to
-	/// false.
+	/// The level is passed through to CountdownDialog.ShowConfirm as its countdown, and the result
+	/// defaults to false.
 	/// </summary>
 	public static bool ShowConfirmWithCode(string title, string message, string subtitle, MessageLevel iconType, int level)
 	{
@@ -142,7 +142,7 @@ public static partial class DialogService
 	}
 
 	/// <summary>
-	/// Works like ShowConfirmWithCode but calls ShowMessage, so nothing is returned.
+	/// Works like ShowConfirmWithCode but calls ShowModeless, so nothing is returned.
 	/// </summary>
 	public static void ShowIconAlert(string title, string message, string detail, MessageLevel iconType, int level)
 	{
@@ -156,7 +156,7 @@ public static partial class DialogService
 	}
 
 	/// <summary>
-	/// The extra caption string is handed to ImageConfirmWindow along with the icon.
+	/// The extra caption string is handed to ConfirmDialog along with the icon.
 	/// </summary>
 	public static bool ShowImageConfirm(string title, string message, string detail, string caption, MessageLevel iconType)
 	{
@@ -228,11 +228,11 @@ public static partial class DialogService
 		WindowsBackUp.Models.CustomDialogResult result = new WindowsBackUp.Models.CustomDialogResult();
 		try
 		{
-			IsDialogOpen = true;
+			BackGrayActive = true;
 			// Dims the main window; the finally block always sends false, so the dimming is lifted
 			// even after an exception.
 			TS.MvvmLight.Messaging.Messenger.Default.Send(true, WindowsBackUp.Models.Enums.MsgType.BackGray);
-			CustomDialogWindow dialog = new CustomDialogWindow(message, option)
+			MessageWindow dialog = new MessageWindow(message, option)
 			{
 				Owner = System.Windows.Application.Current.MainWindow
 			};
@@ -248,7 +248,7 @@ public static partial class DialogService
 		}
 		finally
 		{
-			IsDialogOpen = false;
+			BackGrayActive = false;
 			TS.MvvmLight.Messaging.Messenger.Default.Send(false, WindowsBackUp.Models.Enums.MsgType.BackGray);
 		}
 		return result;
@@ -264,7 +264,7 @@ public static partial class DialogService
 		}
 		isPromptOpen = true;
 		TS.MvvmLight.Messaging.Messenger.Default.Send(true, WindowsBackUp.Models.Enums.MsgType.BackGray);
-		PromptWindow window = new PromptWindow(message);
+		RegisterPromptWindow window = new RegisterPromptWindow(message);
 		window.Owner = System.Windows.Application.Current.MainWindow;
 		promptWindow = window;
 		promptWindow.ShowDialog();
@@ -315,7 +315,7 @@ public static partial class DialogService
 		// LastCheckResult is cleared before the window opens, and LastCheckTime is stamped only
 		// after it closes.
 		BackupEventLogger.LastCheckResult = false;
-		new TrialStatusWindow
+		new SystemUsageWindow
 		{
 			Owner = System.Windows.Application.Current.MainWindow
 		}.ShowDialog();
@@ -324,7 +324,7 @@ public static partial class DialogService
 	}
 
 	/// <summary>
-	/// Uses the same Tag-based result as ShowCustomDialog but leaves IsDialogOpen untouched.
+	/// Uses the same Tag-based result as ShowCustomDialog but leaves BackGrayActive untouched.
 	/// </summary>
 	public static WindowsBackUp.Models.CommonDialogResult ShowCommonDialog(long value, bool option)
 	{
@@ -332,7 +332,7 @@ public static partial class DialogService
 		try
 		{
 			TS.MvvmLight.Messaging.Messenger.Default.Send(true, WindowsBackUp.Models.Enums.MsgType.BackGray);
-			CommonDialogWindow dialog = new CommonDialogWindow(value, option)
+			DetailsWindow dialog = new DetailsWindow(value, option)
 			{
 				Owner = System.Windows.Application.Current.MainWindow
 			};
@@ -354,7 +354,7 @@ public static partial class DialogService
 	}
 
 	/// <summary>
-	/// Shows SimpleDialogWindow modally with dimming; exceptions are ignored, and the dimming is
+	/// Shows InfoWindow modally with dimming; exceptions are ignored, and the dimming is
 	/// always lifted.
 	/// </summary>
 	public static void ShowSimpleDialog()
@@ -362,7 +362,7 @@ public static partial class DialogService
 		try
 		{
 			TS.MvvmLight.Messaging.Messenger.Default.Send(true, WindowsBackUp.Models.Enums.MsgType.BackGray);
-			new SimpleDialogWindow
+			new InfoWindow
 			{
 				Owner = System.Windows.Application.Current.MainWindow
 			}.ShowDialog();
@@ -386,7 +386,7 @@ public static partial class DialogService
 		try
 		{
 			TS.MvvmLight.Messaging.Messenger.Default.Send(true, WindowsBackUp.Models.Enums.MsgType.BackGray);
-			ResultDialogWindow window = new ResultDialogWindow
+			ChoiceDialog window = new ChoiceDialog
 			{
 				Owner = System.Windows.Application.Current.MainWindow
 			};
@@ -402,6 +402,75 @@ public static partial class DialogService
 			TS.MvvmLight.Messaging.Messenger.Default.Send(false, WindowsBackUp.Models.Enums.MsgType.BackGray);
 		}
 		return flag;
+	}
+
+	public static bool ShowSyncBoolDialog(string content, string title, string rightBtnName, MessageLevel img)
+	{
+		return ShowConfirmDialog(content, title, rightBtnName, img);
+	}
+
+	public static bool ShowStringDialog(string content, string title, string rightBtnName, string leftBtnName, MessageLevel img)
+	{
+		return ShowImageConfirm(content, title, rightBtnName, leftBtnName, img);
+	}
+
+	public static void StartAsyncDialog(string content, string title, string rightBtnName, MessageLevel img)
+	{
+		ShowAsyncMessage(content, title, rightBtnName, img);
+	}
+
+	public static void StartAsyncTextDialog(string content, string title, string rightBtnName, MessageLevel img)
+	{
+		ShowAsyncNotice(content, title, rightBtnName, img);
+	}
+
+	public static bool ShowSyncIntDialog(string content, string title, string rightBtnName, MessageLevel img, int sec)
+	{
+		return ShowConfirmWithCode(content, title, rightBtnName, img, sec);
+	}
+
+	public static void StartAsyncIntDialog(string content, string title, string rightBtnName, MessageLevel img, int sec)
+	{
+		ShowIconAlert(content, title, rightBtnName, img, sec);
+	}
+
+	public static bool ShowFullDialog(string content, string title, string rightBtnName, string leftBtnName, MessageLevel img, bool IsShow_CloseBtn, bool IsShow_DialogTitle, double TitleOpacity, double ContentOpacity)
+	{
+		return ShowSizedConfirm(content, title, rightBtnName, leftBtnName, img, IsShow_CloseBtn, IsShow_DialogTitle, TitleOpacity, ContentOpacity);
+	}
+
+	public static bool ShowSingleInstanceDialog(string text)
+	{
+		return ShowPromptDialog(text);
+	}
+
+	public static string ShowImportDialog(string url, bool IsQuene)
+	{
+		return PromptImportPath(url, IsQuene);
+	}
+
+	public static void ShowNotifyDialog()
+	{
+		ShowSimpleDialog();
+	}
+
+	public static bool ShowSettingsDialog()
+	{
+		return ShowResultDialog();
+	}
+
+	public static void ShowScheduleDialog()
+	{
+		TS.MvvmLight.Messaging.Messenger.Default.Send(true, WindowsBackUp.Models.Enums.MsgType.BackGray);
+		// The flag is cleared before the window opens, and LastReportTime is set only after it
+		// closes. The stored time is therefore when the user dismissed the report.
+		BackupReports.RecentlyReported = false;
+		new SystemUsageWindow
+		{
+			Owner = System.Windows.Application.Current.MainWindow
+		}.ShowDialog();
+		BackupReports.LastReportTime = DateTime.Now;
+		TS.MvvmLight.Messaging.Messenger.Default.Send(false, WindowsBackUp.Models.Enums.MsgType.BackGray);
 	}
 
 	/// <summary>
@@ -437,7 +506,7 @@ public static partial class DialogService
 		{
 			// The icon key is a resource prefix joined to the MessageLevel name. A missing or
 			// non-image resource gives null as the icon.
-			isSuccess = MessageBoxWindow.ShowConfirm(title, message, subtitle, System.Windows.Application.Current.Resources[StringResources.Get(1380018836) + iconType] as System.Windows.Media.ImageSource, level);
+			isSuccess = CountdownDialog.ShowConfirm(title, message, subtitle, System.Windows.Application.Current.Resources[StringResources.Get(1380018836) + iconType] as System.Windows.Media.ImageSource, level);
 		}
 	}
 
@@ -458,7 +527,7 @@ public static partial class DialogService
 		internal void InvokeImageConfirm()
 		{
 			// Builds the icon key the same way as InvokeIconDialog.
-			isConfirmed = ImageConfirmWindow.ShowConfirm(title, message, detail, caption, System.Windows.Application.Current.Resources[StringResources.Get(1380018836) + iconType] as System.Windows.Media.ImageSource);
+			isConfirmed = ConfirmDialog.Show(title, message, detail, caption, System.Windows.Application.Current.Resources[StringResources.Get(1380018836) + iconType] as System.Windows.Media.ImageSource, true, false, 0, 0);
 		}
 	}
 
@@ -488,7 +557,7 @@ public static partial class DialogService
 		internal void InvokeIconAlert()
 		{
 			// Nothing is stored from this call, since the alert returns no result.
-			MessageBoxWindow.ShowMessage(title, message, detail, System.Windows.Application.Current.Resources[StringResources.Get(1380018836) + iconType] as System.Windows.Media.ImageSource, level);
+			CountdownDialog.ShowModeless(title, message, detail, System.Windows.Application.Current.Resources[StringResources.Get(1380018836) + iconType] as System.Windows.Media.ImageSource, level);
 		}
 	}
 
@@ -521,6 +590,12 @@ public static partial class DialogService
 		public bool result;
 
 		public string message;
+
+		internal void InvokeYesNo()
+		{
+			// Same dialog and button strings as LoadOption; only a Yes choice gives true.
+			result = ConfirmationDialog.ShowConfirmation(message, Localizer.GetString(StringResources.Get(1379994538)), Localizer.GetString(StringResources.Get(1379993552))) == DialogChoice.Yes;
+		}
 	}
 
 	private sealed partial class ConfirmState
@@ -534,6 +609,12 @@ public static partial class DialogService
 		public string detail;
 
 		public MessageLevel iconType;
+
+		internal void InvokeConfirm()
+		{
+			// Builds the icon key the same way as InvokeIconDialog.
+			isConfirmed = NotificationDialog.ShowConfirmDialog(title, message, detail, System.Windows.Application.Current.Resources[StringResources.Get(1380018836) + iconType] as System.Windows.Media.ImageSource);
+		}
 	}
 
 	private sealed partial class ChoiceState
@@ -547,6 +628,11 @@ public static partial class DialogService
 		public string detail;
 
 		public MessageLevel iconType;
+
+		internal void InvokeChoice()
+		{
+			result = MessageDialog.ShowModalResult(title, message, detail, System.Windows.Application.Current.Resources[StringResources.Get(1380018836) + iconType] as System.Windows.Media.ImageSource);
+		}
 	}
 
 	private sealed partial class SizedConfirmState
@@ -570,6 +656,11 @@ public static partial class DialogService
 		public double width;
 
 		public double height;
+
+		internal void InvokeSizedConfirm()
+		{
+			isConfirmed = ConfirmDialog.Show(title, message, detail, caption, System.Windows.Application.Current.Resources[StringResources.Get(1380018836) + iconType] as System.Windows.Media.ImageSource, showIcon, allowCancel, width, height);
+		}
 	}
 
 	private sealed partial class TaskTipState
@@ -577,6 +668,23 @@ public static partial class DialogService
 		public string title;
 
 		public WindowsBackUp.Models.Enums.TaskTipEnum tipType;
+
+		internal void InvokeTaskTip()
+		{
+			// One tip at a time: a tip still open is closed before the new one is shown.
+			if (isTaskTipOpen && taskTipWindow != null)
+			{
+				taskTipWindow.Close();
+			}
+			taskTipWindow = new TaskTipWindow
+			{
+				BackupName = title,
+				TaskTipType = tipType
+			};
+			taskTipWindow.Closed += (sender, e) => isTaskTipOpen = false;
+			isTaskTipOpen = true;
+			taskTipWindow.Show();
+		}
 	}
 
 	private sealed partial class AsyncMessageState
@@ -588,6 +696,11 @@ public static partial class DialogService
 		public string detail;
 
 		public MessageLevel iconType;
+
+		internal void InvokeAsyncMessage()
+		{
+			MessageDialog.ShowModeless(title, message, detail, System.Windows.Application.Current.Resources[StringResources.Get(1380018836) + iconType] as System.Windows.Media.ImageSource);
+		}
 	}
 
 	private sealed partial class AsyncNoticeState
@@ -599,5 +712,10 @@ public static partial class DialogService
 		public string detail;
 
 		public MessageLevel iconType;
+
+		internal void InvokeAsyncNotice()
+		{
+			NotificationDialog.ShowNotification(title, message, detail, System.Windows.Application.Current.Resources[StringResources.Get(1380018836) + iconType] as System.Windows.Media.ImageSource);
+		}
 	}
 }

@@ -136,7 +136,7 @@ public class DiskViewModel : FeedbackViewModelBase
     /// </summary>
     protected virtual void RefreshDiskInfo()
     {
-        if (!PipeClient2.GetInstance().IsServiceRunning())
+        if (!SharedMemoryPipeClient.GetInstance().IsServiceRunning())
         {
             if (RefreshTimer != null)
             {

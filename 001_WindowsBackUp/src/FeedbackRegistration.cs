@@ -15,7 +15,7 @@ public static class FeedbackRegistration
     /// </summary>
     static FeedbackRegistration()
     {
-        ResourceDictionaryHelper.InitLogger(Logger2.GetInstance());
+        ResourceDictionaryHelper.InitLogger(AppLogger.GetInstance());
         BCryptLogFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BCrypt.log");
         //压缩日志
         CommonAction.CompressLog += () =>
@@ -62,7 +62,7 @@ public static class FeedbackRegistration
         catch (Exception ex)
         {
             string errorMsg = ex.Message;
-            FileCleanupLogger.LogError(ex, errorMsg);
+            AppLogger3.LogError(ex, errorMsg);
         }
     }
 }

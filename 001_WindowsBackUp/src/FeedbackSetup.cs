@@ -13,7 +13,6 @@ using TS.Base;
 using TS.Language;
 using TS.MvvmLight.Log;
 using WindowsBackUp;
-using WindowsBackUp.Common;
 using static System.Environment;
 
 public static class FeedbackSetup

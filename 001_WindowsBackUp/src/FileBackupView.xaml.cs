@@ -271,7 +271,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         }
         else
         {
-            FileBackupSourceSummary = ((FileBackupSources.Count != 0) ? string.Format(Localizer.GetLanguageStr("FILE_BACKUP_SOURCE_SEL"), FormatByteSize(FileBackupSources.Sum((FileBackupSource item) => item.SizeInBytes))) : Localizer.GetLanguageStr("FILE_BACKUP_SOURCE_EMPTY"));
+            FileBackupSourceSummary = ((FileBackupSources.Count != 0) ? string.Format(Localizer.GetLanguageStr("FILE_BACKUP_SOURCE_SEL"), FormatByteSize(FileBackupSources.Sum((FileBackupSource item) => item.SizeBytes))) : Localizer.GetLanguageStr("FILE_BACKUP_SOURCE_EMPTY"));
         }
         // Both properties are raised because the calculating flag is read from the same loading
         // state.
@@ -616,13 +616,13 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
     }
 
     /// <summary>
-    /// Rebuilds the disk list from DiskService, keeping the check state of disks not seen before
+    /// Rebuilds the disk list from PipeClient, keeping the check state of disks not seen before
     /// and unchecking any disk whose Device_id matches a previous one, then recomputes the
     /// estimated size.
     /// </summary>
     private void RefreshDiskPartitionInfo()
     {
-        Logger.Info(string.Format("开始更新磁盘分区信息，当前磁盘数: {0}", DiskService.GetInstance().GetDiskInfoCollection()?.Count ?? 0));
+        Logger.Info(string.Format("开始更新磁盘分区信息，当前磁盘数: {0}", PipeClient.GetInstance().CloneDisks()?.Count ?? 0));
         ObservableCollection<DiskInfo> diskInfoCollection = DiskPartitionInfoCollection;
         // The previous disks and partitions are captured before the collection is replaced; the
         // partition snapshot is used only for the log line.
@@ -630,7 +630,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         ObservableCollection<DiskInfo> diskInfoCollection2 = DiskPartitionInfoCollection;
         List<PartitionInfo> old_partitions = diskInfoCollection2?.SelectMany((DiskInfo d) => d.Partitions).Where((PartitionInfo p) => !string.IsNullOrEmpty(p.Mount_point) && p.Mount_point != StringResources.Get(1379995105)).ToList() ?? new List<PartitionInfo>();
         Logger.Info($"保存旧状态 - 磁盘数: {old_disks.Count}, 分区数: {old_partitions.Count}");
-        DiskPartitionInfoCollection = new ObservableCollection<DiskInfo>((from p in DiskService.GetInstance().GetDiskInfoCollection()
+        DiskPartitionInfoCollection = new ObservableCollection<DiskInfo>((from p in PipeClient.GetInstance().CloneDisks()
                                                                           where p != null
                                                                           select p).Select(delegate (DiskInfo disk)
                                                                           {

@@ -51,9 +51,9 @@ public sealed class FileBrowserViewModel : ViewModelBase
     public FileBrowserViewModel(string extension, bool isSelectFolder)
     {
         
-            var diskInfos = DiskService.dps().ifb();
+            var diskInfos = PipeClient.GetInstance().CloneDisks();
             Partitions = new ObservableCollection<PartitionInfo>(
-                diskInfos?.SelectMany(x => x?.PartitionInfos)?.Where(x => x != null));
+                diskInfos?.SelectMany(x => x?.Partitions)?.Where(x => x != null));
             foreach (var par in Partitions)
             {
                par.IsEnabled =true;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using WindowsBackUp;
-using WindowsBackUp.Util;
 
 /// <summary>
 /// 文件搜索工具类
@@ -107,6 +106,48 @@ public static partial class FileSearch
             FindClose(findFile);
         }
     }
+
+    /// <summary>
+    /// 路径长度是否在系统限制(260)以内
+    /// </summary>
+    public static bool IsValidPath(string path)
+    {
+        return !string.IsNullOrEmpty(path) && path.Length < 260;
+    }
+
+    private static string NormalizePath(string path)
+    {
+        return System.IO.Path.GetFullPath(path);
+    }
+
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    private struct Win32FindData
+    {
+        public System.IO.FileAttributes FileAttributes;
+        public uint CreationTimeLow;
+        public uint CreationTimeHigh;
+        public uint LastAccessTimeLow;
+        public uint LastAccessTimeHigh;
+        public uint LastWriteTimeLow;
+        public uint LastWriteTimeHigh;
+        public uint FileSizeHigh;
+        public uint FileSizeLow;
+        public uint Reserved0;
+        public uint Reserved1;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+        public string FileHelpName;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 14)]
+        public string AlternateFileName;
+    }
+
+    [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode, EntryPoint = "FindFirstFileW")]
+    private static extern IntPtr FindFirstFile(string lpFileName, out Win32FindData lpFindFileData);
+
+    [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode, EntryPoint = "FindNextFileW")]
+    private static extern bool FindNextFile(IntPtr hFindFile, out Win32FindData lpFindFileData);
+
+    [DllImport("kernel32.dll", SetLastError = true)]
+    private static extern bool FindClose(IntPtr hFindFile);
 
 
 }

@@ -394,7 +394,7 @@ public static partial class BackupDiscovery
         try
         {
             List<string> drives = TS.Common.Helper.DiskDrive.DiskDevice.GetAllDriveLetters() ?? new List<string>();
-            if (CollectionHelper.byh<string>(drives))
+            if (CollectionHelpers.HasItems<string>(drives))
             {
                 foreach (string drive in drives)
                 {
@@ -483,7 +483,7 @@ public static partial class BackupDiscovery
             string bestDrive = string.Empty;
             long bestUsedSpace = 0L;
             List<string> drives = TS.Common.Helper.DiskDrive.DiskDevice.GetAllDriveLetters() ?? new List<string>();
-            if (CollectionHelper.byh<string>(drives))
+            if (CollectionHelpers.HasItems<string>(drives))
             {
                 foreach (string drive in drives)
                 {
@@ -561,7 +561,7 @@ public static partial class BackupDiscovery
             }
 
             List<string> drives = TS.Common.Helper.DiskDrive.DiskDevice.GetAllDriveLetters() ?? new List<string>();
-            if (CollectionHelper.byh<string>(drives))
+            if (CollectionHelpers.HasItems<string>(drives))
             {
                 foreach (string drive in drives)
                 {

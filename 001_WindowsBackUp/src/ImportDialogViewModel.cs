@@ -25,7 +25,7 @@ public sealed class ImportDialogViewModel : DiskViewModel
         // Registered before AnalyzeBackupFile runs, because that call sends the first request on a
         // worker thread and its reply could otherwise arrive with no receiver. The token limits
         // delivery to BackUpAndRestore messages, and OnPageUnloaded removes the registration.
-        Messenger.Default.Register<BaseLibCommunicationInfo<string>>(this, TaskKind.BackUpAndRestore, msg => this.HandlePipeMessage(msg), true);
+        Messenger.Default.Register<BaseLibCommunicationInfo<string>>(this, BackupScenario.BackUpAndRestore, msg => this.HandlePipeMessage(msg), true);
         backupFilePath = backupFile;
         this.IsPEInovke = isPEInovke;
         this.AnalyzeBackupFile();
@@ -186,7 +186,7 @@ public sealed class ImportDialogViewModel : DiskViewModel
         base.OnPageUnloaded();
         // Pairs with the registration in the constructor, so a closed dialog no longer reacts to
         // pipe replies.
-        Messenger.Default.Unregister<BaseLibCommunicationInfo<string>>(this, TaskKind.BackUpAndRestore);
+        Messenger.Default.Unregister<BaseLibCommunicationInfo<string>>(this, BackupScenario.BackUpAndRestore);
     }
     #endregion override function
 
@@ -222,7 +222,7 @@ public sealed class ImportDialogViewModel : DiskViewModel
         {
             Request_cmd = 20,
             Control_cmd = ControlCommand.Request,
-            Module_id = TaskKind.BackUpAndRestore,
+            Module_id = BackupScenario.BackUpAndRestore,
             Has_data = true,
             Data_size = Encoding.Default.GetByteCount(dataJson),
             Data = data
@@ -235,7 +235,7 @@ public sealed class ImportDialogViewModel : DiskViewModel
         lastErrorCode = ErrorCode.Failed_Unkonow;
         // Sent on a worker thread so the pipe write does not block the UI. The 10 s timeout is
         // armed right after the send is queued, not after the write completes.
-        Task.Run(() => { PipeClient2.GetInstance().SendCommand<BackupFileTypePreviewSendInfo>(sendInfo); });
+        Task.Run(() => { SharedMemoryPipeClient.GetInstance().SendSucceeded<BackupFileTypePreviewSendInfo>(sendInfo); });
         this.StartTimer(10 * 1000);
     }
 
@@ -256,12 +256,12 @@ public sealed class ImportDialogViewModel : DiskViewModel
         {
             Request_cmd = 10,
             Control_cmd = ControlCommand.Request,
-            Module_id = TaskKind.BackUpAndRestore,
+            Module_id = BackupScenario.BackUpAndRestore,
             Has_data = true,
             Data_size = Encoding.Default.GetByteCount(dataJson),
             Data = data
         };
-        PipeClient2.GetInstance().SendCommand<DiskPreviewPipeMsgSendInfo>(sendInfo);
+        SharedMemoryPipeClient.GetInstance().SendSucceeded<DiskPreviewPipeMsgSendInfo>(sendInfo);
         this.StartTimer(20 * 1000);
     }
 
@@ -281,12 +281,12 @@ public sealed class ImportDialogViewModel : DiskViewModel
         {
             Request_cmd = 2,
             Control_cmd = ControlCommand.Request,
-            Module_id = TaskKind.BackUpAndRestore,
+            Module_id = BackupScenario.BackUpAndRestore,
             Has_data = true,
             Data_size = Encoding.Default.GetByteCount(dataJson),
             Data = data
         };
-        PipeClient2.GetInstance().SendCommand<DiskPreviewPipeMsgSendInfo>(sendInfo);
+        SharedMemoryPipeClient.GetInstance().SendSucceeded<DiskPreviewPipeMsgSendInfo>(sendInfo);
         this.StartTimer(20 * 1000);
     }
 
@@ -300,7 +300,7 @@ public sealed class ImportDialogViewModel : DiskViewModel
                     {
                         // Only the final message of the type query is used. Progress messages are
                         // ignored and the timer keeps running.
-                        if (cmdInfo.Status != ExecutionPhase.Finish)
+                        if (cmdInfo.Status != ExecutionStage.Finish)
                         { return; }
 
                         if (cmdInfo.Error_code == 0)
@@ -369,7 +369,7 @@ public sealed class ImportDialogViewModel : DiskViewModel
                     {
                         // Both progress and final messages pass this check. Any other status is
                         // ignored and leaves the timer running.
-                        if (cmdInfo.Status != ExecutionPhase.Finish && cmdInfo.Status != ExecutionPhase.Excuting)
+                        if (cmdInfo.Status != ExecutionStage.Finish && cmdInfo.Status != ExecutionStage.Excuting)
                         {
                             return;
                         }
@@ -382,7 +382,7 @@ public sealed class ImportDialogViewModel : DiskViewModel
                             // Only a Finish message carries the preview. An Excuting message with
                             // a zero error code ends in the failed state and stores that code in
                             // lastErrorCode for the report.
-                            if (cmdInfo.Status == ExecutionPhase.Finish)
+                            if (cmdInfo.Status == ExecutionStage.Finish)
                             {
                                 DiskPreviewPipeMsgReceiveInfo dataReceive = JsonConvert.DeserializeObject<DiskPreviewPipeMsgReceiveInfo>(cmdInfo.Data, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                                 if (dataReceive != null)
@@ -442,7 +442,7 @@ public sealed class ImportDialogViewModel : DiskViewModel
                     {
                         // Same status filter and outcomes as case 10. Only the request number and
                         // the reported type, Disk, differ.
-                        if (cmdInfo.Status != ExecutionPhase.Finish && cmdInfo.Status != ExecutionPhase.Excuting)
+                        if (cmdInfo.Status != ExecutionStage.Finish && cmdInfo.Status != ExecutionStage.Excuting)
                         {
                             return;
                         }
@@ -452,7 +452,7 @@ public sealed class ImportDialogViewModel : DiskViewModel
                             //关闭 超时Timer
                             this.StopTimer();
 
-                            if (cmdInfo.Status == ExecutionPhase.Finish)
+                            if (cmdInfo.Status == ExecutionStage.Finish)
                             {
                                 DiskPreviewPipeMsgReceiveInfo dataReceive = JsonConvert.DeserializeObject<DiskPreviewPipeMsgReceiveInfo>(cmdInfo.Data, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                                 if (dataReceive != null)

@@ -103,7 +103,7 @@ public sealed class IniFile
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogInfo("读取 INI 出错: " + ex.Message);
+            AppLogger3.LogInfo("读取 INI 出错: " + ex.Message);
         }
     }
 
@@ -125,7 +125,7 @@ public sealed class IniFile
         catch (Exception ex)
         { 
             string logmess = "写入 INI 出错: " + ex.Message;
-            FileCleanupLogger.LogInfo(logmess); 
+            AppLogger3.LogInfo(logmess); 
             return;
         }
     }
@@ -148,7 +148,7 @@ public sealed class IniFile
         catch (Exception ex)
         {
             string logmess = "写入 INI 出错: " + ex.Message;
-            FileCleanupLogger.LogInfo(logmess);
+            AppLogger3.LogInfo(logmess);
             return defVal;
         }
     }
@@ -180,7 +180,7 @@ public sealed class IniFile
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogInfo("写入 INI 出错: " + ex.Message);
+            AppLogger3.LogInfo("写入 INI 出错: " + ex.Message);
         }
     }
 

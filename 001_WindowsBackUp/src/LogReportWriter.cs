@@ -479,6 +479,87 @@ public sealed class LogReportWriter
     }
 
     /// <summary>
+    /// 导出单个任务的日志
+    /// </summary>
+    /// <param name="taskId">任务ID</param>
+    /// <param name="filePath">文件路径</param>
+    /// <returns>是否导出成功</returns>
+    public static bool ExportTaskLogs(long taskId, string filePath)
+    {
+        try
+        {
+            var sortedLogs = BackupLogManager.Instance.LogCollection?
+                .Where(log => log.TaskId == taskId)
+                .OrderByDescending(log => log.OperateTime)
+                .ToList();
+
+            if (sortedLogs == null || sortedLogs.Count == 0)
+            {
+                return true; // 没有日志可导出,视为成功
+            }
+
+            using (StreamWriter writer = new StreamWriter(filePath, false, Encoding.UTF8))
+            {
+                writer.WriteLine("=== " + ExportTitle);
+                writer.WriteLine(new string('=', 50));
+                writer.WriteLine(string.Format("{0} {1}", ExportedAtLabel, DateTime.Now));
+                writer.WriteLine(string.Format("{0} {1}", TotalLogCountLabel, sortedLogs.Count));
+                writer.WriteLine();
+
+                foreach (var log in sortedLogs)
+                {
+                    writer.WriteLine(new string('-', 80));
+                    writer.WriteLine();
+
+                    switch (log.ExcuteStatus)
+                    {
+                        case BackupLogType.CreateBackupTask:
+                            WriteCreateTaskLog(writer, log);
+                            break;
+                        case BackupLogType.ExecuteBackupTaskSuccess:
+                            WriteBackupSuccessLog(writer, log);
+                            break;
+                        case BackupLogType.ExecuteBackupTaskFailed:
+                            WriteBackupFailLog(writer, log);
+                            break;
+                        case BackupLogType.ExecuteRestoreTaskSuccess:
+                            WriteRestoreSuccessLog(writer, log);
+                            break;
+                        case BackupLogType.ExecuteRestoreTaskFailed:
+                            WriteRestoreFailLog(writer, log);
+                            break;
+                        case BackupLogType.DeleteBackupSuccessDoccument:
+                            WriteDeleteSuccessLog(writer, log);
+                            break;
+                        case BackupLogType.DeleteBackupFailDoccument:
+                            WriteDeleteFailLog(writer, log);
+                            break;
+                        case BackupLogType.UserImport:
+                            WriteUserImportLog(writer, log);
+                            break;
+                        default:
+                            WriteUnknowLog(writer, log);
+                            break;
+                    }
+
+                    writer.WriteLine(); // 每条日志后空行
+                }
+
+                writer.WriteLine(new string('=', 50));
+                writer.WriteLine(ExportFooter);
+            }
+
+            AppLogger3.LogInfo("日志已导出到: " + filePath);
+            return true;
+        }
+        catch (Exception ex)
+        {
+            AppLogger3.LogError("导出日志失败: " + ex.Message);
+            return false;
+        }
+    }
+
+    /// <summary>
     /// 写入创建任务日志
     /// </summary>
     private static void WriteCreateTaskLog(StreamWriter writer, BackupLogModel log)

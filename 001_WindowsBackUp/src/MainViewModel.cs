@@ -248,7 +248,7 @@ public sealed partial class MainViewModel : ViewModelBase
 	/// </summary>
 	private void OnWindowLoaded()
 	{
-		FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249384802));
+		AppLogger3.LogInfo(ExecutionGuard.GetString(249384802));
 		TaskbarProgress.DispatchBlinkAction();
 		this.InitLanguageItems();
 		this.InitRegister();
@@ -261,7 +261,7 @@ public sealed partial class MainViewModel : ViewModelBase
 		// check is deferred (see InitAfterDiskScan).
 		if (FeatureFlags.FirstFlag())
 		{
-			FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249384777));
+			AppLogger3.LogInfo(ExecutionGuard.GetString(249384777));
 			this.HideToTray();
 		}
 		AutoClearHelper.NotifyAutoClearErrors();
@@ -298,7 +298,7 @@ public sealed partial class MainViewModel : ViewModelBase
 		}
 		catch (Exception ex)
 		{
-			FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249384740) + ex.Message);
+			AppLogger3.LogInfo(ExecutionGuard.GetString(249384740) + ex.Message);
 		}
 	}
 
@@ -312,22 +312,22 @@ public sealed partial class MainViewModel : ViewModelBase
 		// continues.
 		try
 		{
-			Logger2 lauLogService = Logger2.GetInstance();
+			AppLogger lauLogService = AppLogger.GetInstance();
 			bool debug = false;
 			ResourceDictionaryHelper.InitLogger(lauLogService, debug);
-			FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249384942) + AppInfo.GetUserEmail());
+			AppLogger3.LogInfo(ExecutionGuard.GetString(249384942) + AppInfo.GetUserEmail());
 			string sitEnv = ExecutionGuard.GetString(249384920);
 			ResourceDictionaryHelper.SetSuccessImagePath(sitEnv);
 			ResourceDictionaryHelper.SetErrorImagePath(ExecutionGuard.GetString(249384850));
-			FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249382990));
+			AppLogger3.LogInfo(ExecutionGuard.GetString(249382990));
 			ResourceDictionaryHelper.SetFocusBorderBrush((Brush) Application.Current.FindResource(ExecutionGuard.GetString(249382964)));
-			FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249382938));
+			AppLogger3.LogInfo(ExecutionGuard.GetString(249382938));
 			ResourceDictionaryHelper.SetLinkBrush((Brush) Application.Current.FindResource(ExecutionGuard.GetString(249382964)));
-			FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249382919));
+			AppLogger3.LogInfo(ExecutionGuard.GetString(249382919));
 			ResourceDictionaryHelper.SetErrorBrush((Brush) Application.Current.FindResource(ExecutionGuard.GetString(249383155)));
-			FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249383133));
+			AppLogger3.LogInfo(ExecutionGuard.GetString(249383133));
 			ResourceDictionaryHelper.SetTextBrush((Brush) Application.Current.FindResource(ExecutionGuard.GetString(249383114)));
-			FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249383084));
+			AppLogger3.LogInfo(ExecutionGuard.GetString(249383084));
 			ResourceDictionaryHelper.SetBuyButtonBrush((Brush) Application.Current.FindResource(ExecutionGuard.GetString(249383155)));
 			string bannerImagePath = ExecutionGuard.GetString(249383060);
 			ResourceDictionaryHelper.SetLogonBanner(new Grid() { SnapsToDevicePixels = true, HorizontalAlignment = HorizontalAlignment.Stretch, VerticalAlignment = VerticalAlignment.Stretch, Children = { new Image() { Stretch = Stretch.UniformToFill, Height = 570, HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, Source = new BitmapImage(new Uri(bannerImagePath, UriKind.RelativeOrAbsolute)) } } });
@@ -378,7 +378,7 @@ public sealed partial class MainViewModel : ViewModelBase
 		catch (Exception ex)
 		{
 			string error = ex.Message;
-			FileCleanupLogger.LogError(ex, error);
+			AppLogger3.LogError(ex, error);
 		}
 	}
 
@@ -390,10 +390,10 @@ public sealed partial class MainViewModel : ViewModelBase
 			string nowDateTime = DateTime.Now.ToString(ExecutionGuard.GetString(249327056));
 			AppConfig.GetInstance().SaveTextAlt(nowDateTime);
 		}
-		FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249383243));
+		AppLogger3.LogInfo(ExecutionGuard.GetString(249383243));
 		// The continuation is attached to the awaiter instead of being awaited, so this method
 		// returns at once and OnWindowLoaded goes on while disks are scanned.
-		DiskScanService.GetSingleton().ScanDisksAsync().GetAwaiter().OnCompleted(new Action(this.OnDiskScanCompleted));
+		PipeClient.GetInstance().LoadDisksAsync().GetAwaiter().OnCompleted(new Action(this.OnDiskScanCompleted));
 	}
 
 	private void RegisterMessages()
@@ -527,7 +527,7 @@ public sealed partial class MainViewModel : ViewModelBase
 		// Re-entrancy guard. A device event that arrives while a scan is running, or while the
 		// refresh tip is already shown, is dropped rather than queued, so a burst of arrival and
 		// removal events yields one rescan.
-		if (this.IsRefreshing || DiskScanService.GetSingleton().IsExcuting || this.TopTipsType == TopTipsType.RefreshDisk)
+		if (this.IsRefreshing || PipeClient.GetInstance().IsExcuting || this.TopTipsType == TopTipsType.RefreshDisk)
 		{
 			return;
 		}
@@ -536,7 +536,7 @@ public sealed partial class MainViewModel : ViewModelBase
 		// Only device-triggered refreshes (isRefresh true) ask for confirmation, and not while the
 		// window is hidden in the tray. The RefreshDisk message passes false and rescans without
 		// asking.
-		if (isRefresh && !this.IsMinToSalverState && !DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.GetString(249383364)), LanguageManager.Translate(ExecutionGuard.GetString(249383337)), LanguageManager.Translate(ExecutionGuard.GetString(249326176)), MessageKind.Error))
+		if (isRefresh && !this.IsMinToSalverState && !DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.GetString(249383364)), LanguageManager.Translate(ExecutionGuard.GetString(249383337)), LanguageManager.Translate(ExecutionGuard.GetString(249326176)), MessageLevel.Error))
 		{
 			// Must be reset here because the flag was set before the dialog. Leaving it at 1 would
 			// make every later refresh return early at the guard above.
@@ -544,7 +544,7 @@ public sealed partial class MainViewModel : ViewModelBase
 			return;
 		}
 		this.TopTipsType = TopTipsType.RefreshDisk;
-		DiskScanService.GetSingleton().ScanDisksAsync().GetAwaiter().OnCompleted(new Action(this.OnRefreshCompleted));
+		PipeClient.GetInstance().LoadDisksAsync().GetAwaiter().OnCompleted(new Action(this.OnRefreshCompleted));
 	}
 
 	private void OnDeviceStatusChanged(DeviceStatus status)
@@ -608,7 +608,7 @@ public sealed partial class MainViewModel : ViewModelBase
 		try
 		{
 			string registerState = string.Format(ExecutionGuard.GetString(249383534), registerResult);
-			FileCleanupLogger.LogInfo(registerState);
+			AppLogger3.LogInfo(registerState);
 			// Any result other than Success clears IsRegistered.
 			this.IsRegistered = registerResult == RegisterResult.Success;
 			AppInfo.InitializeGaState();
@@ -637,7 +637,7 @@ public sealed partial class MainViewModel : ViewModelBase
 						List<string> navigationHistory = BackupReports.NavigationHistory;
 						if (navigationHistory != null && CollectionHelpers.HasItems(navigationHistory))
 						{
-							FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249383509));
+							AppLogger3.LogInfo(ExecutionGuard.GetString(249383509));
 							BackupReports.ReportNavigation();
 						}
 						break;
@@ -804,12 +804,12 @@ public sealed partial class MainViewModel : ViewModelBase
 				// IsPendingBackupTask. Declining either dialog returns without exiting.
 				if (pageLocator?.BackupTaskList?.BackupTasks?.Any(new Func<BackupTaskModel, bool>(DelegateCache.Instance.IsPendingBackupTask)) == true)
 				{
-					if (!DialogService.ShowFullDialog(LanguageManager.Translate(ExecutionGuard.GetString(249383481)), LanguageManager.Translate(ExecutionGuard.GetString(249383454)), LanguageManager.Translate(ExecutionGuard.GetString(249383679)), LanguageManager.Translate(ExecutionGuard.GetString(249383652)), MessageKind.Error, true, false, 600, 468))
+					if (!DialogService.ShowFullDialog(LanguageManager.Translate(ExecutionGuard.GetString(249383481)), LanguageManager.Translate(ExecutionGuard.GetString(249383454)), LanguageManager.Translate(ExecutionGuard.GetString(249383679)), LanguageManager.Translate(ExecutionGuard.GetString(249383652)), MessageLevel.Error, true, false, 600, 468))
 					{
 						return;
 					}
 				}
-				else if (!DialogService.ShowFullDialog(LanguageManager.Translate(ExecutionGuard.GetString(249383481)), LanguageManager.Translate(ExecutionGuard.GetString(249383623)), LanguageManager.Translate(ExecutionGuard.GetString(249383679)), LanguageManager.Translate(ExecutionGuard.GetString(249383652)), MessageKind.Error, true, false, 600, 468))
+				else if (!DialogService.ShowFullDialog(LanguageManager.Translate(ExecutionGuard.GetString(249383481)), LanguageManager.Translate(ExecutionGuard.GetString(249383623)), LanguageManager.Translate(ExecutionGuard.GetString(249383679)), LanguageManager.Translate(ExecutionGuard.GetString(249383652)), MessageLevel.Error, true, false, 600, 468))
 				{
 					return;
 				}
@@ -848,7 +848,7 @@ public sealed partial class MainViewModel : ViewModelBase
 			// single-instance dialog cancels hiding.
 			if (NewRegisterBuyHelper.IsRegisted)
 			{
-				if (!DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.GetString(249383592)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), LanguageManager.Translate(ExecutionGuard.GetString(249326176)), MessageKind.Error))
+				if (!DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.GetString(249383592)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), LanguageManager.Translate(ExecutionGuard.GetString(249326176)), MessageLevel.Error))
 				{
 					return;
 				}
@@ -867,7 +867,7 @@ public sealed partial class MainViewModel : ViewModelBase
 		}
 		catch (Exception ex)
 		{
-			FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249383571) + ex.Message);
+			AppLogger3.LogInfo(ExecutionGuard.GetString(249383571) + ex.Message);
 		}
 	}
 
@@ -881,7 +881,7 @@ public sealed partial class MainViewModel : ViewModelBase
 		catch (Exception ex)
 		{
 			string error = ExecutionGuard.GetString(249383571) + ex.Message;
-			FileCleanupLogger.LogInfo(error);
+			AppLogger3.LogInfo(error);
 		}
 	}
 
@@ -907,42 +907,42 @@ public sealed partial class MainViewModel : ViewModelBase
 
 	private void InitAfterDiskScan()
 	{
-		FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249383798));
-		FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249383772));
+		AppLogger3.LogInfo(ExecutionGuard.GetString(249383798));
+		AppLogger3.LogInfo(ExecutionGuard.GetString(249383772));
 		// Messages are subscribed only after the first disk scan. Page-switch and device messages
 		// sent before then have no handler here.
 		this.RegisterMessages();
-		FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249383752));
+		AppLogger3.LogInfo(ExecutionGuard.GetString(249383752));
 		// Waits synchronously for the count. A count above zero opens the task list in
 		// ExcuteBackupList mode; zero leaves the current view.
 		int backupTasksCount = BackupDataAccessHelper.Instance.GetAllBackupTasksCountAsync().GetAwaiter().GetResult();
-		FileCleanupLogger.LogInfo(string.Format(ExecutionGuard.GetString(249383718), backupTasksCount));
+		AppLogger3.LogInfo(string.Format(ExecutionGuard.GetString(249383718), backupTasksCount));
 		if (backupTasksCount > 0)
 		{
-			FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249383929));
+			AppLogger3.LogInfo(ExecutionGuard.GetString(249383929));
 			BackupSystemParamer parameter = new BackupSystemParamer()
 			{
 				InvokeType = BackupSystemInvokeType.ExcuteBackupList,
 			};
-			FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249383898));
+			AppLogger3.LogInfo(ExecutionGuard.GetString(249383898));
 			Messenger.Default.Send<BackupSystemParamer>(parameter, MsgType.BackupTaskList);
 		}
-		FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249383867));
+		AppLogger3.LogInfo(ExecutionGuard.GetString(249383867));
 		this.ClearTopTips();
 		// With no disks, or (below) no system partition on the system disk, an error dialog is
 		// shown and the application is shut down.
-		if (!DiskScanService.GetSingleton().HasDisks())
+		if (!PipeClient.GetInstance().HasDisks())
 		{
-			DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.GetString(249383845)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageKind.Error);
+			DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.GetString(249383845)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageLevel.Error);
 			Application.Current.Shutdown(0);
 		}
-		List<DiskInfo> disks = DiskScanService.GetSingleton().CloneDisks();
+		List<DiskInfo> disks = PipeClient.GetInstance().CloneDisks();
 		// Null-conditional chain: a missing system disk, a null Partitions list or no matching
 		// partition all give null.
 		var mainDiskPart = disks?.FirstOrDefault(new Func<DiskInfo, bool>(DelegateCache.Instance.IsSystemDisk))?.Partitions?.FirstOrDefault(new Func<PartitionInfo, bool>(DelegateCache.Instance.IsSystemPartition));
 		if (mainDiskPart == null)
 		{
-			DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.GetString(249383818)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageKind.Error);
+			DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.GetString(249383818)), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), null, MessageLevel.Error);
 			Application.Current.Shutdown(0);
 		}
 		// FirstFlag is the same condition that hid the window at load in OnWindowLoaded. When it
@@ -1084,7 +1084,7 @@ public sealed partial class MainViewModel : ViewModelBase
 			if (Application.Current.MainWindow != null)
 			{
 				string minStatus = string.Format(ExecutionGuard.GetString(249382001), this.IsMinToSalverState);
-				FileCleanupLogger.LogInfo(minStatus);
+				AppLogger3.LogInfo(minStatus);
 				// From the tray, Show must come before Activate because a hidden window cannot be
 				// activated. The tray flag is cleared last. Otherwise the window is only
 				// un-minimized.
@@ -1106,7 +1106,7 @@ public sealed partial class MainViewModel : ViewModelBase
 		}
 		catch (Exception ex)
 		{
-			FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249381959) + ex.Message);
+			AppLogger3.LogInfo(ExecutionGuard.GetString(249381959) + ex.Message);
 		}
 	}
 
@@ -1117,7 +1117,7 @@ public sealed partial class MainViewModel : ViewModelBase
 			if (Application.Current.MainWindow != null)
 			{
 				string minStatus = string.Format(ExecutionGuard.GetString(249381933), this.IsMinToSalverState);
-				FileCleanupLogger.LogInfo(minStatus);
+				AppLogger3.LogInfo(minStatus);
 				// Same restore sequence as RestoreMainWindow; this path also runs the deferred
 				// update check afterwards.
 				if (this.IsMinToSalverState)
@@ -1138,7 +1138,7 @@ public sealed partial class MainViewModel : ViewModelBase
 		}
 		catch (Exception ex)
 		{
-			FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249382128) + ex.Message);
+			AppLogger3.LogInfo(ExecutionGuard.GetString(249382128) + ex.Message);
 		}
 		// Runs the automatic update check that startup deferred. SecondFlag(true) below stops the
 		// next restore from repeating it.
@@ -1164,7 +1164,7 @@ public sealed partial class MainViewModel : ViewModelBase
 			if (Application.Current.MainWindow != null)
 			{
 				string minStatus = string.Format(ExecutionGuard.GetString(249382089), this.IsMinToSalverState);
-				FileCleanupLogger.LogInfo(minStatus);
+				AppLogger3.LogInfo(minStatus);
 				// Same restore sequence, followed by the deferred update check.
 				if (this.IsMinToSalverState)
 				{
@@ -1184,7 +1184,7 @@ public sealed partial class MainViewModel : ViewModelBase
 		}
 		catch (Exception ex)
 		{
-			FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249382030) + ex.Message);
+			AppLogger3.LogInfo(ExecutionGuard.GetString(249382030) + ex.Message);
 		}
 		if (!FeatureFlags.SecondFlag())
 		{
@@ -1208,7 +1208,7 @@ public sealed partial class MainViewModel : ViewModelBase
 			if (Application.Current.MainWindow != null)
 			{
 				string minStatus = string.Format(ExecutionGuard.GetString(249382249), this.IsMinToSalverState);
-				FileCleanupLogger.LogInfo(minStatus);
+				AppLogger3.LogInfo(minStatus);
 				// Same restore sequence, without the update check.
 				if (this.IsMinToSalverState)
 				{
@@ -1228,7 +1228,7 @@ public sealed partial class MainViewModel : ViewModelBase
 		}
 		catch (Exception ex)
 		{
-			FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249382185) + ex.Message);
+			AppLogger3.LogInfo(ExecutionGuard.GetString(249382185) + ex.Message);
 		}
 	}
 

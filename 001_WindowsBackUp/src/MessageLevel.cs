@@ -1,5 +1,6 @@
 /// <summary>
-/// Byte-backed message kinds running from Info (0) to Sad (6).
+/// Byte-backed message kinds running from Info (0) to Sad (6). Warning, One, Information, Success
+/// and Complete are other names of Warn, Warn, Info, Ok and Ok.
 /// </summary>
 public enum MessageLevel : byte
 {
@@ -10,4 +11,9 @@ public enum MessageLevel : byte
     Error = 4,
     Ok = 5,
     Sad = 6,
+    Warning = Warn,
+    One = Warn,
+    Information = Info,
+    Success = Ok,
+    Complete = Ok,
 }

@@ -1,5 +1,6 @@
 /// <summary>
-/// Byte-backed and numbered by position, from Start 0 to ServiceBackupStatus 80. A byte allows at
+/// Byte-backed and numbered by position, from Start 0 to ServiceBackupStatus 80 and on to WindowX
+/// 117; the D<n> and BackUpAndRestore_<n> names are other names of value n. A byte allows at
 /// most 256 members. Inserting or removing a member renumbers everything after it, so any stored or
 /// sent value would change meaning.
 /// </summary>
@@ -90,7 +91,64 @@ public enum PageEvent : byte
     NewInstal,
     ServiceStart,
     /// <summary>
-    /// Last member, value 80; add new events below it.
+    /// Value 80; later events follow it.
     /// </summary>
-    ServiceBackupStatus
+    ServiceBackupStatus,
+    BackupLogSetting,
+    BeforeClose,
+    ConfirmBackup,
+    ConfirmDiskBackup,
+    CreateBackup,
+    DialogResult,
+    DiskBackupRetry,
+    DiskBackupStart,
+    DiskPathCheck,
+    ImportBackup,
+    ImportClick,
+    ImportConfirm,
+    ImportExport,
+    MakeRescueUsb,
+    MinToTray,
+    OpenArchiveManage,
+    OutOrderLogin,
+    PEBURP,
+    Purchase,
+    RefreshDisk,
+    RegisterCheck,
+    RegisterState,
+    ReportUserLog,
+    RescueUsbAction,
+    RescueUsbDownloadConfig,
+    RescueUsbFeedback,
+    RescueUsbStartMake,
+    RescueUsbToolTipOpened,
+    RescueUsbVideoTutorial,
+    ShowDialog,
+    ShutdownAfterBackup,
+    SourceLayoutChanged,
+    SystemBackupRetry,
+    SystemBackupStart,
+    TaskList,
+    VipPayment,
+    WindowX,
+    D3 = ComputerInfo,
+    D6 = Story_Ticket,
+    D8 = HateStory,
+    D13 = RegistSuc,
+    D14 = FirstOpra,
+    D15 = Create_Common_SysInfo,
+    D17 = Click_Start_SysBackup,
+    D20 = IntoTaskAndBackup,
+    D24 = ClickDeleteBackupList,
+    D25 = ClickRun,
+    D50 = ClickBurpPE,
+    D54 = BurpResult,
+    D58 = Click_Start_DiskBackup,
+    D61 = IntoTaskAndBackupDisk,
+    D62 = FinishFirstDiskBackup,
+    D67 = InnerTaskBackupDisk,
+    D68 = FinishDiskBackup,
+    D80 = ServiceBackupStatus,
+    BackUpAndRestore_34 = LookBackupFinishTask,
+    BackUpAndRestore_35 = IntoTaskManagement,
 }

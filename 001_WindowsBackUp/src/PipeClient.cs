@@ -17,6 +17,8 @@ public sealed partial class PipeClient : PipeServiceClient
 
     public List<DiskInfo> Disks;
 
+    public bool IsExcuting;
+
     private PipeClient()
     {
         // These JsConfig settings apply to the whole process, not just this client. They are set
@@ -28,10 +30,7 @@ public sealed partial class PipeClient : PipeServiceClient
 
     private static readonly object ms_lockObj = new object();
 
-    public override string ConnectPipes()
-    {
-        return ExecutionGuard.GetString(249354828);
-    }
+    public override string Name => ExecutionGuard.GetString(249354828);
 
     public override string RequestPipeName()
     {
@@ -105,6 +104,28 @@ public sealed partial class PipeClient : PipeServiceClient
         WriteToPipe(json, out pipeReturnResult);
     }
 
+    private void WriteToPipe<T>(string json, out PipeReturnResult<T> pipeReturnResult)
+    {
+        pipeReturnResult = null;
+        lock (syncLock)
+        {
+            if (!EnsureServiceRunning())
+            {
+                return;
+            }
+            ConnectPipes();
+            pipeReturnResult = SendRequest<T>(json);
+        }
+    }
+
+    public void LoadBaseLibrary()
+    {
+        lock (syncLock)
+        {
+            EnsureServiceRunning();
+        }
+    }
+
     public Task<bool> LoadDisksAsync()
     {
 
@@ -172,7 +193,7 @@ public sealed partial class PipeClient : PipeServiceClient
             }
             catch (Exception ex)
             {
-                FileCleanupLogger.LogError(ex);
+                AppLogger3.LogError(ex);
             }
 
             return false;
@@ -214,7 +235,7 @@ public sealed partial class PipeClient : PipeServiceClient
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ex);
+            AppLogger3.LogError(ex);
         }
 
         // This fallback is returned only when building, sending or reading the message threw.
@@ -246,7 +267,7 @@ public sealed partial class PipeClient : PipeServiceClient
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ex);
+            AppLogger3.LogError(ex);
         }
 
         // Unlike most methods here, a failure returns null rather than a Failed_Unkonow result, so
@@ -270,7 +291,7 @@ public sealed partial class PipeClient : PipeServiceClient
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ex);
+            AppLogger3.LogError(ex);
         }
 
         return new PipeReturnResult<bool>()
@@ -295,7 +316,7 @@ public sealed partial class PipeClient : PipeServiceClient
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ex);
+            AppLogger3.LogError(ex);
         }
 
         return new PipeReturnResult<bool>()
@@ -321,7 +342,7 @@ public sealed partial class PipeClient : PipeServiceClient
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ex);
+            AppLogger3.LogError(ex);
         }
 
         return new PipeReturnResult<bool>
@@ -344,7 +365,7 @@ public sealed partial class PipeClient : PipeServiceClient
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ex);
+            AppLogger3.LogError(ex);
         }
 
         return new PipeReturnResult<bool>
@@ -366,7 +387,7 @@ public sealed partial class PipeClient : PipeServiceClient
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ex);
+            AppLogger3.LogError(ex);
         }
 
         return false;
@@ -385,7 +406,7 @@ public sealed partial class PipeClient : PipeServiceClient
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ex);
+            AppLogger3.LogError(ex);
         }
 
         // A failure returns null, not an error result.
@@ -406,7 +427,7 @@ public sealed partial class PipeClient : PipeServiceClient
             // A missing reply is logged and treated as failure rather than throwing.
             if (resultMsg == null)
             {
-                FileCleanupLogger.LogInfo(ExecutionGuard.GetString(249355004));
+                AppLogger3.LogInfo(ExecutionGuard.GetString(249355004));
                 return false;
             }
 
@@ -414,7 +435,7 @@ public sealed partial class PipeClient : PipeServiceClient
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ex);
+            AppLogger3.LogError(ex);
         }
 
         return false;
@@ -440,7 +461,7 @@ public sealed partial class PipeClient : PipeServiceClient
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ex);
+            AppLogger3.LogError(ex);
         }
 
         return new PipeReturnResult<ISODeviceInfo>()
@@ -461,7 +482,7 @@ public sealed partial class PipeClient : PipeServiceClient
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ex);
+            AppLogger3.LogError(ex);
         }
 
         return new PipeReturnResult<bool> { Error_code = ErrorCode.Failed_Unkonow };
@@ -480,7 +501,7 @@ public sealed partial class PipeClient : PipeServiceClient
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ex);
+            AppLogger3.LogError(ex);
         }
 
         return new PipeReturnResult<bool> { Error_code = ErrorCode.Failed_Unkonow };
@@ -505,7 +526,7 @@ public sealed partial class PipeClient : PipeServiceClient
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ex);
+            AppLogger3.LogError(ex);
         }
 
         return new PipeReturnResult<bool> { Error_code = ErrorCode.Failed_Unkonow };
@@ -527,7 +548,7 @@ public sealed partial class PipeClient : PipeServiceClient
             }
             catch (Exception ex)
             {
-                FileCleanupLogger.LogError(ex);
+                AppLogger3.LogError(ex);
             }
 
             return new PipeReturnResult<bool> { Error_code = ErrorCode.Failed_Unkonow };
@@ -546,7 +567,7 @@ public sealed partial class PipeClient : PipeServiceClient
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogError(ex);
+            AppLogger3.LogError(ex);
         }
 
         return new PipeReturnResult<bool> { Error_code = ErrorCode.Failed_Unkonow };
@@ -575,7 +596,7 @@ public sealed partial class PipeClient : PipeServiceClient
             }
             catch (Exception ex)
             {
-                FileCleanupLogger.LogError(ex);
+                AppLogger3.LogError(ex);
             }
 
             // Data -1 marks this locally built failure, alongside Failed_Unkonow.

@@ -55,22 +55,22 @@ public sealed class PipeClient2 : PipeServiceClient
     /// <summary>
     /// 命名管道服务端名称
     /// </summary>
-    public override string PipeName => "BaseLibNamePipe_{591a0710-192b-402f-8e3d-c34e9e615a5c}";
+    public override string Name => "BaseLibNamePipe_{591a0710-192b-402f-8e3d-c34e9e615a5c}";
 
     /// <summary>
     /// 请求管道名称
     /// </summary>
-    public override string RequestPipeName => $"BaseLib_SM_{{{NativeMethods.ClientId}}}";
+    public override string RequestPipeName() => $"BaseLib_SM_{{{NativeMethods.ClientId}}}";
 
     /// <summary>
     /// 响应管道名称
     /// </summary>
-    public override string ResponsePipeName => $"BaseLib_ReadThreadEvent_{{{NativeMethods.ClientId}}}";
+    public override string ResponsePipeName() => $"BaseLib_ReadThreadEvent_{{{NativeMethods.ClientId}}}";
 
     /// <summary>
     /// BaseLib启动参数
     /// </summary>
-    public override string StartArguments => $"{ConstHelper.BaseLibName} {NativeMethods.ClientId}";
+    public override string StartArguments() => $"{ConstHelper.BaseLibName} {NativeMethods.ClientId}";
     #endregion
 
     #region 公共属性
@@ -123,7 +123,7 @@ public sealed class PipeClient2 : PipeServiceClient
             catch (Exception e)
             {
                 // Exceptions are logged and swallowed; the caller only sees a null receiveInfo.
-                FileCleanupLogger.LogError(e, "BaseLib管道通信查询失败：");
+                AppLogger3.LogError(e, "BaseLib管道通信查询失败：");
             }
         }
     }
@@ -156,25 +156,27 @@ public sealed class PipeClient2 : PipeServiceClient
             // message bytes become 4 wire bytes; "hi" (2 bytes) is sent as "aGk=" (4 bytes).
             byte[] bytes = askmsg;
             string msg = pipeMessageInfo;
-            FileCleanupLogger.LogInfo(msg);
+            AppLogger3.LogInfo(msg);
             
             // WaitForPipeDrain below blocks until the helper has read every byte, so the reply is
             // not read before the request has been fully taken.
             requestPipe.Write(bytes, 0, bytes.Length);
             //确保写入的字节都流出到管道中，而不是停留在管道的缓存中。
-            requestPipe.WaitForPipeDrain();
+            // Mono's named pipes on Linux are Unix sockets, which have no drain wait
+            // (PlatformNotSupportedException); the read below still waits for the reply.
+            try { requestPipe.WaitForPipeDrain(); } catch (PlatformNotSupportedException) { }
 
-            FileCleanupLogger.LogInfo("等待接收数据");
+            AppLogger3.LogInfo("等待接收数据");
             // 0x100000 is 1,048,576 bytes (1 MiB). Only the bytes returned by the single Read
             // below are decoded, so a reply must fit in this buffer and arrive in one read.
             bytes = new byte[0x100000];     //读取的数据大小
             
             Int32 returnBytesLength = responsePipe.Read(bytes, 0, bytes.Length);
-            FileCleanupLogger.LogInfo("接收数据成功");
+            AppLogger3.LogInfo("接收数据成功");
 
             // Text that is not valid Base64 throws FormatException here, which the catch turns
             // into a null result.
-            FileCleanupLogger.LogInfo($"接收的数据是：{Encoding.UTF8.GetString(Convert.FromBase64String(Encoding.UTF8.GetString(bytes, 0, returnBytesLength)))}");
+            AppLogger3.LogInfo($"接收的数据是：{Encoding.UTF8.GetString(Convert.FromBase64String(Encoding.UTF8.GetString(bytes, 0, returnBytesLength)))}");
 
             string receivedata = Encoding.UTF8.GetString(Convert.FromBase64String(Encoding.UTF8.GetString(bytes, 0, returnBytesLength)));
 
@@ -186,7 +188,7 @@ public sealed class PipeClient2 : PipeServiceClient
         }
         catch (Exception e)
         {
-            FileCleanupLogger.LogError(e, $"{PipeName}{"BaseLib管道通信接收失败："}");
+            AppLogger3.LogError(e, $"{Name}{"BaseLib管道通信接收失败："}");
             return null;
         }
     }
@@ -270,12 +272,12 @@ public sealed class PipeClient2 : PipeServiceClient
         }
         catch (TimeoutException e)
         {
-            FileCleanupLogger.LogError(e, "数据发送失败");
+            AppLogger3.LogError(e, "数据发送失败");
             return false;
         }
         catch (Exception e)
         {
-            FileCleanupLogger.LogError(e, "数据发送失败");
+            AppLogger3.LogError(e, "数据发送失败");
             return false;
         }
     }
@@ -292,7 +294,7 @@ public sealed class PipeClient2 : PipeServiceClient
             {
                 // Blocks with no timeout until the helper exits.
                 serviceProcess.WaitForExit();
-                FileCleanupLogger.LogInfo($@"当前队列清理工具进程退出，退出码为:{serviceProcess?.ExitCode}");
+                AppLogger3.LogInfo($@"当前队列清理工具进程退出，退出码为:{serviceProcess?.ExitCode}");
                 // result is true only when NativeMethods.PathFileExists returns false for the exit
                 // code; -2 is passed if serviceProcess has become null.
                 if (!NativeMethods.PathFileExists(serviceProcess?.ExitCode ?? -2))
@@ -379,18 +381,18 @@ public sealed class PipeClient2 : PipeServiceClient
 
                     var result_ok = new BaseLibCommunicationInfo<string>
                     {
-                        Module_id = (TaskKind)module_id,
+                        Module_id = (BackupScenario)module_id,
                         Request_cmd = init_cmd,
-                        Status = (ExecutionPhase)status,
+                        Status = (ExecutionStage)status,
                         Error_code = (ErrorCode)error_code,
                         Data_type = data_type,
                         Data_size = contentSize,
                         Data = Encoding.UTF8.GetString(receiveByte, 0, contentPos),
                     };
 
-                    if (result_ok.Status == ExecutionPhase.Finish)
+                    if (result_ok.Status == ExecutionStage.Finish)
                     { 
-                        FileCleanupLogger.LogInfo($"成功读取数据：" +
+                        AppLogger3.LogInfo($"成功读取数据：" +
                             $"模块ID = \"{result_ok.Module_id}\", " +
                             $"命令号 = \"{result_ok.Request_cmd}\", " +
                             $"状态 = \"{result_ok.Status}\", " +
@@ -400,7 +402,7 @@ public sealed class PipeClient2 : PipeServiceClient
                             $"数据内容 = \"{result_ok.Data}\"" );
                     }
 
-                    // Each module id goes out under its own TaskKind token, so only receivers
+                    // Each module id goes out under its own BackupScenario token, so only receivers
                     // registered with that token get it. Receivers run on this thread, and the
                     // write event is set only after they return. Each send has its own try, so a
                     // throwing receiver does not end the loop.
@@ -409,41 +411,41 @@ public sealed class PipeClient2 : PipeServiceClient
                         case 1004:
                             try
                             {   
-                                Messenger.Default.Send<BaseLibCommunicationInfo<string>>(result_ok, TaskKind.DeviceClone);
+                                Messenger.Default.Send<BaseLibCommunicationInfo<string>>(result_ok, BackupScenario.DeviceClone);
                             }
                             catch (Exception e)
                             {
-                                FileCleanupLogger.LogError(e, "[文件克隆消息发送失败]："); 
+                                AppLogger3.LogError(e, "[文件克隆消息发送失败]："); 
                             }
                             break;
                         case 1008:
                             try
                             {
-                                Messenger.Default.Send<BaseLibCommunicationInfo<string>>(result_ok, TaskKind.BackUpAndRestore);
+                                Messenger.Default.Send<BaseLibCommunicationInfo<string>>(result_ok, BackupScenario.BackUpAndRestore);
                             }
                             catch (Exception e)
                             {
-                                FileCleanupLogger.LogError(e, "[备份还原消息发送失败]："); 
+                                AppLogger3.LogError(e, "[备份还原消息发送失败]："); 
                             }
                             break;
                         case 1007:
                             try
                             { 
-                                Messenger.Default.Send<BaseLibCommunicationInfo<string>>(result_ok, TaskKind.PartitionRecovery);
+                                Messenger.Default.Send<BaseLibCommunicationInfo<string>>(result_ok, BackupScenario.PartitionRecovery);
                             }
                             catch (Exception e)
                             {
-                                FileCleanupLogger.LogError(e, "[分区还原消息发送失败]："); 
+                                AppLogger3.LogError(e, "[分区还原消息发送失败]："); 
                             }
                             break;
                         case 1009:
                             try
                             {
-                                Messenger.Default.Send<BaseLibCommunicationInfo<string>>(result_ok, TaskKind.ApplicationMigration);
+                                Messenger.Default.Send<BaseLibCommunicationInfo<string>>(result_ok, BackupScenario.ApplicationMigration);
                             }
                             catch (Exception e)
                             {
-                                FileCleanupLogger.LogError(e, "[备份还原消息发送失败]："); 
+                                AppLogger3.LogError(e, "[备份还原消息发送失败]："); 
                             }
                             break;
                         case 1010:
@@ -451,10 +453,10 @@ public sealed class PipeClient2 : PipeServiceClient
                             {
                                 // In-progress messages with data type 0 are not logged; Finish
                                 // messages are logged here and above.
-                                if (result_ok.Status != ExecutionPhase.Excuting
+                                if (result_ok.Status != ExecutionStage.Excuting
                                 || result_ok.Data_type != 0)
                                 {
-                                    FileCleanupLogger.LogInfo($"成功读取数据：" +
+                                    AppLogger3.LogInfo($"成功读取数据：" +
                                         $"模块ID = \"{result_ok.Module_id}\", " +
                                         $"命令号 = \"{result_ok.Request_cmd}\", " +
                                         $"状态 = \"{result_ok.Status}\", " +
@@ -464,16 +466,16 @@ public sealed class PipeClient2 : PipeServiceClient
                                         $"数据内容 = \"{result_ok.Data}\"");
                                 }
 
-                                Messenger.Default.Send<BaseLibCommunicationInfo<string>>(result_ok, TaskKind.DiskDataParse);
+                                Messenger.Default.Send<BaseLibCommunicationInfo<string>>(result_ok, BackupScenario.DiskDataParse);
                             }
                             catch (Exception e)
                             {
-                                FileCleanupLogger.LogError(e, "[磁盘解析消息发送失败]："); 
+                                AppLogger3.LogError(e, "[磁盘解析消息发送失败]："); 
                             }
                             break;
                         default:
                             // Unknown module ids are logged as errors and never dispatched.
-                            FileCleanupLogger.LogError($"成功读取数据：" +
+                            AppLogger3.LogError($"成功读取数据：" +
                                 $"模块ID = \"{module_id}\", " +
                                 $"命令号 = \"{init_cmd}\", " +
                                 $"状态 = \"{status}\", " +
@@ -486,7 +488,7 @@ public sealed class PipeClient2 : PipeServiceClient
                 }
                 catch (Exception e)
                 {
-                    FileCleanupLogger.LogError(e, "共享内存监听线程任务异常");
+                    AppLogger3.LogError(e, "共享内存监听线程任务异常");
                     // The finally block still runs first, so the helper gets its write event even
                     // after a failed read.
                     continue;

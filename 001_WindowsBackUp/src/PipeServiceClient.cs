@@ -129,7 +129,9 @@ public abstract class PipeServiceClient : IDisposable
 		requestPipe.Write(requestBytes, 0, requestBytes.Length);
 		// This blocks until the server has read every request byte, so the read below starts only
 		// after the whole request is delivered.
-		requestPipe.WaitForPipeDrain();
+		// Mono's named pipes on Linux are Unix sockets, which have no drain wait
+		// (PlatformNotSupportedException); the read below still waits for the reply.
+		try { requestPipe.WaitForPipeDrain(); } catch (PlatformNotSupportedException) { }
 		string @string = Encoding.UTF8.GetString(readBuffer, 0, responsePipe.Read(readBuffer, 0, readBuffer.Length));
 		if (@string == null)
 		{
@@ -160,7 +162,7 @@ public abstract class PipeServiceClient : IDisposable
 		{
 			if (!File.Exists(ServiceExecutablePath()))
 			{
-				FileCleanupLogger.LogError(Name + "执行命令不存在");
+				AppLogger3.LogError(Name + "执行命令不存在");
 				return false;
 			}
 			// The handle of any earlier helper process is released before it is replaced.
@@ -179,7 +181,7 @@ public abstract class PipeServiceClient : IDisposable
 		}
 		catch (Exception ex)
 		{
-			FileCleanupLogger.LogError(ex);
+			AppLogger3.LogError(ex);
 		}
 		return false;
 	}
@@ -193,15 +195,15 @@ public abstract class PipeServiceClient : IDisposable
 		if (!StartService())
 		{
 			serviceProcess = null;
-			FileCleanupLogger.LogError(Name + "后台进程未启动");
+			AppLogger3.LogError(Name + "后台进程未启动");
 			return false;
 		}
 		if (!IsServiceRunning())
 		{
-			FileCleanupLogger.LogError(Name + "后台进程未运行");
+			AppLogger3.LogError(Name + "后台进程未运行");
 			return false;
 		}
-		FileCleanupLogger.LogInfo(Name + " 后台进程已启动");
+		AppLogger3.LogInfo(Name + " 后台进程已启动");
 		return true;
 	}
 

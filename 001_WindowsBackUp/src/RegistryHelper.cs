@@ -34,7 +34,7 @@ public sealed class RegistryHelper
         }
         catch (Exception ex)
         {
-            FileCleanupLogger.LogInfo("GetUlsFreezeState exception!ex=" + ex.Message);
+            AppLogger3.LogInfo("GetUlsFreezeState exception!ex=" + ex.Message);
         }
         finally
         {

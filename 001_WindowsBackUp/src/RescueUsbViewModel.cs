@@ -329,7 +329,7 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 		// start.
 		if (SelectDiskInfo == null)
 		{
-			DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249381050)), LanguageManager.Translate(ExecutionGuard.aup(249353370)), null, MessageKind.Warning);
+			DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249381050)), LanguageManager.Translate(ExecutionGuard.aup(249353370)), null, MessageLevel.Warning);
 			return;
 		}
 		BackupReports.ReportDiskBios(SelectDiskInfo, BootType);
@@ -337,7 +337,7 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 		{
 			return;
 		}
-		if (!DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249381018)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), LanguageManager.Translate(ExecutionGuard.aup(249326176)), MessageKind.Warning))
+		if (!DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249381018)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), LanguageManager.Translate(ExecutionGuard.aup(249326176)), MessageLevel.Warning))
 		{
 			AppInfo.SendReport(TrackingEvent.RescueUSBMakeStep, PageEvent.RescueUsbStartMake, ExecutionGuard.aup(249381334));
 			return;
@@ -346,20 +346,20 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 		DiskInfo diskInfo = SelectDiskInfo;
 		if (diskInfo?.Partitions?.Any((PartitionInfo p) => string.IsNullOrEmpty(p.Mount_point)) == true)
 		{
-			DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249381228)), LanguageManager.Translate(ExecutionGuard.aup(249353370)), null, MessageKind.Warning);
+			DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249381228)), LanguageManager.Translate(ExecutionGuard.aup(249353370)), null, MessageLevel.Warning);
 			return;
 		}
 		if (SystemInfo.GetWindowsVersionCode() == WindowsVersion.PE)
 		{
-			DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249381192)), LanguageManager.Translate(ExecutionGuard.aup(249353370)), null, MessageKind.Warning);
+			DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249381192)), LanguageManager.Translate(ExecutionGuard.aup(249353370)), null, MessageLevel.Warning);
 		}
 		else if (!SelectDiskInfo.Is_migrate)
 		{
-			DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249381150)), LanguageManager.Translate(ExecutionGuard.aup(249353370)), null, MessageKind.Warning);
+			DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249381150)), LanguageManager.Translate(ExecutionGuard.aup(249353370)), null, MessageLevel.Warning);
 		}
 		else if (SelectDiskInfo.Is_dynamic)
 		{
-			DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249381370)), LanguageManager.Translate(ExecutionGuard.aup(249353370)), null, MessageKind.Warning);
+			DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249381370)), LanguageManager.Translate(ExecutionGuard.aup(249353370)), null, MessageLevel.Warning);
 		}
 		else
 		{
@@ -391,13 +391,13 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 		base.OnPageUnloaded();
 	}
 
-	protected override void CanUpdateDisk()
+	protected new void CanUpdateDisk()
 	{
 		base.CanUpdateDisk();
 		// Keeps the same disk selected after a rescan by Device_id. If that disk is gone, or
 		// nothing was selected, it falls back to the system disk.
 		string selectDiskID = SelectDiskInfo?.Device_id ?? string.Empty;
-		DiskInfoCollection = new ObservableCollection<DiskInfo>(DiskScanService.GetSingleton().CloneDisks());
+		DiskInfoCollection = new ObservableCollection<DiskInfo>(PipeClient.GetInstance().CloneDisks());
 		foreach (DiskInfo item in DiskInfoCollection)
 		{
 			DiskInfo diskInfo = item;
@@ -692,7 +692,7 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 		state.filePath = sitePEPath;
 		Logger.Info(ExecutionGuard.aup(249381255));
 		// Set before the format task starts, and the task's completion runs state.gsk.
-		DiskScanService.GetSingleton().IsExcuting = true;
+		PipeClient.GetInstance().IsExcuting = true;
 		Task.Factory.StartNew<bool>(state.bsf).GetAwaiter().OnCompleted(state.gsk);
 	}
 

@@ -444,7 +444,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
         request.Data = null;
         // The send is fire-and-forget on the thread pool. Exceptions from SendCommand are not
         // observed here.
-        Task.Run(() => PipeClient2.GetInstance().SendCommand(request));
+        Task.Run(() => SharedMemoryPipeClient.GetInstance().SendSucceeded(request));
     }
 
     private void RefreshRestoreSelection()
@@ -477,7 +477,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
         // The path is stored here and later used by the disk preview requests and by
         // ValidateAndRestore.
         backupFilePath = filePath;
-        Task.Run(() => PipeClient2.GetInstance().SendCommand(request));
+        Task.Run(() => SharedMemoryPipeClient.GetInstance().SendSucceeded(request));
         // The timer starts right after queuing the send, with a smaller value than the 20000 used
         // by the disk previews.
         StartTimer(10000);
@@ -504,7 +504,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
         isDiskPartRestoreStarted = false;
         // This send is synchronous, unlike the file type preview. The timer starts only after
         // SendCommand returns.
-        PipeClient2.GetInstance().SendCommand(request);
+        SharedMemoryPipeClient.GetInstance().SendSucceeded(request);
         StartTimer(20000);
     }
 
@@ -528,7 +528,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
         request.Data = sendInfo;
 
         isDiskPartRestoreStarted = false;
-        PipeClient2.GetInstance().SendCommand(request);
+        SharedMemoryPipeClient.GetInstance().SendSucceeded(request);
         StartTimer(20000);
     }
 
@@ -630,7 +630,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
         CancelRestoreBtnIsEnabled = true;
         RestoreErrorCode = ErrorCode.None;
         // The shared scan service flag is cleared as part of the reset.
-        DiskScanService.GetSingleton().IsExcuting = false;
+        PipeClient.GetInstance().IsExcuting = false;
         Logger.Info(ExecutionGuard.GetString(249362499));
     }
 

@@ -75,7 +75,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
         RestoreErrorCode = ErrorCode.None;
         // Clears the shared disk service's executing flag, so this reset also changes state held
         // outside this view model.
-        DiskService.dps().IsExcuting = false;
+        PipeClient.GetInstance().IsExcuting = false;
         logger.Info("进入页面，初始化信息结束");
     }
     /// <summary>
@@ -214,13 +214,13 @@ public sealed partial class RestoreViewModel : ViewModelBase2
         }
     }
     /// <summary>
-    /// Logs first, then waits on the awaitable from DiskService.dps().ifc() and calls NotifyOnUI
+    /// Logs first, then waits on the awaitable from PipeClient.GetInstance().LoadDisksAsync() and calls NotifyOnUI
     /// with the same message after it completes.
     /// </summary>
     private void HandleRemoteMessage(BaseLibCommunicationInfo<string> baseLibInfo)
     {
         logger.Info(StringResources.eco(1380049419));
-        DiskService.dps().ifc().GetAwaiter().OnCompleted(() => NotifyOnUI(baseLibInfo));
+        PipeClient.GetInstance().LoadDisksAsync().GetAwaiter().OnCompleted(() => NotifyOnUI(baseLibInfo));
     }
     /// <summary>
     /// For each chosen preview item, it finds a live disk whose Mirror_state equals the item's
@@ -235,13 +235,13 @@ public sealed partial class RestoreViewModel : ViewModelBase2
         {
             PreviewPartitionInfoItem rInfo = rinfo;
             // The live disk list is fetched again for every item.
-            List<DiskInfo> diskInfoList = DiskService.dps().ifb();
-            DiskInfo diskInfo = diskInfoList?.FirstOrDefault((DiskInfo m) => m.Mirror_state == rInfo.Disk_letter);
+            List<DiskInfo> diskInfoList = PipeClient.GetInstance().CloneDisks();
+            DiskInfo diskInfo = diskInfoList?.FirstOrDefault((DiskInfo m) => m.Mirror_state == rInfo.Drive_letter);
             if (diskInfo != null)
             {
                 systemDiskRestoreToSituData.Disk_Id = diskInfo.Device_id;
                 systemDiskRestoreToSituData.Sector_Size = diskInfo.Sector_size;
-                PartitionInfo partitionInfo = diskInfo.Partitions.FirstOrDefault((PartitionInfo m) => m.Disk_letter == rInfo.Disk_letter);
+                PartitionInfo partitionInfo = diskInfo.Partitions.FirstOrDefault((PartitionInfo m) => m.Disk_letter == rInfo.Drive_letter);
                 if (partitionInfo != null)
                 {
                     systemDiskRestoreToSituData.Restore_Partition_Data.Add(partitionInfo);
@@ -273,7 +273,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
         }
         logger.Info(StringResources.eco(1380049811));
         bool hasSysPart = true;
-        List<DiskInfo> diskInfoList = DiskService.dps().ifb();
+        List<DiskInfo> diskInfoList = PipeClient.GetInstance().CloneDisks();
         if (diskInfoList == null || diskInfoList.Count() == 0)
         {
             logger.Info(StringResources.eco(1380049849));

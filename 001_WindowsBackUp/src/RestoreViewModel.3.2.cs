@@ -108,7 +108,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
         callbackState.ResponseInfo = baseInfo;
         Logger.Info("进入到恢复管理界面");
         // Returns at once; DispatchToUi runs after the disk rescan completes.
-        DiskScanService.GetSingleton().ScanDisksAsync().GetAwaiter().OnCompleted(callbackState.DispatchToUi);
+        PipeClient.GetInstance().LoadDisksAsync().GetAwaiter().OnCompleted(callbackState.DispatchToUi);
     }
 
     /// <summary>
@@ -125,7 +125,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
         {
             PreviewPartitionSlotMatcher matcher = new PreviewPartitionSlotMatcher();
             matcher.PreviewItem = item;
-            var diskData = DiskScanService.GetSingleton().CloneDisks();
+            var diskData = PipeClient.GetInstance().CloneDisks();
             tem = diskData?.FirstOrDefault(x => x.System_disk == 0);
 
             if (tem != null)
@@ -168,7 +168,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
         DiskInfo resultSys = null;
         bool isBoolNext = true;
         #region 界面获取的系统盘热词信息
-        var diskData = DiskScanService.GetSingleton().CloneDisks();
+        var diskData = PipeClient.GetInstance().CloneDisks();
         if (diskData == null || diskData.Count() == 0)
         {
             Logger.Info("没有从界面上获取到系统盘相关信息");

@@ -2,7 +2,7 @@
  * Decides, for MBR target disks, whether a chosen partition slot can take a restored partition and
  * whether it becomes a primary or a logical partition, adding 1 MiB per restored partition for
  * alignment gaps through CalculateLeadingOffset. Other members clear the check and enable state of
- * the two disk collections, rebuild the disk list from DiskService, and chain work after an
+ * the two disk collections, rebuild the disk list from PipeClient, and chain work after an
  * asynchronous disk load by handing a loader or handler object the continuation. The Report
  * methods turn the invocation source and the current selections into key/value usage events for
  * AppLogger2, and each one swallows its own exceptions. StartSystemDiskRestore builds an in-place
@@ -235,14 +235,14 @@ public sealed partial class RestoreViewModel : ViewModelBase2
     }
 
     /// <summary>
-    /// Rebuilds DiskPartInfoItemCollection from DiskService after clearing the manager selections.
+    /// Rebuilds DiskPartInfoItemCollection from PipeClient after clearing the manager selections.
     /// It replaces the whole collection instead of editing it in place.
     /// </summary>
     private void RefreshDiskList2()
     {
         ResetPartitionManagerItems();
 
-        List<DiskInfo> allDiskInfos = DiskService.GetInstance().GetHandleDiskLists();
+        List<DiskInfo> allDiskInfos = PipeClient.GetInstance().CloneDisks();
         // A null or empty result still assigns an empty collection, so bound views show no disks
         // rather than the previous list.
         if (allDiskInfos == null || allDiskInfos.Count() <= 0)
@@ -269,7 +269,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
             PreviewDisks = data,
             Owner = this
         };
-        DiskService.GetInstance().LoadDisksAsync().GetAwaiter().OnCompleted(loader.LoadDiskItems);
+        PipeClient.GetInstance().LoadDisksAsync().GetAwaiter().OnCompleted(loader.LoadDiskItems);
     }
 
     /// <summary>
@@ -289,7 +289,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
         // null lookup result becomes an empty string.
         var diskTypeString = isExternalDisk ? StringResources.GetString(1380022488) : StringResources.GetString(1380022060);
         AppLogger2.SetDetailUILog(UsageEventType.CATE_DISK_RESTORE, UiEventType.DiskRestoreComplete, diskTypeString ?? string.Empty);
-        DiskService.GetInstance().LoadDisksAsync().GetAwaiter().OnCompleted(handler.ScheduleOnUi);
+        PipeClient.GetInstance().LoadDisksAsync().GetAwaiter().OnCompleted(handler.ScheduleOnUi);
     }
 
     ///应用场景：专业版会话统计--系统恢复预览数据

@@ -1,3 +1,4 @@
+using AppResources = WindowsBackUp.Views;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -172,7 +173,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
         ConsumedTime = TimeSpan.Zero;
         RestoreProgressValue = 0;
         Logger.Info("发送恢复无数据分区信息");
-        PipeClient2.GetInstance().SendCommand<DiskRestorePipeMsgSendInfo>(sendMsg);    // 发送消息到service
+        SharedMemoryPipeClient.GetInstance().SendSucceeded<DiskRestorePipeMsgSendInfo>(sendMsg);    // 发送消息到service
         StartTimer(20000);
         ReportBackupSourceSummary(invokeType);
     }
@@ -197,7 +198,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
         }
 
         sender.RequestInfo = diskRestoreSendInfo;
-        var currAwaiter = DiskScanService.GetSingleton().ScanDisksAsync().GetAwaiter();
+        var currAwaiter = PipeClient.GetInstance().LoadDisksAsync().GetAwaiter();
         currAwaiter.OnCompleted(new Action(sender.SendRestoreRequest));
     }
 
@@ -221,7 +222,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
         }
 
         sender.SendInfo = diskRestoreSendInfo;
-        var currAwaiter = DiskScanService.GetSingleton().ScanDisksAsync().GetAwaiter();
+        var currAwaiter = PipeClient.GetInstance().LoadDisksAsync().GetAwaiter();
         currAwaiter.OnCompleted(new Action(sender.SendRestoreRequest));
     }
 

@@ -1,3 +1,4 @@
+using AppGlobals = WindowsBackUp.Views;
 using System;
 using System.Reflection;
 using System.Linq;
@@ -185,7 +186,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
             return;
         }
         sender.RestoreInfo = restoreSendInfo;
-        DiskService.dps().ifc().GetAwaiter().OnCompleted(sender.SendRestoreRequest);
+        PipeClient.GetInstance().LoadDisksAsync().GetAwaiter().OnCompleted(sender.SendRestoreRequest);
     }
 
     void DiskPartRunRestore()
@@ -204,7 +205,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
             return;
         }
         worker.restoreInfo = restoreSendInfo;
-        DiskService.dps().ifc().GetAwaiter().OnCompleted(worker.Run);
+        PipeClient.GetInstance().LoadDisksAsync().GetAwaiter().OnCompleted(worker.Run);
     }
     #endregion
 
@@ -361,7 +362,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
     {
         if (peconfig != null)
         {
-            string trademark = AppGlobals.AppInfo.AppTrademark;
+            string trademark = AppGlobals.AppInfo.Trademark;
             if (trademark == StringResources.eco(1380023466))
                 return peconfig.FendaToNetDownloadConfig;
             if (trademark == StringResources.eco(1380023387))
@@ -385,7 +386,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
             {
                 filemd5 = userstate["FileMD5"].ToString();
             }
-            var sign = SystemInfo.enq(dc.FilePath);
+            var sign = SystemInfo.ComputeFileMd5(dc.FilePath);
             if (!string.IsNullOrWhiteSpace(filemd5) && !string.IsNullOrWhiteSpace(sign) && sign.Equals(filemd5, StringComparison.OrdinalIgnoreCase))
                 RunRestore();
             else

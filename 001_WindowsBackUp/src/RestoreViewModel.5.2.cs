@@ -36,7 +36,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
             ArchiveHelper.ExtractArchive(Environment.CurrentDirectory + "\\Resources\\Restore\\" + backupFileName, Path.Combine(Environment.CurrentDirectory, "Restore_Temp"));
             // Uses the Z partition of the first non-system disk and falls back to "Z:\" when none
             // is found.
-            mountPointMatcher.MountPoint = DiskScanService.GetSingleton().CloneDisks()?.FirstOrDefault(a => !a.Is_System)?.Partitions?.FirstOrDefault(a => a.Letter == "Z")?.Mount_point ?? @"Z:\";
+            mountPointMatcher.MountPoint = PipeClient.GetInstance().CloneDisks()?.FirstOrDefault(a => !a.Is_System)?.Partitions?.FirstOrDefault(a => a.Letter == "Z")?.Mount_point ?? @"Z:\";
             // A null config is reported as an unzip error, the same as a failed extraction.
             var diskRestorePeConfigInfo = RestoreConfigHelper.CreatePeConfig(mountPointMatcher.MountPoint, backupFilePath);
             if (diskRestorePeConfigInfo == null)
@@ -48,7 +48,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
             // MBR stays the default when no scanned disk holds the mount point.
             var partitionTableType = PartitionTableType.MBR;
             Logger.Info("系统镜像文件路径：>>" + mountPointMatcher.MountPoint);
-            var diskInfo = DiskScanService.GetSingleton().CloneDisks()?.FirstOrDefault(mountPointMatcher.HasMountedPartition);
+            var diskInfo = PipeClient.GetInstance().CloneDisks()?.FirstOrDefault(mountPointMatcher.HasMountedPartition);
             if (diskInfo != null)
             {
                 Logger.Info($"本机分区表类型：>>> {diskInfo.Dpt_type}");
@@ -144,7 +144,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
             // delete list.
             var partitionsDictionary = ViewModel.DiskPartInfoItemCollection.Where(a => !a.Is_System)
                                                 .ToList();
-            var list = DiskScanService.GetSingleton()
+            var list = PipeClient.GetInstance()
                                       .CloneDisks()
                                       ?.Where(a => !a.Is_System)
                                       .ToList();
@@ -211,7 +211,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
             ViewModel.RestoreProgressValue = 0.0;
             ViewModel.Logger.Info("入参CommunicationSendInfo>>>：");
 
-            PipeClient2.GetInstance().SendCommand<DiskRestorePipeMsgSendInfo>(baseLibCommunicationSendInfo);
+            SharedMemoryPipeClient.GetInstance().SendSucceeded<DiskRestorePipeMsgSendInfo>(baseLibCommunicationSendInfo);
             ViewModel.StartTimer(20000);
         }
     }

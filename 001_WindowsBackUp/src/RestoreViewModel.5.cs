@@ -55,7 +55,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 			// passes the cached filters. When no disks are returned or nothing matches, the
 			// null-conditional chain yields null and a fixed fallback from StringResources is used
 			// instead.
-			List<DiskInfo> disks = DiskService.GetInstance().GetDiskInfos();
+			List<DiskInfo> disks = PipeClient.GetInstance().CloneDisks();
 			DiskInfo systemDisk = (disks == null) ? null : disks.FirstOrDefault(PredicateCache.Instance.MatchDiskFilterFourteen);
 			string mountPoint = systemDisk?.Partitions?.FirstOrDefault(PredicateCache.Instance.MatchPartitionFilterTwentyTwo)?.Mount_point;
 			mountPointMatcher.MountPoint = mountPoint ?? StringResources.Decode(1380051692);
@@ -73,7 +73,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 			this.log.Info("restore_task: " + mountPointMatcher.MountPoint);
 			// The disks are queried again, and the disk that holds the mount point is looked up in
 			// this fresh list.
-			List<DiskInfo> currentDisks = DiskService.GetInstance().GetDiskInfos();
+			List<DiskInfo> currentDisks = PipeClient.GetInstance().CloneDisks();
 			DiskInfo diskInfo = (currentDisks == null) ? null : currentDisks.FirstOrDefault(mountPointMatcher.HasMountPoint);
 			bool flag = diskInfo != null;
 			if (flag)
@@ -83,7 +83,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 			}
 			// The config is written before the recovery files are copied, so a later copy failure
 			// leaves this file in place.
-			SerializableHelper.ObjToJsonAndWriteJsonFile<PEConfigInfo>(peMetaData, "PEConfigInfo", mountPointMatcher.MountPoint + "\\PEConfigInfo");
+			SerializableHelper.ObjToJsonAndWriteJsonFile(peMetaData, "PEConfigInfo", mountPointMatcher.MountPoint + "\\PEConfigInfo");
 			// If copying the recovery_dism tree to the system drive fails, the run ends as an
 			// unzip failure before any boot setting changes.
 			bool flag2 = !ArchiveHelper.CopyDirectoryTree(Path.Combine(Environment.CurrentDirectory, "recovery_dism"), Environment.GetEnvironmentVariable("SystemDrive") + "\\recovery_dism.exe");
@@ -224,7 +224,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 		internal void Run()
 		{
 			List<DiskInfo> selectedDisks = this.owner.DiskPartInfoItemCollection.Where(PredicateCache.Instance.MatchDiskFilterTwelve).ToList<DiskInfo>();
-			List<DiskInfo> disks = DiskService.GetInstance().GetDiskInfos();
+			List<DiskInfo> disks = PipeClient.GetInstance().CloneDisks();
 			List<DiskInfo> radioRestoreDisks = (disks == null) ? null : disks.Where(PredicateCache.Instance.MatchDiskFilterThirteen).ToList<DiskInfo>();
 			foreach (DiskInfo disk in radioRestoreDisks)
 			{
@@ -445,7 +445,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 		}
 	}
 
-	private sealed class DiskRestoreSender
+	private sealed partial class DiskRestoreSender
 	{
 		public RestoreViewModel Owner;
 

@@ -14,7 +14,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
     {
         internal void SendDiskRestoreRequest()
         {
-            PipeClient2.GetInstance().SendCommand(DiskRestoreRequest);
+            SharedMemoryPipeClient.GetInstance().SendSucceeded(DiskRestoreRequest);
         }
     }
 
@@ -49,7 +49,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
             mapper.diskIndex = 0;
             owner.DiskPartManagerItemCollection = new ObservableCollection<DiskPartitionManagerItem>(previewDisks.Select(mapper.MapToDiskItem));
 
-            List<DiskInfo> disks = DiskScanService.GetSingleton().CloneDisks();
+            List<DiskInfo> disks = PipeClient.GetInstance().CloneDisks();
             // A null or empty scan result gives an empty collection rather than null, so the bound
             // collection is always replaced.
             if (disks != null && disks.Count() > 0)
@@ -85,7 +85,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
 
         internal void SendFileTypePreviewRequest()
         {
-            PipeClient2.GetInstance().SendCommand(FileTypePreviewRequest);
+            SharedMemoryPipeClient.GetInstance().SendSucceeded(FileTypePreviewRequest);
         }
     }
 

@@ -1,7 +1,7 @@
 /*
  * Builds a disk restore request, sends it to the background service and applies the service's
  * reply to the owning RestoreViewModel. DiskRestoreSender compares the disks currently reported by
- * DiskService against the restore targets in RestoreInfo. For each target whose Init_disk_type is
+ * PipeClient against the restore targets in RestoreInfo. For each target whose Init_disk_type is
  * NONE, it records the offsets of partitions to delete. It then serializes RestoreInfo, resets the
  * owner's progress and timing, sends the request and starts the timeout check.
  * RestoreResponseHandler runs on the UI thread and maps the reply's error code to the owner's
@@ -12,6 +12,7 @@
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
 using TS.MvvmLight.Messaging;
@@ -24,6 +25,7 @@ using WindowsBackUp.Models.BackupBindingData;
 using WindowsBackUp.Models.BackupDataBase;
 using WindowsBackUp.Models.Enums;
 using WindowsBackUp.Models.PipeMsgModels;
+using WindowsBackUp.Views;
 
 public sealed partial class RestoreViewModel
 {
@@ -40,9 +42,9 @@ public sealed partial class RestoreViewModel
             // field, so later calls reuse the same delegate instance.
             List<DiskInfo> source = this.Owner.DiskPartInfoItemCollection.Where<DiskInfo>(PredicateCache.DiskFilterTen ?? (PredicateCache.DiskFilterTen = PredicateCache.Instance.MatchesDiskFilterTen)).ToList<DiskInfo>();
             List<DiskInfo> enumerable;
-            // A fresh disk list comes from DiskService; when it returns null, enumerable stays
+            // A fresh disk list comes from PipeClient; when it returns null, enumerable stays
             // null instead of becoming an empty list.
-            List<DiskInfo> diskInfos = DiskService.GetInstance().GetDiskInfos();
+            List<DiskInfo> diskInfos = PipeClient.GetInstance().CloneDisks();
             if (diskInfos == null)
             { 
                 enumerable = null;
@@ -556,6 +558,83 @@ public sealed partial class RestoreViewModel
         internal bool MatchesDeviceId(DiskInfo a)
         {
             return a.Device_id == this.Disk.Device_id;
+        }
+    }
+
+    private sealed class RestoreMd5Matcher
+    {
+        public string ExpectedMd5;
+
+        /// <summary>
+        /// This is ordinal string equality, so case differences in the MD5 text count as a
+        /// mismatch.
+        /// </summary>
+        internal bool MatchesMd5(RestoreDiskInfo disk)
+        {
+            return disk.Disk_md5 == ExpectedMd5;
+        }
+    }
+
+    private sealed class DiskItemsLoader
+    {
+        public List<PreviewDiskInfo> PreviewDisks;
+        public RestoreViewModel Owner;
+
+        internal void LoadDiskItems()
+        {
+            DiskItemMapper mapper = new DiskItemMapper();
+            // The refresh is only queued to the UI thread here, so it may run before or after the
+            // collections below are replaced.
+            DispatcherHelper.AsyncRunOnUI(PredicateCache.PendingAction ?? (PredicateCache.PendingAction = PredicateCache.Instance.RefreshOnUi));
+            // Reset before mapping because MapToDiskItem increments diskIndex on every call. The
+            // collection constructor enumerates the Select once, so three preview disks get
+            // indexes 0, 1 and 2 in PreviewDisks order.
+            mapper.diskIndex = 0;
+            Owner.DiskPartManagerItemCollection = new ObservableCollection<DiskPartitionManagerItem>(PreviewDisks.Select(mapper.MapToDiskItem));
+
+            List<DiskInfo> disks = PipeClient.GetInstance().CloneDisks();
+            // A null or empty scan result gives an empty collection rather than null, so the bound
+            // collection is always replaced.
+            if (disks != null && disks.Count() > 0)
+            {
+                // Scanned disks are filtered, mapped and then sorted by disk index. The sort does
+                // not depend on the order the scan returned them in.
+                Owner.DiskPartInfoItemCollection = new ObservableCollection<DiskInfo>(disks
+                    .Where(PredicateCache.DiskFilterNine ?? (PredicateCache.DiskFilterNine = PredicateCache.Instance.IsDiskIncluded))
+                    .Select(PredicateCache.DiskIdentitySelectorTwo ?? (PredicateCache.DiskIdentitySelectorTwo = PredicateCache.Instance.MapDisk))
+                    .OrderBy(PredicateCache.DiskIndexSelectorTwo ?? (PredicateCache.DiskIndexSelectorTwo = PredicateCache.Instance.SelectDiskIndex)));
+            }
+            else
+            {
+                Owner.DiskPartInfoItemCollection = new ObservableCollection<DiskInfo>();
+            }
+            Owner.RestoreSelectStateViewType = DataLoadingState.RestoreDataSelect;
+        }
+    }
+
+    private sealed class DiskItemMapper
+    {
+        public int diskIndex;
+
+        /// <summary>
+        /// This mapper keeps state: each call uses the current diskIndex and then advances it.
+        /// Enumerating the same mapping twice without a reset would number the second pass from
+        /// where the first one stopped.
+        /// </summary>
+        internal DiskPartitionManagerItem MapToDiskItem(PreviewDiskInfo disk)
+        {
+            DiskPartitionManagerItem item = new DiskPartitionManagerItem()
+            {
+                DiskIndex = diskIndex,
+                DptType = disk.Dpt_type,
+                DiskSize = disk.Disk_size,
+                DiskMD5 = disk.Disk_md5,
+                DiskName = disk.Disk_name
+            };
+            item.PartitionManagerItems = new ObservableCollection<PartitionItem>(disk.Parts.Select(
+                PredicateCache.PreviewPartitionCandidateSelector ?? (PredicateCache.PreviewPartitionCandidateSelector = PredicateCache.Instance.MapPreviewPartition)));
+            diskIndex++;
+            return item;
         }
     }
 }

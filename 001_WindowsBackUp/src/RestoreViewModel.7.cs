@@ -122,13 +122,13 @@ public sealed partial class RestoreViewModel : DiskViewModel
                     case RestoreViewProcessType.DiskPartRestoreProcessReadAndSelect:
                     case RestoreViewProcessType.DiskPartRestoreProcessImportDataSelect:
                         IsEnabledBackHomeBtn = true;
-                        DiskScanService.GetSingleton().IsExcuting = false;
+                        PipeClient.GetInstance().IsExcuting = false;
                         break;
                     // While restoring, the scan service is marked busy and the home button is
                     // turned off.
                     case RestoreViewProcessType.SystemRestoreProcessRestoring:
                     case RestoreViewProcessType.DiskPartRestoreProcessRestoring:
-                        DiskScanService.GetSingleton().IsExcuting = true;
+                        PipeClient.GetInstance().IsExcuting = true;
                         IsEnabledBackHomeBtn = false;
                         break;
                     // End states turn the home button back on but leave the scan service marked
@@ -138,12 +138,12 @@ public sealed partial class RestoreViewModel : DiskViewModel
                     case RestoreViewProcessType.DiskPartRestoreProcessSuccess:
                     case RestoreViewProcessType.DiskPartRestoreProcessFailed:
                         IsEnabledBackHomeBtn = true;
-                        DiskScanService.GetSingleton().IsExcuting = true;
+                        PipeClient.GetInstance().IsExcuting = true;
                         break;
                     // Any state not listed above clears the busy flag and leaves the home button
                     // unchanged.
                     default:
-                        DiskScanService.GetSingleton().IsExcuting = false;
+                        PipeClient.GetInstance().IsExcuting = false;
                         break;
                 }
                 restoreViewProcessType = value;
@@ -165,13 +165,13 @@ public sealed partial class RestoreViewModel : DiskViewModel
                 switch (value)
                 {
                     case DataSelectionPage.BackUpDataLoading:
-                        DiskScanService.GetSingleton().IsExcuting = true;
+                        PipeClient.GetInstance().IsExcuting = true;
                         IsNotBackupParsing = false;
                         IsEnabledNextStepBtn = false;
                         DiskPartRestoreNextBtnIsEnabled = false;
                         break;
                     case DataSelectionPage.RestoreDataSelect:
-                        DiskScanService.GetSingleton().IsExcuting = false;
+                        PipeClient.GetInstance().IsExcuting = false;
                         IsNotBackupParsing = true;
                         IsEnabledNextStepBtn = true;
                         break;

@@ -1,7 +1,7 @@
 /*
  * Holds the bindable state of a restore screen and exposes the commands its buttons bind to. Two
  * state properties drive the screen: RestoreViewProcessStateType and RestoreSelectStateViewType.
- * Their setters first set the DiskService singleton's IsExcuting flag and the button-enable
+ * Their setters first set the PipeClient singleton's IsExcuting flag and the button-enable
  * properties, then store the new state and raise change notification. Selecting an archive goes
  * through ResolveArchiveId against BackupSuccessDocuments, so that list must be filled before
  * SelectSuccessDocumentsID is assigned, or the ID falls back to -1. Progress only moves forward
@@ -21,22 +21,11 @@ using TS.Language;
 using TS.MvvmLight;
 using TS.MvvmLight.Command;
 using TS.MvvmLight.Threading;
-using WindowsBackUp.Common.Logging.Service;
-using WindowsBackUp.DataBase.Databases;
-using WindowsBackUp.Frameworks.Message;
-using WindowsBackUp.Manager.Common;
 using WindowsBackUp.Models;
 using WindowsBackUp.Models.BackupBindingData;
 using WindowsBackUp.Models.BackupDataBase;
 using WindowsBackUp.Models.Enums;
-using WindowsBackUp.Models.MessageSendModels;
-using WindowsBackUp.Models.Messenger;
 using WindowsBackUp.Models.PipeMsgModels;
-using WindowsBackUp.ModelView.FileRestoreMV;
-using WindowsBackUp.ModelView.ToolFunModule;
-using WindowsBackUp.Services.Common;
-using WindowsBackUp.Services.MgrMergePartition.Backup;
-using WindowsBackUp.Snapshot;
 using WindowsBackUp.Views;
 using static RegisterAndLog.LogHelp;
 
@@ -110,13 +99,13 @@ public sealed partial class RestoreViewModel : ViewModelBase2
                     case RestoreViewProcessType.DiskPartRestoreProcessReadAndSelect:
                     case RestoreViewProcessType.DiskPartRestoreProcessImportDataSelect:
                         IsEnabledBackHomeBtn = true;
-                        DiskService.GetInstance().IsExcuting = false;
+                        PipeClient.GetInstance().IsExcuting = false;
                         break;
                     // Restoring is the only group that disables the back button; IsExcuting is set
                     // to true.
                     case RestoreViewProcessType.SystemRestoreProcessRestoring:
                     case RestoreViewProcessType.DiskPartRestoreProcessRestoring:                            
-                        DiskService.GetInstance().IsExcuting = true;
+                        PipeClient.GetInstance().IsExcuting = true;
                         IsEnabledBackHomeBtn = false;
                         break;
                     // Success and failure re-enable the back button but leave IsExcuting true. For
@@ -127,16 +116,16 @@ public sealed partial class RestoreViewModel : ViewModelBase2
                     case RestoreViewProcessType.DiskPartRestoreProcessSuccess:
                     case RestoreViewProcessType.DiskPartRestoreProcessFailed:                            
                         IsEnabledBackHomeBtn = true;
-                        DiskService.GetInstance().IsExcuting = true;
+                        PipeClient.GetInstance().IsExcuting = true;
                         break;
                     // FileRestoreProcess behaves like the selection states.
                     case RestoreViewProcessType.FileRestoreProcess:
                         IsEnabledBackHomeBtn = true;
-                        DiskService.GetInstance().IsExcuting = false;
+                        PipeClient.GetInstance().IsExcuting = false;
                         break;
                     // Any other value clears IsExcuting and leaves IsEnabledBackHomeBtn as it was.
                     default:
-                        DiskService.GetInstance().IsExcuting = false;
+                        PipeClient.GetInstance().IsExcuting = false;
                         break;
                 }
 
@@ -169,7 +158,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
                     // While a backup is being loaded, IsExcuting is set to true,
                     // IsNotBackupParsing to false, and both next buttons are disabled.
                     case DataLoadingState.BackUpDataLoading:
-                        DiskService.GetInstance().IsExcuting = true;
+                        PipeClient.GetInstance().IsExcuting = true;
                         IsNotBackupParsing = false;                            
                         IsEnabledNextStepBtn = false;
                         DiskPartRestoreNextBtnIsEnabled = false;
@@ -177,7 +166,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
                     // Leaving the loading state re-enables only IsEnabledNextStepBtn;
                     // DiskPartRestoreNextBtnIsEnabled stays false until it is set elsewhere.
                     case DataLoadingState.RestoreDataSelect:
-                        DiskService.GetInstance().IsExcuting = false;
+                        PipeClient.GetInstance().IsExcuting = false;
                         IsNotBackupParsing = true;
                         IsEnabledNextStepBtn = true;
                         break;
@@ -911,6 +900,17 @@ public sealed partial class RestoreViewModel : ViewModelBase2
         {
             // Routes to SelectBackUpFile.
             return new DelegateCommand(SelectBackUpFile);
+        }
+    }
+
+    /// <summary>
+    /// 磁盘分区还原失败后重试
+    /// </summary>
+    public DelegateCommand ExecuteDiskPartRestoreFailedRetryCommand
+    {
+        get
+        {
+            return new DelegateCommand(ReloadRestoreState);
         }
     }
                     

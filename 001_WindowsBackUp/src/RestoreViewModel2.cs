@@ -115,9 +115,9 @@ public sealed partial class RestoreViewModel2 : BaseViewModel
 
 	public ObservableCollection<BackupTask2> RestoreTasks => TaskStore.Tasks;
 
-	public int RestoreActiveTaskCount => _taskQueueManager.CommittedCount;
+	public int RestoreActiveTaskCount => _taskQueueManager.CommittedCount();
 
-	public int RestoreQueuedTaskCount => _taskQueueManager.PendingCount;
+	public int RestoreQueuedTaskCount => _taskQueueManager.PendingCount();
 
 	public DelegateCommand QueryPreviewRootCommand { get; private set; }
 
@@ -943,7 +943,7 @@ public sealed partial class RestoreViewModel2 : BaseViewModel
 			return false;
 		}
 		LogImportStatus(status);
-		return status.IsSuccessful;
+		return status.IsSuccessful();
 	}
 
 	private void ReportImportError(ErrorCode errorCode, BackupItem2 previewItem)
@@ -974,7 +974,7 @@ public sealed partial class RestoreViewModel2 : BaseViewModel
 
 	private static void LogImportStatus(BackupStatus status)
 	{
-		BackupEventLogger.LogRecordWithTime(status.IsSuccessful, status.Timestamp, status.ProcessedCount, status.FailedCount, status.TotalBytes, status.ErrorCode);
+		BackupEventLogger.LogRecordWithTime(status.IsSuccessful(), status.Timestamp(), status.ProcessedCount(), status.FailedCount(), status.TotalBytes(), status.ErrorCode());
 	}
 
 	/// <summary>

@@ -15,16 +15,10 @@ using System.Threading.Tasks;
 using System.Windows;
 using TS.MvvmLight.Extensions;
 using TS.MvvmLight.Messaging;
-using WindowsBackUp.Helper.UI;
-using WindowsBackUp.IConstant;
 using WindowsBackUp.Manager;
 using WindowsBackUp.Models;
 using WindowsBackUp.Models.BackupDataBase;
 using WindowsBackUp.Models.Enums;
-using WindowsBackUp.Services;
-using WindowsBackUp.Types;
-using WindowsBackUp.Utitlitys;
-using WindowsBackUp.ViewModels.BackupWindowModel;
 using WindowsBackUp.Views;
 
 /// <summary>

@@ -19,6 +19,7 @@ using TS.Json;
 using TS.MvvmLight.Messaging;
 
 using WindowsBackUp.Helper;
+using WindowsBackUp.Models.Common;
 using WindowsBackUp.Models.Enums;
 using WindowsBackUp.Models.PipeMsgModels;
 
@@ -88,16 +89,13 @@ public sealed class SharedMemoryPipeClient : PipeServiceClient
     /// 获取发送bcbu命名管道名
     /// </summary>
     /// <returns></returns>
-    public override string ConnectPipes()
-    {
-        return Constant.Pipe_Name_Bcbu + Constant.ApplicationName;
-    }
+    public override string Name => Constant.Pipe_Name_Bcbu + Constant.ApplicationName;
 
     /// <summary>
     /// 获取接收dcbu命名管道名
     /// </summary>
     /// <returns></returns>
-    public override string GetCommandPipeName()
+    public override string RequestPipeName()
     {
         // The names built here and below embed the current process id, so each client process gets
         // its own pipe and mapping names.
@@ -108,7 +106,7 @@ public sealed class SharedMemoryPipeClient : PipeServiceClient
     /// 获取发送bcbu命名管道相关内存共享文件名
     /// </summary>
     /// <returns></returns>
-    public override string GetResponsePipeName()
+    public override string ResponsePipeName()
     {
         return string.Format(Constant.File_Name_Bcbu, NativeMethods.CurrentProcessId);
     }
@@ -117,7 +115,7 @@ public sealed class SharedMemoryPipeClient : PipeServiceClient
     /// 获取dcbu命名管道相关内存共享文件名
     /// </summary>
     /// <returns></returns>
-    public override string GetFileDcbuName()
+    public override string StartArguments()
     {
         return string.Format(Constant.File_Name_Dcbu, Constant.ApplicationName, NativeMethods.CurrentProcessId);
     }
@@ -236,7 +234,7 @@ public sealed class SharedMemoryPipeClient : PipeServiceClient
         try
         {
             // With no command pipe there is nothing to write to, so the call yields null.
-            if (commandPipe == null)
+            if (requestPipe == null)
             {
                 return null;
             }
@@ -247,11 +245,13 @@ public sealed class SharedMemoryPipeClient : PipeServiceClient
 
             AppLogger3.LogInfo(info);
 
-            commandPipe.Write(message, 0, message.Length);
+            requestPipe.Write(message, 0, message.Length);
 
             // Blocks until the service has read every written byte, so the read that follows
             // starts after the request was consumed.
-            commandPipe.WaitForPipeDrain();
+            // Mono's named pipes on Linux are Unix sockets, which have no drain wait
+            // (PlatformNotSupportedException); the read below still waits for the reply.
+            try { requestPipe.WaitForPipeDrain(); } catch (PlatformNotSupportedException) { }
 
             AppLogger3.LogInfo("byteWritePipe.WaitForPipeDrain()");
        
@@ -270,7 +270,7 @@ public sealed class SharedMemoryPipeClient : PipeServiceClient
         }
         catch (Exception ex)
         {
-            AppLogger3.LogError(ex, $"{ConnectPipes()}发送管道数据异常");
+            AppLogger3.LogError(ex, $"{Name}发送管道数据异常");
             return null;
         }
     }

@@ -19,6 +19,7 @@ using TS.MvvmLight.Messaging;
 
 using WindowsBackUp.Helper;
 using WindowsBackUp.Models;
+using WindowsBackUp.Models.Common;
 using WindowsBackUp.Models.Enums;
 using WindowsBackUp.Views;
 
@@ -37,6 +38,10 @@ public sealed class StartupSettingsViewModel : BaseViewModel
     /// 是否正在保存
     /// </summary>
     private static bool isSaving;
+    /// <summary>
+    /// 更新计时器
+    /// </summary>
+    private System.Timers.Timer updateTimer;
     /// <summary>
     /// 显示弹框
     /// </summary>
@@ -297,8 +302,8 @@ public sealed class StartupSettingsViewModel : BaseViewModel
                     startUpContent = "自启：关";
                     break;
             }
-            toastIni.WriteValue("蕞靓备份", "MenuContent", menuContent);
-            toastIni.WriteValue("蕞靓备份", "StartUpContent", startUpContent);
+            toastIni.SetKeyValue("蕞靓备份", "MenuContent", menuContent);
+            toastIni.SetKeyValue("蕞靓备份", "StartUpContent", startUpContent);
             toastIni.Save();
 
             // Cleared before the toast, so a close request during the toast's second is accepted.
@@ -354,7 +359,7 @@ public sealed class StartupSettingsViewModel : BaseViewModel
                     }
 
                     IniFile toastIni = new IniFile(string.Empty);
-                    toastIni.WriteValue("蕞靓备份", "StartUpContent", "自启：开");
+                    toastIni.SetKeyValue("蕞靓备份", "StartUpContent", "自启：开");
                     toastIni.Save();
                 }
                 else
@@ -382,7 +387,7 @@ public sealed class StartupSettingsViewModel : BaseViewModel
                     }
 
                     IniFile toastIni = new IniFile(string.Empty);
-                    toastIni.WriteValue("蕞靓备份", "StartUpContent", "自启：关");
+                    toastIni.SetKeyValue("蕞靓备份", "StartUpContent", "自启：关");
                     toastIni.Save();
                 }
                 else
@@ -429,7 +434,7 @@ public sealed class StartupSettingsViewModel : BaseViewModel
                 menuContent = "语言";
             }
 
-            toastIni.WriteValue("蕞靓备份", "MenuContent", menuContent);
+            toastIni.SetKeyValue("蕞靓备份", "MenuContent", menuContent);
             toastIni.Save();
         }
         catch (System.Exception ex)

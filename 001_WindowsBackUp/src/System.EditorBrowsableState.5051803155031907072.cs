@@ -25,6 +25,8 @@ using WindowsBackUp.Views;
 
 public sealed partial class BackupManager : ViewModelBase2
 {
+    // Hand-expanded async state machine, called by nothing: left out of the build (README).
+#if RESIDUE
     private sealed partial class BackupFileSaver
     {
         internal partial struct ExecuteStateMachine : IAsyncStateMachine
@@ -155,6 +157,7 @@ public sealed partial class BackupManager : ViewModelBase2
             }
         }
     }
+#endif
 
     /// <summary>
     /// Matches a triple whose first item equals the partition's Offset and whose second equals its
@@ -447,7 +450,7 @@ public sealed partial class BackupManager : ViewModelBase2
         /// <summary>
         /// Looks up the disk list kept for this task's id in the manager's diskInfoByTaskId and
         /// writes it as JSON to the task's disk-part data. Nothing is written when there is no
-        /// entry or when CollectionHelper.byh returns false for the list.
+        /// entry or when CollectionHelpers.HasItems returns false for the list.
         /// Task.BackupTaskCompleteInfo.Task must be non-null.
         /// </summary>
         internal async System.Threading.Tasks.Task SaveDiskPartsAsync()
@@ -457,7 +460,7 @@ public sealed partial class BackupManager : ViewModelBase2
             {
                 Owner.Owner.diskInfoByTaskId.TryGetValue(Task.BackupTaskCompleteInfo.Task.TaskId, out diskParts);
             }
-            if (diskParts != null && CollectionHelper.byh<BackupContentDiskInfo>(diskParts))
+            if (diskParts != null && CollectionHelpers.HasItems<BackupContentDiskInfo>(diskParts))
             {
                 await BackupDataAccessHelper.Instance.UpdateTaskDiskPartDataAsync(SerializableHelper.SerializeJson(diskParts), Task.BackupTaskCompleteInfo.Task.TaskId);
             }

@@ -65,7 +65,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
         ResetPartitionManagerItems();
         // A null or empty scan result becomes an empty collection, never null, so bindings always
         // have a list.
-        var diskInfos = DiskScanService.GetSingleton().CloneDisks();
+        var diskInfos = PipeClient.GetInstance().CloneDisks();
         if (diskInfos == null || diskInfos.Count() <= 0)
         {
             DiskPartInfoItemCollection = new ObservableCollection<DiskInfo>();
@@ -92,7 +92,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
         // preview list and this view model because the callback takes no arguments. When called on
         // the UI thread, the continuation resumes there through the captured synchronization
         // context.
-        DiskScanService.GetSingleton().ScanDisksAsync().GetAwaiter().OnCompleted(previewLoader.LoadPreviewDisks);
+        PipeClient.GetInstance().LoadDisksAsync().GetAwaiter().OnCompleted(previewLoader.LoadPreviewDisks);
     }
 
     #endregion 数据加载
@@ -106,7 +106,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
         // The response is handled only after a new disk scan completes, so the handler sees the
         // disk list as it stands when the pipe result arrives, not the list from before the
         // restore.
-        DiskScanService.GetSingleton().ScanDisksAsync().GetAwaiter().OnCompleted(restoreResultHandler.DispatchToUi);
+        PipeClient.GetInstance().LoadDisksAsync().GetAwaiter().OnCompleted(restoreResultHandler.DispatchToUi);
     }
 
     public void ReportRestoreInvoke(SystemRestoreInvokeType systemRestoreInvokeType, BackupType backupType)
@@ -368,7 +368,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
         ConsumedTime = TimeSpan.Zero;
         RestoreProgressValue = 0d;
         Logger.Info("Send disk restore request.");
-        PipeClient2.GetInstance().SendCommand(communicationSendInfo);
+        SharedMemoryPipeClient.GetInstance().SendSucceeded(communicationSendInfo);
         StartTimer(20000);
     }
 }

@@ -189,10 +189,10 @@ public static class SystemInfo
     public static double GetSystemDiskTotalSize()
     {
         // A null disk list or no system disk gives a total of 0.
-        var systemDisk = DiskScanService.GetSingleton().CloneDisks()?
-            .FirstOrDefault(p => p.IsSystemDisk);
+        var systemDisk = PipeClient.GetInstance().CloneDisks()?
+            .FirstOrDefault(p => p.Is_system_disk);
 
-        double totalUsed = systemDisk?.Partitions?.Sum(p => p.Used) ?? 0;
+        double totalUsed = systemDisk?.Partitions?.Sum(p => p.Used_size) ?? 0;
 
         double diskUsed = 0;
         if (totalUsed > 0)
@@ -426,7 +426,7 @@ public static class SystemInfo
         catch (Exception e)
         {
             // 文件占用、权限不足等异常
-            FileCleanupLogger.LogError(e);
+            AppLogger3.LogError(e);
         }
 
         // An empty string covers both a missing file and a read failure.
@@ -536,7 +536,7 @@ public static class SystemInfo
         // The order is frequency, cores, name, disk type, disk size, all joined by one separator.
         var info = freq + ExecutionGuard.aup(249326136) + num + ExecutionGuard.aup(249326136) + name +
                    ExecutionGuard.aup(249326136) + diskType + ExecutionGuard.aup(249326136) + diskSize;
-        FileCleanupLogger.LogInfo(ExecutionGuard.aup(249301716) + info);
+        AppLogger3.LogInfo(ExecutionGuard.aup(249301716) + info);
         return info;
     }
 }

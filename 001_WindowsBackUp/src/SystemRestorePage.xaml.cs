@@ -692,4 +692,64 @@ public sealed partial class RestoreViewModel : ViewModelBase2
                 break;
         }
     }
+
+    /// <summary>
+    /// Page entry (MainViewModel passes the page parameter). Only a RestorePageParameter starts
+    /// Initialize. A null or other parameter leaves whatever restore state the fields already hold.
+    /// </summary>
+    public override void OnLoaded(object param)
+    {
+        base.OnLoaded(param);
+        // Cleared on every load, before the parameter is checked.
+        isReturningToMain = false;
+        if (param is RestorePageParameter restoreViewParams)
+        {
+            Initialize(restoreViewParams);
+        }
+    }
+
+    protected override void OnPageUnloading()
+    {
+        // Unregisters from the BackUpAndRestore channel before the state reset and before the base
+        // unload runs.
+        Messenger.Default.Unregister<BaseLibCommunicationInfo<string>>(this, BackupScenario.BackUpAndRestore);
+        ResetRestoreState();
+        base.OnPageUnloading();
+    }
+
+    /// <summary>
+    /// To run when the service has stopped during the page (the disk-refresh hook of the page's
+    /// other version). Unless a disk-part restore has started, this is reported as a failed restore.
+    /// </summary>
+    private void OnDiskRefreshed()
+    {
+        // The timeout stops on both paths, including when a started disk-part restore goes on to
+        // resume.
+        CloseTimer();
+        Logger.Info(string.Format(ExecutionGuard.aup(249357477), isDiskPartRestoreRunning));
+        // For the resume path to be taken, this flag must already be true when the refresh
+        // arrives; otherwise the restore is marked failed.
+        if (isDiskPartRestoreRunning)
+        {
+            ResumeDiskPartRestore();
+            return;
+        }
+        ReportSelectedBackup(ExecutionGuard.aup(249326128), ExecutionGuard.aup(249318226));
+        // The setter raises only on change, and this code is also the field's starting value. So
+        // bindings see no change unless another code was set first.
+        RestoreErrorCode = ErrorCode.Failed_Unkonow;
+        // A Files backup only logs here, and its process state stays as it was.
+        switch (CurrentTaskBackupType)
+        {
+            case BackupType.Disk:
+                RestoreViewProcessStateType = RestoreViewProcessType.DiskPartRestoreProcessFailed;
+                break;
+            case BackupType.Files:
+                Logger.Info(ExecutionGuard.aup(249357689));
+                break;
+            case BackupType.System:
+                RestoreViewProcessStateType = RestoreViewProcessType.SystemRestoreProcessFailed;
+                break;
+        }
+    }
 }

@@ -1,3 +1,4 @@
+using AppResources = WindowsBackUp.Views;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -364,7 +365,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
     {
         base.OnPageUnloaded();
         // Only the pipe message registration is removed on unload.
-        Messenger.Default.Unregister<BaseLibCommunicationInfo<string>>(this, TaskKind.BackUpAndRestore);
+        Messenger.Default.Unregister<BaseLibCommunicationInfo<string>>(this, BackupScenario.BackUpAndRestore);
     }
 
     /// <summary>
@@ -378,9 +379,9 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
     /// <summary>
     /// 获取到了磁盘信息，更新磁盘里面的数据
     /// </summary>
-    protected override void CanUpdateDisk()
+    protected new void CanUpdateDisk()
     {
-        if (!DiskScanService.GetSingleton().HasDisks())
+        if (!PipeClient.GetInstance().HasDisks())
         {
             return;
         }
@@ -414,7 +415,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
         }
         else
         {
-            DialogService.StartAsyncDialog(AppResources.LanguageManager.Translate("当前系统没有备份文件"), AppResources.LanguageManager.Translate("无法还原"), string.Empty, MessageKind.Information);
+            DialogService.StartAsyncDialog(AppResources.LanguageManager.Translate("当前系统没有备份文件"), AppResources.LanguageManager.Translate("无法还原"), string.Empty, MessageLevel.Information);
             this.SystemRestorePEViewType = PESystemBackupRestoreViewType.BackupNotExistImport;
         }
     }
@@ -430,7 +431,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
         BaseLibCommunicationSendInfo<BackupFileTypePreviewSendInfo> sendJson = new BaseLibCommunicationSendInfo<BackupFileTypePreviewSendInfo>();
         sendJson.Request_cmd = PreviewBackupInfoRequestCmd;
         sendJson.Control_cmd = ControlCommand.Pipe_control_message;
-        sendJson.Module_id = TaskKind.BackUpAndRestore;
+        sendJson.Module_id = BackupScenario.BackUpAndRestore;
         sendJson.Has_data = true;
         // Data_size is the byte length of the serialized JSON using Encoding.Default, which is the
         // system ANSI code page on .NET Framework.
@@ -447,7 +448,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
         // This first request is sent off the UI thread, and a 10 s timer waits for the reply.
         _ = Task.Run(() =>
         {
-            PipeClient2.GetInstance().SendCommand(sendJson);
+            SharedMemoryPipeClient.GetInstance().SendSucceeded(sendJson);
         });
         this.StartTimer(10000);
     }
@@ -463,7 +464,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
         BaseLibCommunicationSendInfo<DiskPreviewPipeMsgSendInfo> preScreenSendJson = new BaseLibCommunicationSendInfo<DiskPreviewPipeMsgSendInfo>();
         preScreenSendJson.Request_cmd = PreviewDiskInfoRequestCmd;
         preScreenSendJson.Control_cmd = ControlCommand.Pipe_control_message;
-        preScreenSendJson.Module_id = TaskKind.BackUpAndRestore;
+        preScreenSendJson.Module_id = BackupScenario.BackUpAndRestore;
         preScreenSendJson.Has_data = true;
 
         string jsonDaa = SerializableHelper.SerializeJsonCaseName(diskPreviewPipeMsgSendInfo);
@@ -475,7 +476,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
         // needRestore is cleared again because no restore has been sent yet. The preview reply has
         // 20 s to arrive.
         this.needRestore = false;
-        PipeClient2.GetInstance().SendCommand(pipeSendInfo);
+        SharedMemoryPipeClient.GetInstance().SendSucceeded(pipeSendInfo);
         this.StartTimer(20000);
     }
 
@@ -673,7 +674,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
         BaseLibCommunicationSendInfo<DiskRestorePipeMsgSendInfo> sendLogStart = new BaseLibCommunicationSendInfo<DiskRestorePipeMsgSendInfo>();
         sendLogStart.Request_cmd = RestoreRequestCmd;
         sendLogStart.Control_cmd = ControlCommand.Pipe_control_message;
-        sendLogStart.Module_id = TaskKind.BackUpAndRestore;
+        sendLogStart.Module_id = BackupScenario.BackUpAndRestore;
         sendLogStart.Has_data = true;
         sendLogStart.Data_size = Encoding.Default.GetByteCount(exportSendStart);
         sendLogStart.Data = preScreenSend;
@@ -693,9 +694,9 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
 
         // The disk service is marked busy before the request goes out.
         // RecvRestoreCompletedPipeClient clears the flag.
-        DiskScanService.GetSingleton().IsExcuting = true;
+        PipeClient.GetInstance().IsExcuting = true;
         Logger.Info("以上处理，就是打包发送到Backup模块开启系统还原操作");
-        PipeClient2.GetInstance().SendCommand(sendLogStart);
+        SharedMemoryPipeClient.GetInstance().SendSucceeded(sendLogStart);
 
         // The restore request waits 20 s for a reply. Each reply that arrives stops this timer.
         this.StartTimer(20000);
@@ -756,7 +757,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
         BaseLibCommunicationSendInfo<DiskRestorePipeMsgSendInfo> sendLogStart = new BaseLibCommunicationSendInfo<DiskRestorePipeMsgSendInfo>();
         sendLogStart.Request_cmd = RestoreRequestCmd;
         sendLogStart.Control_cmd = ControlCommand.Pipe_control_message;
-        sendLogStart.Module_id = TaskKind.BackUpAndRestore;
+        sendLogStart.Module_id = BackupScenario.BackUpAndRestore;
         sendLogStart.Has_data = true;
         sendLogStart.Data_size = Encoding.Default.GetByteCount(exportSendStart);
         sendLogStart.Data = preScreenSend;
@@ -769,9 +770,9 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
         Logger.Info(string.Format("开启系统还原操作,目标硬盘已有容量=[{0}],源镜像已有容量=[{1}]", this.TargetDiskUsedSize, this.SourceDiskUsedSize));
         this.needRestore = true;
 
-        DiskScanService.GetSingleton().IsExcuting = true;
+        PipeClient.GetInstance().IsExcuting = true;
         Logger.Info("以上处理，就是打包发送到Backup模块开启系统还原操作");
-        PipeClient2.GetInstance().SendCommand(sendLogStart);
+        SharedMemoryPipeClient.GetInstance().SendSucceeded(sendLogStart);
 
         this.StartTimer(20000);
     }
@@ -789,7 +790,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
         Messenger.Default.Register<MsgType>(this, MsgType.UpdateDisk, Messenger_UpdateDiskMsgReceived, true);
         base.CanUpdateDisk();
         //重新定义需要进行的这部分业务逻辑
-        Messenger.Default.Register<BaseLibCommunicationInfo<string>>(this, TaskKind.BackUpAndRestore, Messenger_BackUpAndRestoreMsgReceived, true);
+        Messenger.Default.Register<BaseLibCommunicationInfo<string>>(this, BackupScenario.BackUpAndRestore, Messenger_BackUpAndRestoreMsgReceived, true);
         // The pipe handler is registered before the first request is sent, so the reply has a
         // receiver.
         ToGetRestoreFile();
@@ -823,7 +824,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
         }
         if (this.currentSysDiskInfo == null)
         {
-            DialogService.StartAsyncDialog(AppResources.LanguageManager.Translate("无法获取系统硬盘,请退出还原重进"), AppResources.LanguageManager.Translate("无法还原"), null, MessageKind.Warning);
+            DialogService.StartAsyncDialog(AppResources.LanguageManager.Translate("无法获取系统硬盘,请退出还原重进"), AppResources.LanguageManager.Translate("无法还原"), null, MessageLevel.Warning);
             return;
         }
         if (this.currentPreviewDiskInfo == null)
@@ -834,7 +835,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
         if (string.IsNullOrEmpty(this.backupFilePath) || !File.Exists(this.backupFilePath))
         {
             Logger.Info("还原镜像文件不存在");
-            DialogService.StartAsyncDialog(AppResources.LanguageManager.Translate("还原镜像文件不存在，请确认文件是否丢失！"), AppResources.LanguageManager.Translate("无法还原"), null, MessageKind.Warning);
+            DialogService.StartAsyncDialog(AppResources.LanguageManager.Translate("还原镜像文件不存在，请确认文件是否丢失！"), AppResources.LanguageManager.Translate("无法还原"), null, MessageLevel.Warning);
             this.SystemRestorePEViewType = PESystemBackupRestoreViewType.SystemBackupRestoreGuid;
             return;
         }
@@ -842,7 +843,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
         // The target must be at least as large as the disk the image was taken from.
         if (this.currentSysDiskInfo.Total_size < this.currentPreviewDiskInfo.Disk_size)
         {
-            DialogService.StartAsyncDialog(AppResources.LanguageManager.Translate("目标硬盘容量不足，无法进行还原，请更换一个硬盘再试"), AppResources.LanguageManager.Translate("无法还原"), null, MessageKind.Warning);
+            DialogService.StartAsyncDialog(AppResources.LanguageManager.Translate("目标硬盘容量不足，无法进行还原，请更换一个硬盘再试"), AppResources.LanguageManager.Translate("无法还原"), null, MessageLevel.Warning);
             return;
         }
         string archiveLetter = string.Empty;
@@ -853,7 +854,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
         if (this.currentSysDiskInfo.Partitions.Any(part => !part.IsUnallocated && !part.IsSystemReserved() && part.Drive_letter == archiveLetter))
         {
             Logger.Info("签名的备份盘符在硬盘上存在");
-            DialogService.StartAsyncDialog(AppResources.LanguageManager.Translate("还原镜像文件所在分区无法还原，请将备份镜像放到其他盘符处。"), AppResources.LanguageManager.Translate("无法还原"), null, MessageKind.Warning);
+            DialogService.StartAsyncDialog(AppResources.LanguageManager.Translate("还原镜像文件所在分区无法还原，请将备份镜像放到其他盘符处。"), AppResources.LanguageManager.Translate("无法还原"), null, MessageLevel.Warning);
             this.SystemRestorePEViewType = PESystemBackupRestoreViewType.SystemBackupRestoreGuid;
             return;
         }
@@ -863,7 +864,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
            AppResources.LanguageManager.Translate("还原开始后，请勿强制关机，否则会导致还原失败，确定重启吗？"),
            AppResources.LanguageManager.Translate("无法还原"),
            AppResources.LanguageManager.Translate("确定"),
-           MessageKind.Warning))
+           MessageLevel.Warning))
         {
             return;
         }
@@ -892,7 +893,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
         }
         DiskRestorePipeMsgSendInfo restoreInfo = this.restorePipeInfo;
         // The restore is queued only after a fresh disk scan has finished.
-        DiskScanService.GetSingleton().ScanDisksAsync().GetAwaiter().OnCompleted(() =>
+        PipeClient.GetInstance().LoadDisksAsync().GetAwaiter().OnCompleted(() =>
         {
             LoopSender.Instance.AddSendMsg(restoreInfo);
         });
@@ -1115,8 +1116,8 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
     private void RecvRestoreCompletedPipeClient(BaseLibCommunicationInfo<string> pipeInfo)
     {
         Logger.Info("enter-->RecvRestoreCompletedPipeClient");
-        DiskScanService.GetSingleton().IsExcuting = false;
-        DiskScanService.GetSingleton().ScanDisksAsync()
+        PipeClient.GetInstance().IsExcuting = false;
+        PipeClient.GetInstance().LoadDisksAsync()
           .GetAwaiter().OnCompleted(() =>
           {
               DispatcherHelper.SyncRunOnUI(() =>
@@ -1313,7 +1314,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
     /// </summary>
     private void CaseDiskInfosDisplay()
     {
-        List<DiskInfo> diskInfos = DiskScanService.GetSingleton().CloneDisks();
+        List<DiskInfo> diskInfos = PipeClient.GetInstance().CloneDisks();
         if (diskInfos != null)
         {
             if (diskInfos.Count() > 0)
@@ -1357,7 +1358,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
                     {
                         // Only Finish and Excuting replies are handled. An Excuting reply without
                         // an error is treated as having no usable data and ends the run.
-                        if (pipeMsg.Status != ExecutionPhase.Finish && pipeMsg.Status != ExecutionPhase.Excuting)
+                        if (pipeMsg.Status != ExecutionStage.Finish && pipeMsg.Status != ExecutionStage.Excuting)
                         {
                             return;
                         }
@@ -1366,7 +1367,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
                         {
                             // Any accepted reply without an error stops the 20 s preview timer.
                             this.StopTimer();
-                            if (pipeMsg.Status == ExecutionPhase.Finish)
+                            if (pipeMsg.Status == ExecutionStage.Finish)
                             {
                                 DiskPreviewPipeMsgReceiveInfo diskPreviewPipeMsgReceiveInfo = JsonConvert.DeserializeObject<DiskPreviewPipeMsgReceiveInfo>(pipeMsg.Data, new JsonSerializerSettings
                                 {
@@ -1401,7 +1402,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
                     {
 
                         // The file-type reply is acted on only once it is finished.
-                        if (pipeMsg.Status != ExecutionPhase.Finish)
+                        if (pipeMsg.Status != ExecutionStage.Finish)
                         {
                             return;
                         }
@@ -1459,7 +1460,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
                         // Progress is read only from Excuting messages whose data type is the
                         // progress type. A Finish message stops the timer and goes to completion
                         // handling.
-                        if (pipeMsg.Data_type == ProgressDataType && pipeMsg.Status == ExecutionPhase.Excuting)
+                        if (pipeMsg.Data_type == ProgressDataType && pipeMsg.Status == ExecutionStage.Excuting)
                         {
                             DiskRestorePipeProgressReceiveInfo restoreProgress = JsonConvert.DeserializeObject<DiskRestorePipeProgressReceiveInfo>(pipeMsg.Data, new JsonSerializerSettings
                             {
@@ -1471,7 +1472,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
                             }
                         }
 
-                        if (pipeMsg.Status == ExecutionPhase.Finish)
+                        if (pipeMsg.Status == ExecutionStage.Finish)
                         {
                             StopTimer();
                             this.RecvRestoreCompletedPipeClient(pipeMsg);

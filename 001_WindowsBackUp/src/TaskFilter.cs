@@ -7,4 +7,7 @@ public enum TaskFilter : int
     UserImport = 1,
     Backup = 2,
     Restore = 3,
+    AllTaskLog = 4,
+    DeleteTaskLog = 5,
+    LogInformation = 6,
 }

@@ -6,6 +6,7 @@
  * destination and the set of source paths after normalizing them. A language change asks every
  * item to refresh.
  */
+using AppGlobals = WindowsBackUp.Views;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

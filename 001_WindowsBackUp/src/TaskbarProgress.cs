@@ -12,7 +12,7 @@ public static partial class TaskbarProgress
 {
     private static TaskbarItemInfo taskbarItemInfo;
     private static SynchronizationContext syncContext;
-    private static ShellView shellView;
+    private static TrayIconControl shellView;
     private static TaskbarItemProgressState progressState = TaskbarItemProgressState.None;
     private static double progressValue = 0;
 
@@ -29,6 +29,43 @@ public static partial class TaskbarProgress
         TS.MvvmLight.Threading.DispatcherHelper.AsyncRunOnUI(OnClear);
     }
 
+    /// <summary>
+    /// Captures the UI context and the main window's taskbar item, then adds the shell view to
+    /// the main window's root grid.
+    /// </summary>
+    private static void OnBlink()
+    {
+        var window = Application.Current?.MainWindow;
+        if (window == null)
+        {
+            return;
+        }
+
+        syncContext = SynchronizationContext.Current;
+        if (window.TaskbarItemInfo == null)
+        {
+            window.TaskbarItemInfo = new TaskbarItemInfo();
+        }
+        taskbarItemInfo = window.TaskbarItemInfo;
+        if (window.Content is Grid grid)
+        {
+            AddShellView(grid);
+        }
+    }
+
+    private static void OnClear()
+    {
+        OnClear(null);
+    }
+
+    private static void OnClear(object state)
+    {
+        if (Application.Current?.MainWindow?.Content is Grid grid)
+        {
+            ResetShellView(grid);
+        }
+    }
+
     public static void PostToSyncContext()
     {
         try
@@ -36,7 +73,7 @@ public static partial class TaskbarProgress
             // Nothing is posted while no shell view exists.
             if (shellView == null)
             {
-                FileCleanupLogger.LogDebug("invoker is null");
+                AppLogger3.LogDebug("invoker is null");
                 return;
             }
 
@@ -44,7 +81,7 @@ public static partial class TaskbarProgress
         }
         catch (Exception e)
         {
-            FileCleanupLogger.LogError("post to sync context failed, " + e.Message);
+            AppLogger3.LogError("post to sync context failed, " + e.Message);
         }
     }
 
@@ -54,17 +91,17 @@ public static partial class TaskbarProgress
         TS.MvvmLight.Threading.DispatcherHelper.AsyncRunOnUI(() => RemoveShellView(shellView, grid));
     }
 
-    private static void RemoveShellView(ShellView view, Grid grid)
+    private static void RemoveShellView(TrayIconControl view, Grid grid)
     {
         try
         {
             if (view == null)
             {
-                FileCleanupLogger.LogWarn("invoker is null");
+                AppLogger3.LogWarn("invoker is null");
                 return;
             }
 
-            FileCleanupLogger.LogInfo("bnb disposing");
+            AppLogger3.LogInfo("bnb disposing");
             // Blinking, menu and triggers are detached before the view leaves the grid, then its
             // DataContext is cleared.
             view.TrayIcon.IsBlink = false;
@@ -72,29 +109,29 @@ public static partial class TaskbarProgress
             if (view.TrayIcon.ContextMenu != null)
             {
                 view.TrayIcon.ContextMenu = null;
-                FileCleanupLogger.LogDebug("bnb disposing context menu");
+                AppLogger3.LogDebug("bnb disposing context menu");
             }
 
             var triggers = Interaction.GetTriggers(view.TrayIcon);
             if (triggers != null)
             {
                 triggers.Clear();
-                FileCleanupLogger.LogDebug("bnb disposing triggers");
+                AppLogger3.LogDebug("bnb disposing triggers");
             }
 
             if (grid.Children.Contains(view))
             {
                 grid.Children.Remove(view);
-                FileCleanupLogger.LogDebug("bnb disposing from panel");
+                AppLogger3.LogDebug("bnb disposing from panel");
             }
 
             view.DataContext = null;
-            FileCleanupLogger.LogDebug("Invoker data context has been disposed");
+            AppLogger3.LogDebug("Invoker data context has been disposed");
             if (view.TrayIcon != null)
             {
                 view.TrayIcon.Text = string.Empty;
                 view.TrayIcon.Icon = null;
-                FileCleanupLogger.LogDebug("bnb disposing msg");
+                AppLogger3.LogDebug("bnb disposing msg");
                 Task.Delay(100).
                     ContinueWith(t => { Debug.WriteLine("bnb disposing message is cleanded"); },
                         TaskScheduler.FromCurrentSynchronizationContext());
@@ -102,7 +139,7 @@ public static partial class TaskbarProgress
         }
         catch (Exception e)
         {
-            FileCleanupLogger.LogError("b0x exception, " + e.Message);
+            AppLogger3.LogError("b0x exception, " + e.Message);
         }
     }
 
@@ -111,11 +148,11 @@ public static partial class TaskbarProgress
         // The shell view shares the main window's DataContext, so it is not created without one.
         if (Application.Current?.MainWindow?.DataContext == null)
         {
-            FileCleanupLogger.LogError("The main window data context is null");
+            AppLogger3.LogError("The main window data context is null");
             return;
         }
 
-        shellView = new ShellView();
+        shellView = new TrayIconControl();
         shellView.DataContext = Application.Current.MainWindow.DataContext;
         // Tray text and blink come from the view model only when it is a MainViewModel.
         if (Application.Current.MainWindow.DataContext is MainViewModel viewModel)

@@ -1,5 +1,6 @@
 /// <summary>
-/// Byte-backed, numbered 0 to 14 by position; append new members only.
+/// Byte-backed, numbered 0 to 31 by position; append new members only. The P<n> names are other
+/// names of value n.
 /// </summary>
 public enum TrackingEvent : byte
 {
@@ -17,5 +18,30 @@ public enum TrackingEvent : byte
     OSRestore,
     DiskRestore,
     CreatePE,
-    ActiveBackup
+    ActiveBackup,
+    AppWindow,
+    ArchiveManage,
+    Backup,
+    BackUpAndRestore,
+    BackupAndRestore,
+    BackupMenu,
+    Click,
+    Error,
+    ImportBackup,
+    NoBill,
+    OnNotifyRenewLicense,
+    RecordCode,
+    RegisterState,
+    RescueMedia,
+    RescueUsb,
+    RescueUSBMakeStep,
+    Settings,
+    P1 = UserProfile,
+    P2 = StorySale,
+    P4 = RegisterData,
+    P5 = Create,
+    P6 = TaskBannerOpr,
+    P7 = TaskBackup,
+    P13 = CreatePE,
+    P14 = ActiveBackup,
 }

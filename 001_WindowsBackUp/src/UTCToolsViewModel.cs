@@ -16,16 +16,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using TS.MvvmLight.Extensions;
-using WindowsBackUp.Helper.UI;
-using WindowsBackUp.IConstant;
 using WindowsBackUp.Manager;
 using WindowsBackUp.Models;
 using WindowsBackUp.Models.BackupDataBase;
 using WindowsBackUp.Models.Enums;
-using WindowsBackUp.Services;
-using WindowsBackUp.Types;
-using WindowsBackUp.Utitlitys;
-using WindowsBackUp.ViewModels.BackupWindowModel;
 
 /// <summary>
 /// 按UTC时间生成只能取出一次的备份状态结果

@@ -9,7 +9,7 @@ public static class UpdateHelper
 {
 	public static void InitializeLogging()
 	{
-		LogHelper.InitLogger(Logger2.GetInstance());
+		LogHelper.InitLogger(AppLogger.GetInstance());
 	}
 
 	/// <summary>
@@ -31,7 +31,7 @@ public static class UpdateHelper
 		}
 		catch (Exception ex)
 		{
-			FileCleanupLogger.LogError(ex);
+			AppLogger3.LogError(ex);
 		}
 	}
 
@@ -48,7 +48,7 @@ public static class UpdateHelper
 		}
 		catch (Exception ex)
 		{
-			FileCleanupLogger.LogError(ex);
+			AppLogger3.LogError(ex);
 		}
 	}
 }

@@ -1,5 +1,5 @@
 /// <summary>
-/// Byte-backed categories of usage events, numbered 0 to 18 without gaps, covering crash rate, user
+/// Byte-backed categories of usage events, numbered 0 to 40 without gaps, covering crash rate, user
 /// profile, backup, restore and task log actions.
 /// </summary>
 public enum UsageEventType : byte
@@ -23,4 +23,26 @@ public enum UsageEventType : byte
     FileBackupSettings = 16,
     FileRestore = 17,
     TaskLog = 18,
+    ArchiveDelete = 19,
+    ArchiveImport = 20,
+    Backup = 21,
+    BackupCreate = 22,
+    Behavior = 23,
+    CATE_DISK_RESTORE = 24,
+    CATE_SYSTEM_RESTORE = 25,
+    Click = 26,
+    Close = 27,
+    Error = 28,
+    FileBackup = 29,
+    Import = 30,
+    ImportImage = 31,
+    LogManage = 32,
+    Open = 33,
+    options = 34,
+    RescueUsb = 35,
+    ScheduledTask = 36,
+    Shutdown = 37,
+    SystemBackup = 38,
+    SystemRestore = 39,
+    UpFreshTaskAndLog = 40,
 }

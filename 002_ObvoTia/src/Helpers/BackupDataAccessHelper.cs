@@ -31,9 +31,8 @@ namespace ObvoTia.Helpers
             return _dbManager.CheckBackUpTaskDBExists();
         }
         /// <summary>
-        /// Convert throws on a NULL in any of these columns. Both flags read 0 as true and nonzero
-        /// as false. The update methods write IsDeleted true back as 0, so a round trip keeps the
-        /// stored value.
+        /// Convert throws on a NULL in any of these columns. Both flags read nonzero as true, as
+        /// the client writes them, and the update methods write IsDeleted true back as 1.
         /// </summary>
         private TaskExecutePlanInfo MapToTaskExecutePlan(DataRow row)
         {
@@ -47,9 +46,9 @@ namespace ObvoTia.Helpers
                 TimedTimeType = Convert.ToInt32(row["timed_time_type"]),
                 BehavePlanCount = Convert.ToInt32(row["behave_plan_count"]),
                 CreatedWindowsStartCount = Convert.ToInt32(row["created_windows_start_count"]),
-                IsOpenAutoClean = Convert.ToInt32(row["is_open_auto_clean"]) != 0 ? false : true,
+                IsOpenAutoClean = Convert.ToInt32(row["is_open_auto_clean"]) != 0,
                 CleanRetainMaxCount = Convert.ToInt32(row["clean_retain_max_count"]),
-                IsDeleted = Convert.ToInt32(row["is_deleted"]) != 0 ? false : true
+                IsDeleted = Convert.ToInt32(row["is_deleted"]) != 0
             };
         }
 
@@ -88,7 +87,7 @@ namespace ObvoTia.Helpers
                 new SQLiteParameter("@timed_plan_time", plan.TimedPlanTime),
                 new SQLiteParameter("@timed_time_type", plan.TimedTimeType),
                 new SQLiteParameter("@created_windows_start_count", plan.CreatedWindowsStartCount),
-                new SQLiteParameter("@is_deleted", plan.IsDeleted ? 0 : 1),
+                new SQLiteParameter("@is_deleted", plan.IsDeleted ? 1 : 0),
                 new SQLiteParameter("@id", plan.Id)
               };
 
@@ -115,7 +114,7 @@ namespace ObvoTia.Helpers
                 new SQLiteParameter("@timed_plan_time", plan.TimedPlanTime),
                 new SQLiteParameter("@timed_time_type", plan.TimedTimeType),
                 new SQLiteParameter("@created_windows_start_count", plan.CreatedWindowsStartCount),
-                new SQLiteParameter("@is_deleted", plan.IsDeleted ? 0 : 1),
+                new SQLiteParameter("@is_deleted", plan.IsDeleted ? 1 : 0),
                 new SQLiteParameter("@id", plan.Id)
               };
 

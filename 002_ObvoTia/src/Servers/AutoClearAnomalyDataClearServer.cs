@@ -169,7 +169,7 @@ public class AutoClearAnomalyDataClearServer : IDisposable
     }
 
     /// <summary>
-    /// Returns true once the path is gone and the record has been sent for marking. A blank path
+    /// Returns true once the path is gone and the record has been marked. A blank path
     /// also returns true, but its record is not touched.
     /// </summary>
     public bool ClearDirectoryCommand(string dirPath, long id)
@@ -209,7 +209,7 @@ public class AutoClearAnomalyDataClearServer : IDisposable
                         LoggerHelper.Info($"Clear Path Not Exists: {dirPath}");
                     }
 
-                    BackupDataAccessHelper.Instance.UpdateAutoClearSuccessDataAsync(id).ConfigureAwait(false).GetAwaiter();
+                    BackupDataAccessHelper.Instance.UpdateAutoClearSuccessDataAsync(id).ConfigureAwait(false).GetAwaiter().GetResult();
                     clearSuccess = true;
                     break;
                 }

@@ -89,7 +89,7 @@ public class WindowsBackUpPlanTaskServer
         }
     }
 
-    private void StartCheckDistributePlanTask()
+    internal void StartCheckDistributePlanTask()
     {
         // The timer keeps firing while a slow check is still running, and starting the app alone
         // can take about 100 seconds. A tick that finds the flag already at 1 returns at once.

@@ -71,7 +71,7 @@ namespace WindowsBackUp.Helper
             if (jsonData!=null)
             {
                 json = jsonData.SerializeJsonCaseName();
-                FileCleanupLogger.LogInfo(json);
+                AppLogger3.LogInfo(json);
             }
             // Null data leaves json empty, so no file is written, although the folder has already
             // been created.
@@ -113,7 +113,8 @@ namespace WindowsBackUp.Helper
             try
             {
                 var directory = Path.GetDirectoryName(jsonFile);
-                if (!Directory.Exists(directory))
+                // A bare file name has no directory part, so no directory is created for it.
+                if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
                 {
                     Directory.CreateDirectory(directory);
                 }
@@ -136,6 +137,24 @@ namespace WindowsBackUp.Helper
             }
             // Any failure while creating the folder or writing returns false instead of throwing.
             return false;
+        }
+        /// <summary>
+        /// 是否可以反序列化为 json
+        /// </summary>
+        public static bool CanDeserializableJson(string json)
+        {
+            if (string.IsNullOrWhiteSpace(json))
+            {
+                return false;
+            }
+            try
+            {
+                return json.FromJson<object>() != null;
+            }
+            catch
+            {
+                return false;
+            }
         }
         public static T JsonDerialize<T>(this string json) where T : class
         {

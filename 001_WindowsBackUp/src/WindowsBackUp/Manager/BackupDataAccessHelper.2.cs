@@ -4,7 +4,6 @@ using System;
 using System.Data;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using WindowsBackUp.Common;
 using WindowsBackUp.Models.Enums;
 using WindowsBackUp.Views;
 using Newtonsoft.Json;
@@ -212,9 +211,9 @@ namespace WindowsBackUp.Manager
                 TimedTimeType = Convert.ToInt32(row[ExecutionGuard.aup(249307737)]),
                 BehavePlanCount = Convert.ToInt32(row[ExecutionGuard.aup(249307715)]),
                 CreatedWindowsStartCount = Convert.ToInt32(row[ExecutionGuard.aup(249307691)]),
-                IsOpenAutoClean = Convert.ToInt32(row[ExecutionGuard.aup(249307657)]) == 0,
+                IsOpenAutoClean = Convert.ToInt32(row[ExecutionGuard.aup(249307657)]) != 0,
                 CleanRetainMaxCount = Convert.ToInt32(row[ExecutionGuard.aup(249307888)]),
-                IsDeleted = Convert.ToInt32(row[ExecutionGuard.aup(249309035)]) == 0
+                IsDeleted = Convert.ToInt32(row[ExecutionGuard.aup(249309035)]) != 0
             };
         }
 
@@ -662,13 +661,13 @@ namespace WindowsBackUp.Manager
         {
             ThrowIfDisposed();
 
-            // The task and its plan are read one after the other, not in parallel. TaskExecutePlan
+            // The task and its plan are read one after the other, not in parallel. TaskPlanInfo
             // is null when the task has no plan row.
             var taskInfo = await GetBackupTaskByIdAsync(taskId);
             var completeInfo = new TaskCompleteInfo
             {
-                TaskInfo = taskInfo,
-                TaskExecutePlan =await GetTaskExecutePlanByTaskIdAsync(taskId),
+                Task = taskInfo,
+                TaskPlanInfo =await GetTaskExecutePlanByTaskIdAsync(taskId),
             };
             // 名称拼接抽取为当前类的公有方法，对外开放
             completeInfo.LastBackupTaskName = BuildTaskNameForCompleteInfo(completeInfo);

@@ -6,9 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using TS.Common;
-using LogManager = WindowsBackUp.Manager.Backup.LogManager;
 using WindowsBackUp.Models.BackupDataBase;
-using WindowsBackUp.Manager.QcloudCos;
 using WindowsBackUp.Models;
 
 namespace WindowsBackUp.Manager

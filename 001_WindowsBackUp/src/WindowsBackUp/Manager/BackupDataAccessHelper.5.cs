@@ -211,7 +211,7 @@ namespace WindowsBackUp.Manager
         public async Task<List<AutoClearPathInfo>> GetAutoClearPathListAsync()
         {
             const string Sql = BackupDataBaseConst.SQL.SelectBackupPathsPathToClean;
-            var table = await _dbManager.ExecuteQueryAsync(Sql, [new SQLiteParameter("@IsClean", 0), new SQLiteParameter("@IsEnable", 1)]);
+            var table = await _dbManager.ExecuteQueryAsync(Sql, [new SQLiteParameter("@IsClean", (object)0), new SQLiteParameter("@IsEnable", 1)]);
 
             // An empty result table gives an empty list, never null.
             return table.Rows.Cast<DataRow>()

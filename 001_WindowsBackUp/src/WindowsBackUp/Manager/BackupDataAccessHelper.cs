@@ -61,6 +61,7 @@ namespace WindowsBackUp.Manager
 
         #region 备份任务相关操作
 
+#if false // Repeat of CreateBackupTaskAsync in BackupDataAccessHelper.2.cs, which returns the new id; this one returns 0.
         /// <summary>
         /// 创建备份任务
         /// </summary>
@@ -89,6 +90,7 @@ namespace WindowsBackUp.Manager
             var result = await _dbManager.ExecuteScalarAsync(sql, parameters);
             return Convert.ToInt64(result);
         }
+#endif
 
         /// <summary>
         /// 根据ID获取备份任务
@@ -441,10 +443,12 @@ namespace WindowsBackUp.Manager
                 new System.Data.SQLite.SQLiteParameter("@backupExtent", (int)document.BackupExtent),
                 new System.Data.SQLite.SQLiteParameter("@successTime", document.SuccessTime),
                 new System.Data.SQLite.SQLiteParameter("@filePath", document.FilePath),
-                new System.Data.SQLite.SQLiteParameter("@isDeleted", 0)
+                // Boxed, because a bare 0 picks the (name, DbType) constructor and stores NULL.
+                new System.Data.SQLite.SQLiteParameter("@isDeleted", (object)0)
             };
 
-            var result = await _dbManager.ExecuteScalarAsync(sql, parameters);
+            // The INSERT yields no value of its own, so the new row id is selected after it.
+            var result = await _dbManager.ExecuteScalarAsync(sql + "; SELECT last_insert_rowid();", parameters);
             return Convert.ToInt64(result);
         }
 
@@ -875,7 +879,8 @@ namespace WindowsBackUp.Manager
                 new System.Data.SQLite.SQLiteParameter("@createTime", logInfo.CreateTime)
             };
 
-            var result = await _dbManager.ExecuteScalarAsync(sql, parameters);
+            // The INSERT yields no value of its own, so the new row id is selected after it.
+            var result = await _dbManager.ExecuteScalarAsync(sql + "; SELECT last_insert_rowid();", parameters);
             return Convert.ToInt64(result);
         }
 

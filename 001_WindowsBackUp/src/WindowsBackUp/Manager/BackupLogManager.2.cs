@@ -6,8 +6,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 
-using WindowsBackUp.Common;
-using WindowsBackUp.DataAccessHelper;
 using WindowsBackUp.Helper;
 using WindowsBackUp.Manager;
 using WindowsBackUp.Models;

@@ -35,9 +35,10 @@ namespace WindowsBackUp.Manager
         private readonly object _initLock = new object();
         private SqliteWalDatabaseManager()
         {
-            // The database lives in a "Database" folder beside the executing assembly. That
-            // location must be writable, or initialization fails.
-            _dirPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Database");
+            // The database lives in a "Configures" folder beside the executing assembly, where the
+            // service (one folder below) also opens it. That location must be writable, or
+            // initialization fails.
+            _dirPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Configures");
             _dbPath = Path.Combine(_dirPath, DefaultDbPath);
             _connectionString = $"Data Source={_dbPath};Version=3;";
             // The folder, the file, the WAL mode and the tables are all set up on first access to
@@ -323,6 +324,101 @@ namespace WindowsBackUp.Manager
                             ModifiedDate DATETIME DEFAULT CURRENT_TIMESTAMP
                             );";
 
+                case DataBaseTableType.BackupTaskTable:
+                    return @"CREATE TABLE IF NOT EXISTS BackupTaskTable (
+                            TaskId INTEGER PRIMARY KEY AUTOINCREMENT,
+                            TaskName TEXT,
+                            TaskType INTEGER DEFAULT 0,
+                            TaskStatus INTEGER DEFAULT 0,
+                            FileSavePath TEXT,
+                            LastSuccessTime INTEGER DEFAULT 0,
+                            CreateTime INTEGER DEFAULT 0,
+                            BackupDiskPartData TEXT,
+                            IsDeleted INTEGER DEFAULT 0
+                            );";
+
+                case DataBaseTableType.BackupSuccessDocumentsTable:
+                    return @"CREATE TABLE IF NOT EXISTS BackupSuccessDocumentsTable (
+                            Id INTEGER PRIMARY KEY AUTOINCREMENT,
+                            TaskId INTEGER NOT NULL,
+                            Name TEXT,
+                            BackupGuid TEXT,
+                            BackupExtent INTEGER DEFAULT 0,
+                            SuccessTime INTEGER DEFAULT 0,
+                            FilePath TEXT,
+                            IsDeleted INTEGER DEFAULT 0
+                            );";
+
+                case DataBaseTableType.BackupSystemTaskInfoTable:
+                    // TaskId is UNIQUE, so the helper's INSERT OR REPLACE keeps one row per task.
+                    return @"CREATE TABLE IF NOT EXISTS BackupSystemTaskInfoTable (
+                            Id INTEGER PRIMARY KEY AUTOINCREMENT,
+                            TaskId INTEGER NOT NULL UNIQUE,
+                            TotalItemSize REAL DEFAULT 0,
+                            TotalSelectCount INTEGER DEFAULT 0,
+                            TargetDirPath TEXT,
+                            WindowsVersion TEXT,
+                            IsOnlyCheckSystem INTEGER DEFAULT 0,
+                            BackupMsgSendInfo TEXT
+                            );";
+
+                case DataBaseTableType.BackupFileTaskInfoTable:
+                    return @"CREATE TABLE IF NOT EXISTS BackupFileTaskInfoTable (
+                            Id INTEGER PRIMARY KEY AUTOINCREMENT,
+                            TaskId INTEGER NOT NULL UNIQUE,
+                            TotalItemSize REAL DEFAULT 0,
+                            TotalSelectCount INTEGER DEFAULT 0,
+                            TargetDirPath TEXT,
+                            BackupMsgSendInfo TEXT
+                            );";
+
+                case DataBaseTableType.BackupDiskTaskInfoTable:
+                    return @"CREATE TABLE IF NOT EXISTS BackupDiskTaskInfoTable (
+                            Id INTEGER PRIMARY KEY AUTOINCREMENT,
+                            TaskId INTEGER NOT NULL UNIQUE,
+                            TotalItemSize REAL DEFAULT 0,
+                            TotalSelectCount INTEGER DEFAULT 0,
+                            TargetDirPath TEXT,
+                            BackupMsgSendInfo TEXT
+                            );";
+
+                case DataBaseTableType.BackupTaskLogTable:
+                    return @"CREATE TABLE IF NOT EXISTS BackupTaskLogTable (
+                            Id INTEGER PRIMARY KEY AUTOINCREMENT,
+                            TaskId INTEGER NOT NULL,
+                            OperateType INTEGER DEFAULT 0,
+                            CreateTime INTEGER DEFAULT 0
+                            );";
+
+                case DataBaseTableType.TaskExecutePlan:
+                    // Shared with the service, which reads the due plans and writes them back.
+                    // plan_type 0 one-time, 1 timed, 2 boot count; both flags store 1 for true.
+                    return @"CREATE TABLE IF NOT EXISTS task_execute_plan (
+                            id INTEGER PRIMARY KEY AUTOINCREMENT,
+                            task_id INTEGER NOT NULL,
+                            plan_type INTEGER NOT NULL DEFAULT 0,
+                            create_time INTEGER NOT NULL DEFAULT 0,
+                            timed_plan_time INTEGER NOT NULL DEFAULT 0,
+                            timed_time_type INTEGER NOT NULL DEFAULT 0,
+                            behave_plan_count INTEGER NOT NULL DEFAULT 0,
+                            created_windows_start_count INTEGER NOT NULL DEFAULT 0,
+                            is_open_auto_clean INTEGER NOT NULL DEFAULT 0,
+                            clean_retain_max_count INTEGER NOT NULL DEFAULT 0,
+                            is_deleted INTEGER NOT NULL DEFAULT 0
+                            );";
+
+                case DataBaseTableType.AutoClearPathInfo:
+                    // Shared with the service, which deletes the pending paths (clear_states 0)
+                    // and marks their rows.
+                    return @"CREATE TABLE IF NOT EXISTS auto_clear_pathinfo (
+                            id INTEGER PRIMARY KEY AUTOINCREMENT,
+                            task_id INTEGER NOT NULL,
+                            deleted_dir_path TEXT,
+                            clear_states INTEGER NOT NULL DEFAULT 0,
+                            clear_type INTEGER NOT NULL DEFAULT 0,
+                            is_deleted INTEGER NOT NULL DEFAULT 0
+                            );";
+
                 default:
                     // An empty string tells CreateAllTables there is nothing to create for this
                     // type.
@@ -408,6 +504,52 @@ namespace WindowsBackUp.Manager
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// 异步执行非查询SQL命令，参数为名称与值的字典
+        /// </summary>
+        public async Task<int> ExecuteAsync(string sql, Dictionary<string, object> parameters)
+        {
+            return await ExecuteNonQueryAsync(sql, ToParameters(parameters));
+        }
+
+        /// <summary>
+        /// 异步执行查询SQL命令，参数为名称与值的字典，返回DataTable
+        /// </summary>
+        public async Task<DataTable> ExecuteQueryAsync(string sql, Dictionary<string, object> parameters)
+        {
+            return await ExecuteQueryAsync(sql, ToParameters(parameters));
+        }
+
+        /// <summary>
+        /// 异步执行查询SQL命令，返回DataSet
+        /// </summary>
+        public async Task<DataSet> ExecuteDataSetAsync(string sql, params SQLiteParameter[] parameters)
+        {
+            var dataSet = new DataSet();
+            dataSet.Tables.Add(await ExecuteQueryAsync(sql, parameters));
+            return dataSet;
+        }
+
+        /// <summary>
+        /// 异步获取已打开的数据库连接，由调用方释放
+        /// </summary>
+        public async Task<SQLiteConnection> GetConnectionAsync()
+        {
+            EnsureInitialized();
+
+            var connection = new SQLiteConnection(_connectionString);
+            await connection.OpenAsync();
+            return connection;
+        }
+
+        /// <summary>
+        /// 字典的键是参数名，值为null时写入NULL
+        /// </summary>
+        private static SQLiteParameter[] ToParameters(Dictionary<string, object> parameters)
+        {
+            return parameters?.Select(kvp => new SQLiteParameter(kvp.Key, kvp.Value ?? DBNull.Value)).ToArray();
         }
 
         /// <summary>

@@ -84,6 +84,16 @@ namespace WindowsBackUp.Manager
             set { _taskPlanInfo = value; RaisePropertyChanged("TaskPlanInfo"); }
         }
 
+        private string _lastBackupTaskName;
+        /// <summary>
+        /// 任务名称（BackupDataAccessHelper.BuildTaskNameForCompleteInfo）
+        /// </summary>
+        public string LastBackupTaskName
+        {
+            get { return this._lastBackupTaskName; }
+            set { this._lastBackupTaskName = value; }
+        }
+
     }
     /// <summary>
     /// 任务统计
@@ -131,6 +141,26 @@ namespace WindowsBackUp.Manager
         {
             get { return this._diskTasks; }
             set { this._diskTasks = value; }
+        }
+
+        private int _enabledTasks;
+        /// <summary>
+        /// 启用任务数
+        /// </summary>
+        public int EnabledTasks
+        {
+            get { return this._enabledTasks; }
+            set { this._enabledTasks = value; }
+        }
+
+        private int _disabledTasks;
+        /// <summary>
+        /// 禁用任务数
+        /// </summary>
+        public int DisabledTasks
+        {
+            get { return this._disabledTasks; }
+            set { this._disabledTasks = value; }
         }
 
     }

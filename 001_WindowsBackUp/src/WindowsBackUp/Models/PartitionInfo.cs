@@ -604,6 +604,76 @@ namespace WindowsBackUp.Models
             return info;
         }
 
+        public bool Can_write { get; set; }
+
+        public bool Is_readonly { get; set; }
+
+        public bool Is_size_zero { get; set; }
+
+        public bool Is_backup { get; set; }
+
+        public bool Is_ospartition { get; set; }
+
+        public bool Is_system_disk { get; set; }
+
+        public bool Is_system_partion { get; set; }
+
+        public bool IsBitLocker { get; set; }
+
+        public bool IsDynVol { get; set; }
+
+        public bool MaybeRecoveryPartition { get; set; }
+
+        public string File_system { get; set; }
+
+        public string Disk_letter { get; set; }
+
+        public string Drive { get; set; }
+
+        public string Drive_letter { get; set; }
+
+        public string Drtype { get; set; }
+
+        public long Part_offset { get; set; }
+
+        public long Part_size { get; set; }
+
+        public long Disk_size { get; set; }
+
+        public long Size { get; set; }
+
+        public double Used_Size { get; set; }
+
+        public double Total_size_by_MB { get; set; }
+
+        public double Utilization { get; set; }
+
+        public FileSystemType Filesys_type { get; set; }
+
+        public FileSystemType Dpt_fs { get; set; }
+
+        public PartitionTableType DptType { get; set; }
+
+        public PartitionTableType Dpt_type { get; set; }
+
+        public UsbDiskType Usb_disk_type { get; set; }
+
+        /// <summary>
+        ///     Unallocated space counts as free space.
+        /// </summary>
+        public bool IsUnallocated => this.Partition_type == PartitionType.Unallocated;
+
+        public bool IsFreeSpace => this.Partition_type == PartitionType.Unallocated;
+
+        /// <summary>
+        ///     ESP, MSR, OEM and WRE partitions are reserved by the system.
+        /// </summary>
+        public bool IsSystemReserved()
+        {
+            return this.Partition_type == PartitionType.ESP || this.Partition_type == PartitionType.MSR ||
+                   this.Partition_type == PartitionType.OEM || this.Partition_type == PartitionType.WRE;
+        }
+
         /// <summary>
         ///     setting total size
         /// </summary>

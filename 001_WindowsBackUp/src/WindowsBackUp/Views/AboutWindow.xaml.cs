@@ -22,11 +22,11 @@ namespace WindowsBackUp.Views
 
         internal TrialStatusWindow RootWindow;
 
-        internal StatusIndicator FirstStatusIndicator;
+        internal AnimatedCounter FirstStatusIndicator;
 
-        internal StatusIndicator SecondStatusIndicator;
+        internal AnimatedCounter SecondStatusIndicator;
 
-        internal StatusIndicator ThirdStatusIndicator;
+        internal AnimatedCounter ThirdStatusIndicator;
 
         private bool contentLoaded;
 
@@ -68,7 +68,7 @@ namespace WindowsBackUp.Views
             InitializeComponent();
             Loaded += OnLoaded;
 
-            long systemUsedSeconds = SystemInfo.ihn();
+            long systemUsedSeconds = SystemInfo.GetInstallAgeInSeconds();
 
             if (systemUsedSeconds > 5_0000_0000)
             {
@@ -113,16 +113,16 @@ namespace WindowsBackUp.Views
             }
         }
 
-        public int InstalledApplicationsCount => SystemInfo.iho();
+        public int InstalledApplicationsCount => SystemInfo.CountInstalledPrograms();
 
 
-        public double SystemUsedSizeGB => SystemInfo.ihm();
+        public double SystemUsedSizeGB => SystemInfo.GetSystemDiskTotalSize();
 
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            FirstStatusIndicator.fwr();
-            SecondStatusIndicator.fwr();
-            ThirdStatusIndicator.fwr();
+            FirstStatusIndicator.StartAnimation();
+            SecondStatusIndicator.StartAnimation();
+            ThirdStatusIndicator.StartAnimation();
         }
 
         private void OnCheckBoxChecked(object sender, RoutedEventArgs e)
@@ -236,13 +236,13 @@ namespace WindowsBackUp.Views
                     ((System.Windows.Controls.Border) target).MouseDown += OnFeedbackBorderMouseDown;
                     break;
                 case 3:
-                    FirstStatusIndicator = (StatusIndicator) target;
+                    FirstStatusIndicator = (AnimatedCounter) target;
                     break;
                 case 4:
-                    SecondStatusIndicator = (StatusIndicator) target;
+                    SecondStatusIndicator = (AnimatedCounter) target;
                     break;
                 case 5:
-                    ThirdStatusIndicator = (StatusIndicator) target;
+                    ThirdStatusIndicator = (AnimatedCounter) target;
                     break;
                 case 6:
                     ((System.Windows.Controls.CheckBox) target).Checked += OnCheckBoxChecked;

@@ -8,5 +8,6 @@ namespace WindowsBackUp.Views
         None = 0,
         Excuting = 1,
         AllComplete = 2,
+        ErrorException = 3,
     }
 }

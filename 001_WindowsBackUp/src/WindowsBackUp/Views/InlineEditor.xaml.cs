@@ -376,7 +376,7 @@ namespace WindowsBackUp.Views
 
                 string output = string.Empty;
 
-                FileCleanupLogger.LogInfo("磁盘名称不符合要求");
+                AppLogger3.LogInfo("磁盘名称不符合要求");
 
                 if (!FileNameValidator.IsValidFileName(text))
                 {
@@ -388,10 +388,10 @@ namespace WindowsBackUp.Views
                     // The candidate full path is built from PathText with the original name
                     // replaced by the new one.
                     full_path = FileNameValidator.ReplaceLast(PathText, _originalText, text);
-                    FileCleanupLogger.LogInfo($"验证文件 路径 {PathText} {_originalText} {text}");
+                    AppLogger3.LogInfo($"验证文件 路径 {PathText} {_originalText} {text}");
                     if (string.IsNullOrEmpty(full_path))
                     {
-                        FileCleanupLogger.LogInfo("验证文件 路径长度不符合要求");
+                        AppLogger3.LogInfo("验证文件 路径长度不符合要求");
                     }
 
                     var file_name = Path.GetFileName(full_path);
@@ -418,18 +418,18 @@ namespace WindowsBackUp.Views
 
                         if (string.IsNullOrEmpty(output))
                         {
-                            FileCleanupLogger.LogInfo("输入的文件夹名称需要修改");
+                            AppLogger3.LogInfo("输入的文件夹名称需要修改");
                             return false;
                         }
                         else if (Directory.Exists(output))
                         {
-                            FileCleanupLogger.LogInfo("输入的文件夹名称已存在");
+                            AppLogger3.LogInfo("输入的文件夹名称已存在");
                             return false;
                         }
                     }
                     else
                     {
-                        FileCleanupLogger.LogInfo("父目录不是选择目录无需修改父目录 ");
+                        AppLogger3.LogInfo("父目录不是选择目录无需修改父目录 ");
 
                         output = parent_dir;
 
@@ -440,7 +440,7 @@ namespace WindowsBackUp.Views
 
                     if (File.Exists(full_path))
                     {
-                        FileCleanupLogger.LogInfo("输入的文件名称已存在");
+                        AppLogger3.LogInfo("输入的文件名称已存在");
                         return false;
                     }
 
@@ -448,7 +448,7 @@ namespace WindowsBackUp.Views
                     // accepted.
                     if (full_path.Length >= 260)
                     {
-                        FileCleanupLogger.LogInfo("输入的Word文档路径长度不符合要求");
+                        AppLogger3.LogInfo("输入的Word文档路径长度不符合要求");
                         return false;
 
                     }
@@ -462,7 +462,7 @@ namespace WindowsBackUp.Views
             }
             catch (Exception ex)
             {
-                FileCleanupLogger.LogInfo("KChoicePathEditControl 的 ValidateText 函数出错:" + ex.Message);
+                AppLogger3.LogInfo("KChoicePathEditControl 的 ValidateText 函数出错:" + ex.Message);
                 return false;
             }
         }

@@ -40,5 +40,14 @@ namespace WindowsBackUp.Views
                     new System.Action(() => HandleLeftButtonMove(e)));
             }
         }
+
+        /// <summary>
+        /// Drags the application's main window, as DragBehavior does.
+        /// </summary>
+        private void HandleLeftButtonMove(MouseEventArgs e)
+        {
+            Window wnd = Application.Current.MainWindow;
+            wnd.DragMove();
+        }
     }
 }

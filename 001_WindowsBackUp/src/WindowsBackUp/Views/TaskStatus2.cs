@@ -11,5 +11,7 @@ namespace WindowsBackUp.Views
         Completed = 3,
         Failed = 4,
         Cancelled = 5,
+        Deleting = 6,
+        BeingCompressed = 7,
     }
 }

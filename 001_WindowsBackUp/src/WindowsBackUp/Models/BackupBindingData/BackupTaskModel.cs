@@ -109,6 +109,26 @@ namespace WindowsBackUp.Models.BackupBindingData
         }
 
         /// <summary>
+        /// 备份任务(BackupTaskCompleteInfo.Task)
+        /// </summary>
+        public BackupDataBase.BackupTask BackupTask => BackupTaskCompleteInfo?.Task;
+
+        /// <summary>
+        /// 任务ID(BackupTaskCompleteInfo.Task.TaskId)
+        /// </summary>
+        public long TaskId => BackupTaskCompleteInfo?.Task?.TaskId ?? 0;
+
+        /// <summary>
+        /// 执行类型的数值(2为暂停)
+        /// </summary>
+        public int Task_State => (int)BackupTaskExcuteType;
+
+        /// <summary>
+        /// 是否暂停
+        /// </summary>
+        public bool IsPauseTask => BackupTaskExcuteType == Views.TaskStatus2.Paused;
+
+        /// <summary>
         /// 备份任务执行类型
         /// </summary>
         public Views.TaskStatus2 BackupTaskExcuteType

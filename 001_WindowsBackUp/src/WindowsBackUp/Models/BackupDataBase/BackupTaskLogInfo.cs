@@ -25,6 +25,14 @@ namespace WindowsBackUp.Models.BackupDataBase
         /// </summary>
         public long OperateTime { get; set; }
         /// <summary>
+        /// 操作类型（BackupTaskLogTable）
+        /// </summary>
+        public BackupLogOperateType OperateType { get; set; }
+        /// <summary>
+        /// 创建时间（BackupTaskLogTable）
+        /// </summary>
+        public long CreateTime { get; set; }
+        /// <summary>
         /// 备份的文件路径 Generate_Path
         /// </summary>
         public string BackupFilePath { get; set; }

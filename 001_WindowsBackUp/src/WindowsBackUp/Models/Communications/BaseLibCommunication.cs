@@ -27,12 +27,12 @@ namespace WindowsBackUp.Models.Communications
             {
                 Request_cmd = (int)RequestType.Data,
                 Control_cmd = ControlCommand.DiskCount,
-                Module_id = TaskKind.BackUpAndRestore,
+                Module_id = BackupScenario.BackUpAndRestore,
                 Has_data = false,
                 Trigger_control = 1,
                 Data = string.Empty,
             };
-            return PipeClient2.GetInstance().SendCommand(sendInfo);
+            return SharedMemoryPipeClient.GetInstance().SendSucceeded(sendInfo);
         }
 
         public bool SendMenuDiskInfo(DiskInfo disk, string file_path, string session_guid, string backup_guid)
@@ -45,7 +45,7 @@ namespace WindowsBackUp.Models.Communications
                 {
                     Request_cmd = (int)RequestType.Data,
                     Control_cmd = ControlCommand.DiskBackUp,
-                    Module_id = TaskKind.BackUpAndRestore,
+                    Module_id = BackupScenario.BackUpAndRestore,
                     Has_data = true,
                     Trigger_control = (int)BackupOrRestore.BackUpBoot,
                 };
@@ -71,7 +71,7 @@ namespace WindowsBackUp.Models.Communications
                 // match the payload.
                 sendInfo.Data_size = Encoding.Default.GetByteCount(json);
                 sendInfo.Data = data;
-                return PipeClient2.GetInstance().SendCommand(sendInfo);
+                return SharedMemoryPipeClient.GetInstance().SendSucceeded(sendInfo);
             }
             return false;
         }
@@ -188,7 +188,7 @@ namespace WindowsBackUp.Models.Communications
             {
                 Request_cmd = (int)RequestType.Data,
                 Control_cmd = ControlCommand.DiskBackUp,
-                Module_id = TaskKind.BackUpAndRestore,
+                Module_id = BackupScenario.BackUpAndRestore,
                 Has_data = false,
                 Trigger_control = (int)BackupOrRestore.Stop,
             };
@@ -199,7 +199,7 @@ namespace WindowsBackUp.Models.Communications
             string json = SerializableHelper.SerializeJsonCaseName(data);
             sendInfo.Data_size = Encoding.Default.GetByteCount(json);
             sendInfo.Data = data;
-            return PipeClient2.GetInstance().SendCommand(sendInfo);
+            return SharedMemoryPipeClient.GetInstance().SendSucceeded(sendInfo);
         }
 
         /// <summary>
@@ -211,7 +211,7 @@ namespace WindowsBackUp.Models.Communications
             {
                 Request_cmd = (int)RequestType.Data,
                 Control_cmd = ControlCommand.DiskBackUp,
-                Module_id = TaskKind.BackUpAndRestore,
+                Module_id = BackupScenario.BackUpAndRestore,
                 Has_data = false,
                 Trigger_control = (int)BackupOrRestore.Pause,
             };
@@ -222,7 +222,7 @@ namespace WindowsBackUp.Models.Communications
             string json = SerializableHelper.SerializeJsonCaseName(data);
             sendInfo.Data_size = Encoding.Default.GetByteCount(json);
             sendInfo.Data = data;
-            return PipeClient2.GetInstance().SendCommand(sendInfo);
+            return SharedMemoryPipeClient.GetInstance().SendSucceeded(sendInfo);
         }
 
         /// <summary>
@@ -234,7 +234,7 @@ namespace WindowsBackUp.Models.Communications
             {
                 Request_cmd = (int)RequestType.Data,
                 Control_cmd = ControlCommand.DiskBackUp,
-                Module_id = TaskKind.BackUpAndRestore,
+                Module_id = BackupScenario.BackUpAndRestore,
                 Has_data = false,
                 Trigger_control = (int)BackupOrRestore.Continue,
             };
@@ -245,7 +245,7 @@ namespace WindowsBackUp.Models.Communications
             string json = SerializableHelper.SerializeJsonCaseName(data);
             sendInfo.Data_size = Encoding.Default.GetByteCount(json);
             sendInfo.Data = data;
-            return PipeClient2.GetInstance().SendCommand(sendInfo);
+            return SharedMemoryPipeClient.GetInstance().SendSucceeded(sendInfo);
         }
     }
 }

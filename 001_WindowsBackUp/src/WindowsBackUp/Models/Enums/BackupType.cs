@@ -1,5 +1,6 @@
 /*
- * Backup target: disk (1), files (2) or system (3); zero has no name.
+ * Backup target: disk (1), files (2) or system (3), then full (4) and incremental (5); zero has no
+ * name.
  */
 namespace WindowsBackUp.Models.Enums
 {
@@ -8,5 +9,7 @@ namespace WindowsBackUp.Models.Enums
         Disk = 1,
         Files = 2,
         System = 3,
+        Full = 4,
+        Incremental = 5,
     }
 }

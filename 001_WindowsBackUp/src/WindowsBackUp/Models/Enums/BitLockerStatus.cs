@@ -9,5 +9,7 @@ namespace WindowsBackUp.Models.Enums
         Unlock = 1,
         Lock = 2,
         Else = 3,
+        Unknow = 4,
+        NotEncrypted = 5,
     }
 }

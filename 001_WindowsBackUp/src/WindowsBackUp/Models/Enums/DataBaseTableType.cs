@@ -1,5 +1,6 @@
 /*
- * Identifies one of six database tables, numbered 0 to 5, from backup tasks through to task logs.
+ * Identifies one of the database tables, numbered 0 to 13: the six first tables, then the tables
+ * the data access helper reads and writes, and last the plan and clear-path tables the service shares.
  */
 namespace WindowsBackUp.Models.Enums
 {
@@ -11,5 +12,13 @@ namespace WindowsBackUp.Models.Enums
         BackUpFileTaskInfo = 3,
         BackupDiskOrPartInfo = 4,
         BackupTaskLogInfo = 5,
+        BackupTaskTable = 6,
+        BackupSuccessDocumentsTable = 7,
+        BackupSystemTaskInfoTable = 8,
+        BackupFileTaskInfoTable = 9,
+        BackupDiskTaskInfoTable = 10,
+        BackupTaskLogTable = 11,
+        TaskExecutePlan = 12,
+        AutoClearPathInfo = 13,
     }
 }

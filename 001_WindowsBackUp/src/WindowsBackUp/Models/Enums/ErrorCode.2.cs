@@ -489,5 +489,15 @@ namespace WindowsBackUp.Models.Enums
         /// </summary>
         [ErrorDescription(10098, LangKeySet.Failed_AppPart_NotNtfs)]
         App_Part_Not_NTFS,
+
+        // Other names the callers use for the codes above.
+        Success = None,
+        Succ = None,
+        OK = None,
+        ERR_SUCCESS = None,
+        NONE = None,
+        Failed = Failed_Unkonow,
+        SystemUnknow = Failed_Unkonow,
+        Cancelled = User_Cancel,
     }
 }

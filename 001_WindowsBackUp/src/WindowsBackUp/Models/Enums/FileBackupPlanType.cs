@@ -16,6 +16,11 @@ namespace WindowsBackUp.Models.Enums
         /// <summary>
         /// 事件计划
         /// </summary>
-        Behavior = 2
+        Behavior = 2,
+
+        /// <summary>
+        /// 无计划(None 的另一个名字)
+        /// </summary>
+        NotAuto = None
     }
 }

@@ -1,11 +1,12 @@
 /*
- * Two import dialog states, numbered from 1, so the default 0 names neither.
+ * Import dialog states, numbered from 1, so the default 0 names none.
  */
 namespace WindowsBackUp.Models.Enums
 {
     public enum ImportDialogViewType
     {
         ImportParsing = 1,
-        ImportFailed = 2
+        ImportFailed = 2,
+        ImportDisplay = 3,
     }
 }

@@ -12,6 +12,7 @@ namespace WindowsBackUp.Models.Enums
         [ErrorDescription(1, LangKeySet.GPT)]
         GPT = 1,
         [ErrorDescription(2, LangKeySet.MBR)]
-        MBR = 2
+        MBR = 2,
+        Unknown = 3,
     }
 }

@@ -58,6 +58,9 @@ namespace WindowsBackUp.Models.Enums
         /// <summary>
         /// 文件类型还原页面
         /// </summary>
-        FileRestoreProcess
+        FileRestoreProcess,
+        SystemRestoreProcessCompleted,
+        DiskPartRestoreProcessFinished,
+        DiskPartRestoreProcessStop,
     }
 }

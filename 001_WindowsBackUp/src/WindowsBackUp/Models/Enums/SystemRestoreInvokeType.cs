@@ -1,7 +1,7 @@
 namespace WindowsBackUp.Models.Enums
 {
     /// <summary>
-    /// 界面跳转参数类型，1为空值启动，2为任务启动，3为备份档案启动，4为导入文件启动
+    /// 界面跳转参数类型，1为空值启动，2为任务启动，3为备份档案启动，4为导入文件启动，5-7为任务、历史、备份结果启动
     /// </summary>
     public enum SystemRestoreInvokeType
     {
@@ -23,6 +23,9 @@ namespace WindowsBackUp.Models.Enums
         /// <summary>
         /// 导入点击
         /// </summary>
-        ImportInvoke = 4
+        ImportInvoke = 4,
+        TaskInvoke = 5,
+        HistoryInvoke = 6,
+        BackupResultInvoke = 7,
     }
 }

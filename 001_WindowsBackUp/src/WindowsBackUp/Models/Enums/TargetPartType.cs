@@ -11,6 +11,7 @@ namespace WindowsBackUp.Models.Enums
         BaseDataPart = 3,
         EFI = 4,
         MSR = 5,
-        WRE = 6
+        WRE = 6,
+        ExtendPart = 7,
     }
 }

@@ -15,7 +15,7 @@ namespace WindowsBackUp.Models.PipeMsgModels
 		//控制命令
 		private ControlCommand _control_cmd;
         //模块id
-        private TaskKind _module_id;
+        private BackupScenario _module_id;
 		//是否包含data
 		private bool _has_data;
 		//是否触发控制
@@ -44,7 +44,7 @@ namespace WindowsBackUp.Models.PipeMsgModels
 		}
 
         [DataMember(Name = "module_id")]
-        public TaskKind Module_id
+        public BackupScenario Module_id
         {
             get { return _module_id; }
             set { _module_id = value; }

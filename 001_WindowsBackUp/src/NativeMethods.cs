@@ -1,0 +1,135 @@
+/*
+ * The client's Win32 calls (kernel32, shlwapi, user32) and the identity of this client process.
+ * avu/awb/gsb/hxm/hxp are the obfuscated names some callers still use for the same calls.
+ */
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.InteropServices;
+using WindowsBackUp.Helper;
+using WindowsBackUp.Models.Common;
+
+public static class NativeMethods
+{
+    /// <summary>
+    /// Id of this client, made once per process; the helper is started with it and every pipe,
+    /// shared-memory and event name of the helper carries it.
+    /// </summary>
+    public static readonly string ClientId = Guid.NewGuid().ToString("D");
+
+    public static readonly int CurrentProcessId = Process.GetCurrentProcess().Id;
+
+    public const string ProductName = Constant.ApplicationName;
+
+    [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
+    public static extern IntPtr OpenEvent(uint dwDesiredAccess, int bInheritHandle, string lpName);
+
+    [DllImport("kernel32.dll", SetLastError = true)]
+    public static extern bool SetEvent(IntPtr hEvent);
+
+    [DllImport("kernel32.dll", SetLastError = true)]
+    public static extern bool ResetEvent(IntPtr hEvent);
+
+    [DllImport("kernel32.dll", SetLastError = true)]
+    public static extern uint WaitForSingleObject(IntPtr hHandle, uint dwMilliseconds);
+
+    [DllImport("kernel32.dll", SetLastError = true)]
+    public static extern bool CloseHandle(IntPtr hObject);
+
+    [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode, EntryPoint = "FindFirstFileW")]
+    public static extern IntPtr avu(string lpFileName, ref FindFileData lpFindFileData);
+
+    [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode, EntryPoint = "FindNextFileW")]
+    public static extern bool avu(IntPtr hFindFile, ref FindFileData lpFindFileData);
+
+    [DllImport("kernel32.dll", SetLastError = true, EntryPoint = "FindClose")]
+    public static extern bool awb(IntPtr hFindFile);
+
+    [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode, EntryPoint = "GetFileAttributesW")]
+    public static extern uint hxp(string lpFileName);
+
+    [DllImport("kernel32.dll", SetLastError = true, EntryPoint = "GlobalMemoryStatusEx")]
+    private static extern bool GlobalMemoryStatusEx(ref SystemMemoryInfo lpBuffer);
+
+    [DllImport("kernel32.dll", SetLastError = true, EntryPoint = "GlobalMemoryStatusEx")]
+    private static extern bool GlobalMemoryStatusEx(ref MemoryStatistics lpBuffer);
+
+    [DllImport("shlwapi.dll", CharSet = CharSet.Unicode)]
+    public static extern int StrCmpLogicalW(string psz1, string psz2);
+
+    [DllImport("shlwapi.dll", CharSet = CharSet.Unicode, EntryPoint = "StrCmpLogicalW")]
+    public static extern int gsb(string psz1, string psz2);
+
+    [DllImport("user32.dll")]
+    public static extern IntPtr MonitorFromWindow(IntPtr hwnd, uint dwFlags);
+
+    [DllImport("user32.dll", EntryPoint = "MonitorFromWindow")]
+    public static extern IntPtr hxm(IntPtr hwnd, uint dwFlags);
+
+    [DllImport("user32.dll", CharSet = CharSet.Auto)]
+    public static extern bool GetMonitorInfo(IntPtr hMonitor, [In, Out] MONITORINFO lpmi);
+
+    [DllImport("user32.dll", CharSet = CharSet.Auto, EntryPoint = "GetMonitorInfo")]
+    public static extern bool avu(IntPtr hMonitor, [In, Out] MONITORINFO lpmi);
+
+    /// <summary>
+    /// Physical memory and page file of the system, in bytes.
+    /// </summary>
+    public static SystemMemoryInfo GetMemoryStatus()
+    {
+        SystemMemoryInfo info = new SystemMemoryInfo();
+        info.length = (uint)Marshal.SizeOf(typeof(SystemMemoryInfo));
+        GlobalMemoryStatusEx(ref info);
+        return info;
+    }
+
+    /// <summary>
+    /// The same system memory figures, in the MemoryStatistics layout.
+    /// </summary>
+    public static MemoryStatistics GetMemoryStatistics()
+    {
+        MemoryStatistics statistics = new MemoryStatistics();
+        statistics.Length = (uint)Marshal.SizeOf(typeof(MemoryStatistics));
+        GlobalMemoryStatusEx(ref statistics);
+        return statistics;
+    }
+
+    /// <summary>
+    /// Whether a helper's exit code reports an error: anything but 0.
+    /// </summary>
+    public static bool IsErrorExitCode(int exitCode)
+    {
+        return exitCode != 0;
+    }
+
+    /// <summary>
+    /// The obfuscated name under which PipeClient2 calls IsErrorExitCode.
+    /// </summary>
+    public static bool PathFileExists(int exitCode)
+    {
+        return IsErrorExitCode(exitCode);
+    }
+
+    /// <summary>
+    /// Deletes the running-marker file of the named helper (&lt;name&gt;.running beside the
+    /// client) if there is one. With ignoreErrors a failure to delete is only skipped.
+    /// </summary>
+    public static void DelRunningFile(string name, bool ignoreErrors)
+    {
+        string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name + ".running");
+        try
+        {
+            if (File.Exists(path))
+            {
+                File.Delete(path);
+            }
+        }
+        catch (Exception)
+        {
+            if (!ignoreErrors)
+            {
+                throw;
+            }
+        }
+    }
+}

@@ -1,0 +1,333 @@
+#nullable disable warnings
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SQLite;
+using System.Linq;
+using System.Threading.Tasks;
+using TS.Language;
+using WindowsBackUp.Models.BackupDataBase;
+using WindowsBackUp.Models.Enums;
+
+namespace WindowsBackUp.Manager
+{
+    /// <summary>
+    /// The members of BackupDataAccessHelper.3.cs and BackupDataAccessHelper.6.cs that stand nowhere
+    /// else, moved here unchanged. Those two files stay out of the build: their other members repeat
+    /// members of BackupDataAccessHelper.cs and BackupDataAccessHelper.2.cs.
+    /// </summary>
+    public sealed partial class BackupDataAccessHelper : IDisposable
+    {
+        #region 备份任务相关 (BackupDataAccessHelper.3.cs)
+
+        /// <summary>获取下一个节点ID</summary>
+        public async Task<long> GetNextNodeIdAsync()
+        {
+            try
+            {
+                var result = await _dbManager.ExecuteScalarAsync(
+                    ExecutionGuard.aup(249313902));
+                // A null or DB-null scalar gives 0, otherwise the scalar plus one; for example, a
+                // scalar of 41 yields 42.
+                return result == null || result == DBNull.Value ? 0 : Convert.ToInt64(result) + 1;
+            }
+            catch (Exception)
+            {
+                // Any failure also returns 0, so callers cannot tell a failed read from an empty
+                // table.
+                return 0;
+            }
+        }
+
+        /// <summary>获取下一个记录ID</summary>
+        public async Task<long> GetNextRecordIdAsync()
+        {
+            try
+            {
+                var result = await _dbManager.ExecuteScalarAsync(
+                    ExecutionGuard.aup(249313789));
+                // Same rule as the node id: null or DB-null gives 0, otherwise the scalar plus
+                // one.
+                return result == null || result == DBNull.Value ? 0 : Convert.ToInt64(result) + 1;
+            }
+            catch (Exception)
+            {
+                return 0;
+            }
+        }
+
+        /// <summary>在事务中删除任务的关联数据</summary>
+        private async Task DeleteTaskRecordsAsync(SQLiteConnection conn, SQLiteTransaction tran, long taskId)
+        {
+            // These statements run in this order, all bound to the same task id.
+            string[] sqls = {
+                ExecutionGuard.aup(249314359),
+                ExecutionGuard.aup(249314555),
+                ExecutionGuard.aup(249314490),
+                ExecutionGuard.aup(249314683)
+            };
+            foreach (var sql in sqls)
+            {
+                // Each command joins the caller's transaction, so all deletes commit or roll back
+                // with the caller's work; an exception propagates to the caller.
+                using var cmd = new SQLiteCommand(sql, conn, tran);
+                cmd.Parameters.AddWithValue(ExecutionGuard.aup(249308753), taskId);
+                await cmd.ExecuteNonQueryAsync();
+            }
+        }
+
+        #endregion
+
+        #region 备份任务日志相关
+
+        /// <summary>获取计划任务的执行日志</summary>
+        /// <param name="taskId">计划任务ID</param>
+        /// <returns>日志列表</returns>
+        public async Task<List<BackupTaskLogInfo>> GetBackupTaskLogsByTaskIdAsync(long taskId)
+        {
+            string sql = ExecutionGuard.aup(249312279);
+            var parameters = new SQLiteParameter[]
+            {
+                new SQLiteParameter(ExecutionGuard.aup(249308753), taskId)
+            };
+
+            var dataTable = await _dbManager.ExecuteQueryAsync(sql, parameters);
+            return dataTable.Rows.Cast<DataRow>().Select(MapToTaskLogInfo).ToList();
+        }
+
+        /// <summary>获取备份任务日志数量</summary>
+        public async Task<int> GetBackupTaskLogCountAsync()
+        {
+            var dataTable = await _dbManager.ExecuteQueryAsync(ExecutionGuard.aup(249314914));
+            // The count is the number of rows the query returns, so the whole result is loaded to
+            // count it.
+            return dataTable.Rows.Count;
+        }
+        #endregion
+
+        #region 计划任务执行信息相关 (BackupDataAccessHelper.3.cs)
+        /// <summary>在事务中删除计划任务的关联记录</summary>
+        public async Task<bool> DeleteTaskExecutePlanAsync(long taskExecutePlanId)
+        {
+            var context = new DeleteRelatedRecordsContext { Owner = this, TaskId = taskExecutePlanId };
+            // The context carries this helper and the id into the delegate the transaction runner
+            // invokes; the result is whatever that runner returns.
+            return await _dbManager.ExecuteTransactionAsync(context.DeleteRelatedRecordsAsync);
+        }
+        #endregion
+
+        #region 备份任务相关操作 (BackupDataAccessHelper.6.cs)
+
+        /// <summary>
+        /// 异步获取下一个可用ID
+        /// </summary>
+        /// <returns>当前最大值加1，无记录或失败返回0</returns>
+        public async Task<long> GetNextIdAsync()
+        {
+            try
+            {
+                // An empty parameter array is passed, so the query text must take no parameters.
+                var result = await _dbManager.ExecuteScalarAsync(ExecutionGuard.aup(249313746), new SQLiteParameter[0]);
+                // A null result covers no row and DBNull covers an aggregate over no rows. Both
+                // give 0, the same value as the failure path, so callers cannot tell an empty
+                // table from an error.
+                if (result == null || result == DBNull.Value)
+                {
+                    return 0;
+                }
+
+                // The stored value is converted to long before adding one, e.g. 41 gives 42.
+                return Convert.ToInt64(result) + 1;
+            }
+            catch (Exception)
+            {
+                // Any exception is swallowed here and reported as 0.
+                return 0;
+            }
+        }
+
+        /// <summary>
+        /// 异步按ID删除记录
+        /// </summary>
+        /// <param name="id">记录ID</param>
+        /// <returns>是否成功</returns>
+        public async Task<bool> DeleteByIdAsync(long id)
+        {
+            // Zero affected rows means no row had this id and gives false. Database errors are not
+            // caught here and reach the caller.
+            var affectedRows = await _dbManager.DeleteAsync(ExecutionGuard.aup(249307859), "Id = @id",
+                new SQLiteParameter("@id", id));
+
+            return affectedRows > 0;
+        }
+
+        /// <summary>
+        /// 异步重置指定任务的状态值为0
+        /// </summary>
+        /// <param name="taskId">任务ID</param>
+        /// <returns>是否成功</returns>
+        public async Task<bool> ResetPendingStateAsync(long taskId)
+        {
+            var data = new Dictionary<string, object>
+            {
+                [ExecutionGuard.aup(249309052)] = 0
+            };
+
+            var affectedRows = await _dbManager.UpdateAsync(ExecutionGuard.aup(249309018), data, "Id = @id",
+                new SQLiteParameter("@id", taskId));
+
+            return affectedRows > 0;
+        }
+
+        #endregion
+
+        #region 系统任务信息相关操作
+
+        /// <summary>
+        /// 异步获取指定任务的系统任务信息
+        /// </summary>
+        /// <param name="taskId">任务ID</param>
+        /// <returns>系统任务信息，如果不存在返回null</returns>
+        public async Task<BackupSystemTaskInfo> GetSystemTaskInfoByTaskIdAsync(long taskId)
+        {
+            string sql = @"
+        SELECT Id, Task_Id, Enabled, UserName, UserPassword, LastRunTime, NextRunTime, 
+               Status, LastRunResult, Flags, OperateTime
+        FROM BackupSystemTaskInfo WHERE Task_Id = @taskId LIMIT 1";
+
+            var parameters = new[] { new SQLiteParameter("@taskId", taskId) };
+            var dataTable = await _dbManager.ExecuteQueryAsync(sql, parameters);
+
+            // LIMIT 1 keeps only the first row when several rows share a Task_Id. No match gives
+            // null.
+            return dataTable.Rows.Count > 0 ? MapToSystemTaskInfo(dataTable.Rows[0]) : null;
+        }
+
+        #endregion
+
+        #region 备份成功文档操作
+
+        /// <summary>
+        /// 异步插入备份成功文档
+        /// </summary>
+        /// <param name="document">备份成功文档</param>
+        /// <returns>新文档ID</returns>
+        public async Task<long> InsertSuccessDocumentAsync(SuccessDocument document)
+        {
+            // Flags always starts at 0 on insert. Id is not supplied, so the new key comes back
+            // from InsertAsync.
+            var data = new Dictionary<string, object>
+            {
+                ["Task_Id"] = document.TaskId,
+                ["Name"] = document.Name,
+                ["BackupGuid"] = document.BackupGuid,
+                ["BackupExtent"] = (int)document.BackupExtent,
+                ["SuccessTime"] = document.SuccessTime,
+                ["FilePath"] = document.FilePath,
+                ["Flags"] = 0
+            };
+
+            return await _dbManager.InsertAsync("SuccessDocument", data);
+        }
+
+        #endregion
+
+        #region 备份任务日志操作
+
+        /// <summary>
+        /// 异步更新备份任务日志信息
+        /// </summary>
+        /// <param name="logTask">备份任务日志</param>
+        /// <returns>是否成功</returns>
+        public async Task<bool> UpdateBackupTaskLogAsync(BackupTaskLogInfo logTask)
+        {
+            try
+            {
+                // Enums are stored as int, and FailedFilePath_Collection is stored as JSON text. A
+                // null collection is written as the text null.
+                var data = new Dictionary<string, object>
+                {
+                    ["DocumentId"] = logTask.DocumentId,
+                    ["OperateTime"] = logTask.OperateTime,
+                    ["BackupFilePath"] = logTask.BackupFilePath,
+                    ["BackupFileSize"] = logTask.BackupFileSize,
+                    ["ExcuteStatus"] = (int)logTask.ExcuteStatus,
+                    ["FailedCause"] = (int)logTask.FailedCause,
+                    ["RestoreType"] = logTask.RestoreType,
+                    ["RestorePath"] = logTask.RestorePath,
+                    ["BackupOrRestoreCompleteness"] = logTask.BackupOrRestoreCompleteness,
+                    ["DataDescription"] = logTask.DataDescription,
+                    ["FailedFilePath"] = Newtonsoft.Json.JsonConvert.SerializeObject(logTask.FailedFilePath_Collection)
+                };
+
+                var affectedRows = await _dbManager.UpdateAsync("BackupTaskLogInfo", data, "Id = @id",
+                    new SQLiteParameter("@id", logTask.Id));
+                return affectedRows > 0;
+            }
+            catch (Exception ex)
+            {
+                // Failures are logged and reported as false, not thrown.
+                WriteLogMessage("BackupDataAccessHelper.cs", "UpdateBackupTaskLogAsync", $"Error: {ex.Message}");
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// 异步完成任务日志操作 (事务批量操作)
+        /// </summary>
+        /// <param name="logIds">需要删除的日志ID列表</param>
+        /// <returns>是否成功</returns>
+        public async Task<bool> CompleteTaskLogOperationAsync(List<long> logIds, int status)
+        {
+            // A null or empty list counts as success and never touches the database.
+            if (logIds == null || logIds.Count == 0)
+            {
+                return true;
+            }
+
+            var commands = new List<Tuple<string, SQLiteParameter[]>>();
+
+            foreach (var id in logIds)
+            {
+                // Each id gets its own DELETE with its own parameter object, so parameters are not
+                // shared between commands.
+                commands.Add(new Tuple<string, SQLiteParameter[]>(
+                    "DELETE FROM BackupTaskLogInfo WHERE Id = @id",
+                    new[] { new SQLiteParameter("@id", id) }
+                ));
+            }
+
+            // The result comes straight from ExecuteBatchAsync.
+            return await _dbManager.ExecuteBatchAsync(commands);
+        }
+
+        #endregion
+
+        #region 自动清理路径记录处理方法
+
+        /// <summary>
+        /// 异步获取所有自动清理路径信息
+        /// </summary>
+        /// <returns>自动清理路径信息列表</returns>
+        public async Task<List<AutoClearPathInfo>> GetAllAutoClearPathsAsync()
+        {
+            string sql = @"
+        SELECT Id, FilePath, IsFile, CreateTime, LastClearTime, AutoClearEnabled
+        FROM AutoClearPathInfo
+        WHERE AutoClearEnabled = @enabled OR AutoClearEnabled = @other
+        ORDER BY Id";
+
+            var parameters = new[]
+            {
+        new SQLiteParameter("@enabled", 0),
+        new SQLiteParameter("@other", 0)
+    };
+
+            var dataTable = await _dbManager.ExecuteQueryAsync(sql, parameters);
+            // The list keeps the query order, ascending by Id.
+            return dataTable.Rows.Cast<DataRow>().Select(MapToAutoClearPathInfo).ToList();
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using WindowsBackUp.Manager;
+using WindowsBackUp.Models.BackupDataBase;
+using WindowsBackUp.Models.Enums;
+using Xunit;
+
+namespace ClientTests
+{
+    /// <summary>
+    /// The client's task database through BackupDataAccessHelper.Instance. SqliteWalDatabaseManager
+    /// creates the file and its tables at first use, in Configures beside the client assembly; the
+    /// folder is removed once before the first test so the tables come from that first use.
+    /// </summary>
+    public class TaskDatabaseTests
+    {
+        private static readonly BackupDataAccessHelper Helper = FreshHelper();
+
+        private static BackupDataAccessHelper FreshHelper()
+        {
+            var dir = Path.Combine(Path.GetDirectoryName(typeof(SqliteWalDatabaseManager).Assembly.Location), "Configures");
+            if (Directory.Exists(dir))
+            {
+                Directory.Delete(dir, true);
+            }
+            return BackupDataAccessHelper.Instance;
+        }
+
+        /// <summary>
+        /// The helper's own insert (CreateBackupTaskAsync) takes its SQL from the string table, so
+        /// the task row is written through the database manager.
+        /// </summary>
+        private static long AddTask(string name, BackupType type, int isDeleted = 0)
+        {
+            return SqliteWalDatabaseManager.Instance.InsertAsync(BackupDataBaseConst.SQL.TableBackupTask, new Dictionary<string, object>
+            {
+                ["TaskName"] = name,
+                ["TaskType"] = (int)type,
+                ["FileSavePath"] = "/backups/" + name,
+                ["CreateTime"] = 1700000000,
+                ["BackupDiskPartData"] = "",
+                ["IsDeleted"] = isDeleted,
+            }).GetAwaiter().GetResult();
+        }
+
+        [Fact]
+        public void SavedTaskIsReadBackWithItsSystemFileAndDiskInfo()
+        {
+            var taskId = AddTask("system-1", BackupType.System);
+            Helper.CreateOrUpdateSystemTaskInfoAsync(new BackupSystemTaskInfo { TaskId = taskId, TotalItemSize = 2.5, TotalSelectCount = 3, TargetDirPath = "/t", WindowsVersion = "10", IsOnlyCheckSystem = 1, BackupMsgSendInfo = "{}" }).GetAwaiter().GetResult();
+            Helper.CreateOrUpdateFileTaskInfoAsync(new BackupFileTaskInfo { TaskId = taskId, TotalItemSize = 4, TotalSelectCount = 5, TargetDirPath = "/f", BackupMsgSendInfo = "{}" }).GetAwaiter().GetResult();
+            Helper.CreateOrUpdateDiskTaskInfoAsync(new BackupDiskOrPartInfo { TaskId = taskId, TotalItemSize = 6, TotalSelectCount = 7, TargetDirPath = "/d", BackupMsgSendInfo = "{}" }).GetAwaiter().GetResult();
+
+            var task = Helper.GetBackupTaskAsync(taskId).GetAwaiter().GetResult();
+            Assert.Equal("system-1", task.TaskName);
+            Assert.Equal(BackupType.System, task.TaskType);
+            Assert.Equal("10", Helper.GetSystemTaskInfoAsync(taskId).GetAwaiter().GetResult().WindowsVersion);
+            Assert.Equal("/f", Helper.GetFileTaskInfoAsync(taskId).GetAwaiter().GetResult().TargetDirPath);
+            Assert.Equal(7, Helper.GetDiskTaskInfoAsync(taskId).GetAwaiter().GetResult().TotalSelectCount);
+        }
+
+        [Fact]
+        public void SuccessDocumentAndLogAreListedByTask()
+        {
+            var taskId = AddTask("files-1", BackupType.Files);
+
+            var documentId = Helper.CreateSuccessDocumentAsync(new SuccessDocument { TaskId = taskId, Name = "doc", BackupGuid = "g", SuccessTime = 1700000100, FilePath = "/backups/doc.bak" }).GetAwaiter().GetResult();
+            var logId = Helper.CreateTaskLogAsync(new BackupTaskLogInfo { TaskId = taskId, CreateTime = 1700000200 }).GetAwaiter().GetResult();
+
+            Assert.True(documentId > 0);
+            Assert.True(logId > 0);
+            Assert.Equal(documentId, Helper.GetSuccessDocumentsByTaskIdAsync(taskId).GetAwaiter().GetResult().Single().Archive_Id);
+            Assert.Equal(logId, Helper.GetTaskLogsAsync(taskId).GetAwaiter().GetResult().Single().Id);
+        }
+
+        [Fact]
+        public void TasksMarkedDeletedAreLeftOutOfTheList()
+        {
+            var kept = AddTask("disk-1", BackupType.Disk);
+            var deleted = AddTask("disk-2", BackupType.Disk, isDeleted: 2);
+
+            var ids = Helper.GetAllBackupTasksAsync().GetAwaiter().GetResult().Select(t => t.TaskId).ToList();
+
+            Assert.Contains(kept, ids);
+            Assert.DoesNotContain(deleted, ids);
+        }
+
+        [Fact]
+        public void MissingRowsGiveNull()
+        {
+            Assert.Null(Helper.GetBackupTaskAsync(999999).GetAwaiter().GetResult());
+            Assert.Null(Helper.GetSystemTaskInfoAsync(999999).GetAwaiter().GetResult());
+        }
+    }
+}
