@@ -47,7 +47,7 @@ public sealed class BackUpPipeClient
             var diskBackUpPipeMsgSendInfo = new BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo>
             {
                 Request_cmd = 9,
-                Control_cmd = ControlAction2.Start,
+                Control_cmd = ControlCommand.Start,
                 Module_id = BackupScenario.BackUpAndRestore,
                 Has_data = true,
             };
@@ -62,7 +62,7 @@ public sealed class BackUpPipeClient
                 Backup_file_path = backUpFilePath,
                 Session_guid = sessionGuid,
                 Backup_guid = backCfgGuid,
-                File_spilt_size = UInt64.MaxValue - 1,
+                File_spilt_size = long.MaxValue - 1,
 
                 Disk_infos = new List<BackDiskInfo>
                 {
@@ -91,7 +91,7 @@ public sealed class BackUpPipeClient
         var backDiskInfo = new BackDiskInfo()
         {
             Disk_path = diskInfo.Device_id,
-            Sector_size = checked((UInt64)diskInfo.Sector_size),
+            Sector_size = checked((int)diskInfo.Sector_size),
             Total_bytes = diskInfo.Total_size,
             Dpt_type = diskInfo.Dpt_type,
 
@@ -101,10 +101,7 @@ public sealed class BackUpPipeClient
             Model = diskInfo.Product_name,
             Uuid = diskInfo.Uuid,
         };
-        var signature = diskInfo.Signature;
-        // Invariant culture keeps the signature text the same whatever the user's regional
-        // settings are.
-        backDiskInfo.Signature = signature.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        backDiskInfo.Signature = diskInfo.Signature;
         backDiskInfo.Part_infos = new List<BackPartitionInfo>();
 
 
@@ -228,7 +225,7 @@ public sealed class BackUpPipeClient
         var sendMsg = new BaseLibCommunicationSendInfo<StopMessage>()
         {
             Request_cmd = 1,
-            Control_cmd = ControlAction2.Stop,
+            Control_cmd = ControlCommand.Cancel,
             Module_id = BackupScenario.BackUpAndRestore,
             Has_data = true,
         };
@@ -251,7 +248,7 @@ public sealed class BackUpPipeClient
         var sendMsg = new BaseLibCommunicationSendInfo<StopMessage>()
         {
             Request_cmd = 1,
-            Control_cmd = ControlAction2.Paused,
+            Control_cmd = ControlCommand.Pause,
             Module_id = BackupScenario.BackUpAndRestore,
             Has_data = true,
         };
@@ -275,7 +272,7 @@ public sealed class BackUpPipeClient
         var sendMsg = new BaseLibCommunicationSendInfo<StopMessage>()
         {
             Request_cmd = 1,
-            Control_cmd = ControlAction2.Continue,
+            Control_cmd = ControlCommand.Continue,
             Module_id = BackupScenario.BackUpAndRestore,
             Has_data = true,
         };

@@ -254,7 +254,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
         {
             var ALlPartitions = disk.Partitions.Where(p =>
                 DiskServerHelper.IsSupportedSystem(p.Dpt_type, p.Dpt_fs, p.Disk_size, p.Free_size)).Select(
-                p => new Tuple<long, long, long>(p.Disk_offset, p.Total_size, p.Used_size)).ToList();
+                p => new Tuple<long, long, long>(p.Disk_offset, (long)p.Total_size, (long)p.Used_size)).ToList();
             foreach (var msgDataPipeLine in msgDataSend.Disk_infos)
             {
                 if (msgDataPipeLine?.Part_infos == null)
@@ -302,7 +302,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
         long taskId)
     {
         // This is all or nothing. Any disk or partition without a match returns false and leaves
-        // diskContentsByTask unchanged. Disks are matched by Disk_num, and partitions by
+        // diskContentsByTask unchanged. Disks are matched by device path, and partitions by
         // Disk_offset against Start_addr, among supported partitions only. The partition order
         // follows the message.
         try
@@ -316,7 +316,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             var diskBackupInfos = new List<BackupContentDiskInfo>();
             foreach (var optDisk in diskbackupLibRes.Data.Disk_infos)
             {
-                var matchDiskInfo = diskInfoSyses.FirstOrDefault(x => x.Index == optDisk.Disk_num);
+                var matchDiskInfo = diskInfoSyses.FirstOrDefault(x => x.Device_id == optDisk.Disk_path);
                 if (matchDiskInfo == null || matchDiskInfo.Partitions == null ||
                     diskbackupLibRes?.Data?.Disk_infos == null)
                 {
@@ -407,7 +407,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 // Unlike CalculateBackedUpSize, the disk is matched by Device_id first, and
                 // partitions are looked up only on that disk. Message disks with no local match
                 // add nothing.
-                var disk = Disks.FirstOrDefault(d => d.Device_id == msgDataPipeLine.Device_id);
+                var disk = Disks.FirstOrDefault(d => d.Device_id == msgDataPipeLine.Disk_path);
                 if (disk == null)
                 {
                     continue;
@@ -416,7 +416,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 
                 var allPartitions = disk.Partitions.Where(p => DiskServerHelper.IsSupportedSystem(p.Dpt_type,
                         p.Dpt_fs, p.Disk_size, p.Free_size)).Select(p =>
-                        new Tuple<long, long, long>(p.Disk_offset, p.Total_size, p.Used_size))
+                        new Tuple<long, long, long>(p.Disk_offset, (long)p.Total_size, (long)p.Used_size))
                     .ToList();
                 foreach (var msgBackupPartition in msgDataPipeLine.Part_infos)
                 {

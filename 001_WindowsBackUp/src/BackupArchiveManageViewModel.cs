@@ -1245,9 +1245,9 @@ public sealed class BackupArchiveManageViewModel : DiskViewModel
         {
             foreach (var x in CurrentTaskBackupContentInfo)
             {
-                // Disks are matched by serial number and partitions by mount point against the
+                // Disks are matched by device id and partitions by mount point against the
                 // live scan. Entries with no live match keep their stored values.
-                var xInfo = xAllRealAttatcedDisks.FirstOrDefault(p => p.Serial_number == x.Disk_Serial_Number);
+                var xInfo = xAllRealAttatcedDisks.FirstOrDefault(p => p.Device_id == x.Device_ID);
 
                 //只用实时的来计算
                 if (xInfo != null)

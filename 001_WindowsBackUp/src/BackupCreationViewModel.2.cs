@@ -92,8 +92,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                     AppLogger3.LogError("磁盘信息为空");
                 }
 
-                // 过滤掉 ESP 分区和 MSR 分区
-                var filteredDisks = disklist.Where(p => p.Partition_type != PartitionType.ESP && p.Partition_type != PartitionType.MSR);
+                var filteredDisks = disklist;
 
                 // 转换为列表
                 var diskList = filteredDisks.ToList();

@@ -338,7 +338,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             var requestMsg = new BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo>()
             {
                 Request_cmd = 9,//任务请求命令字
-                Control_cmd = ControlAction2.Start,//任务开始command
+                Control_cmd = ControlCommand.Start,//任务开始command
                 Module_id = BackupScenario.BackUpAndRestore,
                 Has_data = true
             };
@@ -354,7 +354,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                 Backup_file_path = fileSaveFolderPath,//备份文件名，不能指定后缀
                 Session_guid = sessionGUID,//作业或备份任务的GUID，因为此处要依据GUID进行保存或恢复，所以必须指定
                 Backup_guid = backupGUID,
-                File_spilt_size = GetFileSplitSize(fileSaveFolderPath),
+                File_spilt_size = (long)Math.Min(GetFileSplitSize(fileSaveFolderPath), long.MaxValue),
                 Disk_infos = new List<BackDiskInfo>
                 {
                     BuildBackDiskInfo(diskInfo, BackupType.System),
@@ -433,7 +433,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         var disk = new BackDiskInfo()
         {
             Disk_path = diskInfo.Device_id,
-            Sector_size = Convert.ToUInt64(diskInfo.Sector_size),
+            Sector_size = checked((int)diskInfo.Sector_size),
             Total_bytes = diskInfo.Total_size,
             Dpt_type = diskInfo.Dpt_type,
             Disk_name = diskInfo.Name,
@@ -441,7 +441,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             Serial_number = diskInfo.Serial_number,
             Model = diskInfo.Product_name,
             Uuid = diskInfo.Uuid,
-            Signature = diskInfo.Signature.ToString(CultureInfo.InvariantCulture),
+            Signature = diskInfo.Signature,
             Part_infos = new List<BackPartitionInfo>(),
         };
 

@@ -501,7 +501,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         var PipeMsgSendInfo = new BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo>()
         {
             Request_cmd = 1,
-            Control_cmd = ControlAction2.Start,
+            Control_cmd = ControlCommand.Start,
             Module_id = BackupScenario.BackUpAndRestore,
             Has_data = true
         };
@@ -517,7 +517,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             Backup_file_path = storageAddress,
             Session_guid = guid,
             Backup_guid = subTaskGuid,
-            File_spilt_size = GetFileSplitSize(storageAddress)
+            File_spilt_size = (long)Math.Min(GetFileSplitSize(storageAddress), long.MaxValue)
         };
 
         // Disks ticked true or partly ticked (null) are included and only false ones are left out.

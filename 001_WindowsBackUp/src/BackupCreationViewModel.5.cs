@@ -67,7 +67,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                 DialogService.ShowConfirmDialog(Localizer.fwb(StringResources.eco(1379939818)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Info);
                 return;
             }
-            else if (DiskPartitionInfoCollection == null || DiskPartitionInfoCollection.All((a) => !a.IsChecked))
+            else if (DiskPartitionInfoCollection == null || DiskPartitionInfoCollection.All((a) => a.IsSelectedCheck == false))
             {
                 // A null collection, or one in which no disk entry has IsChecked set, is rejected
                 // the same way. This check is per disk, while the counts below are per child
@@ -180,7 +180,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                 {
                     TaskId = TaskId,
                     TotalItemSize = DiskEstimatedSize,//预估大小
-                    TotalSelectCount = DiskPartitionInfoCollection.SelectMany(a => a.Partitions).Count(a => a.IsSelectedLastStatus),//选中分区数量
+                    TotalSelectCount = DiskPartitionInfoCollection.SelectMany(a => a.Partitions).Count(a => a.IsSelectedCheck == true),//选中分区数量
                     TargetDirPath = newBackupFolder,
                     BackupMsgSendInfo = msgSendInfo,
                 };
@@ -694,7 +694,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             BaseLibCommunicationSendInfo<FileBackUpPipeMsgSendInfo> baseLibMsg = new BaseLibCommunicationSendInfo<FileBackUpPipeMsgSendInfo>()
             {
                 Request_cmd = 4,
-                Control_cmd = ControlAction2.Start,
+                Control_cmd = ControlCommand.Start,
                 Module_id = BackupScenario.BackUpAndRestore,
                 Has_data = true,
                 Data_size = System.Text.Encoding.UTF8.GetByteCount(fileIns_str),

@@ -62,7 +62,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
 
                 // Completed log records keep their earlier size; only records not yet completed
                 // get the new total.
-                foreach (var item in task.Where(a => !a.IsCompleted))
+                foreach (var item in task.Where(a => a.ExcuteStatus == BackupLogType.CreateBackupTask))
                 {
                     item.BackupFileSize = closure.totalSize;
                     await BackupDataAccessHelper.Instance.UpdateTaskLogAsync(item).ConfigureAwait(false);
@@ -403,6 +403,18 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         public long[] fileSizes;
         public SizeCalculationContext job;
         public Func<FileBackupSource, int, FileEntry> itemFactory;
+
+        internal async Task CalculateAsync()
+        {
+            var info = await BackupDataAccessHelper.Instance.GetFileTaskInfoAsync(job.TaskId).ConfigureAwait(false);
+            if (info == null)
+                return;
+            itemFactory = itemFactory ?? CreateItem;
+            info.TotalItemSize = totalSize;
+            info.BackupMsgSendInfo = PageJson.SerializePages(info.BackupMsgSendInfo, job.Sources.Select(itemFactory));
+            await BackupDataAccessHelper.Instance.CreateOrUpdateFileTaskInfoAsync(info).ConfigureAwait(false);
+            fileTask = info;
+        }
 
         internal FileEntry CreateItem(FileBackupSource source, int index)
         {

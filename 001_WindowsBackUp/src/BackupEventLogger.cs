@@ -511,8 +511,9 @@ public static class BackupEventLogger
         extra.Add(StringResources.eco(1379992417), UnitFormatter.FormatSize((object)task.BackupTaskCompleteInfo.DiskTaskInfo.TotalItemSize, 0, SizeUnit.Auto, false));
 
         // 第三个值：是否为外置硬盘
-        var targetDisk = PipeClient.GetInstance().CloneDisks().FirstOrDefault(_ => _.Index == task.BackupTaskCompleteInfo.DiskTaskInfo.TargetInfo.TargetDisk);
-        // When the target disk number is not in the current disk list, the third entry is omitted,
+        var targetDir = task.BackupTaskCompleteInfo.DiskTaskInfo.TargetDirPath ?? string.Empty;
+        var targetDisk = PipeClient.GetInstance().CloneDisks().FirstOrDefault(_ => _.Partitions?.Any(p => !string.IsNullOrEmpty(p.Mount_point) && targetDir.StartsWith(p.Mount_point, StringComparison.OrdinalIgnoreCase)) == true);
+        // When the target folder is on no disk in the current disk list, the third entry is omitted,
         // so the record may carry only two entries.
         if (targetDisk != null)
             extra.Add(StringResources.eco(1379994331), (targetDisk.Is_external ? StringResources.eco(1380022488) : StringResources.eco(1380022060)) ?? string.Empty);
@@ -543,14 +544,14 @@ public static class BackupEventLogger
                         StringResources.eco(1380022930),
                         StringResources.eco(1380022961),
                         StringResources.eco(1380022956),
-                        }.Any(ext => backupPipe.backup_disk_format_str.IndexOf(ext, StringComparison.OrdinalIgnoreCase) >= 0);
+                        }.Any(ext => (backupPipe.Data?.Backup_file_path ?? string.Empty).IndexOf(ext, StringComparison.OrdinalIgnoreCase) >= 0);
 
         // 是否有外置硬盘  
         var disks = PipeClient.GetInstance().CloneDisks().Where(q => q.Is_external);
 
         // 结果存储容器
         Dictionary<string, string> extra = new Dictionary<string, string>();
-        // isExternal is true when backup_disk_format_str contains any listed string as a
+        // isExternal is true when the backup file path contains any listed string as a
         // case-insensitive substring, not only as an exact match; the HashSet just holds the
         // candidates. When it is true, the third entry replaces the task name with a fixed string.
         extra.Add(StringResources.eco(1379992438), isExternal ? StringResources.eco(1379999764) : StringResources.eco(1379999854));
@@ -561,7 +562,7 @@ public static class BackupEventLogger
         {
             extra.Add(StringResources.eco(1379992417), string.Format(StringResources.eco(1379994257),
                 disks.Where(q => q.Is_system_disk)?.Count(),
-                disks.Where(q => q.Is_system_partion)?.Count()));
+                disks.Where(q => q.Partitions?.Any(p => p.Is_system_partion) == true)?.Count()));
         }
         extra.Add(StringResources.eco(1379994331), isExternal ? StringResources.eco(1380004812) : task.BackupTaskCompleteInfo.Task.TaskName);
         AppLogger2.clq((UsageEventType)7, (UiEventType)67, extra);

@@ -422,7 +422,7 @@ public sealed class BackupImportDialog : ViewModelBase2
         {
             Request_cmd = 20,
 
-            Control_cmd = ControlAction2.Start,
+            Control_cmd = ControlCommand.Start,
 
             Module_id = BackupScenario.BackUpAndRestore,
 
@@ -466,7 +466,7 @@ public sealed class BackupImportDialog : ViewModelBase2
         {
             Request_cmd = 10,
 
-            Control_cmd = ControlAction2.Start,
+            Control_cmd = ControlCommand.Start,
 
             Module_id = BackupScenario.BackUpAndRestore,
 
@@ -502,7 +502,7 @@ public sealed class BackupImportDialog : ViewModelBase2
         {
             Request_cmd = 2,
 
-            Control_cmd = ControlAction2.Start,
+            Control_cmd = ControlCommand.Start,
 
             Module_id = BackupScenario.BackUpAndRestore,
 

@@ -1,9 +1,7 @@
 /// <summary>
-/// Stage of a reply from the base library; Finish marks the last one.
+/// State texts written into a backup log record; Finish marks an import that has finished.
 /// </summary>
-public enum BackupLogState : int
+public static class BackupLogState
 {
-    Start = 0,
-    Running = 1,
-    Finish = 2,
+    public const string Finish = "Finish";
 }

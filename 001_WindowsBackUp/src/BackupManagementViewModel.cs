@@ -1539,7 +1539,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
 
     /// <summary>
     /// Refreshes stored partition entries with live data from PipeClient.GetInstance().CloneDisks(), matching
-    /// disks by Disk_guid and partitions by Partition_guid; entries without a match keep their
+    /// disks by Device_id and partitions by Disk_offset; entries without a match keep their
     /// stored values, and the list is assigned even when no disks come back.
     /// </summary>
     private void UpdateBackupContentDiskInfo(List<BackupContentDiskInfo> backupContentDiskInfo)
@@ -1550,7 +1550,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
         {
             foreach (var diskInfo in backupContentDiskInfo)
             {
-                var disk = disks.FirstOrDefault(item => item.Guid == diskInfo.Disk_Guid);
+                var disk = disks.FirstOrDefault(item => item.Device_id == diskInfo.Device_ID);
                 if (disk == null)
                 {
                     continue;
@@ -1560,7 +1560,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
                 {
                     // A disk whose Partitions is null matches no partition, so its stored entries
                     // stay unchanged.
-                    var partitionInfo = disk.Partitions?.FirstOrDefault(item => item.Partition_guid == partition.Partition_Guid);
+                    var partitionInfo = disk.Partitions?.FirstOrDefault(item => item.Disk_offset == partition.Part_Offset);
 
                     if (partitionInfo != null)
                     {
@@ -2050,7 +2050,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
             // Folder flags are keyed by path ignoring case; two entries that differ only in case
             // make ToDictionary throw, which lands in the catch.
             var folderFlags = PageJson.ParsePages(fileTaskInfo?.BackupMsgSendInfo)
-                .ToDictionary(entry => entry.Path, entry => entry.IsFolder, StringComparer.OrdinalIgnoreCase);
+                .ToDictionary(entry => entry.Path, entry => (bool?)entry.IsFolder, StringComparer.OrdinalIgnoreCase);
 
             List<List<string>> sourcePathGroups;
             var selectedPaths = sendInfo?.Data?.Selected_source_paths;
@@ -2147,7 +2147,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
         var sendInfo = new BaseLibCommunicationSendInfo<BackupFileTypePreviewSendInfo>
         {
             Request_cmd = 20,
-            Control_cmd = ControlAction2.Start,
+            Control_cmd = ControlCommand.Start,
             Module_id = BackupScenario.BackUpAndRestore,
             Has_data = true,
             Data_size = Encoding.Default.GetByteCount(jsonData),
@@ -2414,6 +2414,15 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
             /// </summary>
             public string targetPath;
             public FileBackupItem item;
+
+            public void chv()
+            {
+                var bytes = CalculateSize(targetPath, item.IsFolder);
+                item.SizeBytes = bytes;
+                item.SizeText = FormatSize(bytes);
+                item.RaisePropertyChanged("SizeBytes");
+                item.RaisePropertyChanged("SizeText");
+            }
         }
 
         internal sealed class SizeCalculationState

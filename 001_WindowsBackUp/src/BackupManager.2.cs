@@ -577,8 +577,7 @@ public sealed partial class BackupManager : ViewModelBase2
                     //2020-05-05 任务重启不刷新图标info
                     if (!stateRunDll)
                     {
-                        // A fresh start (stateRunDll false) logs the disk backup message, and
-                        // system tasks pass the disk flagged IsSystem. A restart only adds the id
+                        // A fresh start (stateRunDll false) logs the disk backup message. A restart only adds the id
                         // to ReportedTaskIds, once.
                         switch (task.BackupTaskCompleteInfo.Task.TaskType)
                         {
@@ -587,7 +586,7 @@ public sealed partial class BackupManager : ViewModelBase2
                                 BackupEventLogger.LogDiskBackupMessage(diskPara, task);
                                 break;
                             case BackupType.System:
-                                BackupEventLogger.LogDiskBackupMessage(diskPara, task, PipeClient.GetInstance().CloneDisks().FirstOrDefault(d => d.Is_system_disk));
+                                BackupEventLogger.LogDiskBackupMessage(diskPara, task);
                                 break;
                         }
                     }

@@ -59,7 +59,7 @@ public sealed partial class BackupManager : ViewModelBase2
         // The header fields and the compression and threading values are fixed here.
         // ConvertToWireInfo writes the same header values again when it builds the wire copy.
         sendBaseInfo.Request_cmd = 4;
-        sendBaseInfo.Control_cmd = ControlAction2.Start;
+        sendBaseInfo.Control_cmd = ControlCommand.Start;
         sendBaseInfo.Module_id = BackupScenario.BackUpAndRestore;
         sendBaseInfo.Has_data = true;
         FileBackUpPipeMsgSendInfo data1 = sendBaseInfo.Data;
@@ -277,7 +277,7 @@ public sealed partial class BackupManager : ViewModelBase2
         BaseLibCommunicationSendInfo<FileBackUpPipeWireSendInfo> file = new BaseLibCommunicationSendInfo<FileBackUpPipeWireSendInfo>()
         {
             Request_cmd = 4,
-            Control_cmd = ControlAction2.Start,
+            Control_cmd = ControlCommand.Start,
             Module_id = BackupScenario.BackUpAndRestore,
             Has_data = true
         };

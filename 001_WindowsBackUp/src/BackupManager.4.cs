@@ -186,7 +186,7 @@ public sealed partial class BackupManager : ViewModelBase2
         var pipeSendInfo = new BaseLibCommunicationSendInfo<StopMessage>()
         {
             Request_cmd = (int)taskType,
-            Control_cmd = cmd,
+            Control_cmd = (ControlCommand)cmd,
             Module_id = BackupScenario.BackUpAndRestore,
             Has_data = true,
             Data_size = System.Text.Encoding.UTF8.GetByteCount(SerializableHelper.SerializeJsonCaseName(data)),
@@ -512,7 +512,7 @@ public sealed partial class BackupManager : ViewModelBase2
             Message = new BaseLibCommunicationSendInfo<BackupConfig>()
             {
                 Request_cmd = (int)RequestCommand.FileBackup,
-                Control_cmd = cmd,
+                Control_cmd = (ControlCommand)cmd,
                 Module_id = BackupScenario.BackUpAndRestore,
                 Has_data = true,
                 Data_size = System.Text.Encoding.UTF8.GetByteCount(configJson),

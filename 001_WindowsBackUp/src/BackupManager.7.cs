@@ -3,7 +3,7 @@
  * the sizes of backed-up partitions and deletes a task's backup folder. StartScrolling builds and
  * starts a four-second DispatcherTimer. AdvanceScrolling moves the shared currentTaskIndex forward
  * and hands the filtered list to ShowCurrentTask, which sets the bound banner texts. StopScrolling
- * drops the timer and resets the index. The size and cache methods match partitions on Index plus
+ * drops the timer and resets the index. The size and cache methods match disks on Disk_path and partitions on
  * Disk_offset; the summing ones overwrite Used_size on the message objects they are given, and
  * CacheDiskPartitions stores its result in diskInfoByTaskId.
  */
@@ -276,10 +276,10 @@ public sealed partial class BackupManager : ViewModelBase2
             // to refresh the sizes stored in the backup message.
             var backedPartList =
                 diskInfoList.Partitions.Where(x => x.Is_backup)
-                    .Select(x => new Triple<long, long, long>(x.Index, x.Disk_offset, x.Used_size)).ToList();
+                    .Select(x => new Triple<long, long, long>(x.Index, x.Disk_offset, (long)x.Used_size)).ToList();
 
             // Every partition in every disk of the message is matched against this single
-            // DiskInfo's partitions by Index and Disk_offset.
+            // DiskInfo's partitions by Disk_offset.
             foreach (var backDiskInfo in backedPartNameList.Disk_infos)
             {
                 if (backDiskInfo?.Part_infos != null)
@@ -288,7 +288,7 @@ public sealed partial class BackupManager : ViewModelBase2
                         // A partition without a match keeps the Used_size it already had and is
                         // still counted.
                         var item = backedPartList.FirstOrDefault(p =>
-                            p.Item1() == backPartitionInfo.Index && p.Item2() == backPartitionInfo.Offset);
+                            p.Item2() == backPartitionInfo.Offset);
                         if (item != null)
                         {
                             //recovery partition source size is Used size
@@ -328,10 +328,10 @@ public sealed partial class BackupManager : ViewModelBase2
             {
                 BackDiskInfo backDiskInfo;
                 backDiskInfo = item;
-                // The live disk is looked up by Disk_Index; a null diskInfoList throws here, which
+                // The live disk is looked up by Disk_path; a null diskInfoList throws here, which
                 // the catch turns into false.
                 rightDiskInfo =
-                    diskInfoList.FirstOrDefault(p => p.Index == backDiskInfo.Disk_Index);
+                    diskInfoList.FirstOrDefault(p => p.Device_id == backDiskInfo.Disk_path);
 
                 // Any disk or partition that cannot be matched aborts the whole method with false.
                 // Because the cache is only written at the end, a failed call never leaves a
@@ -361,11 +361,10 @@ public sealed partial class BackupManager : ViewModelBase2
                 var partList = new List<BackupContentPartitionInfo>();
                 foreach (var part in backDiskInfo.Part_infos)
                 {
-                    // A requested partition must match on both Index and Disk_offset; e.g. index 2
-                    // at a different offset counts as missing and the method returns false.
+                    // A requested partition must match on Disk_offset; a partition at a different
+                    // offset counts as missing and the method returns false.
                     var rightPart =
-                         all_partition_info.FirstOrDefault(p => p.Index == part.Index &&
-                                                                           p.Disk_offset ==
+                         all_partition_info.FirstOrDefault(p => p.Disk_offset ==
                                                                            part.Offset);
                     if (rightPart == null)
                     {
@@ -436,7 +435,7 @@ public sealed partial class BackupManager : ViewModelBase2
                 {
                     continue;
                 }
-                var diskInfo = windiskInfos.FirstOrDefault(p => p.Index == backDiskInfo.Disk_Index);
+                var diskInfo = windiskInfos.FirstOrDefault(p => p.Device_id == backDiskInfo.Disk_path);
                 if (diskInfo == null)
                 {
                     continue;
@@ -444,12 +443,12 @@ public sealed partial class BackupManager : ViewModelBase2
                 // Only partitions on the matching live disk are considered; a null Partitions list
                 // throws and the catch returns the sum so far.
                 var all_partition_info = diskInfo.Partitions.Where(p => p.Is_backup).
-                    Select(p => new Triple<long, long, long>(p.Index, p.Disk_offset, p.Used_size)).ToList();
+                    Select(p => new Triple<long, long, long>(p.Index, p.Disk_offset, (long)p.Used_size)).ToList();
 
                 foreach (var backPartitionInfo in backDiskInfo.Part_infos)
                 {
                     var item_ = all_partition_info.FirstOrDefault(p =>
-                        p.Item1() == backPartitionInfo.Index && p.Item2() == backPartitionInfo.Offset);
+                        p.Item2() == backPartitionInfo.Offset);
                     if (item_ != null)
                     {
                         //recovery partition source size is Used size

@@ -288,9 +288,9 @@ public static class BackupReports
         messageData.Add("b53a06", elapsed);
         messageData.Add("fevp8v", SizeFormatter.FormatAdaptive(backupTask.BackupTaskCompleteInfo.DiskTaskInfo.TotalItemSize, 0, FormatFlags.Compact, false));
 
-        // The target's physical disk is found by sharing a partition with ToDiskInfo. If no disk
+        // The target's physical disk is the one holding the target folder. If no disk
         // matches, "p0oi00" is left out.
-        var diskInfo = PipeClient.GetInstance().CloneDisks().FirstOrDefault(x => x.Partitions.Any(p => backupTask.ToDiskInfo != null && backupTask.ToDiskInfo.Partitions.Contains(p)));
+        var diskInfo = FindTargetDisk(backupTask);
         if (diskInfo != null)
         {
             messageData.Add("p0oi00", diskInfo.Is_external ? "External" : "Internal");
@@ -318,14 +318,15 @@ public static class BackupReports
             "EC_EXE_NOT_EXIST",
             "EC_PLUGIN_BALCK",
             "EC_OTHER"
-        }.Any(x => x == sendInfo.PipeMessageInfo.ErrorCode);
+        }.Any(x => x == backupTask.FailedResult.ToString());
 
         var messageData = new Dictionary<string, string>();
         messageData.Add("b53a06", isFailed ? "No" : "Yes");
 
         // The source disks are every scanned disk other than the backup target. The label is
         // "internal/external" counts of those disks.
-        var sourceDisks = PipeClient.GetInstance().CloneDisks().Where(x => x != backupTask.ToDiskInfo);
+        var targetDisk = FindTargetDisk(backupTask);
+        var sourceDisks = PipeClient.GetInstance().CloneDisks().Where(x => targetDisk == null || x.Device_id != targetDisk.Device_id);
         if (sourceDisks != null && sourceDisks.Any())
         {
             messageData.Add("fevp8v", string.Format("{0}/{1}", sourceDisks.Count(x => !x.Is_external), sourceDisks.Count(x => x.Is_external)));
@@ -334,6 +335,12 @@ public static class BackupReports
         // The task name is sent only for a successful backup. Failures send an empty string.
         messageData.Add("p0oi00", isFailed ? string.Empty : backupTask.BackupTaskCompleteInfo.Task.TaskName);
         AppInfo.SendMultiLabelReport(TrackingEvent.P7, PageEvent.D67, messageData);
+    }
+
+    private static DiskInfo FindTargetDisk(BackupTaskModel backupTask)
+    {
+        var targetDir = backupTask.BackupTaskCompleteInfo?.DiskTaskInfo?.TargetDirPath ?? string.Empty;
+        return PipeClient.GetInstance().CloneDisks().FirstOrDefault(x => x.Partitions?.Any(p => !string.IsNullOrEmpty(p.Mount_point) && targetDir.StartsWith(p.Mount_point, StringComparison.OrdinalIgnoreCase)) == true);
     }
 
     public static void ReportErrorCode(ErrorCode errorCode)

@@ -412,7 +412,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 						BackupReports.ReportDiskBackupResult(baseLibCommunicationSendInfo, backupTaskModel);
 						break;
 					case BackupType.System:
-						BackupReports.cfl(baseLibCommunicationSendInfo, backupTaskModel, PipeClient.GetInstance().CloneDisks().FirstOrDefault((DiskInfo x) => x.Current_Part_ID == 1));
+						BackupReports.ReportDiskBackupResult(baseLibCommunicationSendInfo, backupTaskModel);
 						break;
 					}
 				}

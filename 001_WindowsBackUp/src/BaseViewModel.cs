@@ -1,8 +1,9 @@
 /// <summary>
-/// Base of the settings and file-restore view models: FeedbackViewModelBase (property change
-/// notification, Logger, Language) plus the lower-case logger name those classes use.
+/// Base of the settings and file-restore view models: DiskViewModel (property change
+/// notification, Logger, Language, and the page hooks, so that MainViewModel can hold a page built
+/// on it as its current page) plus the lower-case logger name those classes use.
 /// </summary>
-public abstract class BaseViewModel : FeedbackViewModelBase
+public abstract class BaseViewModel : DiskViewModel
 {
     /// <summary>
     /// The same NLog logger as Logger.

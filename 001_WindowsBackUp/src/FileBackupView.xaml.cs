@@ -265,7 +265,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
     /// </summary>
     private void UpdateSourceSummary()
     {
-        if (FileBackupSources.Any((FileBackupSource p) => p.IsLoading))
+        if (FileBackupSources.Any((FileBackupSource p) => p.IsCalculating))
         {
             FileBackupSourceSummary = Localizer.GetLanguageStr("BACK_UP_CALCULATING");
         }
@@ -369,13 +369,13 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         SizeCalculationContext context = new SizeCalculationContext();
         context.TaskId = version;
         context.Sources = FileBackupSources.ToArray();
-        context.SizeTasks = context.Sources.Select((FileBackupSource item) => item.CalculateSizeAsync()).ToArray();
+        context.SizeTasks = context.Sources.Select((FileBackupSource item) => item.GetCalculationTask()).ToArray();
         // With no sources there is nothing to await, so no background work is queued.
         if (context.SizeTasks.Length == 0)
         {
             return;
         }
-        Task.Run(new Func<Task>(context.CalculateSizesAsync));
+        Task.Run(new Func<Task>(context.UpdateTaskLogSizesAsync));
     }
 
     /// <summary>
@@ -645,7 +645,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                                                                               Logger.Info("磁盘 " + (disk.Device_id ?? "null") + " 的设备 ID 与路径信息不匹配，重置状态");
                                                                               // The disk object from the service is changed in
                                                                               // place before it is added to the new collection.
-                                                                              disk.CheckState = CheckState.Unchecked;
+                                                                              disk.IsSelectedCheck = false;
                                                                               return disk;
                                                                           }));
         UpdateEstimatedSize();

@@ -47,7 +47,7 @@ public sealed class LoopSender
             {
                 Request_cmd = RestoreRequestCmd,
                 Control_cmd = ControlCommand.Pipe_control_message,
-                Module_id = TaskKind.BackUpAndRestore,
+                Module_id = BackupScenario.BackUpAndRestore,
                 Has_data = true,
                 Data_size = Encoding.Default.GetByteCount(json),
                 Data = restoreInfo,

@@ -3,9 +3,11 @@
  * avu/awb/gsb/hxm/hxp are the obfuscated names some callers still use for the same calls.
  */
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Threading;
 using WindowsBackUp.Helper;
 using WindowsBackUp.Models.Common;
 
@@ -21,20 +23,55 @@ public static class NativeMethods
 
     public const string ProductName = Constant.ApplicationName;
 
-    [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
-    public static extern IntPtr OpenEvent(uint dwDesiredAccess, int bInheritHandle, string lpName);
+    /// <summary>
+    /// The helper's named events, opened through EventWaitHandle (the same kernel events on Windows;
+    /// it also runs under Mono). The handle handed out is a key into this table.
+    /// </summary>
+    private static readonly ConcurrentDictionary<long, EventWaitHandle> openEvents = new ConcurrentDictionary<long, EventWaitHandle>();
 
-    [DllImport("kernel32.dll", SetLastError = true)]
-    public static extern bool SetEvent(IntPtr hEvent);
+    private static long lastEventKey;
 
-    [DllImport("kernel32.dll", SetLastError = true)]
-    public static extern bool ResetEvent(IntPtr hEvent);
+    public static IntPtr OpenEvent(uint dwDesiredAccess, int bInheritHandle, string lpName)
+    {
+        try
+        {
+            EventWaitHandle handle = EventWaitHandle.OpenExisting(lpName);
+            long key = Interlocked.Increment(ref lastEventKey);
+            openEvents[key] = handle;
+            return new IntPtr(key);
+        }
+        catch (Exception)
+        {
+            return IntPtr.Zero;
+        }
+    }
 
-    [DllImport("kernel32.dll", SetLastError = true)]
-    public static extern uint WaitForSingleObject(IntPtr hHandle, uint dwMilliseconds);
+    public static bool SetEvent(IntPtr hEvent) => openEvents.TryGetValue(hEvent.ToInt64(), out EventWaitHandle handle) && handle.Set();
 
-    [DllImport("kernel32.dll", SetLastError = true)]
-    public static extern bool CloseHandle(IntPtr hObject);
+    public static bool ResetEvent(IntPtr hEvent) => openEvents.TryGetValue(hEvent.ToInt64(), out EventWaitHandle handle) && handle.Reset();
+
+    /// <summary>0 when signalled, 0x102 (WAIT_TIMEOUT) on time-out, 0xFFFFFFFF (WAIT_FAILED) for an unknown handle.</summary>
+    public static uint WaitForSingleObject(IntPtr hHandle, uint dwMilliseconds)
+    {
+        if (!openEvents.TryGetValue(hHandle.ToInt64(), out EventWaitHandle handle))
+        {
+            return uint.MaxValue;
+        }
+        return handle.WaitOne(dwMilliseconds == uint.MaxValue ? Timeout.Infinite : (int)dwMilliseconds) ? 0u : 0x102u;
+    }
+
+    public static bool CloseHandle(IntPtr hObject)
+    {
+        if (openEvents.TryRemove(hObject.ToInt64(), out EventWaitHandle handle))
+        {
+            handle.Dispose();
+            return true;
+        }
+        return CloseNativeHandle(hObject);
+    }
+
+    [DllImport("kernel32.dll", SetLastError = true, EntryPoint = "CloseHandle")]
+    private static extern bool CloseNativeHandle(IntPtr hObject);
 
     [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode, EntryPoint = "FindFirstFileW")]
     public static extern IntPtr avu(string lpFileName, ref FindFileData lpFindFileData);

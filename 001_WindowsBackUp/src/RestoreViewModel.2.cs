@@ -214,17 +214,18 @@ public sealed partial class RestoreViewModel : ViewModelBase2
         }
     }
     /// <summary>
-    /// Logs first, then waits on the awaitable from PipeClient.GetInstance().LoadDisksAsync() and calls NotifyOnUI
-    /// with the same message after it completes.
+    /// Logs first, then waits on the awaitable from PipeClient.GetInstance().LoadDisksAsync() and calls
+    /// RemoteMessageContext.NotifyOnUI with the same message after it completes.
     /// </summary>
     private void HandleRemoteMessage(BaseLibCommunicationInfo<string> baseLibInfo)
     {
         logger.Info(StringResources.eco(1380049419));
-        PipeClient.GetInstance().LoadDisksAsync().GetAwaiter().OnCompleted(() => NotifyOnUI(baseLibInfo));
+        RemoteMessageContext context = new RemoteMessageContext { owner = this, response = baseLibInfo };
+        PipeClient.GetInstance().LoadDisksAsync().GetAwaiter().OnCompleted(context.NotifyOnUI);
     }
     /// <summary>
-    /// For each chosen preview item, it finds a live disk whose Mirror_state equals the item's
-    /// Disk_letter and, on that disk, the partition with the same Disk_letter. Disk_Id and
+    /// For each chosen preview item, it finds the live system disk (Is_system_disk) and, on that
+    /// disk, the partition whose Disk_letter equals the item's Drive_letter. Disk_Id and
     /// Sector_Size are overwritten on every match, so the last matching item decides them. Items
     /// without a matching disk or partition are skipped.
     /// </summary>
@@ -236,7 +237,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
             PreviewPartitionInfoItem rInfo = rinfo;
             // The live disk list is fetched again for every item.
             List<DiskInfo> diskInfoList = PipeClient.GetInstance().CloneDisks();
-            DiskInfo diskInfo = diskInfoList?.FirstOrDefault((DiskInfo m) => m.Mirror_state == rInfo.Drive_letter);
+            DiskInfo diskInfo = diskInfoList?.FirstOrDefault((DiskInfo m) => m.Is_system_disk);
             if (diskInfo != null)
             {
                 systemDiskRestoreToSituData.Disk_Id = diskInfo.Device_id;
@@ -253,8 +254,8 @@ public sealed partial class RestoreViewModel : ViewModelBase2
     /// <summary>
     /// Decides two flags: IsNotEnableRestoreToSitu, which is set from hasSysPart at the end, and
     /// IsEnabledNextStepBtn. Each missing input turns both off and returns early: no preview
-    /// partitions, no live disks, no preview disk, no matching disk, or no System_Exist partition.
-    /// The missing-disk case also sets SysDiskIsDynamic.
+    /// partitions, no live disks, no preview disk, no matching disk, or no system
+    /// (BootType.System) partition. The missing-disk case also sets SysDiskIsDynamic.
     /// </summary>
     private void UpdateRestoreToSituState(ObservableCollection<PreviewPartitionInfoItem> preData)
     {
@@ -288,9 +289,9 @@ public sealed partial class RestoreViewModel : ViewModelBase2
             IsEnabledNextStepBtn = false;
             return;
         }
-        // The live disk is matched by comparing its Disk_letter with a string formatted from
-        // previewDisk.Pipe_restore_disk_index.
-        DiskInfo diskInfo = diskInfoList.FirstOrDefault((DiskInfo d) => d.Disk_letter == string.Format("gknmzmpo", previewDisk.Pipe_restore_disk_index));
+        // The live disk is the running system disk (Is_system_disk); none found counts as a
+        // dynamic system disk.
+        DiskInfo diskInfo = diskInfoList.FirstOrDefault((DiskInfo d) => d.Is_system_disk);
         if (diskInfo == null)
         {
             logger.Info(StringResources.eco(1380049727));
@@ -299,7 +300,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
             SysDiskIsDynamic = true;
             return;
         }
-        if (preData.Count((PreviewPartitionInfoItem p) => p.Filesys_type == FileSysType.System_Exist) == 0)
+        if (preData.Count((PreviewPartitionInfoItem p) => p.Boot_type == (int)BootType.System) == 0)
         {
             logger.Info(StringResources.eco(1380050152));
             IsNotEnableRestoreToSitu = false;
@@ -322,7 +323,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
         {
             logger.Info(StringResources.eco(1380050060));
             IEnumerable<PreviewPartitionInfoItem> enumerable = from p in preData
-                                                               where p.Filesys_type != FileSysType.System_Exist
+                                                               where p.Boot_type != (int)BootType.System
                                                                select p;
             if (enumerable.Count() > 0)
             {
@@ -350,13 +351,13 @@ public sealed partial class RestoreViewModel : ViewModelBase2
         {
             // Reached when the hashes differ or the backup holds the system letter.
             logger.Info(StringResources.eco(1380050387) + disk_md + StringResources.eco(1380050380) + text);
-            // With the system letter, only System_Exist partitions are checked. A miss disables
-            // restoring to the original disk, but the next step stays enabled either way.
+            // With the system letter, only system (BootType.System) partitions are checked. A miss
+            // disables restoring to the original disk, but the next step stays enabled either way.
             if (flag)
             {
                 hasSysPart = true;
                 IEnumerable<PreviewPartitionInfoItem> enumerable2 = from p in preData
-                                                                    where p.Filesys_type == FileSysType.System_Exist
+                                                                    where p.Boot_type == (int)BootType.System
                                                                     select p;
                 using (IEnumerator<PreviewPartitionInfoItem> enumerator = enumerable2.GetEnumerator())
                 {
@@ -495,7 +496,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
     /// </summary>
     private void UpdateDiskSelectionState()
     {
-        DiskPartitionManagerItem diskPartitionManagerItem = DiskPartManagerItemCollection.FirstOrDefault((DiskPartitionManagerItem m) => m.ManagerItemSelect == true);
+        DiskPartitionManagerItem diskPartitionManagerItem = DiskPartManagerItemCollection.FirstOrDefault((DiskPartitionManagerItem m) => m.IsChecked == true);
         if (diskPartitionManagerItem != null)
         {
             long sourceItemSize = SourceItemSize;

@@ -368,15 +368,14 @@ public sealed partial class RestoreViewModel : ViewModelBase2
             // DiskPartManagerItemCollection.
             if (data != null && data.Any())
             {
-                // Picks the first disk whose PartitionTableTypeValue equals the MBR enum's integer
-                // written as text.
-                var mbrItem = DiskPartManagerItemCollection.Where(d => d.PartitionTableTypeValue == ((int)PartitionTableType.MBR).ToString()).FirstOrDefault();
+                // Picks the first disk whose partition table type is MBR.
+                var mbrItem = DiskPartManagerItemCollection.Where(d => d.DptType == PartitionTableType.MBR).FirstOrDefault();
                 if (mbrItem != null)
                 {
-                    // The format gets two numbers: contained partitions on that MBR disk, and
+                    // The format gets two numbers: checked partitions on that MBR disk, and
                     // partition items across all disks. For example, 2 of 5 gives arguments 2 and
                     // 5. A null PartitionManagerItems on the MBR disk counts as 0.
-                    dicAction.Add(StringResources.GetString(1379992417), string.Format(StringResources.GetString(1379994257), mbrItem.PartitionManagerItems?.Count(d => d.IsContainerd) ?? 0, DiskPartManagerItemCollection.SelectMany(d => d.PartitionManagerItems).Count()));
+                    dicAction.Add(StringResources.GetString(1379992417), string.Format(StringResources.GetString(1379994257), mbrItem.PartitionManagerItems?.Count(d => d.IsChecked) ?? 0, DiskPartManagerItemCollection.SelectMany(d => d.PartitionManagerItems).Count()));
                 }
             }
             // The event is sent even when the dictionary holds only the source key, or nothing for
@@ -474,9 +473,10 @@ public sealed partial class RestoreViewModel : ViewModelBase2
             // recorded. A distinct text is recorded only when the newest document is selected.
             if (BackupSuccessDocuments.Count() > 0)
             {
-                // The largest Id is taken as a nullable long and compared with
-                // SelectSuccessDocumentsID, so the newest document is the one with the highest Id.
-                if (BackupSuccessDocuments.Max(d => (long?)d.Id) == SelectSuccessDocumentsID)
+                // The largest Archive_Id is taken as a nullable long and compared with
+                // SelectSuccessDocumentsID, so the newest document is the one with the highest
+                // Archive_Id.
+                if (BackupSuccessDocuments.Max(d => (long?)d.Archive_Id) == SelectSuccessDocumentsID)
                 {
                     dicAction.Add(StringResources.GetString(1379992417), StringResources.GetString(1379999854));
                 }
@@ -556,7 +556,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
         var pipeMsgSendModel = new BaseLibCommunicationSendInfo<DiskRestorePipeMsgSendInfo>
         {
             Request_cmd = 3,
-            Control_cmd = ControlAction2.Start,
+            Control_cmd = ControlCommand.Start,
             Module_id = BackupScenario.BackUpAndRestore,
             Has_data = true,
             Data_size = Encoding.Default.GetByteCount(sendModel),

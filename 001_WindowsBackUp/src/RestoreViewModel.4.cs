@@ -54,7 +54,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
             lastOffset = selectShowDiskInfo.Partitions[part_seq - 1]?.Disk_offset ?? 0;
             lastPartSize = selectShowDiskInfo.Partitions[part_seq - 1]?.Total_size ?? 0;
         }
-        var mountGroup = selectDiskInfo.PartitionManagerItems.Where(a => a.Mount_mod == MountState.MOUNT);
+        var mountGroup = selectDiskInfo.PartitionManagerItems.Where(a => a.IsChecked);
         //pe恢复mbr时 按照分区顺序恢复
         if (selectDiskInfo.DptType == PartitionTableType.MBR && selectShowDiskInfo.Partitions.Count() == selectShowDiskInfo.Partitions.Where(a => a.DptType == PartitionTableType.MBR).Count())
         {
@@ -75,8 +75,8 @@ public sealed partial class RestoreViewModel : ViewModelBase2
                 if (selectShowDiskInfo.Dpt_type == PartitionTableType.MBR)
                 {
                     var part = selectShowDiskInfo.Partitions.FirstOrDefault(a => a.IsFreeSpace);
-                    int partCount = selectDiskInfo.PartitionManagerItems.Where(a => a.Mount_mod == MountState.MOUNT).Count();
-                    long totalPartSize = selectDiskInfo.PartitionManagerItems.Where(a => a.Mount_mod == MountState.MOUNT).Sum(a => a.ProtableDataSize);
+                    int partCount = selectDiskInfo.PartitionManagerItems.Where(a => a.IsChecked).Count();
+                    long totalPartSize = selectDiskInfo.PartitionManagerItems.Where(a => a.IsChecked).Sum(a => a.PartSize);
                     int part_seq_num = diskItem.Part_infos.Where(a => a.Target_letter != "X:").Count();
                     var retValue = CheckTargetPartitionFit(selectShowDiskInfo, part, partCount, totalPartSize, part_seq_num);
                     if (retValue.Item1 == true)
@@ -144,7 +144,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
         var sendData = new BaseLibCommunicationSendInfo<DiskRestorePipeMsgSendInfo>()
         {
             Request_cmd = 3,
-            Control_cmd = ControlAction2.Start,
+            Control_cmd = ControlCommand.Start,
             Module_id = BackupScenario.BackUpAndRestore,
             Has_data = true,
             Data_size = Encoding.Default.GetByteCount(message),

@@ -31,7 +31,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 {
 	/// <summary>
 	/// Runs the preparation steps in order and stops at the first failure, which is reported as
-	/// Failed_UnzipError through UpdateRestoreResult; any exception ends as Failed_Unkonow. Only a
+	/// Failed_UnzipError through DownloadPartition; any exception ends as Failed_Unkonow. Only a
 	/// confirmed dialog leads to the reboot, and declining reports Stop.
 	/// </summary>
 	private void RunRestore()
@@ -43,7 +43,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 			// simply returns.
 			if (this.isCancelRequested)
 			{
-				this.log.Info("Process Forced exit");
+				this.Logger.Info("Process Forced exit");
 				return;
 			}
 			// Progress is set to 0.99, just short of the 1.0 that SendResult uses for completion.
@@ -64,13 +64,13 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 			PEConfigInfo peMetaData = BackupDiscovery.CreateConfigFile(mountPointMatcher.MountPoint, this.backUpFilePath);
 			if (peMetaData == null)
 			{
-				this.UpdateRestoreResult(ErrorCode.Failed_UnzipError);
+				this.DownloadPartition(ErrorCode.Failed_UnzipError);
 				return;
 			}
 			// MBR is the default. It is replaced only when a current disk reports the chosen mount
 			// point, and the value later decides whether the boot script runs with the GPT option.
 			PartitionTableType disk_partition_type = PartitionTableType.MBR;
-			this.log.Info("restore_task: " + mountPointMatcher.MountPoint);
+			this.Logger.Info("restore_task: " + mountPointMatcher.MountPoint);
 			// The disks are queried again, and the disk that holds the mount point is looked up in
 			// this fresh list.
 			List<DiskInfo> currentDisks = PipeClient.GetInstance().CloneDisks();
@@ -78,7 +78,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 			bool flag = diskInfo != null;
 			if (flag)
 			{
-				this.log.Info(string.Format("getDiskPartitionType diskInfo.Dpt_type:{0}", diskInfo.Dpt_type));
+				this.Logger.Info(string.Format("getDiskPartitionType diskInfo.Dpt_type:{0}", diskInfo.Dpt_type));
 				disk_partition_type = diskInfo.Dpt_type;
 			}
 			// The config is written before the recovery files are copied, so a later copy failure
@@ -89,7 +89,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 			bool flag2 = !ArchiveHelper.CopyDirectoryTree(Path.Combine(Environment.CurrentDirectory, "recovery_dism"), Environment.GetEnvironmentVariable("SystemDrive") + "\\recovery_dism.exe");
 			if (flag2)
 			{
-				this.UpdateRestoreResult(ErrorCode.Failed_UnzipError);
+				this.DownloadPartition(ErrorCode.Failed_UnzipError);
 				return;
 			}
 			File.SetAttributes(Environment.GetEnvironmentVariable("SystemDrive") + "\\recovery_dism.exe", FileAttributes.Hidden);
@@ -104,7 +104,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 			this.ReportSelectedBackup("e88f2198d9e58179e4babbe4bba4", StringResources.Decode(1380004812));
 			if (this.isCancelRequested)
 			{
-				this.log.Info("End Of Process Force Close");
+				this.Logger.Info("End Of Process Force Close");
 			}
 			// The dialog's boolean result chooses between restarting and stopping. The title,
 			// message and button texts are looked up through Localizer.
@@ -122,13 +122,13 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 			}
 			else
 			{
-				this.UpdateRestoreResult(ErrorCode.Stop);
+				this.DownloadPartition(ErrorCode.Stop);
 			}
 		}
 		catch (Exception ex)
 		{
-			this.UpdateRestoreResult(ErrorCode.Failed_Unkonow);
-			this.log.Error(ex);
+			this.DownloadPartition(ErrorCode.Failed_Unkonow);
+			this.Logger.Error(ex);
 		}
 	}
 
@@ -269,7 +269,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 			BaseLibCommunicationSendInfo<DiskRestorePipeMsgSendInfo> model = new BaseLibCommunicationSendInfo<DiskRestorePipeMsgSendInfo>
 			{
 				Request_cmd = 3,
-				Control_cmd = ControlAction2.Start,
+				Control_cmd = ControlCommand.Start,
 				Module_id = BackupScenario.BackUpAndRestore,
 				Has_data = true,
 				Data_size = Encoding.Default.GetByteCount(msgDataJson),
@@ -282,7 +282,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 			this.owner.restoreStartTime = DateTime.UtcNow;
 			this.owner.ConsumedTime = TimeSpan.Zero;
 			this.owner.RestoreProgressValue = 0.0;
-			this.owner.log.Info("开始发送恢复指令");
+			this.owner.Logger.Info("开始发送恢复指令");
 			SharedMemoryPipeClient.GetInstance().SendSucceeded<DiskRestorePipeMsgSendInfo>(model);
 			this.owner.OnEnter(20000);
 		}
@@ -309,12 +309,12 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 			}
 			try
 			{
-				this.owner.log.Info(string.Format("发送恢复结果给PE的状态码:{0}", this.errorCode));
+				this.owner.Logger.Info(string.Format("发送恢复结果给PE的状态码:{0}", this.errorCode));
 				SingleDownloadClient instance = SingleDownloadClient.Instance;
 				// The handlers are removed before Dispose, so the shared instance raises no more
 				// events into this view model.
-				instance.DownloadProgressChanged -= this.owner.OnReceiveSystemDownloadProgressChanged;
-				instance.DownloadFileCompleted -= this.owner.OnReceiveSystemDownloadFileCompleted;
+				instance.DownloadProgressChanged -= this.owner.DownloadProgressChanged;
+				instance.DownloadFileCompleted -= this.owner.DownloadFileCompleted;
 				instance.Dispose();
 				this.owner.RestoreErrorCode = this.errorCode;
 				this.owner.RestoreViewProcessStateType = RestoreViewProcessType.SystemRestoreProcessFailed;
@@ -323,7 +323,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 			{
 				this.owner.RestoreErrorCode = this.errorCode;
 				this.owner.RestoreViewProcessStateType = RestoreViewProcessType.SystemRestoreProcessFailed;
-				this.owner.log.Error(ex, ex.Message);
+				this.owner.Logger.Error(ex, ex.Message);
 			}
 		}
 	}
@@ -349,12 +349,12 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 			{
 				// A disk-list refresh message is sent first, whatever the reply turns out to be.
 				Messenger.Default.Send<MsgType>(MsgType.UpdateDisk, MsgType.UpdateDisk);
-				this.owner.log.Info("Receive Message from WindowsBackUpHelper.exe");
+				this.owner.Logger.Info("Receive Message from WindowsBackUpHelper.exe");
 				// A null reply is treated as success. It gets the same report, full progress,
 				// completed state and history entry as Error_code Succ.
 				if (this.response == null)
 				{
-					this.owner.log.Info("dispose_information == null");
+					this.owner.Logger.Info("dispose_information == null");
 					this.owner.ReportSelectedBackup("e88f2198d9e58179e4babbe4bba4", StringResources.Decode(1380004812));
 					this.owner.RestoreProgressValue = 1.0;
 					this.owner.RestoreViewProcessStateType = RestoreViewProcessType.SystemRestoreProcessCompleted;
@@ -366,7 +366,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 					}
 					return;
 				}
-				this.owner.log.Info(string.Format("dispose_information:{0}", this.response.Error_code));
+				this.owner.Logger.Info(string.Format("dispose_information:{0}", this.response.Error_code));
 				JsonSerializerSettings settings = new JsonSerializerSettings
 				{
 					NullValueHandling = NullValueHandling.Ignore
@@ -427,7 +427,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 				// Failed_Unkonow and the failed state.
 				this.owner.RestoreErrorCode = ErrorCode.Failed_Unkonow;
 				this.owner.RestoreViewProcessStateType = RestoreViewProcessType.SystemRestoreProcessFailed;
-				this.owner.log.Error(ex, ex.Message);
+				this.owner.Logger.Error(ex, ex.Message);
 			}
 		}
 	}

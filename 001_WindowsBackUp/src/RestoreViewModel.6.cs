@@ -116,7 +116,7 @@ public sealed partial class RestoreViewModel
             BaseLibCommunicationSendInfo<DiskRestorePipeMsgSendInfo> sendInfo = new BaseLibCommunicationSendInfo<DiskRestorePipeMsgSendInfo>
             {
                 Request_cmd = 3,
-                Control_cmd = ControlAction2.Start,
+                Control_cmd = ControlCommand.Start,
                 Module_id = BackupScenario.BackUpAndRestore,
                 Has_data = true,
                 Data_size = Encoding.Default.GetByteCount(pipeData),
@@ -128,11 +128,11 @@ public sealed partial class RestoreViewModel
             this.Owner.restoreStartTime = DateTime.UtcNow;
             this.Owner.ConsumedTime = TimeSpan.Zero;
             this.Owner.RestoreProgressValue = 0.0;
-            this.Owner.AppLog.Info(RestoreSystemResource.PipeMsgSend1);
+            this.Owner.Logger.Info(RestoreSystemResource.PipeMsgSend1);
             SharedMemoryPipeClient.GetInstance().SendSucceeded<DiskRestorePipeMsgSendInfo>(sendInfo);
             // The timeout watch starts only after the send call, with a fixed value passed to the
             // owner's check.
-            this.Owner.CheckWindowsBackUpTimeoutTask(0x4e20);
+            this.Owner.OnEnter(0x4e20);
         }
     }
 
@@ -283,12 +283,12 @@ public sealed partial class RestoreViewModel
                 // The UpdateDisk message is sent before the reply is inspected, so disks are
                 // refreshed after every outcome, including failures.
                 Messenger.Default.Send<MsgType>(MsgType.UpdateDisk, MsgType.UpdateDisk);
-                this.Owner.AppLog.Info($"已发送{MsgType.UpdateDisk}消息");
+                this.Owner.Logger.Info($"已发送{MsgType.UpdateDisk}消息");
                 // A null reply is treated exactly like a successful one: full progress, Finished
                 // state and a success log entry.
                 if (message == null)
                 {
-                    this.Owner.AppLog.Info("message == null");
+                    this.Owner.Logger.Info("message == null");
                     this.Owner.RestoreProgressValue = 1.0;
                     this.Owner.RestoreViewProcessStateType = RestoreViewProcessType.DiskPartRestoreProcessFinished;
                     // Restores started by import never write to the restore history, whatever the
@@ -300,7 +300,7 @@ public sealed partial class RestoreViewModel
                 }
                 else
                 {
-                    this.Owner.AppLog.Info($"message_errorCode: {message.Error_code}");
+                    this.Owner.Logger.Info($"message_errorCode: {message.Error_code}");
                     // NONE is success; Stop and every other code follow the branches below.
                     if (message.Error_code == ErrorCode.NONE)
                     {
@@ -366,7 +366,7 @@ public sealed partial class RestoreViewModel
                 // call, ends in the Failed state with Failed_Unkonow and is logged.
                 this.Owner.RestoreErrorCode = ErrorCode.Failed_Unkonow;
                 this.Owner.RestoreViewProcessStateType = RestoreViewProcessType.DiskPartRestoreProcessFailed;
-                this.Owner.AppLog.Error(ex, ex.Message);
+                this.Owner.Logger.Error(ex, ex.Message);
             }
         }
     }
@@ -546,6 +546,115 @@ public sealed partial class RestoreViewModel
         /// allocation.
         /// </summary>
         public static readonly PredicateCache Instance = new PredicateCache();
+
+        /// <summary>
+        /// The restore senders leave the system disk out on both sides (the owner's target disks
+        /// and the fresh scan), so its partitions never enter a delete list.
+        /// </summary>
+        internal bool MatchesDiskFilterTen(DiskInfo a)
+        {
+            return !a.Is_system_disk;
+        }
+
+        internal bool MatchesDiskFilterEleven(DiskInfo a)
+        {
+            return !a.Is_system_disk;
+        }
+
+        internal bool MatchDiskFilterTwelve(DiskInfo a)
+        {
+            return !a.Is_system_disk;
+        }
+
+        internal bool MatchDiskFilterThirteen(DiskInfo a)
+        {
+            return !a.Is_system_disk;
+        }
+
+        /// <summary>
+        /// Only normal partitions are candidates for deletion.
+        /// </summary>
+        internal bool MatchesPartitionFilterTwenty(PartitionInfo a)
+        {
+            return a.Partition_type == PartitionType.Normal;
+        }
+
+        internal bool MatchPartitionFilterTwentyOne(PartitionInfo a)
+        {
+            return a.Partition_type == PartitionType.Normal;
+        }
+
+        /// <summary>
+        /// RunRestore takes the mount point of the Z partition of the first disk that is not the
+        /// system disk.
+        /// </summary>
+        internal bool MatchDiskFilterFourteen(DiskInfo a)
+        {
+            return !a.Is_system_disk;
+        }
+
+        internal bool MatchPartitionFilterTwentyTwo(PartitionInfo a)
+        {
+            return a.Drive_letter == "Z";
+        }
+
+        /// <summary>
+        /// Queued on the UI thread after the reboot has been scheduled: the application closes.
+        /// </summary>
+        internal void RunPendingActionTwo()
+        {
+            System.Windows.Application.Current.Shutdown();
+        }
+
+        /// <summary>
+        /// Asks WPF to query the commands' CanExecute again.
+        /// </summary>
+        internal void RefreshOnUi()
+        {
+            System.Windows.Input.CommandManager.InvalidateRequerySuggested();
+        }
+
+        /// <summary>
+        /// Target disks: online, with a known partition table and writable (as RefreshDiskList2).
+        /// </summary>
+        internal bool IsDiskIncluded(DiskInfo d)
+        {
+            return d.Is_online && d.Dpt_type != PartitionTableType.Unknown && d.Hardware_type != HardwareType.ReadOnly;
+        }
+
+        /// <summary>
+        /// Clears the check mark of a scanned disk before it is shown.
+        /// </summary>
+        internal DiskInfo MapDisk(DiskInfo d)
+        {
+            d.IsSelectedCheck = false;
+            return d;
+        }
+
+        internal int SelectDiskIndex(DiskInfo d)
+        {
+            return d.Index;
+        }
+
+        /// <summary>
+        /// One source partition item per previewed partition of the backup, unchecked.
+        /// </summary>
+        internal PartitionItem MapPreviewPartition(PreviewPartitionInfo p)
+        {
+            return new PartitionItem
+            {
+                DriveLetter = p.Drive_letter,
+                PartOffset = p.Part_offset,
+                UsedSize = p.Used_size,
+                PartSize = p.Part_size,
+                PartName = p.Part_name,
+                WindowsVersion = p.Windows_version,
+                FilesysType = p.Filesys_type,
+                PartType = p.Partition_type,
+                OriginType = p.Origin_partition_type,
+                BitlockerStatus = p.Bitlocker_status
+            };
+        }
     }
 
     private sealed class DiskIdMatcher

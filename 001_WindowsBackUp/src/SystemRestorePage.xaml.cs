@@ -5,12 +5,14 @@
  * partitions. When not restoring in place, they also disable other disks so that a choice stays on
  * one disk, and every handler ends by refreshing the Next button. ValidateAndStartRestore reads
  * both selections and the shared backUpFilePath field, runs its checks and a confirmation, then
- * calls StartDiskPartitionRestore. Each pipe request method wraps a payload in a
+ * calls DiskPartBeginRestore. Each pipe request method wraps a payload in a
  * BaseLibCommunicationSendInfo envelope, and LoadBackupFilePreview is the one that stores
  * backUpFilePath for the later steps. Initialize registers for pipe replies before it picks how to
  * load the restore source.
  */
+using Newtonsoft.Json;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -18,6 +20,7 @@ using System.Threading.Tasks;
 using TS.MvvmLight.Messaging;
 using WindowsBackUp.Models;
 using WindowsBackUp.Models.BackupBindingData;
+using WindowsBackUp.Models.BackupDataBase;
 using WindowsBackUp.Models.Enums;
 using WindowsBackUp.Models.PageInvokeParameter;
 using WindowsBackUp.Models.PipeMsgModels;
@@ -518,7 +521,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
             // The start event is logged only after confirmation, just before the restore is handed
             // the chosen source disk, target disk and backup path.
             AppLogger2.LogEvent(UsageEventType.SystemRestore, UiEventType.StartRestoreClick, StringResources.Get(1380023432));
-            StartDiskPartitionRestore(targetDBitem, targetItem, backUpFilePath);
+            DiskPartBeginRestore(targetDBitem, targetItem, backUpFilePath);
 
             #endregion
         }
@@ -534,11 +537,11 @@ public sealed partial class RestoreViewModel : ViewModelBase2
         // Nothing is sent unless the user confirms the stop prompt.
         if (DialogService.ShowConfirmDialog(Localizer.Get(StringResources.Get(1380030420)), Localizer.Get(StringResources.Get(1379994538)), Localizer.Get(StringResources.Get(1379993552)), MessageLevel.Warning))
         {
-            // The stop envelope uses command 3 with ControlAction2.Stop and carries no payload
+            // The stop envelope uses command 3 with ControlCommand.Cancel and carries no payload
             // object.
             BaseLibCommunicationSendInfo<DiskRestorePipeMsgSendInfo> x = new BaseLibCommunicationSendInfo<DiskRestorePipeMsgSendInfo>();
             x.Request_cmd = 3;
-            x.Control_cmd = ControlAction2.Stop;
+            x.Control_cmd = ControlCommand.Cancel;
             x.Module_id = BackupScenario.BackUpAndRestore;
             x.Has_data = true;
             x.Data_size = 0;
@@ -552,7 +555,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 
     private void ReloadRestoreState()
     {
-        RefreshRestoreState();
+        DiskPartBeginRestore();
     }
 
     /// <summary>
@@ -569,7 +572,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 
         BaseLibCommunicationSendInfo<BackupFileTypePreviewSendInfo> x = new BaseLibCommunicationSendInfo<BackupFileTypePreviewSendInfo>();
         x.Request_cmd = 20;
-        x.Control_cmd = ControlAction2.Start;
+        x.Control_cmd = ControlCommand.Start;
         x.Module_id = BackupScenario.BackUpAndRestore;
         x.Has_data = true;
         x.Data_size = Encoding.Default.GetByteCount(a1);
@@ -600,7 +603,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 
         BaseLibCommunicationSendInfo<DiskPreviewPipeMsgSendInfo> x = new BaseLibCommunicationSendInfo<DiskPreviewPipeMsgSendInfo>();
         x.Request_cmd = 10;
-        x.Control_cmd = ControlAction2.Start;
+        x.Control_cmd = ControlCommand.Start;
         x.Module_id = BackupScenario.BackUpAndRestore;
         x.Has_data = true;
         x.Data_size = Encoding.Default.GetByteCount(a1);
@@ -625,7 +628,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 
         BaseLibCommunicationSendInfo<DiskPreviewPipeMsgSendInfo> x = new BaseLibCommunicationSendInfo<DiskPreviewPipeMsgSendInfo>();
         x.Request_cmd = 2;
-        x.Control_cmd = ControlAction2.Start;
+        x.Control_cmd = ControlCommand.Start;
         x.Module_id = BackupScenario.BackUpAndRestore;
         x.Has_data = true;
         x.Data_size = Encoding.Default.GetByteCount(a1);
@@ -674,14 +677,14 @@ public sealed partial class RestoreViewModel : ViewModelBase2
         // the existing value when the switch left it unchanged.
         ReportInvokeByBackupType(invokeType, CurrentTaskBackupType);
 
-        // Task, history and backup-result invocations all load from a task ID and an archive ID.
+        // Main-page, task and archive invocations all load from a task ID and an archive ID.
         // An import loads from InvokeParameter. Any other invoke type is only logged, and no
         // source is loaded.
         switch (parameter.InvokeType)
         {
-            case SystemRestoreInvokeType.TaskInvoke:
-            case SystemRestoreInvokeType.HistoryInvoke:
-            case SystemRestoreInvokeType.BackupResultInvoke:
+            case SystemRestoreInvokeType.NullValueInvoke:
+            case SystemRestoreInvokeType.BackupTaskInvoke:
+            case SystemRestoreInvokeType.BackupArchiveInvoke:
                 LoadRestoreSource(parameter.InvokeType, parameter.Task_ID, parameter.Archive_ID);
                 return;
             case SystemRestoreInvokeType.ImportInvoke:
@@ -708,6 +711,14 @@ public sealed partial class RestoreViewModel : ViewModelBase2
         }
     }
 
+    /// <summary>
+    /// The page's unload command (DiskViewModel.ExecutePageUnLoaded) runs the unload hooks below.
+    /// </summary>
+    protected override void OnPageUnloaded()
+    {
+        OnUnloaded();
+    }
+
     protected override void OnPageUnloading()
     {
         // Unregisters from the BackUpAndRestore channel before the state reset and before the base
@@ -718,20 +729,50 @@ public sealed partial class RestoreViewModel : ViewModelBase2
     }
 
     /// <summary>
-    /// To run when the service has stopped during the page (the disk-refresh hook of the page's
-    /// other version). Unless a disk-part restore has started, this is reported as a failed restore.
+    /// Interval of the service check armed by OnEnter, in milliseconds.
     /// </summary>
-    private void OnDiskRefreshed()
+    private int serviceCheckInterval;
+
+    /// <summary>
+    /// Arms the service check after a request is sent: 10000 ms after the file type preview, 20000
+    /// ms after the disk requests and the restore request.
+    /// </summary>
+    private void OnEnter(int interval)
+    {
+        serviceCheckInterval = interval;
+        StartTimer(interval);
+    }
+
+    /// <summary>
+    /// While the service runs the check is armed again with the same interval; once it has stopped,
+    /// OnDiskRefreshed runs.
+    /// </summary>
+    protected override void OnTimeout()
+    {
+        if (SharedMemoryPipeClient.GetInstance().IsServiceRunning())
+        {
+            StartTimer(serviceCheckInterval);
+            return;
+        }
+        OnDiskRefreshed();
+    }
+
+    /// <summary>
+    /// Runs when the service has stopped during the page (from OnTimeout, or from
+    /// DiskViewModel.RefreshDiskInfo). Unless a disk-part restore has started, this is reported as a
+    /// failed restore.
+    /// </summary>
+    protected override void OnDiskRefreshed()
     {
         // The timeout stops on both paths, including when a started disk-part restore goes on to
         // resume.
         CloseTimer();
-        Logger.Info(string.Format(ExecutionGuard.aup(249357477), isDiskPartRestoreRunning));
-        // For the resume path to be taken, this flag must already be true when the refresh
-        // arrives; otherwise the restore is marked failed.
-        if (isDiskPartRestoreRunning)
+        Logger.Info(string.Format(ExecutionGuard.aup(249357477), isImportPending));
+        // For the resume path to be taken, the restore request must already have been sent
+        // (isImportPending) when the refresh arrives; otherwise the restore is marked failed.
+        if (isImportPending)
         {
-            ResumeDiskPartRestore();
+            DiskPartRunRestore();
             return;
         }
         ReportSelectedBackup(ExecutionGuard.aup(249326128), ExecutionGuard.aup(249318226));
@@ -752,4 +793,293 @@ public sealed partial class RestoreViewModel : ViewModelBase2
                 break;
         }
     }
+
+    #region 命令 - 还原来源
+
+    /// <summary>
+    /// The selection view of the current backup type: ImportDataSelect for an imported file,
+    /// ReadAndSelect for saved archives.
+    /// </summary>
+    private RestoreViewProcessType GetSelectState()
+    {
+        if (CurrentTaskBackupType == BackupType.Disk)
+        {
+            return IsImportRestoreProccess ? RestoreViewProcessType.DiskPartRestoreProcessImportDataSelect : RestoreViewProcessType.DiskPartRestoreProcessReadAndSelect;
+        }
+        return IsImportRestoreProccess ? RestoreViewProcessType.SystemRestoreProcessImportDataSelect : RestoreViewProcessType.SystemRestoreProcessReadAndSelect;
+    }
+
+    /// <summary>
+    /// Loads the task's saved archives (or only the given archive when the task has none), enables
+    /// those whose file still exists and selects the requested one, whose file is then previewed.
+    /// Without an available archive the empty view (BackUpIsNull) stays.
+    /// </summary>
+    private void LoadRestoreSource(SystemRestoreInvokeType invoke, long taskId, long archiveId)
+    {
+        restoreTotalBytes = taskId;
+        List<SuccessDocument> documents = LoadSuccessDocumentsByTask(taskId);
+        if (documents == null || documents.Count == 0)
+        {
+            documents = LoadSuccessDocument(archiveId);
+        }
+        MarkAvailableDocuments(documents);
+        BackupSuccessDocuments = documents;
+        SelectSuccessDocumentsID = archiveId;
+        SuccessDocument document = documents.FirstOrDefault(IsSelectedArchive);
+        if (document == null)
+        {
+            Logger.Info(string.Format("restore source: no archive, task {0}, invoke {1}", taskId, invoke));
+            RestoreSelectStateViewType = DataLoadingState.RestoreDataSelect;
+            return;
+        }
+        BackUpDocumentsName = document.Name;
+        RestoreViewProcessStateType = GetSelectState();
+        LoadBackupFilePreview(document.FilePath);
+    }
+
+    /// <summary>
+    /// An imported backup file arrives already parsed by the import dialog (its disk preview in
+    /// Backup_Preview_Data), so no request is sent.
+    /// </summary>
+    private void LoadImportedBackup(object invokeParameter)
+    {
+        ImportBackUpRestoreParameter import = invokeParameter as ImportBackUpRestoreParameter;
+        if (import == null)
+        {
+            Logger.Info("import restore: no import parameter");
+            return;
+        }
+        IsImportRestoreProccess = true;
+        ImportBackUpName = import.BackUp_File_Name;
+        ImportBackUpDateTime = import.Backup_Import_Time;
+        backUpFilePath = import.BackUp_File_Path;
+        CurrentTaskBackupType = import.Backup_Type;
+        RestoreViewProcessStateType = GetSelectState();
+        ShowDiskPreview(import.Backup_Preview_Data as DiskPreviewPipeMsgReceiveInfo);
+    }
+
+    /// <summary>
+    /// Shows a backup's disk preview: a disk backup fills the source and target disk lists, a system
+    /// backup its partitions (previewDisk is set first, because the partition setter checks the
+    /// restore to the original disk against it). Without a preview nothing can be chosen.
+    /// </summary>
+    private void ShowDiskPreview(DiskPreviewPipeMsgReceiveInfo preview)
+    {
+        if (preview == null || preview.Disks == null || preview.Disks.Count == 0)
+        {
+            Logger.Info("restore source: no disk preview");
+            RestoreSelectStateViewType = DataLoadingState.RestoreDataSelect;
+            IsEnabledNextStepBtn = false;
+            return;
+        }
+        if (CurrentTaskBackupType == BackupType.Disk)
+        {
+            AwaitPreviewDisks(preview.Disks);
+            return;
+        }
+        previewDisk = preview.Disks.FirstOrDefault();
+        SystemBackUpDiskPartitionData = ConvertPartitionInfoListToViewItem(previewDisk.Parts ?? new List<PreviewPartitionInfo>());
+        RestoreSelectStateViewType = DataLoadingState.RestoreDataSelect;
+    }
+
+    /// <summary>
+    /// Every reply on the BackUpAndRestore channel (HandlePipeMessage, HandleCommunicationError):
+    /// 20 is the backup file's type, 10 and 2 the disk preview of a system and of a disk backup, 3
+    /// the progress (Data_type 2) and the result of the restore.
+    /// </summary>
+    private void UpdateRestoreResult(BaseLibCommunicationInfo<string> message)
+    {
+        try
+        {
+            switch (message.Request_cmd)
+            {
+                case 20:
+                    if (message.Status != ExecutionStage.Finish)
+                    {
+                        return;
+                    }
+                    BackupFileTypePreviewReceiveInfo typeInfo = message.Error_code == 0 ? JsonConvert.DeserializeObject<BackupFileTypePreviewReceiveInfo>(message.Data, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }) : null;
+                    if (typeInfo != null && (typeInfo.Backup_type == BackupType.System || typeInfo.Backup_type == BackupType.Disk))
+                    {
+                        CurrentTaskBackupType = typeInfo.Backup_type;
+                        if (typeInfo.Backup_type == BackupType.System)
+                        {
+                            RequestDiskPreviewDetails();
+                        }
+                        else
+                        {
+                            RequestDiskFileList();
+                        }
+                        return;
+                    }
+                    ShowDiskPreview(null);
+                    break;
+                case 10:
+                case 2:
+                    if (message.Status != ExecutionStage.Finish)
+                    {
+                        return;
+                    }
+                    ShowDiskPreview(message.Error_code == 0 ? JsonConvert.DeserializeObject<DiskPreviewPipeMsgReceiveInfo>(message.Data, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }) : null);
+                    break;
+                case 3:
+                    if (message.Status == ExecutionStage.Excuting && message.Data_type == 2)
+                    {
+                        DiskRestorePipeProgressReceiveInfo progress = JsonConvert.DeserializeObject<DiskRestorePipeProgressReceiveInfo>(message.Data, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
+                        if (progress != null)
+                        {
+                            UpdateRestoreProgress(progress);
+                        }
+                    }
+                    else if (message.Status == ExecutionStage.Finish)
+                    {
+                        if (CurrentTaskBackupType == BackupType.Disk)
+                        {
+                            HandleLibResponse(message);
+                        }
+                        else
+                        {
+                            HandleRemoteMessage(message);
+                        }
+                    }
+                    break;
+            }
+        }
+        catch (Exception ex)
+        {
+            Logger.Error(ex, ex.Message);
+        }
+    }
+
+    /// <summary>
+    /// Selects the stored archive (DeferredCallInvoker); the selection setter asks for the disk
+    /// update.
+    /// </summary>
+    private void UpdateDisk(long archiveId)
+    {
+        SelectSuccessDocumentsID = archiveId;
+    }
+
+    #endregion
+
+    #region 命令 - 按钮
+
+    private void SendCreateBackupMessage()
+    {
+        Messenger.Default.Send<string>(ExecutionGuard.aup(249338438), MsgType.CreateBackup);
+    }
+
+    /// <summary>
+    /// Picks a backup file and lets the import dialog parse it, as the main menu's import does; a
+    /// system or disk backup is then shown on this page for restore.
+    /// </summary>
+    private void SelectBackUpFile()
+    {
+        string file;
+        using (var dialog = new System.Windows.Forms.OpenFileDialog())
+        {
+            dialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+            dialog.Filter = $"{"BackUp File"}(*{WindowsBackUp.Models.Common.Constant.BackupExtensionStr})|*{WindowsBackUp.Models.Common.Constant.BackupExtensionStr}";
+            if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+            {
+                return;
+            }
+            file = dialog.FileName;
+        }
+        CustomDialogResult result = DialogService.ShowCustomDialog(file, false);
+        if (!result.DialogResult || (result.Import_BackUp_Type != BackupType.System && result.Import_BackUp_Type != BackupType.Disk))
+        {
+            return;
+        }
+        invokeType = SystemRestoreInvokeType.ImportInvoke;
+        LoadImportedBackup(new ImportBackUpRestoreParameter
+        {
+            BackUp_File_Name = Path.GetFileNameWithoutExtension(file),
+            BackUp_File_Path = file,
+            Backup_Import_Time = File.GetLastWriteTime(file),
+            Backup_Type = result.Import_BackUp_Type,
+            Backup_Preview_Data = result.ParseData
+        });
+    }
+
+    /// <summary>
+    /// A click on a partition of the system backup checks or unchecks it.
+    /// </summary>
+    private void SelectPartitionItem(object selected)
+    {
+        if (selected is PreviewPartitionInfoItem item)
+        {
+            item.IsSelectedChecked = !item.IsSelectedChecked;
+        }
+    }
+
+    /// <summary>
+    /// Back to the archive (or import) selection; the disk selections are cleared.
+    /// </summary>
+    private void ResetSystemRestoreView()
+    {
+        ResetItemSelections();
+        RestoreViewProcessStateType = GetSelectState();
+    }
+
+    /// <summary>
+    /// From the chosen archive to the preview of the system disk partitions to restore.
+    /// </summary>
+    private void LoadSystemDiskPartitions()
+    {
+        RestoreReturnSystemDiskPartitionData = SystemBackUpDiskPartitionData.ToList();
+        RestoreViewProcessStateType = RestoreViewProcessType.SystemRestoreProcessResultPreview;
+    }
+
+    /// <summary>
+    /// Starts the system restore once the registration check passes.
+    /// </summary>
+    private void StartRestore()
+    {
+        if (!EnsureRegistered())
+        {
+            return;
+        }
+        ReportSystemDiskSizes();
+        BeginSystemRestore();
+    }
+
+    /// <summary>
+    /// Restoring to the original disk sends the restore request; otherwise the recovery environment
+    /// is downloaded and prepared (DownloadFile, then RunRestore).
+    /// </summary>
+    private void BeginSystemRestore()
+    {
+        isCancelRequested = false;
+        List<PreviewPartitionInfoItem> partitions = SystemBackUpDiskPartitionData.ToList();
+        if (IsRestoreToSitu)
+        {
+            StartSystemDiskRestore(backUpFilePath, partitions, previewDisk?.Disk_md5, GetRestoreToSituForDiskData(partitions));
+            return;
+        }
+        RestoreViewProcessStateType = RestoreViewProcessType.SystemRestoreProcessRestoring;
+        DownloadFile();
+    }
+
+    private void GoBackToMainPage()
+    {
+        NavigateToRestorePage();
+    }
+
+    /// <summary>
+    /// A restore to the original disk is stopped through the service (RequestStopRestore); the
+    /// download of the recovery environment is stopped here and reported as Stop.
+    /// </summary>
+    private void CancelRestore()
+    {
+        isCancelRequested = true;
+        if (IsRestoreToSitu)
+        {
+            RequestStopRestore();
+            return;
+        }
+        DownloadPartition(ErrorCode.Stop);
+    }
+
+    #endregion
 }

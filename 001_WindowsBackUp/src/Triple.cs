@@ -17,4 +17,6 @@ public sealed class Triple<T1, T2, T3>
     public T1 Item1() => item1;
 
     public T2 Item2() => item2;
+
+    public T3 Item3() => item3;
 }

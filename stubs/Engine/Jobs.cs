@@ -817,6 +817,7 @@ namespace EngineStandIn
                 ["Index"] = 0,
                 ["Total_size"] = offset,
                 ["Sector_size"] = 512,
+                ["Is_online"] = true,
                 ["Partition_count"] = partitions.Count,
                 ["Partitions"] = partitions,
             };

@@ -114,6 +114,12 @@ namespace WindowsBackUp.Models
         [DataMember(Name = "is_migrate")]
         public bool Is_migrate { get; set; }
 
+        [DataMember(Name = "is_online")]
+        public bool Is_online { get; set; }
+
+        [DataMember(Name = "hardware_type")]
+        public HardwareType Hardware_type { get; set; }
+
         [DataMember(Name = "bus_type")]
         public int EnumBustype
         {

@@ -7,16 +7,16 @@ namespace WindowsBackUp.Views
     public sealed partial class InfoWindow : Window
     {
         /// <summary>
-        /// The window creates its own SettingsViewModel and closes when that view model raises its
-        /// close request.
+        /// The window creates its own StartupSettingsViewModel and closes when that view model
+        /// raises its close request.
         /// </summary>
         public InfoWindow()
         {
             InitializeComponent();
 
-            var viewModel = new SettingsViewModel();
+            var viewModel = new StartupSettingsViewModel();
             DataContext = viewModel;
-            viewModel.AddCloseRequested(ViewModel_CloseRequested);
+            viewModel.AddClosedHandler(ViewModel_CloseRequested);
         }
 
         private void ViewModel_CloseRequested(object sender, EventArgs e)

@@ -36,8 +36,8 @@ namespace WindowsBackUp.Views
             }
 
             messageBox.MessageText.Text = content;
-            messageBox.ItemsList.ItemsSource = data.Where(x => !string.IsNullOrEmpty(x.ef8f7e7f()))
-                .Select(x => new FileItem(x.ef8f7e7f(), x.e3e2237c, false)).ToList();
+            messageBox.ItemsList.ItemsSource = data.Where(x => !string.IsNullOrEmpty(x.Name))
+                .Select(x => new FileItem(x.Name, x.FullPath, false)).ToList();
 
             messageBox.ShowDialog();
         }
