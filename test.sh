@@ -4,10 +4,12 @@ set -uo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 dotnet build Backup.sln -nologo -v:q || exit 1
-runner="$(find "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48" -name xunit.console.exe | head -n 1)"
+runner_dir="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48"
 passed=0; failed=0; rc=0
 for dll in tests/*/bin/Debug/net48/*Tests.dll; do
-  out="$(mono "$runner" "$dll" -noshadow 2>&1)"; code=$?
+  # The runner runs from the test folder: the client finds its engine beside the entry assembly.
+  cp -n "$runner_dir"/* "$(dirname "$dll")/"
+  out="$(mono "$(dirname "$dll")/xunit.console.exe" "$dll" -noshadow 2>&1)"; code=$?
   echo "$out"
   line="$(echo "$out" | grep -E 'Total: [0-9]+' | tail -n 1)"
   total="$(echo "$line" | sed -E 's/.*Total: ([0-9]+).*/\1/')"

@@ -212,5 +212,11 @@ public sealed partial class AutoClearWorker : IDisposable
 		public AutoClearPathInfo PathInfo;
 
 		public AutoClearWorker Owner;
+
+		internal bool ClearPath()
+		{
+			Owner.ClearDirectory(PathInfo.Deleted_Dir_Path, PathInfo.Id);
+			return true;
+		}
 	}
 }

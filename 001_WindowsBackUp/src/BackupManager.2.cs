@@ -303,6 +303,44 @@ public sealed partial class BackupManager : ViewModelBase2
     }
 
     /// <summary>
+    /// Waits the given delay, then starts the task on the UI thread the way a start request does.
+    /// </summary>
+    async void UpdateTargetSpaceAsync(long taskId, int delayMs)
+    {
+        await System.Threading.Tasks.Task.Delay(Math.Max(0, delayMs)).ConfigureAwait(false);
+        DispatcherHelper.AsyncRunOnUI(() => ExecuteBackupTask(taskId, false));
+    }
+
+    /// <summary>
+    /// Rebuilds a stored disk request for a new run: new backup and session guids, the start
+    /// command. A request without data gives null.
+    /// </summary>
+    BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo> BuildDiskBackupParam(BackupTaskModel task, BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo> sysPara)
+    {
+        if (sysPara?.Data == null)
+        {
+            return null;
+        }
+        sysPara.Control_cmd = ControlCommand.Start;
+        sysPara.Data.Backup_guid = Guid.NewGuid().ToString();
+        sysPara.Data.Session_guid = Guid.NewGuid().ToString();
+        return sysPara;
+    }
+
+    /// <summary>
+    /// As BuildDiskBackupParam for a system request; one whose disk list is missing or empty gives
+    /// null.
+    /// </summary>
+    BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo> BuildSystemBackupParam(BackupTaskModel task, BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo> sysPara)
+    {
+        if (sysPara?.Data?.Disk_infos == null || sysPara.Data.Disk_infos.Count == 0)
+        {
+            return null;
+        }
+        return BuildDiskBackupParam(task, sysPara);
+    }
+
+    /// <summary>
     /// 退出所有任务
     /// </summary>
     private void ShutdownBackup()

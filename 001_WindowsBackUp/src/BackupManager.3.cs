@@ -136,6 +136,59 @@ public sealed partial class BackupManager : ViewModelBase2
     }
 
     /// <summary>
+    /// Background part of a file run: the task's record is read and its target folder made, a
+    /// free backup folder is reserved, the request (the stored one when it has data, with this
+    /// run's guids) is saved back to the record and sent, and HandleBackupCompletion gets the
+    /// outcome.
+    /// </summary>
+    private async Task RunBackupAsync(
+      long taskId,
+      string targetName,
+      BackupFileTaskInfo fileInfo,
+      BaseLibCommunicationSendInfo<FileBackUpPipeMsgSendInfo> sendInfo,
+      bool isResumeTask,
+      TaskStatus2 previousExcuteType)
+    {
+        bool isStarted = false;
+        string reason = null;
+        bool isPathTooLong = false;
+        try
+        {
+            fileInfo = await WindowsBackUp.Manager.BackupDataAccessHelper.Instance.GetFileTaskInfoAsync(taskId).ConfigureAwait(false);
+            if (fileInfo == null || string.IsNullOrWhiteSpace(fileInfo.TargetDirPath))
+                throw new IOException(StringResources.eco(1380052467));
+            Directory.CreateDirectory(fileInfo.TargetDirPath);
+            if (!Directory.Exists(fileInfo.TargetDirPath))
+                throw new IOException(StringResources.eco(1380052374) + fileInfo.TargetDirPath);
+            string backupPath = GetUniqueBackupDirectory(taskId, targetName, fileInfo.TargetDirPath, true);
+            BaseLibCommunicationSendInfo<FileBackUpPipeMsgSendInfo> stored = fileInfo.BackupMsgSendInfo == null
+                ? null
+                : SerializableHelper.DerializeJson<BaseLibCommunicationSendInfo<FileBackUpPipeMsgSendInfo>>(fileInfo.BackupMsgSendInfo);
+            BaseLibCommunicationSendInfo<FileBackUpPipeMsgSendInfo> message = stored?.Data != null ? stored : sendInfo;
+            message.Request_cmd = 4;
+            message.Control_cmd = ControlCommand.Start;
+            message.Module_id = BackupScenario.BackUpAndRestore;
+            message.Has_data = true;
+            message.Data.Backup_guid = sendInfo.Data.Backup_guid;
+            message.Data.Session_guid = sendInfo.Data.Session_guid;
+            message.Data.Backup_file_paths = new List<string>() { backupPath };
+            BaseLibCommunicationSendInfo<FileBackUpPipeWireSendInfo> wireInfo = ConvertToWireInfo(message);
+            wireInfo.Data_size = System.Text.Encoding.UTF8.GetByteCount(SerializableHelper.SerializeJsonCaseName(wireInfo.Data));
+            message.Data_size = wireInfo.Data_size;
+            fileInfo.BackupMsgSendInfo = PageJson.ReplacePages(SerializableHelper.SerializeJsonCaseName(message), fileInfo.BackupMsgSendInfo);
+            await WindowsBackUp.Manager.BackupDataAccessHelper.Instance.CreateOrUpdateFileTaskInfoAsync(fileInfo).ConfigureAwait(false);
+            isStarted = SharedMemoryPipeClient.GetInstance().SendSucceeded(wireInfo);
+        }
+        catch (Exception ex)
+        {
+            reason = ex.Message;
+            isPathTooLong = ex is PathTooLongException;
+        }
+        BackupFileTaskInfo savedInfo = fileInfo;
+        TS.MvvmLight.Threading.DispatcherHelper.AsyncRunOnUI(() => HandleBackupCompletion(taskId, isStarted, previousExcuteType, isStarted, reason, isPathTooLong, -1L, savedInfo));
+    }
+
+    /// <summary>
     /// Final step for a run. When isStarted is false, the reserved path is freed and the job is
     /// restored to previousExcuteType. When isStarted is true, the task is only updated and
     /// reported, and its reserved path is left in bit.

@@ -115,35 +115,16 @@ public sealed partial class BackupManager : ViewModelBase2
                     {
                         var backupInfo = backupTask;
                         // 请求服务
-                        var sendResult =
-                            pip.SendSysBackupCtrlRequest(sendInfo, out var responseResult);
-                        // A reply counts only if the pipe call succeeded, the service reports no
-                        // error and a finished stage, and the payload is non-empty JSON. Any other
-                        // reply is treated as a failure, with the pipe error code as its text.
-                        if (sendResult == EPipErrorCode.Success && responseResult != null
-                                                                && responseResult.Error_code == ErrorCode.None
-                                                                && responseResult.Status == ExecutionStage.Finish
-                                                                && responseResult.Has_data && responseResult.Data_size > 0 &&
-                                                                SerializableHelper.CanDeserializableJson($@"{responseResult.Data}"))
+                        // The pipe reply carries only an error code; the stop itself ends with a
+                        // finish record that HandleBackupStopResponse completes later.
+                        var responseResult = SharedMemoryPipeClient.GetInstance().SendMessage(sendInfo);
+                        if (responseResult != null && responseResult.Error_code == ErrorCode.None)
                         {
-                            var result =
-                                SerializableHelper.DerializeJson<StopResult>(
-                                    $@"{responseResult.Data}");
-                            // A stop is accepted only when the returned guid matches this task's
-                            // guid. On success the Cancelled state and CancelledBackupGuid are
-                            // kept, so that HandleBackupStopResponse can complete the stop later.
-                            if (result != null && string.Equals(backupInfo.Backup_Guid, result.Backup_guid))
-                            {
-                                ReleaseTaskAfterStop(backupInfo, tmpState, true, null);
-                            }
-                            else
-                            {
-                                ReleaseTaskAfterStop(backupInfo, tmpState, false, result?.Result.ToString());
-                            }
+                            ReleaseTaskAfterStop(backupInfo, tmpState, true, null);
                         }
                         else
                         {
-                            ReleaseTaskAfterStop(backupInfo, tmpState, false, sendResult.ToString());
+                            ReleaseTaskAfterStop(backupInfo, tmpState, false, (responseResult == null ? EPipErrorCode.Failed.ToString() : responseResult.Error_code.ToString()));
                         }
                     });
                 }

@@ -183,6 +183,234 @@ public sealed partial class BackupManager : ViewModelBase2
         }
     }
 
+    /// <summary>
+    /// Ends a file backup that could not be completed: the task is marked failed with the code,
+    /// a failure log is written, and the list and shutdown checks are refreshed as on success.
+    /// </summary>
+    private void HandleBackUpTaskState(BackupTaskModel backupTaskModel, ErrorCode errorCode, string receipt)
+    {
+        long taskId = backupTaskModel.BackupTaskCompleteInfo.Task.TaskId;
+        var failBackUpReceiveInfo = ParseFailureReceipt(receipt);
+        backupTaskModel.BackupTaskExcuteType = TaskStatus2.Failed;
+        backupTaskModel.FailedResult = errorCode;
+        this.RemoveReservedPath(taskId);
+        BackupLogManager.Instance.AddBackupFailedLog(taskId, ResolveBackupFilePath(backupTaskModel), backupTaskModel.TotalSize, errorCode, failBackUpReceiveInfo == null ? null : failBackUpReceiveInfo.Failed_file_paths);
+        this.ReportedTaskIds.Remove(taskId);
+        BackupLogCommon.TrySendEventMessage(false, backupTaskModel, this.LinkedTaskIds);
+        this.LinkedTaskIds.Remove(taskId);
+        if (this.FileTaskCleaner.TryRegister(taskId))
+        {
+            BackupEventLogger.LogFileBackupFinished(false, failBackUpReceiveInfo == null ? -1 : failBackUpReceiveInfo.Total_files_count, failBackUpReceiveInfo == null ? -1 : failBackUpReceiveInfo.Failed_files_count, backupTaskModel.BackupedSize, backupTaskModel.TotalSize, backupTaskModel.ElapsedTime, errorCode);
+        }
+        this.RefreshBackupTaskList();
+        this.UpdateTaskStatus();
+        this.RefreshBackupStatistics();
+        this.UpdateExecutingState();
+        this.TryFinishShutdown();
+    }
+
+    /// <summary>
+    /// Routes a base-library record: file backups get their progress or their end (completed or
+    /// failed) on the running file task; other records go to the stop handling first and then
+    /// to HandlePipeResponse.
+    /// </summary>
+    private void DispatchPipeMessage(BaseLibCommunicationInfo<string> info)
+    {
+        if (info == null)
+        {
+            return;
+        }
+        if (info.Request_cmd == (int)RequestCommand.FileBackup)
+        {
+            var fileTask = BackupTasks?.FirstOrDefault(x => x.BackupTaskCompleteInfo?.Task?.TaskType == BackupType.Files && CanResumeTask(x));
+            if (fileTask == null)
+            {
+                return;
+            }
+            if (info.Status == ExecutionStage.Finish)
+            {
+                if (info.Error_code == ErrorCode.None)
+                {
+                    CompleteFileBackup(fileTask, info.Data);
+                }
+                else
+                {
+                    HandleBackUpTaskState(fileTask, info.Error_code, info.Data);
+                }
+                return;
+            }
+            var progress = info.Data?.DerializeJson<FileBackUpPipeProgressReceiveInfo>();
+            if (progress != null)
+            {
+                fileTask.BackupedSize = progress.Current_backup_size;
+                if (progress.Total_backup_size > 0)
+                {
+                    fileTask.TotalSize = progress.Total_backup_size;
+                }
+            }
+            return;
+        }
+        if (HandleBackupStopResponse(info))
+        {
+            return;
+        }
+        HandlePipeResponse(info);
+    }
+
+    /// <summary>
+    /// Disk and system backup records, matched to a task by backup guid: progress sets the backed
+    /// up size; the final result marks the task completed, with a success document and log, or
+    /// failed, with a failure log.
+    /// </summary>
+    private void HandlePipeResponse(BaseLibCommunicationInfo<string> info)
+    {
+        if ((PipeMessageType)info.Data_type == PipeMessageType.Notification)
+        {
+            var progress = info.Data?.DerializeJson<DiskBackUpProgressReceiveInfo>();
+            var progressTask = BackupTasks?.FirstOrDefault(x => progress != null && x.Backup_Guid == progress.Backup_guid);
+            if (progressTask != null)
+            {
+                progressTask.BackupedSize = progress.Current_backup_size;
+                if (progress.Total_backup_size > 0)
+                {
+                    progressTask.TotalSize = progress.Total_backup_size;
+                }
+            }
+            return;
+        }
+        if ((PipeMessageType)info.Data_type != PipeMessageType.Exception)
+        {
+            return;
+        }
+        var result = info.Data?.DerializeJson<DiskBackUpPipeFailReceiveInfo>();
+        var backupTask = BackupTasks?.FirstOrDefault(x => result != null && x.Backup_Guid == result.Backup_guid);
+        if (backupTask?.BackupTaskCompleteInfo?.Task == null)
+        {
+            return;
+        }
+        long taskId = backupTask.BackupTaskCompleteInfo.Task.TaskId;
+        string targetDir = backupTask.BackupTaskCompleteInfo.Task.TaskType == BackupType.System
+            ? backupTask.BackupTaskCompleteInfo.SystemTaskInfo?.TargetDirPath
+            : backupTask.BackupTaskCompleteInfo.DiskTaskInfo?.TargetDirPath;
+        string imageFilePath = Path.Combine(targetDir ?? string.Empty, Environment.MachineName) + ".bsb";
+        if (info.Error_code == ErrorCode.None)
+        {
+            SuccessDocument successDocument = new SuccessDocument()
+            {
+                TaskId = taskId,
+                BackupExtent = BackUpAttr.FullBackUp,
+                BackupGuid = backupTask.Backup_Guid,
+                IsDeleted = 0,
+                SuccessTime = TimeConverter.GetNow(),
+                Name = Environment.MachineName,
+                FilePath = imageFilePath
+            };
+            long successDocumentId = BackupDataAccessHelper.Instance.CreateSuccessDocumentAsync(successDocument).ConfigureAwait(false).GetAwaiter().GetResult();
+            backupTask.BackupTaskExcuteType = TaskStatus2.Completed;
+            backupTask.BackupTaskCompleteInfo.Task.LastSuccessTime = successDocument.SuccessTime;
+            BackupDataAccessHelper.Instance.UpdateBackupTaskAsync(backupTask.BackupTaskCompleteInfo.Task).ConfigureAwait(false).GetAwaiter().GetResult();
+            BackupLogManager.Instance.AddBackupSuccessLog(taskId, successDocumentId, imageFilePath, backupTask.TotalSize, null, null);
+            backupTask.IsContainDocument = true;
+        }
+        else
+        {
+            backupTask.BackupTaskExcuteType = TaskStatus2.Failed;
+            backupTask.FailedResult = info.Error_code;
+            BackupLogManager.Instance.AddBackupFailedLog(taskId, imageFilePath, backupTask.TotalSize, info.Error_code);
+        }
+        this.ReportedTaskIds.Remove(taskId);
+        BackupLogCommon.TrySendEventMessage(info.Error_code == ErrorCode.None, backupTask, this.LinkedTaskIds);
+        this.LinkedTaskIds.Remove(taskId);
+        this.RefreshBackupTaskList();
+        this.UpdateTaskStatus();
+        this.RefreshBackupStatistics();
+        this.UpdateExecutingState();
+        this.TryFinishShutdown();
+    }
+
+    /// <summary>
+    /// Delete command: after the user confirms, a running or paused task is first stopped and
+    /// listed in RunningTaskIds, so the stop's completion deletes it; any other task is deleted at
+    /// once.
+    /// </summary>
+    private void HandleTaskStopRequest(object obj)
+    {
+        var deleteTask = obj as BackupTaskModel;
+        if (deleteTask?.BackupTaskCompleteInfo?.Task == null)
+        {
+            return;
+        }
+        if (!DialogService.ShowSyncBoolDialog(string.Format(Localizer.Translate(ExecutionGuard.GetString(249339020)), deleteTask.BackupTaskCompleteInfo.Task.TaskName), Localizer.Translate(ExecutionGuard.GetString(249312246)), Localizer.Translate(ExecutionGuard.GetString(249326176)), MessageLevel.Warning))
+        {
+            return;
+        }
+        if (deleteTask.BackupTaskExcuteType == TaskStatus2.Running || deleteTask.BackupTaskExcuteType == TaskStatus2.Paused)
+        {
+            RunningTaskIds.Add(deleteTask.BackupTaskCompleteInfo.Task.TaskId);
+            StopBackupTask(deleteTask);
+            return;
+        }
+        DeleteBackupTask(deleteTask);
+    }
+
+    /// <summary>
+    /// Soft-deletes the task, its logs and its plans, and drops it from both lists.
+    /// </summary>
+    private void DeleteBackupTask(BackupTaskModel deleteTask)
+    {
+        try
+        {
+            var taskId = deleteTask.BackupTaskCompleteInfo.Task.TaskId;
+            BackupReports.ReportSuccessAge(deleteTask);
+            if (!BackupDataAccessHelper.Instance.SoftDeleteBackupTaskAsync(taskId).ConfigureAwait(false).GetAwaiter().GetResult())
+            {
+                AppLogger3.LogError(string.Format(Consts.LangModel.Backup.SoftDeleteBackupTaskFailed, taskId));
+                return;
+            }
+            BackupTasks?.Remove(deleteTask);
+            ExcutingBackupTasks?.Remove(deleteTask);
+            DeleteLogsForTask((int)taskId);
+            BackupDataAccessHelper.Instance.SoftDeleteTaskExecutePlanByTaskIdAsync(taskId).ConfigureAwait(false).GetAwaiter().GetResult();
+            RefreshBackupTaskList();
+            UpdateTaskStatus();
+            RefreshBackupStatistics();
+            if (IsBackupLog)
+            {
+                RefreshBackupLogs();
+            }
+        }
+        catch (Exception ex)
+        {
+            AppLogger3.LogError(ex.Message);
+        }
+    }
+
+    /// <summary>
+    /// Opens the backup page for the same task id with its type preselected, as the task list's
+    /// other version does.
+    /// </summary>
+    private void HandleRestoreRequest(object obj)
+    {
+        var task = (obj as BackupTaskModel)?.BackupTaskCompleteInfo?.Task;
+        if (task == null)
+        {
+            return;
+        }
+        CanNoneBackupType canBackupType = task.TaskType == BackupType.Disk ? CanNoneBackupType.DiskPart
+            : task.TaskType == BackupType.System ? CanNoneBackupType.System
+            : task.TaskType == BackupType.Files ? CanNoneBackupType.Files : CanNoneBackupType.None;
+        Messenger.Default.Send(new RestorePageParameter { InvokeType = SystemRestoreInvokeType.BackupTaskInvoke, CurrentBackupTaskType = canBackupType, Task_ID = task.TaskId }, MsgType.BackupRestoreAllType);
+    }
+
+    /// <summary>
+    /// The session guid of the task's stored file backup request, or null when there is none.
+    /// </summary>
+    private string GetSessionGuid(BackupTaskModel backupTask)
+    {
+        var stored = backupTask?.BackupTaskCompleteInfo?.FileTaskInfo?.BackupMsgSendInfo;
+        return stored == null ? null : SerializableHelper.DerializeJson<BaseLibCommunicationSendInfo<FileBackUpPipeMsgSendInfo>>(stored)?.Data?.Session_guid;
+    }
+
     private static bool CanResumeTask(BackupTaskModel backupTaskModel)
     {
         return backupTaskModel != null

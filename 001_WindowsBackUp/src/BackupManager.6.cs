@@ -32,9 +32,8 @@ public sealed partial class BackupManager : ViewModelBase2
     /// </summary>
     private void UpdateTaskStatus()
     {
-        // Each BackupTaskCompleteInfo is enumerated as a set of steps, so one task counts as
-        // executing or failed if any of its steps is in that state; a task with null info fails
-        // every predicate through the "?. == true" pattern.
+        // A task counts as executing, failed or not started by its stored TaskStatus, as the task
+        // list's other version counts them; a task with null info fails every predicate.
         try
         {
             //如果备选任务为null或者0个，则为异常状态
@@ -51,14 +50,13 @@ public sealed partial class BackupManager : ViewModelBase2
             //等待执行的任务
             int waitExecuteTasks = BackupTasks.Count(p => p.BackupTaskCompleteInfo?.Task != null && !p.BackupTaskCompleteInfo.Task.IsDeafult);
             //正在执行的任务
-            int excutingTasks = BackupTasks.Count(p => p.BackupTaskCompleteInfo?.
-            Any(po => po.StepState == TaskRunState.Starting || po.StepState == TaskRunState.Running) == true);
+            int excutingTasks = BackupTasks.Count(p => p.BackupTaskCompleteInfo?.Task?.TaskStatus == (int)BackupTaskStatus.Executeing);
             //失败任务的个数      
-            int failTask = BackupTasks.Count(p => p.BackupTaskCompleteInfo?.
-            Any(po => po.StepState == TaskRunState.Fail || po.StepState == TaskRunState.UnknowErr) == true);
+            int failTask = BackupTasks.Count(p => p.BackupTaskCompleteInfo?.Task != null && (p.BackupTaskCompleteInfo.Task.TaskStatus == (int)BackupTaskStatus.ExecuteFailWithMinusOne
+            || p.BackupTaskCompleteInfo.Task.TaskStatus == (int)BackupTaskStatus.ExecuteFailWithOtherInfo || p.BackupTaskCompleteInfo.Task.TaskStatus == (int)BackupTaskStatus.ExecuteFailWithVSSError));
             // 未进行的任务（所有任务 - 默认任务 - 失败的任务）
             int nonTask = BackupTasks.Count(p => p.BackupTaskCompleteInfo?.Task != null && !p.BackupTaskCompleteInfo.Task.IsDeafult &&
-            p.BackupTaskCompleteInfo.Any(PO => PO.StepState == TaskRunState.Ready || PO.StepState == TaskRunState.None));
+            (p.BackupTaskCompleteInfo.Task.TaskStatus == (int)BackupTaskStatus.Common || p.BackupTaskCompleteInfo.Task.TaskStatus == (int)BackupTaskStatus.WaitToExecute));
             //总的任务次数
             int totalCount = (defaultCount + waitExecuteTasks);
             // totalCount is only logged; none of the branches below read it.
@@ -282,7 +280,7 @@ public sealed partial class BackupManager : ViewModelBase2
             // Blocks until every stored task is read; ConfigureAwait(false) lets the continuation
             // avoid the UI context while the caller waits.
             var list = BackupDataAccessHelper.Instance.GetAllBackupTasksAsync().ConfigureAwait(false).GetAwaiter().GetResult();
-            if (list != null && list.HasData())
+            if (list != null && CollectionHelpers.HasItems(list))
             {
                 // Only positive ids are kept, so stored ids never collide with the -1 and -2
                 // pseudo entries; each is cast to int below.

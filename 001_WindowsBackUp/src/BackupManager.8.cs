@@ -274,6 +274,12 @@ public sealed partial class BackupManager : ViewModelBase2
         return true;
     }
 
+    private static bool HasRecentSuccess(BackupTask task) => task.IsDeleted == 0;
+
+    private static bool IsSuccessfulTask(BackupTask task) => task.LastSuccessTime > 0;
+
+    private static long? TaskLastRunTime(BackupTask task) => task.LastSuccessTime;
+
     private void OnRegisterInfoReceived(BaseLibCommunicationInfo<string> info)
     {
         DispatchPipeMessage(info);

@@ -43,6 +43,7 @@ public sealed partial class BackupManager : ViewModelBase2
     private readonly HashSet<Int64> FileTaskIds = new HashSet<Int64>();
     private readonly HashSet<Int64> RunningTaskIds = new HashSet<Int64>();
     private readonly Object stateLock = new Object();
+    private readonly Dictionary<Int64, String> bit = new Dictionary<Int64, String>();
     private readonly Dictionary<Int64, String> taskHardDriveVolumeLabel = new Dictionary<Int64, String>();
     /// <summary>
     /// Backing field for ViewType; PageMsgInitialize sets it to TaskList for every recognised way
@@ -466,7 +467,7 @@ public sealed partial class BackupManager : ViewModelBase2
     protected override void PageLoad()
     {
         base.PageLoad();
-        LoadBackupLogs();
+        RefreshBackupLogs();
     }
 
     /// <summary>
@@ -546,7 +547,7 @@ public sealed partial class BackupManager : ViewModelBase2
                                 // such tasks take the else branch with true; for example, id 12
                                 // found as a Files task goes to the UI helper with false, while id
                                 // 12 absent starts at once with true.
-                                if (BackupTasks?.FirstOrDefault(p => p.BackupTaskInfo.ID == paper.Task_ID)?.BackupTaskCompleteInfo?.Task?.TaskType == BackupType.Files)
+                                if (BackupTasks?.FirstOrDefault(p => p.TaskId == paper.Task_ID)?.BackupTaskCompleteInfo?.Task?.TaskType == BackupType.Files)
                                 {
                                     // File backups are handed to DispatcherHelper.AsyncRunOnUI
                                     // rather than run inline, the only start path here that does

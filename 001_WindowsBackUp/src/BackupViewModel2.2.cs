@@ -275,7 +275,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                         AppLogger3.LogInfo($"SystemInfo ---> Backup ---> SoftDeleteBackupLogByTaskIdAsync ---> TaskId:{taskId}---> Count:{cout}");
                         if (IsBackupLog)
                         {
-                            CloseBackupTaskLog();
+                            RefreshLogs();
                         }
                     }
                     catch (Exception ex)

@@ -40,7 +40,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                     DiskBackUpProgressReceiveInfo taskProgressInfo = msgInfo.Data.DerializeJson<DiskBackUpProgressReceiveInfo>();
                     if (taskProgressInfo != null)
                     {
-                        BackupTaskModel needSetProgressTask = BackupTasks.FirstOrDefault(x => x.TaskId == taskProgressInfo.Task_id);
+                        BackupTaskModel needSetProgressTask = BackupTasks.FirstOrDefault(x => x.Backup_Guid == taskProgressInfo.Backup_guid);
                         if (needSetProgressTask != null)
                         {
                             needSetProgressTask.BackupedSize = taskProgressInfo.Backup_size; //设置进度大小
@@ -66,7 +66,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                     DiskBackUpPauseOrContinueSendInfo pauseOrContinueInfo = msgInfo.Data.DerializeJson<DiskBackUpPauseOrContinueSendInfo>();
                     if (pauseOrContinueInfo != null)
                     {
-                        BackupTaskModel needSetProgressTask = BackupTasks.FirstOrDefault(x => x.TaskId == pauseOrContinueInfo.Task_id);
+                        BackupTaskModel needSetProgressTask = BackupTasks.FirstOrDefault(x => x.Backup_Guid == pauseOrContinueInfo.Backup_guid);
                         if (needSetProgressTask != null)
                         {
                             // This reply always marks the task Paused. Resume replies arrive as
@@ -96,7 +96,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                     DiskBackUpPauseOrContinueSendInfo continueInfo = msgInfo.Data.DerializeJson<DiskBackUpPauseOrContinueSendInfo>();
                     if (continueInfo != null)
                     {
-                        BackupTaskModel needSetProgressTask = BackupTasks.FirstOrDefault(x => x.TaskId == continueInfo.Task_id);
+                        BackupTaskModel needSetProgressTask = BackupTasks.FirstOrDefault(x => x.Backup_Guid == continueInfo.Backup_guid);
                         if (needSetProgressTask != null)
                         {
                             needSetProgressTask.BackupTaskExcuteType = TaskStatus2.Running; //开始备份
@@ -115,7 +115,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                     if (pipeFailReceiveInfo != null)
                     {
                         //从备份任务集合中查找该出错的备份任务
-                        BackupTaskModel needSetProgressTask = BackupTasks.FirstOrDefault(x => x.TaskId == pipeFailReceiveInfo.Task_id);
+                        BackupTaskModel needSetProgressTask = BackupTasks.FirstOrDefault(x => x.Backup_Guid == pipeFailReceiveInfo.Backup_guid);
                         if (needSetProgressTask != null)
                         {
                             // Whether the id was in pendingTaskIds is captured before it is
@@ -150,11 +150,11 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                                 {
                                     case BackupType.Disk:
                                         BackupReports.ReportBackupCompletion(needSetProgressTask.FailedResult, needSetProgressTask, has);
-                                        BackupLogManager.Instance.AddBackupFailedLog(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskId, Path.Combine(needSetProgressTask.BackupTaskCompleteInfo.DiskTaskInfo.TargetDirPath, needSetProgressTask.BackupTaskCompleteInfo.DiskTaskInfo.TargetDirPath.GetCurComputerName()) + ".bsb", needSetProgressTask.TotalSize, needSetProgressTask.FailedResult, new List<string>() { string.Format("{0}:[{1}]-[{2}]", pipeFailReceiveInfo?.Failed_part_letter, "磁盘偏移", pipeFailReceiveInfo?.Failed_part_offset) });
+                                        BackupLogManager.Instance.AddBackupFailedLog(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskId, Path.Combine(needSetProgressTask.BackupTaskCompleteInfo.DiskTaskInfo.TargetDirPath, Environment.MachineName) + ".bsb", needSetProgressTask.TotalSize, needSetProgressTask.FailedResult, new List<string>() { string.Format("{0}:[{1}]-[{2}]", pipeFailReceiveInfo?.Failed_part_letter, "磁盘偏移", pipeFailReceiveInfo?.Failed_part_offset) });
                                         break;
                                     case BackupType.System:
                                         BackupReports.ReportBackupCompletion(needSetProgressTask.FailedResult, needSetProgressTask, has);
-                                        BackupLogManager.Instance.AddBackupFailedLog(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskId, Path.Combine(needSetProgressTask.BackupTaskCompleteInfo.SystemTaskInfo.TargetDirPath, needSetProgressTask.BackupTaskCompleteInfo.SystemTaskInfo.TargetDirPath.GetCurComputerName()) + ".bsb", needSetProgressTask.TotalSize, needSetProgressTask.FailedResult, null);
+                                        BackupLogManager.Instance.AddBackupFailedLog(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskId, Path.Combine(needSetProgressTask.BackupTaskCompleteInfo.SystemTaskInfo.TargetDirPath, Environment.MachineName) + ".bsb", needSetProgressTask.TotalSize, needSetProgressTask.FailedResult, null);
                                         break;
                                     default:
                                         break;
@@ -200,7 +200,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                                 switch (needSetProgressTask.BackupTaskCompleteInfo.Task.TaskType)
                                 {
                                     case BackupType.Disk:
-                                        successDocument.Name = needSetProgressTask.BackupTaskCompleteInfo.DiskTaskInfo.TargetDirPath.GetCurComputerName();
+                                        successDocument.Name = Environment.MachineName;
                                         successDocument.FilePath = Path.Combine(needSetProgressTask.BackupTaskCompleteInfo.DiskTaskInfo.TargetDirPath, successDocument.Name) + ".bsb";
                                         //调用上传磁盘备份文件的接口
                                         if (diskContentsByTask != null && diskContentsByTask.Any())
@@ -249,7 +249,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                                         BackupReports.ReportBackupCompletion(needSetProgressTask.FailedResult, needSetProgressTask, has);
                                         break;
                                     case BackupType.System:
-                                        successDocument.Name = needSetProgressTask.BackupTaskCompleteInfo.SystemTaskInfo.TargetDirPath.GetCurComputerName();
+                                        successDocument.Name = Environment.MachineName;
                                         successDocument.FilePath = Path.Combine(needSetProgressTask.BackupTaskCompleteInfo.SystemTaskInfo.TargetDirPath, successDocument.Name) + ".bsb";
                                         BackupReports.ReportBackupCompletion(msgInfo.Error_code, needSetProgressTask, has);
                                         break;

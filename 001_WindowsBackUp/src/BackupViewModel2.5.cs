@@ -65,9 +65,9 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 TotalMissions = allTasks.Count(task => task.IsDeleted == 0);
                 AppLogger3.LogInfo(string.Format(ExecutionGuard.aup(249343875), TotalMissions, allTasks.Count));
 
-                // Max over nullable values skips nulls and returns null when no task has an
-                // EndTime, so the else branch handles that case without throwing.
-                long? lastEndTime = allTasks.Where(task => task.EndTime.HasValue).Max(task => task.EndTime);
+                // Max over nullable values returns null when no task has a LastSuccessTime, so
+                // the else branch handles that case without throwing.
+                long? lastEndTime = allTasks.Where(task => task.LastSuccessTime > 0).Max(task => (long?)task.LastSuccessTime);
                 if (lastEndTime.HasValue)
                 {
                     DateTime lastTime = TimeStampToDateTime(lastEndTime.Value);

@@ -439,6 +439,34 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 		return result;
 	}
 
+	/// <summary>
+	/// Rebuilds a stored disk request for a new run: new backup and session guids, the start
+	/// command. A request without data gives null.
+	/// </summary>
+	private BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo> zf(BackupTaskModel a, BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo> b)
+	{
+		if (b?.Data == null)
+		{
+			return null;
+		}
+		b.Control_cmd = ControlCommand.Start;
+		b.Data.Backup_guid = Guid.NewGuid().ToString();
+		b.Data.Session_guid = Guid.NewGuid().ToString();
+		return b;
+	}
+
+	/// <summary>
+	/// As zf for a system request; one whose disk list is missing or empty gives null.
+	/// </summary>
+	private BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo> ze(BackupTaskModel a, BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo> b)
+	{
+		if (b?.Data?.Disk_infos == null || b.Data.Disk_infos.Count == 0)
+		{
+			return null;
+		}
+		return this.zf(a, b);
+	}
+
 	private void SetBackupLogFlag(object a)
 	{
 		string text = a as string;

@@ -10,6 +10,8 @@ using System.Text;
 /// </summary>
 public static class DriveLetterHelper
 {
+    public static readonly char[] TrimChars = { ':' };
+
     /// <summary>
     /// 一键获取首个空闲盘符
     /// </summary>

@@ -168,6 +168,14 @@ public static partial class StatusFormatter
         public static Func<FileEntry, bool> CountFilter;
         public static Func<FileEntry, bool> CountInvalidFilter;
         public static readonly FilterCache Instance = new FilterCache();
+
+        internal bool doe(FileEntry entry) => entry != null;
+
+        internal bool dof(FileEntry entry) => !string.IsNullOrWhiteSpace(entry.Path);
+
+        internal bool dog(FileEntry entry) => !entry.IsFolder;
+
+        internal bool doh(FileEntry entry) => entry.IsFolder;
     }
 }
 
@@ -709,6 +717,10 @@ public static partial class BackupDiscovery
         public static Func<DriveInfo, bool> HasGuidFilter;
         public static Func<DriveInfo, bool> IsReadyFilter;
         public static readonly DriveFilters Instance = new DriveFilters();
+
+        internal bool dpd(DriveInfo drive) => File.Exists(Path.Combine(drive.RootDirectory.FullName, GetConfig().GuidFileName ?? string.Empty));
+
+        internal bool dpe(DriveInfo drive) => drive.IsReady;
     }
 }
 
@@ -803,5 +815,7 @@ public static partial class JsonValueFinder
     {
         public static Func<string, bool> FirstMatchFilter;
         public static readonly MatchFilters Instance = new MatchFilters();
+
+        internal bool dpn(string value) => !string.IsNullOrWhiteSpace(value);
     }
 }

@@ -1239,6 +1239,32 @@ public sealed partial class MainViewModel : ViewModelBase
 		/// Single shared instance whose methods supply the predicates and callbacks passed above.
 		/// </summary>
 		public static readonly DelegateCache Instance = new DelegateCache();
+
+		internal LanguageItem CreateLanguageItem(LanguageItemInfo info) => new LanguageItem { Info = info };
+
+		internal bool IsSelectedLanguage(LanguageItem item) => item.Info?.Name == LanguageService.Instance.CurrentLanguage?.Name;
+
+		internal bool IsPendingBackupTask(BackupTaskModel task) => task.BackupTaskExcuteType == TaskStatus2.Running || task.BackupTaskExcuteType == TaskStatus2.Paused;
+
+		internal bool IsSystemDisk(DiskInfo disk) => disk.Is_system_disk;
+
+		internal bool IsSystemPartition(PartitionInfo partition) => partition.Is_system_partition;
+
+		// The purchase and web-site links go through the link provider; the buy link does not
+		// touch the registration state.
+		internal void BuyProduct(EnumBuyType buyType) => RegisterFacade.RecordPurchaseAndJump(string.Empty, string.Empty, string.Empty, buyType);
+
+		internal void OpenCustomerCenter() => PidProvider.Instance().JumpLink(ProductLinkType.WebSiteOnlineSupport, string.Empty);
+
+		internal void OpenSupport() => PidProvider.Instance().JumpLink(ProductLinkType.WebSiteOnlineSupport, string.Empty);
+
+		internal void OpenOrderFaq() => PidProvider.Instance().JumpLink(ProductLinkType.WebSiteHelp, string.Empty);
+
+		internal void OpenRegisterQuery() => PidProvider.Instance().JumpLink(ProductLinkType.WebSiteUnRegister, string.Empty);
+
+		internal void OpenThanksRegister() => PidProvider.Instance().JumpLink(ProductLinkType.官网, string.Empty);
+
+		internal void OpenBrowser(string url) => Process.Start(url);
 	}
 
 	private sealed partial class RefreshState
@@ -1249,6 +1275,11 @@ public sealed partial class MainViewModel : ViewModelBase
 		public MainViewModel owner;
 
 		public bool refreshing;
+
+		internal void Run()
+		{
+			owner.IsNotifyBlink = refreshing;
+		}
 	}
 
 	private sealed partial class LanguageItemHolder
@@ -1257,5 +1288,7 @@ public sealed partial class MainViewModel : ViewModelBase
 		/// The item that Matches compares against.
 		/// </summary>
 		public LanguageItem languageItem;
+
+		internal bool Matches(LanguageItem item) => item.Info?.Name == languageItem?.Info?.Name;
 	}
 }

@@ -612,35 +612,143 @@ public sealed partial class PipeClient : PipeServiceClient
         /// </summary>
         public PipeClient Owner;
         public ScanPartFileMsg Message;
+
+        internal PipeReturnResult<bool> RunScanPartitionFiles()
+        {
+            try
+            {
+                var pipeMsg = new PipeMsg<ScanPartFileMsg>();
+                pipeMsg.Cmd = PipeCommand.PipeMsg_CMD_CmdExScanDiskPartFiles;
+                pipeMsg.Data = Message;
+                Owner.SendMessage(pipeMsg, out PipeReturnResult<bool> resultMsg);
+                return resultMsg;
+            }
+            catch (Exception ex)
+            {
+                AppLogger3.LogError(ex);
+            }
+
+            return new PipeReturnResult<bool> { Error_code = ErrorCode.Failed_Unkonow };
+        }
     }
 
     private sealed partial class PartitionCloneContext
     {
         public PipeClient Owner;
         public PartitionCloneMsg Message;
+
+        internal PipeReturnResult<bool> RunClonePartition()
+        {
+            try
+            {
+                var pipeMsg = new PipeMsg<PartitionCloneMsg>();
+                pipeMsg.Cmd = (PipeCommand)PipeMsgCmd.PartitionClone;
+                pipeMsg.Data = Message;
+                Owner.SendMessage(pipeMsg, out PipeReturnResult<bool> resultMsg);
+                return resultMsg;
+            }
+            catch (Exception ex)
+            {
+                AppLogger3.LogError(ex);
+            }
+
+            return new PipeReturnResult<bool> { Error_code = ErrorCode.Failed_Unkonow };
+        }
     }
 
     private sealed partial class StartBurnContext
     {
         public PipeClient Owner;
         public StartBurnMsg Message;
+
+        internal PipeReturnResult<bool> RunStartBurn()
+        {
+            try
+            {
+                var pipeMsg = new PipeMsg<StartBurnMsg>();
+                pipeMsg.Cmd = (PipeCommand)PipeMsgCmd.PEStartBurn;
+                pipeMsg.Data = Message;
+                Owner.SendMessage(pipeMsg, out PipeReturnResult<bool> resultMsg);
+                return resultMsg;
+            }
+            catch (Exception ex)
+            {
+                AppLogger3.LogError(ex);
+            }
+
+            return new PipeReturnResult<bool> { Error_code = ErrorCode.Failed_Unkonow };
+        }
     }
 
     private sealed partial class DiskCloneContext
     {
         public PipeClient Owner;
         public DiskCloneMsg Message;
+
+        internal PipeReturnResult<string> RunCloneDisk()
+        {
+            try
+            {
+                var pipeMsg = new PipeMsg<DiskCloneMsg>();
+                pipeMsg.Cmd = PipeCommand.PipeMsg_CMD_DiskClone2;
+                pipeMsg.Data = Message;
+                Owner.SendMessage(pipeMsg, out PipeReturnResult<string> resultMsg);
+                return resultMsg;
+            }
+            catch (Exception ex)
+            {
+                AppLogger3.LogError(ex);
+            }
+
+            return new PipeReturnResult<string> { Error_code = ErrorCode.Failed_Unkonow };
+        }
     }
 
     private sealed partial class DiskInfoContext
     {
         public PipeClient Owner;
         public DiskInfo Disk;
+
+        internal PipeReturnResult<bool> RunProcessDisk()
+        {
+            try
+            {
+                var pipeMsg = new PipeMsg<DiskInfo>();
+                pipeMsg.Cmd = (PipeCommand)PipeMsgCmd.InitDiskType;
+                pipeMsg.Data = Disk;
+                Owner.SendMessage(pipeMsg, out PipeReturnResult<bool> resultMsg);
+                return resultMsg;
+            }
+            catch (Exception ex)
+            {
+                AppLogger3.LogError(ex);
+            }
+
+            return new PipeReturnResult<bool> { Error_code = ErrorCode.Failed_Unkonow };
+        }
     }
 
     private sealed partial class StartMigrateContext
     {
         public PipeClient Owner;
         public StartMigrateMsg Message;
+
+        internal PipeReturnResult<string> RunStartMigrate()
+        {
+            try
+            {
+                var pipeMsg = new PipeMsg<StartMigrateMsg>();
+                pipeMsg.Cmd = (PipeCommand)PipeMsgCmd.StartMigrate;
+                pipeMsg.Data = Message;
+                Owner.SendMessage(pipeMsg, out PipeReturnResult<string> resultMsg);
+                return resultMsg;
+            }
+            catch (Exception ex)
+            {
+                AppLogger3.LogError(ex);
+            }
+
+            return new PipeReturnResult<string> { Error_code = ErrorCode.Failed_Unkonow };
+        }
     }
 }

@@ -7,5 +7,5 @@ public enum PipeMessageType : int
     Notification = 2,
     Pause_or_continue = 3,
     Continue = 4,
-    Exception = 5,
+    Exception = 8,
 }

@@ -627,7 +627,7 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 	}
 
 	/// <summary>
-	/// Unknown trademarks fall back to FourDDiG. Null input gives null.
+	/// Unknown trademarks fall back to FendaToDownloadConfig. Null input gives null.
 	/// </summary>
 	private PEDownLoadConfig GetPEConfig(SitePEConfig sitePEConfig)
 	{
@@ -636,7 +636,7 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 			string trademark = WindowsBackUp.Views.AppInfo.Trademark;
 			if (trademark == ExecutionGuard.aup(249306010))
 			{
-				return sitePEConfig.FourDDiGNet;
+				return sitePEConfig.FendaToNetDownloadConfig;
 			}
 			if (trademark == ExecutionGuard.aup(249305995))
 			{
@@ -644,9 +644,9 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 			}
 			if (trademark == ExecutionGuard.aup(249304189))
 			{
-				return sitePEConfig.FourDDiG;
+				return sitePEConfig.FendaToDownloadConfig;
 			}
-			return sitePEConfig.FourDDiG;
+			return sitePEConfig.FendaToDownloadConfig;
 		}
 		return null;
 	}
@@ -798,6 +798,29 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 		public Action onSuccess;
 
 		public Action onFailure;
+
+		internal bool bsf()
+		{
+			StartBurnMsg msg = new StartBurnMsg { Device_num = owner.SelectDiskInfo?.Index ?? -1, Image_path = filePath };
+			PipeReturnResult<bool> result = PipeClient.GetInstance().StartBurn(msg).Result;
+			owner.IsBurnSuccess = result != null && result.Error_code == ErrorCode.None;
+			return owner.IsBurnSuccess;
+		}
+
+		internal void gsk()
+		{
+			PipeClient.GetInstance().IsExcuting = false;
+			if (!owner.IsBurnSuccess)
+			{
+				owner.DealMakeRescuePEFaildResult(ErrorCode.Failed_Unkonow);
+				return;
+			}
+			DispatcherHelper.SyncRunOnUI(() =>
+			{
+				owner.ExecuteProgressValue = 1.0;
+				owner.PageViewType = MakeRescueUSBViewType.RescueUSBMakeSuccess;
+			});
+		}
 	}
 
 	private sealed class PipeCallState
@@ -812,6 +835,12 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 		public ErrorCode errorCode;
 
 		public RescueUsbViewModel owner;
+
+		internal void bsn()
+		{
+			owner.FailReslut = errorCode;
+			owner.PageViewType = MakeRescueUSBViewType.RescueUSBMakeFailed;
+		}
 	}
 
 	private sealed class PipeStringState

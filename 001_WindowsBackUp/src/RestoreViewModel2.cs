@@ -513,6 +513,17 @@ public sealed partial class RestoreViewModel2 : BaseViewModel
 		}
 	}
 
+	private void OnPreviewRequestSent(BackupItem2 previewItem, bool sent)
+	{
+		// A refused send ends the awaited query as a failed load; a query superseded meanwhile is
+		// left alone.
+		if (sent || _previewQueue.GetFirstItem() != previewItem) return;
+		ReportImportError(ErrorCode.Failed_Unkonow, previewItem);
+		SetPreviewNodeLoading(previewItem.GetPath(), false);
+		PreviewStatus = Localizer.GetString("Restore_Preview_LoadFailed");
+		ProcessNextPreviewQuery();
+	}
+
 	private void TogglePreviewEntry(FileTreeNode entry)
 	{
 		// Only folders expand. Collapsing discards the loaded children, so reopening the folder
@@ -667,6 +678,26 @@ public sealed partial class RestoreViewModel2 : BaseViewModel
 		}, sent => OnQueuedRestoreRequestSent(task, tally, sent), ControlAction2.Start);
 	}
 
+	private void OnQueuedRestoreRequestSent(BackupTask2 task, RestoreTally tally, bool sent)
+	{
+		OnRestoreRequestSent(task.TaskId, task.Destination, task.SourcePaths, tally, sent);
+	}
+
+	/// <summary>
+	/// Every task handed to the pipe owes one result log. A refused send finishes the task as
+	/// failed, which logs it and frees its slot for the queued tasks.
+	/// </summary>
+	private void OnRestoreRequestSent(string taskId, string destinationDirectory, string[] sourcePaths, RestoreTally tally, bool sent)
+	{
+		_orphanTaskIds.Add(taskId);
+		if (sent)
+		{
+			BackupEventLogger.LogStageWithPath(_previewBackupType, destinationDirectory, sourcePaths.Length, tally.TotalSize);
+			return;
+		}
+		CompleteRestoreTask(taskId, sourcePaths.Length, 0L, null, (int)ErrorCode.Failed_Unkonow);
+	}
+
 	private void RaiseTaskQueueProperties()
 	{
 		RaisePropertyChanged("RestoreActiveTaskCount");
@@ -741,6 +772,18 @@ public sealed partial class RestoreViewModel2 : BaseViewModel
 		// Elapsed time is measured from task.CreatedAt to DateTime.UtcNow.
 		BackupEventLogger.LogTaskAction(action, wasPaused, task.CurrentSize, task.TotalSize, DateTime.UtcNow - task.CreatedAt);
 		SendPipeMessage(RequestCommand.FileRestore, new TaskRef { TaskId = task.TaskId }, sent => OnTaskControlSent(task, action, sent), action);
+	}
+
+	/// <summary>
+	/// A refused send drops the pending request; a sent one waits for the engine's paused,
+	/// continued or final record.
+	/// </summary>
+	private void OnTaskControlSent(BackupTask2 task, ControlAction2 action, bool sent)
+	{
+		if (!sent)
+		{
+			TaskStore.ApplyStatus(task.TaskId, ToControlAction(action));
+		}
 	}
 
 	/// <summary>
@@ -862,6 +905,69 @@ public sealed partial class RestoreViewModel2 : BaseViewModel
 				PreviewStatus = Localizer.GetString("Restore_Preview_ResponseFailed");
 			}
 		}));
+	}
+
+	/// <summary>
+	/// Only the final record answers the awaited query; a reply for another folder is dropped.
+	/// An error code or an unreadable reply counts as a failed load. Either way the next staged
+	/// query is sent.
+	/// </summary>
+	private void HandleFilePreviewPipeMessage(BaseLibCommunicationInfo<string> messageInfo)
+	{
+		BackupItem2 previewItem = _previewQueue.GetFirstItem();
+		if (messageInfo.Status != ExecutionStage.Finish || previewItem == null) return;
+		FilePreviewPipeMsgReceiveInfo previewInfo = DeserializePreviewData<FilePreviewPipeMsgReceiveInfo>(messageInfo.Data);
+		if (previewInfo != null && !IsPreviewQueryFor(previewItem, previewInfo.Current_path)) return;
+		if (messageInfo.Error_code != ErrorCode.None || previewInfo == null || previewInfo.Childrens == null)
+		{
+			ReportImportError(messageInfo.Error_code != ErrorCode.None ? messageInfo.Error_code : ErrorCode.Failed_Unkonow, previewItem);
+			SetPreviewNodeLoading(previewItem.GetPath(), false);
+			PreviewStatus = Localizer.GetString("Restore_Preview_LoadFailed");
+		}
+		else
+		{
+			ReportImportChildren(previewInfo, previewItem);
+			TryCompleteImportReport(previewItem);
+			ApplyPreviewResult(previewItem, previewInfo);
+		}
+		ProcessNextPreviewQuery();
+	}
+
+	/// <summary>
+	/// File-restore records by data type: 1 started, 3 paused, 4 continued (task id only), 2
+	/// progress, 8 final result. A stopped task ends as cancelled.
+	/// </summary>
+	private void HandleOpenResourceFolderMessage(BaseLibCommunicationInfo<string> messageInfo)
+	{
+		switch (messageInfo.Data_type)
+		{
+			case 1:
+			case 3:
+			case 4:
+				FileRestoreTaskIdReceiveInfo taskInfo = DeserializePreviewData<FileRestoreTaskIdReceiveInfo>(messageInfo.Data);
+				if (taskInfo != null)
+				{
+					TaskStore.UpdateTask(taskInfo.Task_id, messageInfo.Data_type == 3 ? "paused" : "running", 0, null, 0L, 0L, null);
+				}
+				break;
+			case 2:
+				OnRestoreProgress(DeserializePreviewData<FileRestorePipeProgressReceiveInfo>(messageInfo.Data));
+				break;
+			case 8:
+				FileRestoreOperationResultReceiveInfo result = DeserializePreviewData<FileRestoreOperationResultReceiveInfo>(messageInfo.Data);
+				if (result == null) break;
+				int errorCode = (int)messageInfo.Error_code;
+				if (errorCode != 0)
+				{
+					logger.Error(String.Format("Restore task {0} failed: {1}", result.Task_id, GetTaskErrorMessage(errorCode, result.Error)));
+				}
+				if (messageInfo.Error_code == ErrorCode.Stop)
+				{
+					TaskStore.UpdateTaskFiles(result.Task_id, result.Total_files_count, result.Failed_file_paths, errorCode, null);
+				}
+				CompleteRestoreTask(result.Task_id, result.Total_files_count, result.Failed_files_count, result.Failed_file_paths, errorCode);
+				break;
+		}
 	}
 
 	private void OnPreviewNotifyError(ProcessExitMessage exitMessage)
@@ -1464,7 +1570,7 @@ public sealed partial class RestoreViewModel2 : BaseViewModel
 		var request = new BaseLibCommunicationSendInfo<T>
 		{
 			Request_cmd = (int)requestCmd,
-			Control_cmd = controlCommand,
+			Control_cmd = (ControlCommand)controlCommand,
 			Module_id = BackupScenario.BackUpAndRestore,
 			Has_data = true,
 			Data_size = Encoding.UTF8.GetByteCount(requestBody),

@@ -420,6 +420,40 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
         }
     }
 
+    /// <summary>
+    /// Picks a backup file and reads it as ToGetRestoreFile does with the configured one; a
+    /// cancelled dialog changes nothing.
+    /// </summary>
+    private void ExecuteImportBackUpFileRestoreAction()
+    {
+        using (var dialog = new System.Windows.Forms.OpenFileDialog())
+        {
+            dialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+            dialog.Filter = $"{"BackUp File"}(*{WindowsBackUp.Models.Common.Constant.BackupExtensionStr})|*{WindowsBackUp.Models.Common.Constant.BackupExtensionStr}";
+            if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+            {
+                return;
+            }
+            RegisterSendMsg(dialog.FileName);
+        }
+    }
+
+    /// <summary>
+    /// Keeps the first disk of a good preview and shows the guide page, from which the restore
+    /// starts; a failed or empty preview shows the failure page.
+    /// </summary>
+    private void SendRestoreParaInfo2UI(DiskPreviewPipeMsgReceiveInfo diskPreviewPipeMsgReceiveInfo, bool isSuccess)
+    {
+        if (!isSuccess || diskPreviewPipeMsgReceiveInfo?.Disks == null || diskPreviewPipeMsgReceiveInfo.Disks.Count == 0)
+        {
+            this.RestoreErrorCode = ErrorCode.Failed_Unkonow;
+            this.SystemRestorePEViewType = PESystemBackupRestoreViewType.SystemBackupRestoreFailed;
+            return;
+        }
+        this.currentPreviewDiskInfo = diskPreviewPipeMsgReceiveInfo.Disks[0];
+        this.SystemRestorePEViewType = PESystemBackupRestoreViewType.SystemBackupRestoreGuid;
+    }
+
     // 注册从给UI发送的相应的消息
     private void RegisterSendMsg(string filePath)
     {

@@ -277,7 +277,7 @@ public sealed class BackgroundActionQueue : IDisposable
         {
             Enqueue(() =>
             {
-                this.DeletePath(item.Path_Value, item.ID);
+                this.DeletePath(item.Deleted_Dir_Path, item.Id);
                 return true;
             });
         }

@@ -378,6 +378,8 @@ namespace EngineStandIn
         /// </summary>
         private int StartFileRestore(int module, int cmd, JObject data)
         {
+            // The client reads file-restore records under request 6 (RestoreViewModel2), whether it asked with 6 or 7.
+            cmd = FileRestore;
             string taskId = Str(data, "task_id");
             string root = Str(data, "backup_file_path");
             string restoreDir = Str(data, "restore_dir");

@@ -197,6 +197,33 @@ DependencyProperty.RegisterAttached("FileBehaviorAssociate", typeof(FileDragHook
             /// handler is detached (a fresh delegate for the same method matches), and RemoveHook
             /// is called on the dragger.
             /// </summary>
+            internal void SetHwnd()
+            {
+                var source = PresentationSource.FromVisual(element) as System.Windows.Interop.HwndSource;
+                if (source != null)
+                {
+                    dragger.Hwnd = source.Handle;
+                }
+            }
+
+            private void Dragger_DragDrop(object sender, EventArgs e)
+            {
+                ICommand command = GetDropCommand(element);
+                if (command != null && command.CanExecute(e))
+                {
+                    command.Execute(e);
+                }
+            }
+
+            private void HandlePollingStateChanged(bool isOver)
+            {
+                ICommand command = GetDragStateCommand(element);
+                if (command != null && command.CanExecute(isOver))
+                {
+                    command.Execute(isOver);
+                }
+            }
+
             public void Dispose()
             {
                 this.pollingDrag.Dispose();

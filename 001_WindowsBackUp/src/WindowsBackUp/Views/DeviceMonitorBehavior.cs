@@ -76,6 +76,11 @@ namespace WindowsBackUp.Views
         private sealed partial class PendingEventHolder
         {
             public DeviceEvent Event;
+
+            internal void NotifyDrivesChanged()
+            {
+                TS.MvvmLight.Messaging.Messenger.Default.Send(Event.Status, MsgType.DeviceChanged);
+            }
         }
 
         /// <summary>

@@ -140,7 +140,7 @@ namespace WindowsBackUp.Views
                         return;
                     }
                     string str;
-                    bool flag5 = ic.buo(out str);
+                    bool flag5 = TryPickFolder(out str);
                     bool flag6 = !flag5;
                     if (flag6)
                     {
@@ -157,6 +157,21 @@ namespace WindowsBackUp.Views
                     this.ResetDrag(grid);
                 }
                 e.Handled = true;
+            }
+        }
+
+        private static bool TryPickFolder(out string path)
+        {
+            path = null;
+            using (System.Windows.Forms.FolderBrowserDialog folderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog())
+            {
+                folderBrowserDialog.ShowNewFolderButton = true;
+                if (folderBrowserDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                {
+                    return false;
+                }
+                path = folderBrowserDialog.SelectedPath;
+                return !string.IsNullOrEmpty(path);
             }
         }
 

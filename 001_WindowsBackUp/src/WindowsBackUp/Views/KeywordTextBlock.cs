@@ -319,6 +319,11 @@ namespace WindowsBackUp.Views
         {
             public KeywordTextBlock Owner;
             public string Keyword2;
+
+            internal void Run()
+            {
+                Owner.HighlightKeyword(Keyword2);
+            }
         }
     }
 }

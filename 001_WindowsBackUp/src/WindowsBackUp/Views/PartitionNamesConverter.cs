@@ -43,6 +43,8 @@ namespace WindowsBackUp.Views
         sealed partial class DelegateCache {
             public static Func<PartitionInfo, string> PartitionNameSelector;
             public static readonly DelegateCache Instance = (new DelegateCache());
+
+            internal string GetPartitionName(PartitionInfo partition) => partition.Name;
         }
     }
 }

@@ -29,7 +29,13 @@ namespace WindowsBackUp.Views
         {
             base.OnApplyTemplate();
 
-            this.Loaded += PartitionedListBox_Loaded;
+            this.Loaded += (sender, e) =>
+            {
+                if (GetTemplateChild("PART_root") is Grid root)
+                {
+                    PartitionedListBox_Loaded(root);
+                }
+            };
         }
 
         /// <summary>

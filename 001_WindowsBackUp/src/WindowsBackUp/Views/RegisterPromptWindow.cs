@@ -28,7 +28,7 @@ namespace WindowsBackUp.Views
             InitializeComponent();
             operateName = orderEntranceSrc;
             BackupReports.NavigationHistory.Add(orderEntranceSrc);
-            AppInfo.SendReport(TrackingEvent.NoBill, PageEvent.Purchase, orderEntranceSrc);
+            global::AppInfo.SendReport(TrackingEvent.NoBill, PageEvent.Purchase, orderEntranceSrc);
         }
 
         private void OperationCancel(object sender, RoutedEventArgs e)
@@ -50,7 +50,7 @@ namespace WindowsBackUp.Views
                 if (minutes >= 0) msg = string.Format(TipString.OutOrderPurchaseTimeSeconds, minutes == 0 ? 1 : minutes);
             }
             dictionary.Add(TipString.OutOrderPurchaseTime, msg);
-            AppInfo.SendMultiLabelReport(TrackingEvent.NoBill, PageEvent.OutOrderLogin, dictionary);
+            global::AppInfo.SendMultiLabelReport(TrackingEvent.NoBill, PageEvent.OutOrderLogin, dictionary);
 
             BackupReports.NavigationHistory.Add(string.Format(TipString.OutOrderPurchaseTimeSeconds, NavigationTarget.GoToGet));
             RegisterFacade.RecordPurchaseAndJump(string.Empty, string.Empty, string.Empty, (EnumBuyType)1);
@@ -61,7 +61,7 @@ namespace WindowsBackUp.Views
             // Closes before reporting the payment click and opening registration.
             DialogResult = true;
             Close();
-            AppInfo.SendReport(TrackingEvent.NoBill, PageEvent.VipPayment, operateName);
+            global::AppInfo.SendReport(TrackingEvent.NoBill, PageEvent.VipPayment, operateName);
             NewRegisterBuyHelper.ShowRegister();
         }
     }

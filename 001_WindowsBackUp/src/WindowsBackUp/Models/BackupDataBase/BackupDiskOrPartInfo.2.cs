@@ -102,5 +102,56 @@ namespace WindowsBackUp.Models.BackupDataBase
                 backupMsgSendInfo = value;
             }
         }
+
+        /// <summary>
+        /// 是否可以快速上传
+        /// </summary>
+        private bool diskcanuploadToquick;
+
+        public bool DiskcanuploadToquick
+        {
+            get
+            {
+                return diskcanuploadToquick;
+            }
+            set
+            {
+                diskcanuploadToquick = value;
+            }
+        }
+
+        /// <summary>
+        /// 备份文件大小（字节）
+        /// </summary>
+        private long fileSize;
+
+        public long FileSize
+        {
+            get
+            {
+                return fileSize;
+            }
+            set
+            {
+                fileSize = value;
+            }
+        }
+
+        /// <summary>
+        /// 磁盘配置ID
+        /// </summary>
+        private long diskConfigId;
+
+        public long DiskConfigId
+        {
+            get
+            {
+                return diskConfigId;
+            }
+            set
+            {
+                diskConfigId = value;
+            }
+        }
     }
 }

@@ -44,5 +44,13 @@ namespace WindowsBackUp.Models.BackupDataBase
         /// 是否已经删除  0：未删除 1：已删除 ；默认为0
         /// </summary>
         public int IsDeleted { get; set; } = 0;
+        /// <summary>
+        /// 是否默认任务
+        /// </summary>
+        public bool IsDeafult { get; set; }
+        /// <summary>
+        /// 结束时间，未结束时为null
+        /// </summary>
+        public long? EndTime { get; set; }
     }
 }
