@@ -9,7 +9,7 @@ passed=0; failed=0; rc=0
 for dll in tests/*/bin/Debug/net48/*Tests.dll; do
   # The runner runs from the test folder: the client finds its engine beside the entry assembly.
   cp -n "$runner_dir"/* "$(dirname "$dll")/"
-  out="$(mono "$(dirname "$dll")/xunit.console.exe" "$dll" -noshadow 2>&1)"; code=$?
+  out="$(mono "$(dirname "$dll")/xunit.console.exe" "$dll" -noshadow -noappdomain 2>&1)"; code=$?
   echo "$out"
   line="$(echo "$out" | grep -E 'Total: [0-9]+' | tail -n 1)"
   total="$(echo "$line" | sed -E 's/.*Total: ([0-9]+).*/\1/')"

@@ -1,3 +1,4 @@
+extern alias service;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -10,7 +11,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using ObvoTia.Helpers;
 using ObvoTia.Servers;
 using WindowsBackUp.Manager;
 using Xunit;
@@ -78,7 +78,7 @@ namespace ServiceTests
         {
             // The wake-up task as the client's startup setting registers it; its argument keeps
             // the sleep stand-in running.
-            Assert.True(CreateSchtasksHelper.CreateAppWakeUpPlanTask("schtasks.exe", CreateSchtasksHelper._planTaskName, _appExePath, "600"));
+            Assert.True(service::ObvoTia.Helpers.CreateSchtasksHelper.CreateAppWakeUpPlanTask("schtasks.exe", service::ObvoTia.Helpers.CreateSchtasksHelper._planTaskName, _appExePath, "600"));
             SetBootId(13);
             var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             var timed = AddPlan(101, 1, now - 7200, timedPlanTime: 1, timedTimeType: 1);
