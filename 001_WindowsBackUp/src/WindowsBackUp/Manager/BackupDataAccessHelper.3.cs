@@ -54,6 +54,7 @@ namespace WindowsBackUp.Manager
             }
         }
 
+#if false // repeats the built copy in BackupDataAccessHelper.cs / .2.cs (README, "Left out of the build")
         /// <summary>根据类型获取备份任务</summary>
         public async Task<List<BackupTask>> GetBackupTasksByTypeAsync(BackupType backupType)
         {
@@ -67,6 +68,7 @@ namespace WindowsBackUp.Manager
             // An empty result gives an empty list, never null.
             return dataTable.Rows.Cast<DataRow>().Select(MapToBackupTask).ToList();
         }
+#endif
 
         /// <summary>在事务中删除任务的关联数据</summary>
         private async Task DeleteTaskRecordsAsync(SQLiteConnection conn, SQLiteTransaction tran, long taskId)
@@ -116,6 +118,7 @@ namespace WindowsBackUp.Manager
             return dataTable.Rows.Count;
         }
 
+#if false // repeats the built copy in BackupDataAccessHelper.cs / .2.cs (README, "Left out of the build")
         /// <summary>根据任务ID删除日志</summary>
         public async Task<int> DeleteTaskLogsByTaskIdAsync(long taskId)
         {
@@ -124,9 +127,11 @@ namespace WindowsBackUp.Manager
                 ExecutionGuard.aup(249307352),
                 new SQLiteParameter[] { new SQLiteParameter(ExecutionGuard.aup(249308753), taskId) });
         }
+#endif
         #endregion
 
         #region 计划任务执行信息相关
+#if false // repeats the built copy in BackupDataAccessHelper.cs / .2.cs (README, "Left out of the build")
         /// <summary>更新计划任务</summary>
         public async Task<bool> UpdateTaskExecutePlanAsync(TaskExecutePlanInfo plan)
         {
@@ -154,7 +159,9 @@ namespace WindowsBackUp.Manager
             // True only when a row matched the plan id.
             return affectedRows > 0;
         }
+#endif
 
+#if false // repeats the built copy in BackupDataAccessHelper.cs / .2.cs (README, "Left out of the build")
         /// <summary>逻辑删除计划任务</summary>
         public async Task<bool> SoftDeleteTaskExecutePlanAsync(long taskExecutePlanId)
         {
@@ -172,6 +179,7 @@ namespace WindowsBackUp.Manager
 
             return affectedRows > 0;
         }
+#endif
 
         /// <summary>在事务中删除计划任务的关联记录</summary>
         public async Task<bool> DeleteTaskExecutePlanAsync(long taskExecutePlanId)

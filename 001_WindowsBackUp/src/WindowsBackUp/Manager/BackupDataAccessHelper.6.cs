@@ -78,6 +78,7 @@ namespace WindowsBackUp.Manager
             return affectedRows > 0;
         }
 
+#if false // repeats the built copy in BackupDataAccessHelper.cs against tables nothing else uses (README, "Left out of the build")
         /// <summary>
         /// 异步获取所有备份任务
         /// </summary>
@@ -92,6 +93,7 @@ namespace WindowsBackUp.Manager
             // The list keeps the query order, so the highest Id comes first.
             return dataTable.Rows.Cast<DataRow>().Select(MapToBackupTask).ToList();
         }
+#endif
 
         #endregion
 
@@ -144,6 +146,7 @@ namespace WindowsBackUp.Manager
             return await _dbManager.InsertAsync("SuccessDocument", data);
         }
 
+#if false // repeats the built copy in BackupDataAccessHelper.cs against tables nothing else uses (README, "Left out of the build")
         /// <summary>
         /// 异步更新备份成功文档
         /// </summary>
@@ -168,6 +171,7 @@ namespace WindowsBackUp.Manager
 
             return affectedRows > 0;
         }
+#endif
 
         #endregion
 
