@@ -604,6 +604,28 @@ public sealed partial class PipeClient : PipeServiceClient
         }, TaskCreationOptions.LongRunning);
     }
 
+    /// <summary>
+    /// One background call of a context below: sends its message and returns the reply, or a
+    /// locally built Failed_Unkonow when sending throws (the exception is logged).
+    /// </summary>
+    private PipeReturnResult<TResult> SendInBackground<TMessage, TResult>(PipeCommand cmd, TMessage message)
+    {
+        try
+        {
+            var pipeMsg = new PipeMsg<TMessage>();
+            pipeMsg.Cmd = cmd;
+            pipeMsg.Data = message;
+            SendMessage(pipeMsg, out PipeReturnResult<TResult> resultMsg);
+            return resultMsg;
+        }
+        catch (Exception ex)
+        {
+            AppLogger3.LogError(ex);
+        }
+
+        return new PipeReturnResult<TResult> { Error_code = ErrorCode.Failed_Unkonow };
+    }
+
     private sealed partial class ScanPartFileContext
     {
         /// <summary>
@@ -613,23 +635,7 @@ public sealed partial class PipeClient : PipeServiceClient
         public PipeClient Owner;
         public ScanPartFileMsg Message;
 
-        internal PipeReturnResult<bool> RunScanPartitionFiles()
-        {
-            try
-            {
-                var pipeMsg = new PipeMsg<ScanPartFileMsg>();
-                pipeMsg.Cmd = PipeCommand.PipeMsg_CMD_CmdExScanDiskPartFiles;
-                pipeMsg.Data = Message;
-                Owner.SendMessage(pipeMsg, out PipeReturnResult<bool> resultMsg);
-                return resultMsg;
-            }
-            catch (Exception ex)
-            {
-                AppLogger3.LogError(ex);
-            }
-
-            return new PipeReturnResult<bool> { Error_code = ErrorCode.Failed_Unkonow };
-        }
+        internal PipeReturnResult<bool> RunScanPartitionFiles() => Owner.SendInBackground<ScanPartFileMsg, bool>(PipeCommand.PipeMsg_CMD_CmdExScanDiskPartFiles, Message);
     }
 
     private sealed partial class PartitionCloneContext
@@ -637,23 +643,7 @@ public sealed partial class PipeClient : PipeServiceClient
         public PipeClient Owner;
         public PartitionCloneMsg Message;
 
-        internal PipeReturnResult<bool> RunClonePartition()
-        {
-            try
-            {
-                var pipeMsg = new PipeMsg<PartitionCloneMsg>();
-                pipeMsg.Cmd = (PipeCommand)PipeMsgCmd.PartitionClone;
-                pipeMsg.Data = Message;
-                Owner.SendMessage(pipeMsg, out PipeReturnResult<bool> resultMsg);
-                return resultMsg;
-            }
-            catch (Exception ex)
-            {
-                AppLogger3.LogError(ex);
-            }
-
-            return new PipeReturnResult<bool> { Error_code = ErrorCode.Failed_Unkonow };
-        }
+        internal PipeReturnResult<bool> RunClonePartition() => Owner.SendInBackground<PartitionCloneMsg, bool>((PipeCommand)PipeMsgCmd.PartitionClone, Message);
     }
 
     private sealed partial class StartBurnContext
@@ -661,23 +651,7 @@ public sealed partial class PipeClient : PipeServiceClient
         public PipeClient Owner;
         public StartBurnMsg Message;
 
-        internal PipeReturnResult<bool> RunStartBurn()
-        {
-            try
-            {
-                var pipeMsg = new PipeMsg<StartBurnMsg>();
-                pipeMsg.Cmd = (PipeCommand)PipeMsgCmd.PEStartBurn;
-                pipeMsg.Data = Message;
-                Owner.SendMessage(pipeMsg, out PipeReturnResult<bool> resultMsg);
-                return resultMsg;
-            }
-            catch (Exception ex)
-            {
-                AppLogger3.LogError(ex);
-            }
-
-            return new PipeReturnResult<bool> { Error_code = ErrorCode.Failed_Unkonow };
-        }
+        internal PipeReturnResult<bool> RunStartBurn() => Owner.SendInBackground<StartBurnMsg, bool>((PipeCommand)PipeMsgCmd.PEStartBurn, Message);
     }
 
     private sealed partial class DiskCloneContext
@@ -685,23 +659,7 @@ public sealed partial class PipeClient : PipeServiceClient
         public PipeClient Owner;
         public DiskCloneMsg Message;
 
-        internal PipeReturnResult<string> RunCloneDisk()
-        {
-            try
-            {
-                var pipeMsg = new PipeMsg<DiskCloneMsg>();
-                pipeMsg.Cmd = PipeCommand.PipeMsg_CMD_DiskClone2;
-                pipeMsg.Data = Message;
-                Owner.SendMessage(pipeMsg, out PipeReturnResult<string> resultMsg);
-                return resultMsg;
-            }
-            catch (Exception ex)
-            {
-                AppLogger3.LogError(ex);
-            }
-
-            return new PipeReturnResult<string> { Error_code = ErrorCode.Failed_Unkonow };
-        }
+        internal PipeReturnResult<string> RunCloneDisk() => Owner.SendInBackground<DiskCloneMsg, string>(PipeCommand.PipeMsg_CMD_DiskClone2, Message);
     }
 
     private sealed partial class DiskInfoContext
@@ -709,23 +667,7 @@ public sealed partial class PipeClient : PipeServiceClient
         public PipeClient Owner;
         public DiskInfo Disk;
 
-        internal PipeReturnResult<bool> RunProcessDisk()
-        {
-            try
-            {
-                var pipeMsg = new PipeMsg<DiskInfo>();
-                pipeMsg.Cmd = (PipeCommand)PipeMsgCmd.InitDiskType;
-                pipeMsg.Data = Disk;
-                Owner.SendMessage(pipeMsg, out PipeReturnResult<bool> resultMsg);
-                return resultMsg;
-            }
-            catch (Exception ex)
-            {
-                AppLogger3.LogError(ex);
-            }
-
-            return new PipeReturnResult<bool> { Error_code = ErrorCode.Failed_Unkonow };
-        }
+        internal PipeReturnResult<bool> RunProcessDisk() => Owner.SendInBackground<DiskInfo, bool>((PipeCommand)PipeMsgCmd.InitDiskType, Disk);
     }
 
     private sealed partial class StartMigrateContext
@@ -733,22 +675,6 @@ public sealed partial class PipeClient : PipeServiceClient
         public PipeClient Owner;
         public StartMigrateMsg Message;
 
-        internal PipeReturnResult<string> RunStartMigrate()
-        {
-            try
-            {
-                var pipeMsg = new PipeMsg<StartMigrateMsg>();
-                pipeMsg.Cmd = (PipeCommand)PipeMsgCmd.StartMigrate;
-                pipeMsg.Data = Message;
-                Owner.SendMessage(pipeMsg, out PipeReturnResult<string> resultMsg);
-                return resultMsg;
-            }
-            catch (Exception ex)
-            {
-                AppLogger3.LogError(ex);
-            }
-
-            return new PipeReturnResult<string> { Error_code = ErrorCode.Failed_Unkonow };
-        }
+        internal PipeReturnResult<string> RunStartMigrate() => Owner.SendInBackground<StartMigrateMsg, string>((PipeCommand)PipeMsgCmd.StartMigrate, Message);
     }
 }
