@@ -202,6 +202,36 @@ namespace EngineStandIn
             }) { IsBackground = true }.Start();
         }
 
+        /// <summary>
+        /// Copies each source file to its target one step at a time, reporting the bytes done after
+        /// each file; a file that fails is added to failed. False when the job was stopped.
+        /// </summary>
+        private static bool CopyFiles(Job job, int stepMs, List<KeyValuePair<string, string>> copies, List<string> failed, Action<long, long> progress)
+        {
+            long total = copies.Sum(c => new FileInfo(c.Key).Length);
+            long done = 0;
+            foreach (var copy in copies)
+            {
+                if (!job.Step(stepMs))
+                {
+                    return false;
+                }
+                try
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(copy.Value));
+                    File.Copy(copy.Key, copy.Value, true);
+                    done += new FileInfo(copy.Key).Length;
+                }
+                catch (Exception ex)
+                {
+                    Log.Error($"copy {copy.Key}: {ex.Message}");
+                    failed.Add(copy.Key);
+                }
+                progress(done, total);
+            }
+            return true;
+        }
+
         /// <summary>Previews answer on the pipe first and send their single record just after.</summary>
         private void Later(Action post)
         {
@@ -289,34 +319,12 @@ namespace EngineStandIn
             }
             Run(job, () =>
             {
-                long total = copies.Sum(c => new FileInfo(c.Key).Length);
-                long done = 0;
-                bool stopped = false;
-                foreach (var copy in copies)
+                bool stopped = !CopyFiles(job, stepMs, copies, failed, (done, total) => Post(module, cmd, Executing, None, TypeProgress, new JObject
                 {
-                    if (!job.Step(stepMs))
-                    {
-                        stopped = true;
-                        break;
-                    }
-                    try
-                    {
-                        Directory.CreateDirectory(Path.GetDirectoryName(copy.Value));
-                        File.Copy(copy.Key, copy.Value, true);
-                        done += new FileInfo(copy.Key).Length;
-                    }
-                    catch (Exception ex)
-                    {
-                        Log.Error($"copy {copy.Key}: {ex.Message}");
-                        failed.Add(copy.Key);
-                    }
-                    Post(module, cmd, Executing, None, TypeProgress, new JObject
-                    {
-                        ["backup_guid"] = guid,
-                        ["current_backup_size"] = done,
-                        ["total_backup_size"] = total,
-                    });
-                }
+                    ["backup_guid"] = guid,
+                    ["current_backup_size"] = done,
+                    ["total_backup_size"] = total,
+                }));
                 int error = stopped ? ErrStop : failed.Count > 0 ? FileBackupFail : None;
                 Post(module, cmd, Finish, error, TypeResult, new JObject
                 {
@@ -424,34 +432,12 @@ namespace EngineStandIn
             Run(job, () =>
             {
                 Post(module, cmd, Executing, None, TypeStarted, new JObject { ["task_id"] = taskId });
-                long total = copies.Sum(c => new FileInfo(c.Key).Length);
-                long done = 0;
-                bool stopped = false;
-                foreach (var copy in copies)
+                bool stopped = !CopyFiles(job, stepMs, copies, failed, (done, total) => Post(module, cmd, Executing, None, TypeProgress, new JObject
                 {
-                    if (!job.Step(stepMs))
-                    {
-                        stopped = true;
-                        break;
-                    }
-                    try
-                    {
-                        Directory.CreateDirectory(Path.GetDirectoryName(copy.Value));
-                        File.Copy(copy.Key, copy.Value, true);
-                        done += new FileInfo(copy.Key).Length;
-                    }
-                    catch (Exception ex)
-                    {
-                        Log.Error($"restore {copy.Key}: {ex.Message}");
-                        failed.Add(copy.Key);
-                    }
-                    Post(module, cmd, Executing, None, TypeProgress, new JObject
-                    {
-                        ["task_id"] = taskId,
-                        ["current_restore_size"] = done,
-                        ["total_restore_size"] = total,
-                    });
-                }
+                    ["task_id"] = taskId,
+                    ["current_restore_size"] = done,
+                    ["total_restore_size"] = total,
+                }));
                 int error = stopped ? ErrStop : failed.Count > 0 ? RestoreFileFail : None;
                 Post(module, cmd, Finish, error, TypeResult, new JObject
                 {
