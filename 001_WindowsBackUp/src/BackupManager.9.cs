@@ -475,8 +475,6 @@ public sealed partial class BackupManager : ViewModelBase2
 	}
 }
 
-// Obfuscator runtime residue, called by nothing: left out of the build (README).
-#if RESIDUE
 internal static class TypeMatcher
 {
 	/// <summary>
@@ -563,6 +561,8 @@ internal static class TypeMatcher
 	}
 }
 
+// Obfuscator runtime residue that can't compile here (its pw, ValueWrapper and Compatibility types are left out or absent): left out of the build (README).
+#if RESIDUE
 internal static class ArrayFieldInitializer
 {
 	/// <summary>
