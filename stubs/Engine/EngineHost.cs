@@ -1,6 +1,7 @@
 // Stand-in for the backup engine BaseLib.exe: serves the client's pipes and shared memory block.
 // Runs as the exe (Program.Main) or inside a test process (new EngineHost(options).Start()).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Pipes;
 using System.Text;
@@ -13,6 +14,7 @@ namespace EngineStandIn
     {
         private readonly EngineOptions options;
         private readonly ManualResetEvent exited = new ManualResetEvent(false);
+        private readonly List<Thread> servers = new List<Thread>();
         private RecordChannel records;
         private Jobs jobs;
         private volatile bool stopping;
@@ -51,61 +53,98 @@ namespace EngineStandIn
             exited.WaitOne();
         }
 
-        private static void StartThread(ThreadStart body)
+        private List<Thread> Alive()
         {
-            new Thread(body) { IsBackground = true }.Start();
+            lock (servers) return servers.FindAll(t => t.IsAlive);
+        }
+
+        private void StartThread(ThreadStart body)
+        {
+            var thread = new Thread(body) { IsBackground = true };
+            lock (servers) servers.Add(thread);
+            thread.Start();
         }
 
         /// <summary>
-        /// One client at a time: the request pipe carries base64 of the UTF-8 JSON request; the reply
-        /// goes out on the response pipe, as base64 (BaseLib requests) or as plain JSON
-        /// (PipeServiceClient.SendRequest, which decodes no base64). When the client goes away both
-        /// pipes are made again for the next connection.
+        /// The request pipe carries base64 of the UTF-8 JSON request; the reply goes out on the
+        /// response pipe, as base64 (BaseLib requests) or as plain JSON (PipeServiceClient.SendRequest,
+        /// which decodes no base64). Each client connects request then response; its pair is served on
+        /// a thread of its own and the next pair is made at once, so a client that left its pipes open
+        /// (not disposed) does not keep the next client from being answered.
         /// </summary>
         private void Serve(string requestName, string responseName, Func<string, string> handle, bool replyBase64)
         {
-            var buffer = new byte[1024 * 1024];
             while (!stopping)
             {
+                NamedPipeServerStream request = null, response = null;
                 try
                 {
-                    using (var request = new NamedPipeServerStream(requestName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.None))
-                    using (var response = new NamedPipeServerStream(responseName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.None))
-                    {
-                        request.WaitForConnection();
-                        response.WaitForConnection();
-                        if (stopping) break;
-                        while (!stopping)
-                        {
-                            string text = ReadMessage(request, buffer);
-                            if (text == null) break;
-                            string reply = handle(text);
-                            byte[] bytes = replyBase64
-                                ? Encoding.UTF8.GetBytes(Convert.ToBase64String(Encoding.UTF8.GetBytes(reply)))
-                                : Encoding.UTF8.GetBytes(reply);
-                            response.Write(bytes, 0, bytes.Length);
-                            response.Flush();
-                        }
-                    }
+                    request = new NamedPipeServerStream(requestName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte, PipeOptions.None);
+                    response = new NamedPipeServerStream(responseName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte, PipeOptions.None);
+                    request.WaitForConnection();
+                    response.WaitForConnection();
+                    if (stopping) break;
+                    var pair = Tuple.Create(request, response);
+                    request = response = null;
+                    StartThread(() => Converse(pair.Item1, pair.Item2, handle, replyBase64));
                 }
                 catch (Exception ex)
                 {
                     if (!stopping) Log.Error($"pipe {requestName}: {ex.GetType().Name} {ex.Message}");
                     Thread.Sleep(100);
                 }
+                finally
+                {
+                    response?.Dispose();
+                    request?.Dispose();
+                }
+            }
+        }
+
+        /// <summary>One client's requests and replies, until it goes away or the host stops.</summary>
+        private void Converse(NamedPipeServerStream request, NamedPipeServerStream response, Func<string, string> handle, bool replyBase64)
+        {
+            var buffer = new byte[1024 * 1024];
+            using (request)
+            using (response)
+            {
+                try
+                {
+                    while (!stopping)
+                    {
+                        string text = ReadMessage(request, buffer);
+                        if (text == null) break;
+                        string reply = handle(text);
+                        byte[] bytes = replyBase64
+                            ? Encoding.UTF8.GetBytes(Convert.ToBase64String(Encoding.UTF8.GetBytes(reply)))
+                            : Encoding.UTF8.GetBytes(reply);
+                        response.Write(bytes, 0, bytes.Length);
+                        response.Flush();
+                    }
+                }
+                catch (Exception ex)
+                {
+                    if (!stopping) Log.Error($"client: {ex.GetType().Name} {ex.Message}");
+                }
             }
         }
 
         /// <summary>
         /// A request has no length prefix: bytes are read until they form base64 whose text parses
-        /// as JSON (a pipe or socket may hand one write over in several reads).
+        /// as JSON (a pipe or socket may hand one write over in several reads). A client that leaves
+        /// its pipe open does not keep the host from stopping: the wait gives up once it stops.
         /// </summary>
-        private static string ReadMessage(Stream pipe, byte[] buffer)
+        private string ReadMessage(Stream pipe, byte[] buffer)
         {
             var received = new MemoryStream();
             while (true)
             {
-                int n = pipe.Read(buffer, 0, buffer.Length);
+                var read = pipe.ReadAsync(buffer, 0, buffer.Length);
+                while (!read.Wait(100))
+                {
+                    if (stopping) return null;
+                }
+                int n = read.Result;
                 if (n <= 0) return null;
                 received.Write(buffer, 0, n);
                 string text = TryDecode(received.ToArray());
@@ -133,17 +172,25 @@ namespace EngineStandIn
         {
             stopping = true;
             jobs?.StopAll();
-            // A blocked WaitForConnection returns only when someone connects.
-            foreach (var name in new[] { options.RequestPipe, options.ResponsePipe, options.DiskRequestPipe, options.DiskResponsePipe })
+            // A blocked WaitForConnection returns only when someone connects. A server thread may be
+            // between making its two pipes when a connect comes, so the pipes are poked until every
+            // server thread has ended: a pipe left open would keep its name from the next host.
+            var deadline = DateTime.UtcNow.AddSeconds(10);
+            List<Thread> alive;
+            while ((alive = Alive()).Count > 0 && DateTime.UtcNow < deadline)
             {
-                if (name == null) continue;
-                try
+                foreach (var name in new[] { options.RequestPipe, options.ResponsePipe, options.DiskRequestPipe, options.DiskResponsePipe })
                 {
-                    using (var c = new NamedPipeClientStream(".", name, PipeDirection.InOut)) c.Connect(50);
+                    if (name == null) continue;
+                    try
+                    {
+                        using (var c = new NamedPipeClientStream(".", name, PipeDirection.InOut)) c.Connect(50);
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
-                catch (Exception)
-                {
-                }
+                alive.ForEach(t => t.Join(100));
             }
             records?.Dispose();
             exited.Set();
