@@ -1,9 +1,9 @@
 /*
  * The client's start. Before the first window it loads the language, hands the updater library its
- * logger, opens the task database, registers the page locator under each key the code reads it by,
- * and starts the pipe server that receives the service's due task ids. The main window then gets
- * the locator's MainViewModel as its DataContext; the rest of the start-up (disk scan, command pipe
- * host, feedback, registration) runs in MainViewModel when the window has loaded.
+ * logger, opens the task database and registers the page locator under each key the code reads it
+ * by. The main window then gets the locator's MainViewModel as its DataContext; the rest of the
+ * start-up (disk scan, command pipe host, feedback, registration, and the pipe server that receives
+ * the service's due task ids) runs in MainViewModel when the window has loaded.
  */
 using System.Windows;
 using WindowsBackUp.Manager;
@@ -29,8 +29,6 @@ namespace WindowsBackUp
             Resources[LocatorKey] = locator;
             Resources[StringResources.Get(1380033611)] = locator;
             Resources[WorkSpace.NavigationID_FileRestore] = locator;
-
-            PipeServer.GetInstance().StartDataListener();
 
             MainWindow3 window = new MainWindow3();
             window.DataContext = locator.Main;

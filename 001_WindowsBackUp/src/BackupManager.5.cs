@@ -292,7 +292,7 @@ public sealed partial class BackupManager : ViewModelBase2
         string targetDir = backupTask.BackupTaskCompleteInfo.Task.TaskType == BackupType.System
             ? backupTask.BackupTaskCompleteInfo.SystemTaskInfo?.TargetDirPath
             : backupTask.BackupTaskCompleteInfo.DiskTaskInfo?.TargetDirPath;
-        string imageFilePath = Path.Combine(targetDir ?? string.Empty, Environment.MachineName) + ".bsb";
+        string imageFilePath = Path.Combine(targetDir ?? string.Empty, (targetDir ?? string.Empty).GetCurComputerName()) + ".bsb";
         if (info.Error_code == ErrorCode.None)
         {
             SuccessDocument successDocument = new SuccessDocument()
@@ -302,7 +302,7 @@ public sealed partial class BackupManager : ViewModelBase2
                 BackupGuid = backupTask.Backup_Guid,
                 IsDeleted = 0,
                 SuccessTime = TimeConverter.GetNow(),
-                Name = Environment.MachineName,
+                Name = (targetDir ?? string.Empty).GetCurComputerName(),
                 FilePath = imageFilePath
             };
             long successDocumentId = BackupDataAccessHelper.Instance.CreateSuccessDocumentAsync(successDocument).ConfigureAwait(false).GetAwaiter().GetResult();
@@ -604,7 +604,7 @@ public sealed partial class BackupManager : ViewModelBase2
                 openFileDialog.Multiselect = false;
                 openFileDialog.CheckFileExists = true;
                 openFileDialog.CheckPathExists = true;
-                openFileDialog.Filter = "备份镜像文件(*.tsb)|*.tsb";
+                openFileDialog.Filter = "备份镜像文件(*.bsb)|*.bsb";
                 if (openFileDialog.ShowDialog() == DialogResult.OK)
                 {
                     openBackUpFilePath = openFileDialog.FileName;

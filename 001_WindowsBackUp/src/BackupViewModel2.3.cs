@@ -150,11 +150,11 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                                 {
                                     case BackupType.Disk:
                                         BackupReports.ReportBackupCompletion(needSetProgressTask.FailedResult, needSetProgressTask, has);
-                                        BackupLogManager.Instance.AddBackupFailedLog(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskId, Path.Combine(needSetProgressTask.BackupTaskCompleteInfo.DiskTaskInfo.TargetDirPath, Environment.MachineName) + ".bsb", needSetProgressTask.TotalSize, needSetProgressTask.FailedResult, new List<string>() { string.Format("{0}:[{1}]-[{2}]", pipeFailReceiveInfo?.Failed_part_letter, "磁盘偏移", pipeFailReceiveInfo?.Failed_part_offset) });
+                                        BackupLogManager.Instance.AddBackupFailedLog(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskId, Path.Combine(needSetProgressTask.BackupTaskCompleteInfo.DiskTaskInfo.TargetDirPath, needSetProgressTask.BackupTaskCompleteInfo.DiskTaskInfo.TargetDirPath.GetCurComputerName()) + ".bsb", needSetProgressTask.TotalSize, needSetProgressTask.FailedResult, new List<string>() { string.Format("{0}:[{1}]-[{2}]", pipeFailReceiveInfo?.Failed_part_letter, "磁盘偏移", pipeFailReceiveInfo?.Failed_part_offset) });
                                         break;
                                     case BackupType.System:
                                         BackupReports.ReportBackupCompletion(needSetProgressTask.FailedResult, needSetProgressTask, has);
-                                        BackupLogManager.Instance.AddBackupFailedLog(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskId, Path.Combine(needSetProgressTask.BackupTaskCompleteInfo.SystemTaskInfo.TargetDirPath, Environment.MachineName) + ".bsb", needSetProgressTask.TotalSize, needSetProgressTask.FailedResult, null);
+                                        BackupLogManager.Instance.AddBackupFailedLog(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskId, Path.Combine(needSetProgressTask.BackupTaskCompleteInfo.SystemTaskInfo.TargetDirPath, needSetProgressTask.BackupTaskCompleteInfo.SystemTaskInfo.TargetDirPath.GetCurComputerName()) + ".bsb", needSetProgressTask.TotalSize, needSetProgressTask.FailedResult, null);
                                         break;
                                     default:
                                         break;
@@ -200,7 +200,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                                 switch (needSetProgressTask.BackupTaskCompleteInfo.Task.TaskType)
                                 {
                                     case BackupType.Disk:
-                                        successDocument.Name = Environment.MachineName;
+                                        successDocument.Name = needSetProgressTask.BackupTaskCompleteInfo.DiskTaskInfo.TargetDirPath.GetCurComputerName();
                                         successDocument.FilePath = Path.Combine(needSetProgressTask.BackupTaskCompleteInfo.DiskTaskInfo.TargetDirPath, successDocument.Name) + ".bsb";
                                         //调用上传磁盘备份文件的接口
                                         if (diskContentsByTask != null && diskContentsByTask.Any())
@@ -249,7 +249,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                                         BackupReports.ReportBackupCompletion(needSetProgressTask.FailedResult, needSetProgressTask, has);
                                         break;
                                     case BackupType.System:
-                                        successDocument.Name = Environment.MachineName;
+                                        successDocument.Name = needSetProgressTask.BackupTaskCompleteInfo.SystemTaskInfo.TargetDirPath.GetCurComputerName();
                                         successDocument.FilePath = Path.Combine(needSetProgressTask.BackupTaskCompleteInfo.SystemTaskInfo.TargetDirPath, successDocument.Name) + ".bsb";
                                         BackupReports.ReportBackupCompletion(msgInfo.Error_code, needSetProgressTask, has);
                                         break;

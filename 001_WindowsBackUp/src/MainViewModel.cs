@@ -927,6 +927,9 @@ public sealed partial class MainViewModel : ViewModelBase
 			AppLogger3.LogInfo(ExecutionGuard.GetString(249383898));
 			Messenger.Default.Send<BackupSystemParamer>(parameter, MsgType.BackupTaskList);
 		}
+		// The service's due task ids are received only from here on, once the page messages
+		// (BackMainPage) and the task list (AddScheduledTask) that ScheduledTaskRunner sends to exist.
+		PipeServer.GetInstance().StartDataListener();
 		AppLogger3.LogInfo(ExecutionGuard.GetString(249383867));
 		this.ClearTopTips();
 		// With no disks, or (below) no system partition on the system disk, an error dialog is

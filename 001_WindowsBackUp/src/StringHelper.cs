@@ -4,6 +4,6 @@
 /// </summary>
 public static class StringHelper
 {
-    public const string UI_Backup_Import_Filter = "备份镜像文件(*.tsb)|*.tsb";
+    public const string UI_Backup_Import_Filter = "备份镜像文件(*.bsb)|*.bsb";
     public const string TDK_Backup_System_Local_Disk = "N/A";
 }

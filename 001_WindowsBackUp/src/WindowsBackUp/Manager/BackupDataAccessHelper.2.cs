@@ -509,6 +509,7 @@ namespace WindowsBackUp.Manager
 
         #region 批量插入任务总结
 
+#if false // Repeat of CreateBackupTaskAsync in BackupDataAccessHelper.cs; this one takes its table and column names from the string table.
         /// <summary>
         /// 创建备份任务总体情况
         /// </summary>
@@ -532,6 +533,7 @@ namespace WindowsBackUp.Manager
 
             return await _dbManager.InsertAsync(ExecutionGuard.aup(248828894), param);
         }
+#endif
 
         #endregion
 
@@ -661,12 +663,16 @@ namespace WindowsBackUp.Manager
         {
             ThrowIfDisposed();
 
-            // The task and its plan are read one after the other, not in parallel. TaskPlanInfo
-            // is null when the task has no plan row.
+            // The task, its success documents, the info row of its type and its plan are read one
+            // after the other, not in parallel. TaskPlanInfo is null when the task has no plan row.
             var taskInfo = await GetBackupTaskByIdAsync(taskId);
             var completeInfo = new TaskCompleteInfo
             {
                 Task = taskInfo,
+                SuccessDocuments = await GetSuccessDocumentsByTaskIdAsync(taskId),
+                SystemTaskInfo = taskInfo?.TaskType == BackupType.System ? await GetSystemTaskInfoAsync(taskId) : null,
+                FileTaskInfo = taskInfo?.TaskType == BackupType.Files ? await GetFileTaskInfoAsync(taskId) : null,
+                DiskTaskInfo = taskInfo?.TaskType == BackupType.Disk ? await GetDiskTaskInfoAsync(taskId) : null,
                 TaskPlanInfo =await GetTaskExecutePlanByTaskIdAsync(taskId),
             };
             // 名称拼接抽取为当前类的公有方法，对外开放

@@ -61,7 +61,6 @@ namespace WindowsBackUp.Manager
 
         #region 备份任务相关操作
 
-#if false // Repeat of CreateBackupTaskAsync in BackupDataAccessHelper.2.cs, which returns the new id; this one returns 0.
         /// <summary>
         /// 创建备份任务
         /// </summary>
@@ -84,13 +83,14 @@ namespace WindowsBackUp.Manager
                 new System.Data.SQLite.SQLiteParameter("@lastSuccessTime", task.LastSuccessTime),
                 new System.Data.SQLite.SQLiteParameter("@createTime", task.CreateTime),
                 new System.Data.SQLite.SQLiteParameter("@backupDiskPartData", task.BackupDiskPartData),
-                new System.Data.SQLite.SQLiteParameter("@isDeleted", 0)
+                // Boxed, because a bare 0 picks the (name, DbType) constructor and stores NULL.
+                new System.Data.SQLite.SQLiteParameter("@isDeleted", (object)0)
             };
 
-            var result = await _dbManager.ExecuteScalarAsync(sql, parameters);
+            // The INSERT yields no value of its own, so the new row id is selected after it.
+            var result = await _dbManager.ExecuteScalarAsync(sql + "; SELECT last_insert_rowid();", parameters);
             return Convert.ToInt64(result);
         }
-#endif
 
         /// <summary>
         /// 根据ID获取备份任务

@@ -7,7 +7,7 @@ namespace WindowsBackUp.Models.Common
     /// </summary>
     public static class Constant
     {
-        public const string BackupExtensionStr = ".tsb";
+        public const string BackupExtensionStr = ".bsb";
         public const string ConfigFile = "lanconfig.ini";
         public const string ApplicationName = "WindowsBackUp";
         public const string Pipe_Name_Bcbu = "Bcbu_";
