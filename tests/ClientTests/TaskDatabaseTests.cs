@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using WindowsBackUp.Helper;
 using WindowsBackUp.Manager;
 using WindowsBackUp.Models.BackupDataBase;
 using WindowsBackUp.Models.Enums;
+using WindowsBackUp.Models.PipeMsgModels;
 using Xunit;
 
 namespace ClientTests
@@ -28,8 +30,8 @@ namespace ClientTests
         }
 
         /// <summary>
-        /// The helper's own insert (CreateBackupTaskAsync) takes its SQL from the string table, so
-        /// the task row is written through the database manager.
+        /// Written through the database manager, so a test can store any IsDeleted
+        /// (CreateBackupTaskAsync always stores 0).
         /// </summary>
         private static long AddTask(string name, BackupType type, int isDeleted = 0)
         {
@@ -84,6 +86,41 @@ namespace ClientTests
 
             Assert.Contains(kept, ids);
             Assert.DoesNotContain(deleted, ids);
+        }
+
+        /// <summary>
+        /// A new system and disk task as the create page saves them; the task list's complete info
+        /// reads them back by type through these getters (its plan lookup needs the string table).
+        /// </summary>
+        [Fact]
+        public void SystemAndDiskTasksAreSavedWithTheirIdsAndReadBackWithTheirRequest()
+        {
+            var systemId = Helper.CreateBackupTaskAsync(new BackupTask { TaskName = "sys", TaskType = BackupType.System, FileSavePath = "/backups" }).GetAwaiter().GetResult();
+            var diskId = Helper.CreateBackupTaskAsync(new BackupTask { TaskName = "disk", TaskType = BackupType.Disk, FileSavePath = "/backups" }).GetAwaiter().GetResult();
+            var request = new BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo> { Request_cmd = 9, Data = new DiskBackUpPipeMsgSendInfo { Backup_file_path = "/backups/sys/sys.bsb" } }.SerializeJsonCaseName();
+            Helper.CreateOrUpdateSystemTaskInfoAsync(new BackupSystemTaskInfo { TaskId = systemId, TargetDirPath = "/backups/sys", BackupMsgSendInfo = request }).GetAwaiter().GetResult();
+            Helper.CreateOrUpdateDiskTaskInfoAsync(new BackupDiskOrPartInfo { TaskId = diskId, TargetDirPath = "/backups/disk", BackupMsgSendInfo = "{}" }).GetAwaiter().GetResult();
+
+            Assert.True(systemId > 0 && diskId > systemId);
+            Assert.Equal(0, Helper.GetBackupTaskByIdAsync(systemId).GetAwaiter().GetResult().IsDeleted);
+            var systemInfo = Helper.GetSystemTaskInfoAsync(systemId).GetAwaiter().GetResult();
+            Assert.Equal("/backups/sys", systemInfo.TargetDirPath);
+            Assert.Equal("/backups/sys/sys.bsb", systemInfo.BackupMsgSendInfo.DerializeJson<BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo>>().Data.Backup_file_path);
+            Assert.Equal("/backups/disk", Helper.GetDiskTaskInfoAsync(diskId).GetAwaiter().GetResult().TargetDirPath);
+            Assert.Contains(diskId, Helper.GetAllBackupTasksAsync().GetAwaiter().GetResult().Select(t => t.TaskId));
+        }
+
+        /// <summary>
+        /// The success document names the file the request wrote: &lt;target&gt;/&lt;name&gt;/&lt;name&gt; plus the extension.
+        /// </summary>
+        [Fact]
+        public void ImageNameIsTheTargetFolderName()
+        {
+            var target = Path.Combine("backups", "MyBackup_1");
+            var requestFile = Path.Combine(target, "MyBackup_1" + AppHelper.ScopeTaskFileExtPublish);
+
+            Assert.Equal(requestFile, Path.Combine(target, target.GetCurComputerName()) + ".bsb");
+            Assert.Equal("MyBackup_1", (target + Path.DirectorySeparatorChar).GetCurComputerName());
         }
 
         [Fact]
