@@ -379,9 +379,9 @@ public sealed class BackupViewModel : DiskViewModel
     #endregion
 
     #region --接口实现--
-    protected new void CanUpdateDisk()
+    protected override void UpdateDiskAndPartAsync()
     {
-        base.CanUpdateDisk();
+        base.UpdateDiskAndPartAsync();
         // The system disk is refreshed synchronously. The disk list is rebuilt later on the UI
         // dispatcher because it replaces a bound collection.
         RefreshSystemDiskPartitions();

@@ -391,9 +391,9 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 		base.OnPageUnloaded();
 	}
 
-	protected new void CanUpdateDisk()
+	protected override void UpdateDiskAndPartAsync()
 	{
-		base.CanUpdateDisk();
+		base.UpdateDiskAndPartAsync();
 		// Keeps the same disk selected after a rescan by Device_id. If that disk is gone, or
 		// nothing was selected, it falls back to the system disk.
 		string selectDiskID = SelectDiskInfo?.Device_id ?? string.Empty;
@@ -726,10 +726,10 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 		IsCanChangedGuidStep = true;
 		PageViewType = MakeRescueUSBViewType.RescueUSBMakeGuid;
 		ExecuteProgressValue = 0.0;
-		// With no selection, CanUpdateDisk below reselects the system disk.
+		// With no selection, UpdateDiskAndPartAsync below reselects the system disk.
 		SelectDiskInfo = null;
 		BootType = BiosType.UEFI;
-		CanUpdateDisk();
+		UpdateDiskAndPartAsync();
 		Logger.Info(ExecutionGuard.aup(249381544));
 	}
 

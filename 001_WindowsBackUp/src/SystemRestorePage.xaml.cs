@@ -744,11 +744,25 @@ public sealed partial class RestoreViewModel : ViewModelBase2
     }
 
     /// <summary>
-    /// While the service runs the check is armed again with the same interval; once it has stopped,
-    /// OnDiskRefreshed runs.
+    /// The reply to the request has arrived (UpdateRestoreResult): the check armed by OnEnter ends,
+    /// so a later exit of the service does not send the restore again.
+    /// </summary>
+    private void OnReplyArrived()
+    {
+        serviceCheckInterval = 0;
+        CloseTimer();
+    }
+
+    /// <summary>
+    /// Until the reply arrives, while the service runs the check is armed again with the same
+    /// interval; once it has stopped, OnDiskRefreshed runs.
     /// </summary>
     protected override void OnTimeout()
     {
+        if (serviceCheckInterval == 0)
+        {
+            return;
+        }
         if (SharedMemoryPipeClient.GetInstance().IsServiceRunning())
         {
             StartTimer(serviceCheckInterval);
@@ -894,6 +908,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
             switch (message.Request_cmd)
             {
                 case 20:
+                    OnReplyArrived();
                     if (message.Status != ExecutionStage.Finish)
                     {
                         return;
@@ -916,6 +931,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
                     break;
                 case 10:
                 case 2:
+                    OnReplyArrived();
                     if (message.Status != ExecutionStage.Finish)
                     {
                         return;
@@ -923,6 +939,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
                     ShowDiskPreview(message.Error_code == 0 ? JsonConvert.DeserializeObject<DiskPreviewPipeMsgReceiveInfo>(message.Data, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }) : null);
                     break;
                 case 3:
+                    OnReplyArrived();
                     if (message.Status == ExecutionStage.Excuting && message.Data_type == 2)
                     {
                         DiskRestorePipeProgressReceiveInfo progress = JsonConvert.DeserializeObject<DiskRestorePipeProgressReceiveInfo>(message.Data, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
@@ -1046,10 +1063,15 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 
     /// <summary>
     /// Restoring to the original disk sends the restore request; otherwise the recovery environment
-    /// is downloaded and prepared (DownloadFile, then RunRestore).
+    /// is downloaded and prepared (DownloadFile, then RunRestore). The retry command enters here, so
+    /// the registration check runs here too.
     /// </summary>
     private void BeginSystemRestore()
     {
+        if (!EnsureRegistered())
+        {
+            return;
+        }
         isCancelRequested = false;
         List<PreviewPartitionInfoItem> partitions = SystemBackUpDiskPartitionData.ToList();
         if (IsRestoreToSitu)

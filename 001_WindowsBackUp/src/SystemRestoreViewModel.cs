@@ -373,13 +373,13 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
     /// </summary>
     private void Messenger_UpdateDiskMsgReceived(MsgType msg)
     {
-        base.CanUpdateDisk();
+        UpdateDiskAndPartAsync();
     }
 
     /// <summary>
     /// 获取到了磁盘信息，更新磁盘里面的数据
     /// </summary>
-    protected new void CanUpdateDisk()
+    protected override void UpdateDiskAndPartAsync()
     {
         if (!PipeClient.GetInstance().HasDisks())
         {
@@ -822,7 +822,7 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
         // The disk-update handler is registered before the scan is started, so the scan result is
         // not missed.
         Messenger.Default.Register<MsgType>(this, MsgType.UpdateDisk, Messenger_UpdateDiskMsgReceived, true);
-        base.CanUpdateDisk();
+        UpdateDiskAndPartAsync();
         //重新定义需要进行的这部分业务逻辑
         Messenger.Default.Register<BaseLibCommunicationInfo<string>>(this, BackupScenario.BackUpAndRestore, Messenger_BackUpAndRestoreMsgReceived, true);
         // The pipe handler is registered before the first request is sent, so the reply has a
