@@ -573,6 +573,14 @@ public sealed partial class PipeClient : PipeServiceClient
         return new PipeReturnResult<bool> { Error_code = ErrorCode.Failed_Unkonow };
     }
 
+    /// <summary>
+    /// Formats the device or partition the message names (PipeMsgCmd.Format) on a background task.
+    /// </summary>
+    public Task<PipeReturnResult<string>> FormatDisk(FormatMsg formatMsg)
+    {
+        return Task.Factory.StartNew(() => SendInBackground<FormatMsg, string>((PipeCommand)PipeMsgCmd.Format, formatMsg), TaskCreationOptions.LongRunning);
+    }
+
     public Task<PipeReturnResult<bool>> StartBurn(StartBurnMsg startBurnMsg)
     {
         var context = new StartBurnContext();

@@ -685,11 +685,22 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 		}
 	}
 
+	private void ShowMakeSuccess()
+	{
+		DispatcherHelper.SyncRunOnUI(() =>
+		{
+			ExecuteProgressValue = 1.0;
+			PageViewType = MakeRescueUSBViewType.RescueUSBMakeSuccess;
+		});
+	}
+
 	private void CommitFormatAsync(string sitePEPath)
 	{
 		FormatTaskState state = new FormatTaskState();
 		state.owner = this;
 		state.filePath = sitePEPath;
+		state.onSuccess = ShowMakeSuccess;
+		state.onFailure = () => DealMakeRescuePEFaildResult(state.errorCode);
 		Logger.Info(ExecutionGuard.aup(249381255));
 		// Set before the format task starts, and the task's completion runs state.gsk.
 		PipeClient.GetInstance().IsExcuting = true;
@@ -799,10 +810,27 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 
 		public Action onFailure;
 
+		public ErrorCode errorCode = ErrorCode.Failed_Unkonow;
+
+		/// <summary>
+		/// Formats the selected device through the disk service, writes the PE config onto it and
+		/// burns the image; a failed format stops before the config and the burn.
+		/// </summary>
 		internal bool bsf()
 		{
-			StartBurnMsg msg = new StartBurnMsg { Device_num = owner.SelectDiskInfo?.Index ?? -1, Image_path = filePath };
-			PipeReturnResult<bool> result = PipeClient.GetInstance().StartBurn(msg).Result;
+			PipeStringState format = new PipeStringState { formatState = this };
+			format.pipeResult = PipeClient.GetInstance().FormatDisk(new FormatMsg { Disk_info_old = owner.SelectDiskInfo, Is_quick = true }).Result;
+			if (format.pipeResult == null || format.pipeResult.Error_code != ErrorCode.None)
+			{
+				errorCode = ErrorCode.Failed_Format;
+				owner.IsBurnSuccess = false;
+				return false;
+			}
+			owner.UpdateSitePEOSPathToConfigFile(owner.SelectDiskInfo);
+			owner.CurrAction = ProgressStep.BURNISO;
+			PipeCallState burn = new PipeCallState { pipeState = format };
+			burn.pipeTask = PipeClient.GetInstance().StartBurn(new StartBurnMsg { Device_num = owner.SelectDiskInfo?.Index ?? -1, Image_path = filePath });
+			PipeReturnResult<bool> result = burn.pipeTask.Result;
 			owner.IsBurnSuccess = result != null && result.Error_code == ErrorCode.None;
 			return owner.IsBurnSuccess;
 		}
@@ -810,16 +838,7 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 		internal void gsk()
 		{
 			PipeClient.GetInstance().IsExcuting = false;
-			if (!owner.IsBurnSuccess)
-			{
-				owner.DealMakeRescuePEFaildResult(ErrorCode.Failed_Unkonow);
-				return;
-			}
-			DispatcherHelper.SyncRunOnUI(() =>
-			{
-				owner.ExecuteProgressValue = 1.0;
-				owner.PageViewType = MakeRescueUSBViewType.RescueUSBMakeSuccess;
-			});
+			(owner.IsBurnSuccess ? onSuccess : onFailure)?.Invoke();
 		}
 	}
 
