@@ -467,6 +467,11 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 		return this.zf(a, b);
 	}
 
+	/// <summary>
+	/// The argument of TaskListOrLogCommand that shows the logs; the task list's view binds it.
+	/// </summary>
+	public static readonly string BackupLogViewKey = ExecutionGuard.aup(249333205);
+
 	private void SetBackupLogFlag(object a)
 	{
 		string text = a as string;
