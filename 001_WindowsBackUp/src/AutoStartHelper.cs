@@ -43,6 +43,15 @@ public static class AutoStartHelper
     }
 
     /// <summary>
+    /// Reads AutoStart from the section of the ini file as the service reads it: on only for
+    /// "True" in any letter case; a missing file or key gives off.
+    /// </summary>
+    public static bool GetConfigInfo(string section, string iniPath)
+    {
+        return string.Equals(new IniFile(iniPath).GetKeyValue(section, "AutoStart", "False"), "True", StringComparison.OrdinalIgnoreCase);
+    }
+
+    /// <summary>
     /// Creates (or replaces) the scheduled task that starts the client with /servicestart for the
     /// current user. Returns whether schtasks succeeded.
     /// </summary>

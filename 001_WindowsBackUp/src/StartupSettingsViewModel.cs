@@ -11,6 +11,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 
 using TS.Language;
@@ -75,6 +76,23 @@ public sealed class StartupSettingsViewModel : BaseViewModel
     static StartupSettingsViewModel()
     {
 
+    }
+
+    /// <summary>
+    /// Starts from the saved state: the switch from [Settings] AutoStart in the client's
+    /// lanconfig.ini, the language list from the language service with the current language
+    /// selected. The two flags keep the setters from acting on these first values.
+    /// </summary>
+    public StartupSettingsViewModel()
+    {
+        isInitialize = true;
+        IsCheckAutoStartSetting = AutoStartHelper.GetConfigInfo(AutoStartHelper.NewFrame, Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), Constant.ConfigFile));
+        isInitialize = false;
+
+        isLanguageInitialize = true;
+        LanguageItems = LanguageService.Instance.Languages?.Select(info => new LanguageItem { Info = info }).ToList();
+        IsSelectedLanguageItem = LanguageItems?.FirstOrDefault(CompareSelectedLanguage);
+        isLanguageInitialize = false;
     }
 
     /// <summary>

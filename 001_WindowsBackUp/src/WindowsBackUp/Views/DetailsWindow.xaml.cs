@@ -17,6 +17,8 @@ namespace WindowsBackUp.Views
 
         private void OnCloseRequested(object sender, EventArgs e)
         {
+            // DialogService.ShowCommonDialog reads the result from Tag once the window has closed.
+            Tag = ((BackupPlanDialogViewModel)sender).Result;
             Close();
         }
     }

@@ -20,6 +20,8 @@ namespace WindowsBackUp.Views
 
 		private void ViewModel_CancelRequested(object sender, EventArgs e)
 		{
+			// DialogService.ShowCustomDialog reads the result from Tag once the window has closed.
+			base.Tag = ((ImportDialogViewModel)sender).DataDialogResult;
 			base.Close();
 		}
     }
