@@ -81,18 +81,14 @@ public sealed class StartupSettingsViewModel : BaseViewModel
     /// <summary>
     /// Starts from the saved state: the switch from [Settings] AutoStart in the client's
     /// lanconfig.ini, the language list from the language service with the current language
-    /// selected. The two flags keep the setters from acting on these first values.
+    /// selected. The fields are set directly, so no confirmation, ini write or language broadcast
+    /// runs for these first values.
     /// </summary>
     public StartupSettingsViewModel()
     {
-        isInitialize = true;
-        IsCheckAutoStartSetting = AutoStartHelper.GetConfigInfo(AutoStartHelper.NewFrame, Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), Constant.ConfigFile));
-        isInitialize = false;
-
-        isLanguageInitialize = true;
-        LanguageItems = LanguageService.Instance.Languages?.Select(info => new LanguageItem { Info = info }).ToList();
-        IsSelectedLanguageItem = LanguageItems?.FirstOrDefault(CompareSelectedLanguage);
-        isLanguageInitialize = false;
+        _isCheckAutoStartSetting = AutoStartHelper.GetConfigInfo(AutoStartHelper.NewFrame, Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), Constant.ConfigFile));
+        _languageList = LanguageService.Instance.Languages?.Select(info => new LanguageItem { Info = info }).ToList();
+        _selectedLanguageItem = _languageList?.FirstOrDefault(CompareSelectedLanguage);
     }
 
     /// <summary>

@@ -30,10 +30,11 @@ namespace WindowsBackUp.Views
         private static readonly Lazy<LanguageManager> instance = new Lazy<LanguageManager>(() => new LanguageManager());
 
         /// <summary>
-        /// The language resources that ship with the client, by culture name.
+        /// The language resources that ship with the client, by culture name. Typed as IDictionary
+        /// (a ResourceDictionary is one) so that this class loads without WPF.
         /// </summary>
-        private static readonly Dictionary<string, Func<ResourceDictionary>> resources =
-            new Dictionary<string, Func<ResourceDictionary>>(StringComparer.OrdinalIgnoreCase)
+        private static readonly Dictionary<string, Func<IDictionary>> resources =
+            new Dictionary<string, Func<IDictionary>>(StringComparer.OrdinalIgnoreCase)
             {
                 { DefaultCulture, () => new LanguageResourceZhCN() },
             };
@@ -156,9 +157,9 @@ namespace WindowsBackUp.Views
         /// Kept apart so that a runtime without WPF fails here, inside Load's try.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void ReadResource(Func<ResourceDictionary> create, Dictionary<string, string> target)
+        private static void ReadResource(Func<IDictionary> create, Dictionary<string, string> target)
         {
-            ResourceDictionary dictionary = create();
+            IDictionary dictionary = create();
             foreach (DictionaryEntry entry in dictionary)
             {
                 if (entry.Key is string key && entry.Value is string text)
