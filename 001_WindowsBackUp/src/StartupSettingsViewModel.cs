@@ -11,6 +11,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 
 using TS.Language;
@@ -75,6 +76,19 @@ public sealed class StartupSettingsViewModel : BaseViewModel
     static StartupSettingsViewModel()
     {
 
+    }
+
+    /// <summary>
+    /// Starts from the saved state: the switch from [Settings] AutoStart in the client's
+    /// lanconfig.ini, the language list from the language service with the current language
+    /// selected. The fields are set directly, so no confirmation, ini write or language broadcast
+    /// runs for these first values.
+    /// </summary>
+    public StartupSettingsViewModel()
+    {
+        _isCheckAutoStartSetting = AutoStartHelper.GetConfigInfo(AutoStartHelper.NewFrame, Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), Constant.ConfigFile));
+        _languageList = LanguageService.Instance.Languages?.Select(info => new LanguageItem { Info = info }).ToList();
+        _selectedLanguageItem = _languageList?.FirstOrDefault(CompareSelectedLanguage);
     }
 
     /// <summary>
