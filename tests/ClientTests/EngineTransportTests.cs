@@ -46,7 +46,12 @@ namespace ClientTests
         /// <summary>Launcher script at the client's own exe path, stand-in build in engine/ beside it.</summary>
         public void InstallLauncher()
         {
-            string exe = Client.ServiceExecutablePath();
+            InstallLauncher(Client.ServiceExecutablePath());
+        }
+
+        /// <summary>The same for any pipe client's engine path.</summary>
+        public static void InstallLauncher(string exe)
+        {
             string dir = Path.GetDirectoryName(exe);
             string engineDir = Path.Combine(dir, "engine");
             Directory.CreateDirectory(engineDir);

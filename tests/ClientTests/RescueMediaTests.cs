@@ -89,14 +89,7 @@ namespace ClientTests
         public void FormatThenBurn_ReachTheEngineInOrder_ThroughPipeClient()
         {
             var pipe = PipeClient.GetInstance();
-            string exe = pipe.ServiceExecutablePath();
-            string engineDir = Path.Combine(Path.GetDirectoryName(exe), "engine");
-            Directory.CreateDirectory(engineDir);
-            string built = Path.GetDirectoryName(typeof(EngineHost).Assembly.Location);
-            File.Copy(Path.Combine(built, "BaseLib.exe"), Path.Combine(engineDir, Path.GetFileName(exe)), true);
-            File.Copy(Path.Combine(built, "Newtonsoft.Json.dll"), Path.Combine(engineDir, "Newtonsoft.Json.dll"), true);
-            File.Copy(Path.Combine(built, "BaseLib.launcher.sh"), exe, true);
-            Process.Start(new ProcessStartInfo("chmod", "+x \"" + exe + "\"") { UseShellExecute = false }).WaitForExit();
+            EngineFixture.InstallLauncher(pipe.ServiceExecutablePath());
             Environment.SetEnvironmentVariable("BASELIB_STANDIN_IDLE", "1");
 
             var log = new StringWriter();
