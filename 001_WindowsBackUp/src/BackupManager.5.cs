@@ -292,7 +292,8 @@ public sealed partial class BackupManager : ViewModelBase2
         string targetDir = backupTask.BackupTaskCompleteInfo.Task.TaskType == BackupType.System
             ? backupTask.BackupTaskCompleteInfo.SystemTaskInfo?.TargetDirPath
             : backupTask.BackupTaskCompleteInfo.DiskTaskInfo?.TargetDirPath;
-        string imageFilePath = Path.Combine(targetDir ?? string.Empty, (targetDir ?? string.Empty).GetCurComputerName()) + ".bsb";
+        string imageName = (targetDir ?? string.Empty).GetCurComputerName();
+        string imageFilePath = Path.Combine(targetDir ?? string.Empty, imageName) + ".bsb";
         if (info.Error_code == ErrorCode.None)
         {
             SuccessDocument successDocument = new SuccessDocument()
@@ -302,7 +303,7 @@ public sealed partial class BackupManager : ViewModelBase2
                 BackupGuid = backupTask.Backup_Guid,
                 IsDeleted = 0,
                 SuccessTime = TimeConverter.GetNow(),
-                Name = (targetDir ?? string.Empty).GetCurComputerName(),
+                Name = imageName,
                 FilePath = imageFilePath
             };
             long successDocumentId = BackupDataAccessHelper.Instance.CreateSuccessDocumentAsync(successDocument).ConfigureAwait(false).GetAwaiter().GetResult();
