@@ -293,6 +293,10 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 		// disk selected, the page returns to the guide.
 		if (SelectDiskInfo != null)
 		{
+			if (!CheckPurchasePackage(string.Format(ExecutionGuard.aup(249320048), (object)NavigationTarget.PEBurp)))
+			{
+				return;
+			}
 			ExecuteProgressValue = 0.0;
 			CurrAction = ProgressStep.CONFIGDOWNLOAD;
 			PageViewType = MakeRescueUSBViewType.RescueUSBMaking;
