@@ -20,7 +20,9 @@ namespace EngineStandIn
         // Request_cmd
         public const int DiskBackup = 1, DiskPreview = 2, DiskRestore = 3, FileBackup = 4, FilePreview = 5,
             FileRestore = 6, FileRestore2 = 7, SystemBackup = 9, SystemPreview = 10, SystemRestore = 11, TypePreview = 20;
-        // Control_cmd (ControlAction2 / ControlCommand); TaskControl carries the action in data.trigger_control
+        // Control_cmd (ControlAction2 / ControlCommand); TaskControl carries the action in data.trigger_control,
+        // and a trigger_control of Stop in the data stops the job whatever the control_cmd (the client's
+        // CancelBackupTask sends it under Pause)
         public const int Start = 1, Pause = 2, Continue = 3, Stop = 4, TaskControl = 5;
         // Status (ExecutionStage)
         public const int Executing = 1, Finish = 2;
@@ -95,9 +97,10 @@ namespace EngineStandIn
 
         private int Dispatch(int module, int cmd, int control, JObject data, JToken raw)
         {
-            if (control == TaskControl && data != null)
+            int trigger = Int(data, "trigger_control", 0);
+            if ((control == TaskControl && data != null) || trigger == Stop)
             {
-                control = Int(data, "trigger_control", 0);
+                control = trigger;
             }
             if (control == Pause || control == Continue || control == Stop)
             {
@@ -460,7 +463,7 @@ namespace EngineStandIn
         /// DiskBackUpPipeMsgSendInfo: reports DiskBackUpProgressReceiveInfo over the used size of the
         /// partitions it was given and ends with the receipt (DiskBackUpPipeFailReceiveInfo). No
         /// device is read: the image file is a small description of the layout it was asked for,
-        /// which the previews below read back.
+        /// with each partition's types from the disk list, which the previews below read back.
         /// </summary>
         private int StartDiskBackup(int module, int cmd, JObject data)
         {
@@ -515,6 +518,19 @@ namespace EngineStandIn
                     {
                         string full = Native(imagePath);
                         if (!string.IsNullOrEmpty(Path.GetDirectoryName(full))) Directory.CreateDirectory(Path.GetDirectoryName(full));
+                        // The request names no partition types: they come from the disk list, as a device would give them.
+                        var live = ListDisks().ToList();
+                        foreach (JObject disk in disks.OfType<JObject>())
+                        {
+                            var source = live.Where(l => Str(l, "Device_id") == Str(disk, "disk_path")).SelectMany(l => l["Partitions"].OfType<JObject>()).ToList();
+                            foreach (JObject part in (Get(disk, "part_infos") as JArray)?.OfType<JObject>() ?? Enumerable.Empty<JObject>())
+                            {
+                                JObject match = source.FirstOrDefault(l => Long(l, "Disk_offset") == Long(part, "offset"));
+                                if (match == null) continue;
+                                part["partition_type"] = match["Partition_type"];
+                                part["origin_partition_type"] = match["Origin_partition_type"];
+                            }
+                        }
                         var image = new JObject
                         {
                             ["format"] = ImageMarker,
@@ -631,7 +647,9 @@ namespace EngineStandIn
             var disks = new JArray();
             foreach (JObject disk in (Get(image, "disk_infos") as JArray)?.OfType<JObject>() ?? Enumerable.Empty<JObject>())
             {
-                string id = Str(disk, "disk_path") + "|" + Str(disk, "serial_number");
+                // The client's DiskHashCalculator form over the source disk the image recorded.
+                string id = string.Join("|", Long(disk, "sector_size"), Long(disk, "total_bytes"), Long(disk, "dpt_type"), Str(disk, "disk_name"),
+                    Str(disk, "vendor"), Str(disk, "serial_number"), Str(disk, "model"), Str(disk, "uuid"));
                 string md5;
                 using (var hash = MD5.Create())
                 {
@@ -652,6 +670,8 @@ namespace EngineStandIn
                         ["part_name"] = Str(p, "volume_name"),
                         ["windows_version"] = Str(p, "windows_version"),
                         ["filesys_type"] = Get(p, "filesys_type") ?? 0,
+                        ["partition_type"] = Get(p, "partition_type") ?? 0,
+                        ["origin_partition_type"] = Get(p, "origin_partition_type") ?? 0,
                         ["boot_type"] = Get(p, "boot_type") ?? 0,
                         ["bitlocker_status"] = Long(p, "bitlocker_status") != 0,
                     })),
@@ -721,7 +741,7 @@ namespace EngineStandIn
         /// <summary>
         /// PipeMsg {Cmd, Data} in, PipeReturnResult {Cmd, Data, Error_code} out (plain JSON). Cmd
         /// numbers are those of Models.Enums.PipeMsgCmd and PipeCommand. Enum (9) lists the machine's mounted fixed
-        /// drives as one disk; every device operation is checked for a payload and its step is only
+        /// drives as one disk (ListDisks); every device operation is checked for a payload and its step is only
         /// logged.
         /// </summary>
         public string HandleDiskServiceRequest(string json)
@@ -779,22 +799,70 @@ namespace EngineStandIn
             return new JObject { ["Cmd"] = cmd, ["Data"] = result, ["Error_code"] = error }.ToString(Formatting.None);
         }
 
+        // FileSystemType of the client by file-system name (index = value; "vfat" is read as fat32)
+        private static readonly string[] FileSystems = { "", "hfs", "apfs", "ntfs", "fat12", "fat16", "fat32", "exfat", "ext2", "ext3", "ext4", "refs" };
+        private const int Gpt = 1, NormalPartition = 1, PrimaryPartition = 1;
+
+        /// <summary>
+        /// The machine's mounted fixed drives (DriveInfo; file system and read-only flag from
+        /// /proc/mounts where there is one) as the partitions of one GPT disk, one after another
+        /// from 1 MiB, with the fields the client's DiskInfo and PartitionInfo are read by. The drive
+        /// holding the system root ("/", on Windows the system folder's drive) is the system
+        /// partition and makes the disk the system disk. A GPT disk has no active flag, so no
+        /// partition carries the boot indicator.
+        /// </summary>
         private static IEnumerable<JObject> ListDisks()
         {
+            var mounts = new Dictionary<string, string[]>();
+            if (File.Exists("/proc/mounts"))
+            {
+                foreach (string[] m in File.ReadAllLines("/proc/mounts").Select(l => l.Split(' ')).Where(m => m.Length > 3))
+                {
+                    mounts[m[1]] = m;
+                }
+            }
+            string root = Path.GetPathRoot(string.IsNullOrEmpty(Environment.SystemDirectory) ? "/" : Environment.SystemDirectory);
             var drives = DriveInfo.GetDrives().Where(d => d.DriveType == DriveType.Fixed && d.IsReady).ToList();
-            long offset = 0;
+            long offset = 1048576;
             var partitions = new JArray();
             foreach (var d in drives)
             {
+                string mount = d.Name.TrimEnd('\\'); // "C:" on Windows, "/" or "/home" here
+                string letter = mount.TrimEnd(':');
+                mounts.TryGetValue(d.Name, out string[] m);
+                string fs = m?[2] ?? d.DriveFormat;
+                int fsType = Math.Max(0, Array.IndexOf(FileSystems, fs == "vfat" ? "fat32" : fs.ToLowerInvariant()));
+                bool readOnly = m != null && m[3].Split(',').Contains("ro");
                 partitions.Add(new JObject
                 {
                     ["Device_id"] = d.Name,
-                    ["Mount_point"] = d.Name,
+                    ["Mount_point"] = mount,
+                    ["Disk_letter"] = letter,
+                    ["Drive_letter"] = letter,
+                    ["Drive"] = letter,
+                    ["Drtype"] = ((int)d.DriveType).ToString(),
                     ["Name"] = d.VolumeLabel,
+                    ["Index"] = partitions.Count + 1,
                     ["Disk_offset"] = offset,
+                    ["Part_offset"] = offset,
                     ["Total_size"] = (double)d.TotalSize,
+                    ["Part_size"] = d.TotalSize,
+                    ["Disk_size"] = d.TotalSize,
                     ["Free_size"] = (double)d.AvailableFreeSpace,
+                    ["Used_Size"] = (double)(d.TotalSize - d.AvailableFreeSpace),
+                    ["File_system"] = fs,
+                    ["System_type"] = fsType,
+                    ["Filesys_type"] = fsType,
+                    ["Dpt_fs"] = fsType,
+                    ["Dpt_type"] = Gpt,
+                    ["DptType"] = Gpt,
+                    ["Partition_type"] = NormalPartition,
+                    ["Origin_partition_type"] = PrimaryPartition,
+                    ["Is_system_partition"] = string.Equals(d.Name, root, StringComparison.OrdinalIgnoreCase),
+                    ["Boot_indicator"] = false,
                     ["Can_read"] = true,
+                    ["Can_write"] = !readOnly,
+                    ["Is_readonly"] = readOnly,
                 });
                 offset += d.TotalSize;
             }
@@ -805,7 +873,10 @@ namespace EngineStandIn
                 ["Index"] = 0,
                 ["Total_size"] = offset,
                 ["Sector_size"] = 512,
+                ["Dpt_type"] = Gpt,
+                ["Is_system_disk"] = partitions.Any(p => (bool)p["Is_system_partition"]),
                 ["Is_online"] = true,
+                ["Hardware_type"] = 0, // HardwareType.Normal: writable
                 ["Partition_count"] = partitions.Count,
                 ["Partitions"] = partitions,
             };

@@ -310,6 +310,54 @@ namespace ClientTests
         }
 
         [Fact]
+        public void DiskBackup_StopMessageTrigger4UnderPause_EndsStoppedNotPaused()
+        {
+            string guid = Guid.NewGuid().ToString();
+            Assert.True(f.Client.SendSucceeded(Envelope(1, ControlCommand.Start, new DiskBackUpPipeMsgSendInfo
+            {
+                Backup_guid = guid,
+                Backup_file_path = Path.Combine(f.Root, "stop", "disk.img"),
+                Disk_infos = new List<BackDiskInfo>
+                {
+                    new BackDiskInfo { Disk_path = "disk-1", Part_infos = Enumerable.Range(1, 5).Select(i => new BackPartitionInfo { Offset = i * 1048576L, Used_size = 4000 }).ToList() },
+                },
+            })));
+            f.Next(1, r => r.Data_type == (int)PipeMessageType.Notification);
+
+            // As CancelBackupTask sends it: Control_cmd Pause with Trigger_control 4.
+            Assert.True(f.Client.SendSucceeded(Envelope(1, ControlCommand.Pause, new StopMessage { Backup_guid = guid, Trigger_control = 4 })));
+
+            var end = f.Next(1, r => r.Data_type != (int)PipeMessageType.Notification);
+            Assert.Equal((int)PipeMessageType.Exception, end.Data_type);
+            Assert.Equal(ErrorCode.Stop, end.Error_code);
+            Assert.Equal(guid, end.Data.DerializeJson<DiskBackUpPipeFailReceiveInfo>().Backup_guid);
+        }
+
+        [Fact]
+        public void DiskList_ThroughPipeClient_OneSystemDiskWithItsSystemPartition_SupportedForBackup()
+        {
+            var pipe = PipeClient.GetInstance();
+            EngineFixture.InstallLauncher(pipe.ServiceExecutablePath());
+            var host = new EngineHost(new EngineOptions { DiskRequestPipe = pipe.RequestPipeName(), DiskResponsePipe = pipe.ResponsePipeName() });
+            host.Start();
+            try
+            {
+                pipe.LoadBaseLibrary();
+                for (int i = 0; i < 100 && !pipe.IsServiceRunning(); i++) Thread.Sleep(100);
+                Assert.True(pipe.LoadDisksAsync().Result);
+
+                DiskInfo system = Assert.Single(pipe.CloneDisks(), d => d.Is_system_disk);
+                PartitionInfo part = Assert.Single(system.Partitions, p => p.Is_system_partition);
+                Assert.True(DiskServerHelper.IsSupportedSystem(part.Dpt_type, part.Dpt_fs, part.Disk_size, part.Free_size));
+            }
+            finally
+            {
+                pipe.Dispose();
+                host.Dispose();
+            }
+        }
+
+        [Fact]
         public void FilePreview_And_FileRestore_RoundTrip()
         {
             string src = Path.Combine(f.Root, "pr-src");

@@ -19,6 +19,7 @@ using Xunit;
 
 namespace ClientTests
 {
+    [Collection("engine")] // PipeClient's engine pipes: not at the same time as the disk list test
     public sealed class RescueMediaTests
     {
         private static AsyncCompletedEventArgs Download(string url, string folder, string name, object state)
