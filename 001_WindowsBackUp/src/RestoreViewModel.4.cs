@@ -289,12 +289,12 @@ public sealed partial class RestoreViewModel : ViewModelBase2
             if (dc.FileName.EndsWith(".zip"))
             {
                 Logger.Info("DownloadFileCompleted zip sucess .....");
-                UnZipFile(dc);
+                DownloadJsonCompleted(dc);
             }
             else
             {
                 Logger.Info("DownloadJsonConfigCompleted zip sucess .....");
-                DownloadJsonCompleted(dc);
+                UnZipFile(dc);
             }
         }
     }

@@ -357,7 +357,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 					this.owner.Logger.Info("dispose_information == null");
 					this.owner.ReportSelectedBackup("e88f2198d9e58179e4babbe4bba4", StringResources.Decode(1380004812));
 					this.owner.RestoreProgressValue = 1.0;
-					this.owner.RestoreViewProcessStateType = RestoreViewProcessType.SystemRestoreProcessCompleted;
+					this.owner.RestoreViewProcessStateType = RestoreViewProcessType.SystemRestoreProcessSuccess;
 					// History entries are written only when the restore was not started by an
 					// import, and the async call is not awaited.
 					if (this.owner.invokeType != SystemRestoreInvokeType.ImportInvoke)
@@ -379,7 +379,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 						JsonConvert.DeserializeObject<DiskBackUpPipeFailReceiveInfo>(this.response.Data, settings);
 					}
 					this.owner.RestoreProgressValue = 1.0;
-					this.owner.RestoreViewProcessStateType = RestoreViewProcessType.SystemRestoreProcessCompleted;
+					this.owner.RestoreViewProcessStateType = RestoreViewProcessType.SystemRestoreProcessSuccess;
 					if (this.owner.invokeType != SystemRestoreInvokeType.ImportInvoke)
 					{
 						BackupLogManager.Instance.AddRestoreBackupSuccessLogAsync(this.owner.restoreTotalBytes, this.owner.selectSuccessDocumentsId, 1, this.owner.selectedDisk?.Name, StringResources.Decode(1380028912), this.owner.backUpFilePath, new List<string>()).ConfigureAwait(false);

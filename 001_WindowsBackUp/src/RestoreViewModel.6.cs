@@ -284,13 +284,13 @@ public sealed partial class RestoreViewModel
                 // refreshed after every outcome, including failures.
                 Messenger.Default.Send<MsgType>(MsgType.UpdateDisk, MsgType.UpdateDisk);
                 this.Owner.Logger.Info($"已发送{MsgType.UpdateDisk}消息");
-                // A null reply is treated exactly like a successful one: full progress, Finished
+                // A null reply is treated exactly like a successful one: full progress, Success
                 // state and a success log entry.
                 if (message == null)
                 {
                     this.Owner.Logger.Info("message == null");
                     this.Owner.RestoreProgressValue = 1.0;
-                    this.Owner.RestoreViewProcessStateType = RestoreViewProcessType.DiskPartRestoreProcessFinished;
+                    this.Owner.RestoreViewProcessStateType = RestoreViewProcessType.DiskPartRestoreProcessSuccess;
                     // Restores started by import never write to the restore history, whatever the
                     // outcome.
                     if (this.Owner.invokeType != SystemRestoreInvokeType.ImportInvoke)
@@ -312,10 +312,10 @@ public sealed partial class RestoreViewModel
                             };
                             JsonConvert.DeserializeObject<DiskBackUpPipeFailReceiveInfo>(message.Data, settings2);
                         }
-                        // Progress is set to 1.0 before the state changes to Finished, so anything
+                        // Progress is set to 1.0 before the state changes to Success, so anything
                         // reacting to the state sees a full bar.
                         this.Owner.RestoreProgressValue = 1.0;
-                        this.Owner.RestoreViewProcessStateType = RestoreViewProcessType.DiskPartRestoreProcessFinished;
+                        this.Owner.RestoreViewProcessStateType = RestoreViewProcessType.DiskPartRestoreProcessSuccess;
                         if (this.Owner.invokeType != SystemRestoreInvokeType.ImportInvoke)
                         {
                             BackupLogManager.Instance.AddRestoreBackupSuccessLogAsync(this.Owner.restoreTotalBytes, this.Owner.selectSuccessDocumentsId, 1, this.Owner.pendingBackUpName, RestoreSystemResource.PreviewListRestoreSuccess, this.Owner.backUpFilePath, new List<string>()).ConfigureAwait(false);
@@ -331,10 +331,10 @@ public sealed partial class RestoreViewModel
                             };
                             JsonConvert.DeserializeObject<DiskBackUpPipeFailReceiveInfo>(message.Data, settings3);
                         }
-                        // A stopped restore sets only the error code and Stop state and writes no
-                        // history entry, unlike success and failure.
+                        // A stopped restore sets the error code Stop and the Failed state and writes
+                        // no history entry, unlike success and failure.
                         this.Owner.RestoreErrorCode = ErrorCode.Stop;
-                        this.Owner.RestoreViewProcessStateType = RestoreViewProcessType.DiskPartRestoreProcessStop;
+                        this.Owner.RestoreViewProcessStateType = RestoreViewProcessType.DiskPartRestoreProcessFailed;
                     }
                     else
                     {

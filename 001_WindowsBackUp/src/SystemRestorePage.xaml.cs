@@ -555,6 +555,10 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 
     private void ReloadRestoreState()
     {
+        if (!EnsureRegistered())
+        {
+            return;
+        }
         DiskPartBeginRestore();
     }
 
@@ -708,6 +712,25 @@ public sealed partial class RestoreViewModel : ViewModelBase2
         if (param is RestorePageParameter restoreViewParams)
         {
             Initialize(restoreViewParams);
+        }
+    }
+
+    /// <summary>
+    /// UpdateDisk (the archive selection, MainViewModel's rescan after RefreshDisk, the end of a
+    /// restore): the target disk list is rebuilt from the scanned disks, and in the archive selection
+    /// an archive other than the previewed one is previewed, so backUpFilePath follows the choice.
+    /// </summary>
+    protected override void UpdateDiskAndPartAsync()
+    {
+        base.UpdateDiskAndPartAsync();
+        RefreshDiskList2();
+        UpdateDiskPartNextButton();
+        SuccessDocument document = BackupSuccessDocuments.FirstOrDefault(IsSelectedArchive);
+        if (!IsImportRestoreProccess && RestoreViewProcessStateType == GetSelectState() && document != null && document.FilePath != backUpFilePath)
+        {
+            BackUpDocumentsName = document.Name;
+            RestoreSelectStateViewType = DataLoadingState.BackUpDataLoading;
+            LoadBackupFilePreview(document.FilePath);
         }
     }
 
@@ -1003,7 +1026,11 @@ public sealed partial class RestoreViewModel : ViewModelBase2
             }
             file = dialog.FileName;
         }
+        // The page's pipe handler is off while the dialog parses the file, so the engine's replies
+        // reach only the dialog (as on the archive page).
+        Messenger.Default.Unregister<BaseLibCommunicationInfo<string>>(this, BackupScenario.BackUpAndRestore);
         CustomDialogResult result = DialogService.ShowCustomDialog(file, false);
+        Messenger.Default.Register<BaseLibCommunicationInfo<string>>(this, BackupScenario.BackUpAndRestore, HandlePipeMessage, true);
         if (!result.DialogResult || (result.Import_BackUp_Type != BackupType.System && result.Import_BackUp_Type != BackupType.Disk))
         {
             return;

@@ -19,11 +19,13 @@ public abstract class ViewModelBase2 : BaseViewModel
     }
 
     /// <summary>
-    /// 页面加载: OnLoaded(), PageLoad, PageMsgInitialize and OnPageInvoke, in that order, each
-    /// with the parameter the page was opened with where it takes one.
+    /// 页面加载: DiskViewModel's load (UpdateDisk registration and a first disk refresh), then
+    /// OnLoaded(), PageLoad, PageMsgInitialize and OnPageInvoke, in that order, each with the
+    /// parameter the page was opened with where it takes one.
     /// </summary>
-    public virtual void OnLoaded(object parameter)
+    public override void OnLoaded(object parameter)
     {
+        base.OnLoaded(parameter);
         OnLoaded();
         PageLoad();
         PageMsgInitialize(parameter);

@@ -59,8 +59,5 @@ namespace WindowsBackUp.Models.Enums
         /// 文件类型还原页面
         /// </summary>
         FileRestoreProcess,
-        SystemRestoreProcessCompleted,
-        DiskPartRestoreProcessFinished,
-        DiskPartRestoreProcessStop,
     }
 }
