@@ -741,7 +741,7 @@ namespace EngineStandIn
         /// <summary>
         /// PipeMsg {Cmd, Data} in, PipeReturnResult {Cmd, Data, Error_code} out (plain JSON). Cmd
         /// numbers are those of Models.Enums.PipeMsgCmd and PipeCommand. Enum (9) lists the machine's mounted fixed
-        /// drives as one disk (ListDisks); every device operation is checked for a payload and its step is only
+        /// drives, one disk for each device (ListDisks); every device operation is checked for a payload and its step is only
         /// logged.
         /// </summary>
         public string HandleDiskServiceRequest(string json)
@@ -804,12 +804,14 @@ namespace EngineStandIn
         private const int Gpt = 1, NormalPartition = 1, PrimaryPartition = 1;
 
         /// <summary>
-        /// The machine's mounted fixed drives (DriveInfo; file system and read-only flag from
-        /// /proc/mounts where there is one) as the partitions of one GPT disk, one after another
-        /// from 1 MiB, with the fields the client's DiskInfo and PartitionInfo are read by. The drive
-        /// holding the system root ("/", on Windows the system folder's drive) is the system
-        /// partition and makes the disk the system disk. A GPT disk has no active flag, so no
-        /// partition carries the boot indicator.
+        /// The machine's mounted fixed drives (DriveInfo; file system, read-only flag and device from
+        /// /proc/mounts where there is one) as GPT disks, one for each device the drives come from
+        /// (without a /proc/mounts line, as on Windows, a drive is its own device). Each disk's partitions
+        /// lie one after another from 1 MiB, with the fields the client's DiskInfo and PartitionInfo are
+        /// read by. The drive holding the system root ("/", on Windows the system folder's drive) is the
+        /// system and OS partition; its disk is the system disk and comes first, the others follow by
+        /// device name. Only a non-system disk may take a rescue image (Is_migrate). A GPT disk has no
+        /// active flag, so no partition carries the boot indicator.
         /// </summary>
         private static IEnumerable<JObject> ListDisks()
         {
@@ -822,64 +824,75 @@ namespace EngineStandIn
                 }
             }
             string root = Path.GetPathRoot(string.IsNullOrEmpty(Environment.SystemDirectory) ? "/" : Environment.SystemDirectory);
-            var drives = DriveInfo.GetDrives().Where(d => d.DriveType == DriveType.Fixed && d.IsReady).ToList();
-            long offset = 1048576;
-            var partitions = new JArray();
-            foreach (var d in drives)
+            var devices = DriveInfo.GetDrives().Where(d => d.DriveType == DriveType.Fixed && d.IsReady)
+                .GroupBy(d => mounts.TryGetValue(d.Name, out string[] m) ? m[0] : d.Name)
+                .OrderBy(g => g.Any(d => string.Equals(d.Name, root, StringComparison.OrdinalIgnoreCase)) ? 0 : 1)
+                .ThenBy(g => g.Key, StringComparer.Ordinal)
+                .ToList();
+            for (int index = 0; index < devices.Count; index++)
             {
-                string mount = d.Name.TrimEnd('\\'); // "C:" on Windows, "/" or "/home" here
-                string letter = mount.TrimEnd(':');
-                mounts.TryGetValue(d.Name, out string[] m);
-                string fs = m?[2] ?? d.DriveFormat;
-                int fsType = Math.Max(0, Array.IndexOf(FileSystems, fs == "vfat" ? "fat32" : fs.ToLowerInvariant()));
-                bool readOnly = m != null && m[3].Split(',').Contains("ro");
-                partitions.Add(new JObject
+                long offset = 1048576;
+                var partitions = new JArray();
+                foreach (var d in devices[index])
                 {
-                    ["Device_id"] = d.Name,
-                    ["Mount_point"] = mount,
-                    ["Disk_letter"] = letter,
-                    ["Drive_letter"] = letter,
-                    ["Drive"] = letter,
-                    ["Drtype"] = ((int)d.DriveType).ToString(),
-                    ["Name"] = d.VolumeLabel,
-                    ["Index"] = partitions.Count + 1,
-                    ["Disk_offset"] = offset,
-                    ["Part_offset"] = offset,
-                    ["Total_size"] = (double)d.TotalSize,
-                    ["Part_size"] = d.TotalSize,
-                    ["Disk_size"] = d.TotalSize,
-                    ["Free_size"] = (double)d.AvailableFreeSpace,
-                    ["Used_Size"] = (double)(d.TotalSize - d.AvailableFreeSpace),
-                    ["File_system"] = fs,
-                    ["System_type"] = fsType,
-                    ["Filesys_type"] = fsType,
-                    ["Dpt_fs"] = fsType,
+                    string mount = d.Name.TrimEnd('\\'); // "C:" on Windows, "/" or "/home" here
+                    string letter = mount.TrimEnd(':');
+                    mounts.TryGetValue(d.Name, out string[] m);
+                    string fs = m?[2] ?? d.DriveFormat;
+                    int fsType = Math.Max(0, Array.IndexOf(FileSystems, fs == "vfat" ? "fat32" : fs.ToLowerInvariant()));
+                    bool readOnly = m != null && m[3].Split(',').Contains("ro");
+                    bool system = string.Equals(d.Name, root, StringComparison.OrdinalIgnoreCase);
+                    partitions.Add(new JObject
+                    {
+                        ["Device_id"] = d.Name,
+                        ["Mount_point"] = mount,
+                        ["Disk_letter"] = letter,
+                        ["Drive_letter"] = letter,
+                        ["Drive"] = letter,
+                        ["Drtype"] = ((int)d.DriveType).ToString(),
+                        ["Name"] = d.VolumeLabel,
+                        ["Index"] = partitions.Count + 1,
+                        ["Disk_offset"] = offset,
+                        ["Part_offset"] = offset,
+                        ["Total_size"] = (double)d.TotalSize,
+                        ["Part_size"] = d.TotalSize,
+                        ["Disk_size"] = d.TotalSize,
+                        ["Free_size"] = (double)d.AvailableFreeSpace,
+                        ["Used_Size"] = (double)(d.TotalSize - d.AvailableFreeSpace),
+                        ["File_system"] = fs,
+                        ["System_type"] = fsType,
+                        ["Filesys_type"] = fsType,
+                        ["Dpt_fs"] = fsType,
+                        ["Dpt_type"] = Gpt,
+                        ["DptType"] = Gpt,
+                        ["Partition_type"] = NormalPartition,
+                        ["Origin_partition_type"] = PrimaryPartition,
+                        ["Is_system_partition"] = system,
+                        ["Is_ospartition"] = system,
+                        ["Boot_indicator"] = false,
+                        ["Can_read"] = true,
+                        ["Can_write"] = !readOnly,
+                        ["Is_readonly"] = readOnly,
+                    });
+                    offset += d.TotalSize;
+                }
+                bool systemDisk = partitions.Any(p => (bool)p["Is_system_partition"]);
+                yield return new JObject
+                {
+                    ["Device_id"] = "standin-disk-" + index,
+                    ["Name"] = "BaseLib stand-in disk",
+                    ["Index"] = index,
+                    ["Total_size"] = offset,
+                    ["Sector_size"] = 512,
                     ["Dpt_type"] = Gpt,
-                    ["DptType"] = Gpt,
-                    ["Partition_type"] = NormalPartition,
-                    ["Origin_partition_type"] = PrimaryPartition,
-                    ["Is_system_partition"] = string.Equals(d.Name, root, StringComparison.OrdinalIgnoreCase),
-                    ["Boot_indicator"] = false,
-                    ["Can_read"] = true,
-                    ["Can_write"] = !readOnly,
-                    ["Is_readonly"] = readOnly,
-                });
-                offset += d.TotalSize;
+                    ["Is_system_disk"] = systemDisk,
+                    ["Is_migrate"] = !systemDisk,
+                    ["Is_online"] = true,
+                    ["Hardware_type"] = 0, // HardwareType.Normal: writable
+                    ["Partition_count"] = partitions.Count,
+                    ["Partitions"] = partitions,
+                };
             }
-            yield return new JObject
-            {
-                ["Device_id"] = "standin-disk-0",
-                ["Name"] = "BaseLib stand-in disk",
-                ["Index"] = 0,
-                ["Total_size"] = offset,
-                ["Sector_size"] = 512,
-                ["Dpt_type"] = Gpt,
-                ["Is_system_disk"] = partitions.Any(p => (bool)p["Is_system_partition"]),
-                ["Is_online"] = true,
-                ["Hardware_type"] = 0, // HardwareType.Normal: writable
-                ["Partition_count"] = partitions.Count,
-                ["Partitions"] = partitions,
-            };
         }
 
         #endregion
