@@ -5,9 +5,15 @@
  * start-up (disk scan, command pipe host, feedback, registration, and the pipe server that receives
  * the service's due task ids) runs in MainViewModel when the window has loaded.
  */
+using System.Reflection;
 using System.Windows;
 using WindowsBackUp.Manager;
 using WindowsBackUp.Views;
+
+// Read by WindowsBackUp.Views.AppInfo's static constructor (the project generates no assembly info).
+[assembly: AssemblyTitle("telriRel Windows Backup")]
+[assembly: AssemblyTrademark("telriRel")]
+[assembly: AssemblyCopyright("Copyright © telriRel")]
 
 namespace WindowsBackUp
 {

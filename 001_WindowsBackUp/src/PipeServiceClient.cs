@@ -147,7 +147,7 @@ public abstract class PipeServiceClient : IDisposable
 			Process[] processesByName = Process.GetProcessesByName(Name);
 			if (processesByName != null && processesByName.Length != 0)
 			{
-				return processesByName.Any((Process process) => (!process.Responding) ? true : false);
+				return processesByName.Any((Process process) => !process.HasExited);
 			}
 		}
 		catch (Exception)

@@ -70,8 +70,8 @@ public static class ProcessHelper
 
     public static Process StartHiddenProcess(string str)
     {
-        // Trailing '&' characters are trimmed before "exit" is appended.
-        str = str.Trim().TrimEnd('&') + @"exit";
+        // Trailing '&' characters are trimmed before "&exit" is appended.
+        str = str.Trim().TrimEnd('&') + @"&exit";
         string file = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.System), @"cmd.exe");
         ProcessStartInfo info = new ProcessStartInfo();
         info.FileName = file;

@@ -817,8 +817,8 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 		public ErrorCode errorCode = ErrorCode.Failed_Unkonow;
 
 		/// <summary>
-		/// Formats the selected device through the disk service, writes the PE config onto it and
-		/// burns the image; a failed format stops before the config and the burn.
+		/// Formats the selected device through the disk service, writes the PE config onto the system
+		/// disk's OS partition and burns the image; a failed format stops before the config and the burn.
 		/// </summary>
 		internal bool bsf()
 		{
@@ -830,7 +830,7 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 				owner.IsBurnSuccess = false;
 				return false;
 			}
-			owner.UpdateSitePEOSPathToConfigFile(owner.SelectDiskInfo);
+			owner.UpdateSitePEOSPathToConfigFile(PipeClient.GetInstance().CloneDisks()?.FirstOrDefault((DiskInfo d) => d.Is_system_disk));
 			owner.CurrAction = ProgressStep.BURNISO;
 			PipeCallState burn = new PipeCallState { pipeState = format };
 			burn.pipeTask = PipeClient.GetInstance().StartBurn(new StartBurnMsg { Device_num = owner.SelectDiskInfo?.Index ?? -1, Image_path = filePath });

@@ -915,8 +915,8 @@ public sealed partial class RestoreViewModel : ViewModelBase2
             return;
         }
         previewDisk = preview.Disks.FirstOrDefault();
-        SystemBackUpDiskPartitionData = ConvertPartitionInfoListToViewItem(previewDisk.Parts ?? new List<PreviewPartitionInfo>());
         RestoreSelectStateViewType = DataLoadingState.RestoreDataSelect;
+        SystemBackUpDiskPartitionData = ConvertPartitionInfoListToViewItem(previewDisk.Parts ?? new List<PreviewPartitionInfo>());
     }
 
     /// <summary>

@@ -7,6 +7,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Windows;
@@ -46,12 +47,12 @@ namespace WindowsBackUp.Views
         /// <summary>
         /// Name of each language as it is reported, by the language service's registry name.
         /// </summary>
-        public Dictionary<string, string> NameMap { get; } = new Dictionary<string, string>();
+        public StringDictionary NameMap { get; } = new StringDictionary();
 
         /// <summary>
         /// Title of the language menu in each language, by language name.
         /// </summary>
-        public Dictionary<string, string> MenuTitles { get; } = new Dictionary<string, string>();
+        public StringDictionary MenuTitles { get; } = new StringDictionary();
 
         /// <summary>
         /// The current language.
