@@ -824,9 +824,10 @@ namespace EngineStandIn
                 }
             }
             string root = Path.GetPathRoot(string.IsNullOrEmpty(Environment.SystemDirectory) ? "/" : Environment.SystemDirectory);
+            bool IsSystem(DriveInfo d) => string.Equals(d.Name, root, StringComparison.OrdinalIgnoreCase);
             var devices = DriveInfo.GetDrives().Where(d => d.DriveType == DriveType.Fixed && d.IsReady)
                 .GroupBy(d => mounts.TryGetValue(d.Name, out string[] m) ? m[0] : d.Name)
-                .OrderBy(g => g.Any(d => string.Equals(d.Name, root, StringComparison.OrdinalIgnoreCase)) ? 0 : 1)
+                .OrderBy(g => g.Any(IsSystem) ? 0 : 1)
                 .ThenBy(g => g.Key, StringComparer.Ordinal)
                 .ToList();
             for (int index = 0; index < devices.Count; index++)
@@ -841,7 +842,6 @@ namespace EngineStandIn
                     string fs = m?[2] ?? d.DriveFormat;
                     int fsType = Math.Max(0, Array.IndexOf(FileSystems, fs == "vfat" ? "fat32" : fs.ToLowerInvariant()));
                     bool readOnly = m != null && m[3].Split(',').Contains("ro");
-                    bool system = string.Equals(d.Name, root, StringComparison.OrdinalIgnoreCase);
                     partitions.Add(new JObject
                     {
                         ["Device_id"] = d.Name,
@@ -867,8 +867,8 @@ namespace EngineStandIn
                         ["DptType"] = Gpt,
                         ["Partition_type"] = NormalPartition,
                         ["Origin_partition_type"] = PrimaryPartition,
-                        ["Is_system_partition"] = system,
-                        ["Is_ospartition"] = system,
+                        ["Is_system_partition"] = IsSystem(d),
+                        ["Is_ospartition"] = IsSystem(d),
                         ["Boot_indicator"] = false,
                         ["Can_read"] = true,
                         ["Can_write"] = !readOnly,
@@ -876,7 +876,7 @@ namespace EngineStandIn
                     });
                     offset += d.TotalSize;
                 }
-                bool systemDisk = partitions.Any(p => (bool)p["Is_system_partition"]);
+                bool systemDisk = devices[index].Any(IsSystem);
                 yield return new JObject
                 {
                     ["Device_id"] = "standin-disk-" + index,
