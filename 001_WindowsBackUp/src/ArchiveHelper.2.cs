@@ -162,14 +162,15 @@ public static class ArchiveHelper
                 }
                 foreach (string file in group)
                 {
-                    // A file that fails to copy is skipped silently, and the method still returns
-                    // true. Existing target files are overwritten.
+                    // A file that fails to copy stops the copy, the error is logged and the method
+                    // returns false. Existing target files are overwritten.
                     try
                     {
                         File.Copy(file, file.Replace(sourcePath, destinationPath), true);
                     }
                     catch
                     {
+                        throw;
                     }
                 }
             }
