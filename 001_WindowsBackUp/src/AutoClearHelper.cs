@@ -41,7 +41,10 @@ public static class AutoClearHelper
 	{
 		long taskId = task.BackupTaskCompleteInfo.Task.TaskId;
 		long value = -1L;
-		autoClearIdDic.TryGetValue(taskId, out value);
+		if (!autoClearIdDic.TryGetValue(taskId, out value))
+		{
+			value = -1L;
+		}
 		if (isSuccess)
 		{
 			if (value >= 0)
@@ -71,7 +74,7 @@ public static class AutoClearHelper
 			foreach (SuccessDocument item in enumerable)
 			{
 				item.IsDeleted = 1;
-				BackupDataAccessHelper.Instance.UpdateSuccessDocumentAsync(item).ConfigureAwait(false).GetAwaiter();
+				BackupDataAccessHelper.Instance.UpdateSuccessDocumentAsync(item).ConfigureAwait(false).GetAwaiter().GetResult();
 				long num = 0L;
 				string filePath = item.FilePath;
 				// The size is logged as 0 when the file is already gone.
