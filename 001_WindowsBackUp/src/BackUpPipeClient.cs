@@ -109,7 +109,7 @@ public sealed class BackUpPipeClient
         ///ps : 存储空间只读也不行
         foreach (var partInfo in diskInfo.Partitions.Where(t =>
         (t.System_type == Models.Enums.FileSystemType.NTFS || t.System_type == Models.Enums.FileSystemType.exFAT) &&
-        t.Bitlocker_status != Models.Enums.BitLockerStatus.Unlock && t.Can_read == false))
+        t.Bitlocker_status != Models.Enums.BitLockerStatus.Unlock && t.Can_read == true))
         {
             var backPartitionInfo = new BackPartitionInfo();
 

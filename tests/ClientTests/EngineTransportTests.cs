@@ -251,11 +251,11 @@ namespace ClientTests
                 Dpt_type = PartitionTableType.GPT,
                 Partitions = new ObservableCollection<PartitionInfo>
                 {
-                    // BackUpPipeClient keeps NTFS/exFAT partitions that are not unlocked BitLocker and not readable.
+                    // BackUpPipeClient keeps readable NTFS/exFAT partitions that are not unlocked BitLocker.
                     new PartitionInfo
                     {
                         Device_id = @"\\?\Volume{0}", Mount_point = "D:", Name = "data", System_type = FileSystemType.NTFS,
-                        Bitlocker_status = BitLockerStatus.None, Can_read = false, Disk_offset = 1048576,
+                        Bitlocker_status = BitLockerStatus.None, Can_read = true, Disk_offset = 1048576,
                         Total_size = 500.0 * 1024 * 1024, Used_size = 200.0 * 1024 * 1024,
                     },
                 },
