@@ -158,7 +158,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             {
                 // Setting the field to null lets RefreshExecutingTasks create a new timer the next
                 // time it runs.
-                dispatcherTimer.Tick -= OnLogListChanged;
+                dispatcherTimer.Tick -= OnTaskListChanged;
                 dispatcherTimer.Stop();
                 dispatcherTimer = null;
 
