@@ -387,7 +387,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
     {
         try
         {
-            // A blank path, a path whose drive root can't be found, a non-NTFS drive and any
+            // A blank path, a path whose drive root can't be found, a non-FAT32 drive and any
             // exception all fall through to ulong.MaxValue - 1.
             if (string.IsNullOrWhiteSpace(path))
             {
@@ -413,9 +413,9 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                 DriveInfo pathDriveInfo = new DriveInfo(driveRoot);
 
                 string driveFormat = pathDriveInfo.DriveFormat;
-                // Only a drive reporting NTFS, compared without regard to case, gets the smaller
+                // Only a drive reporting FAT32, compared without regard to case, gets the smaller
                 // split size, UInt32.MaxValue.
-                if (!string.IsNullOrEmpty(driveFormat) && driveFormat.Equals("NTFS", StringComparison.OrdinalIgnoreCase))
+                if (!string.IsNullOrEmpty(driveFormat) && driveFormat.Equals("FAT32", StringComparison.OrdinalIgnoreCase))
                 {
                     return UInt32.MaxValue;
                 }
