@@ -272,11 +272,11 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
     /// </summary>
     private ObservableCollection<PartitionInfo> MergePartitions(ObservableCollection<PartitionInfo> sysParitionInfos, ObservableCollection<PartitionInfo> diskParitionInfos) => new ObservableCollection<PartitionInfo>(sysParitionInfos.Where(item => item.System_type != FileSystemType.REFS).Select(i =>
     {
-        // A partition whose Mount_point appears in the earlier list keeps its own tick; any other
+        // A partition whose Mount_point appears in the earlier list takes that entry's tick; any other
         // is set to false. The original objects are modified and reused, not copied.
         if (diskParitionInfos.Any(item => item.Mount_point == i.Mount_point))
         {
-            i.IsSelectedCheck = i.IsSelectedCheck;
+            i.IsSelectedCheck = diskParitionInfos.First(item => item.Mount_point == i.Mount_point).IsSelectedCheck;
             return i;
         }
         i.IsSelectedCheck = false;
