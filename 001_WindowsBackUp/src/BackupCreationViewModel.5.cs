@@ -128,7 +128,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                 // and as TaskName below. GenerateUniqueFolderName may still change the folder
                 // name.
                 string defaultname = BackupDataAccessHelper.Instance.GenerateDefaultTaskName(BackupType.Disk, DiskBackupName);
-                string folderName = GenerateUniqueFolderName(string.IsNullOrEmpty(DiskBackupName) ? defaultname : DiskBackupName, BackupStorageLocation);
+                string folderName = GenerateUniqueFolderName(string.IsNullOrEmpty(DiskBackupName) ? defaultname : DiskBackupName, DiskbackupStorageLocation);
                 string newBackupFolder = Path.Combine(DiskbackupStorageLocation, folderName);
                 // The target is destination\folder\folder followed by a resource suffix; for
                 // example, folder Backup1 under D:\B gives D:\B\Backup1\Backup1 plus that suffix.
