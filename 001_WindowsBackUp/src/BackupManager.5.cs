@@ -504,11 +504,11 @@ public sealed partial class BackupManager : ViewModelBase2
                 this.ConfirmShutdownAndExit();
                 return;
             }
-            if(this.ExcutingBackupTasks.All(c=>  c.BackupTaskExcuteType == TaskStatus2.Completed || c.BackupTaskExcuteType == TaskStatus2.Cancelled))
+            if(this.ExcutingBackupTasks.All(c=>  c.BackupTaskExcuteType == TaskStatus2.Completed || c.BackupTaskExcuteType == TaskStatus2.Cancelled || c.BackupTaskExcuteType == TaskStatus2.Failed || c.BackupTaskExcuteType == TaskStatus2.Running || c.BackupTaskExcuteType == TaskStatus2.Paused))
             {
                 if(this.ExcutingBackupTasks.Any(c=> c.BackupTaskExcuteType == TaskStatus2.Failed))
                 {
-                    if (this.ExcutingBackupTasks.Any(c => c.BackupTaskExcuteType == TaskStatus2.Running))
+                    if (this.ExcutingBackupTasks.Any(c => c.BackupTaskExcuteType == TaskStatus2.Running || c.BackupTaskExcuteType == TaskStatus2.Paused))
                     {
                         //重启前当前还有{0}个任务运行中或者暂停中
                         var runningTaskCount = this.ExcutingBackupTasks.Count(c => c.BackupTaskExcuteType == TaskStatus2.Running || c.BackupTaskExcuteType == TaskStatus2.Paused);
