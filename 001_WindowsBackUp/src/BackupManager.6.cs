@@ -313,7 +313,7 @@ public sealed partial class BackupManager : ViewModelBase2
                 AppLogger3.LogInfo(Localizer.LogFreshConnLogNoData);
             }
 
-            BackupLogManager.Instance.RefreshAsync().GetAwaiter();
+            BackupLogManager.Instance.RefreshAsync().ConfigureAwait(false).GetAwaiter().GetResult();
             // Copies whatever the log manager holds at this point into BackLogModels.
             var BackLogModel = BackupLogManager.Instance.LogCollection;
             if (BackLogModel != null && BackLogModel.Any())
