@@ -101,10 +101,10 @@ public sealed partial class BackupManager : ViewModelBase2
     {
         try
         {
-            // Tasks whose Task_State is 2 are the ones the banner cycles through here; a null task
+            // Tasks whose Task_State is not 2 are the ones the banner cycles through here; a null task
             // collection leaves scheduledTasks null, which the later checks treat like an empty
             // list.
-            var scheduledTasks = ExcutingBackupTasks?.Where(p => p.Task_State == 2).ToList();
+            var scheduledTasks = ExcutingBackupTasks?.Where(p => p.Task_State != 2).ToList();
 
             // If a timer is already running and there is something to show, only the current entry
             // is refreshed and the existing timer keeps its position, so repeated calls do not
@@ -196,7 +196,7 @@ public sealed partial class BackupManager : ViewModelBase2
             // notice is only switched on here, never off.
             if (scrollTimer != null)
             {
-                scrollTimer.Tick -= OnSettingsChanged;
+                scrollTimer.Tick -= OnLogSelectionChanged;
                 scrollTimer.Stop();
                 scrollTimer = null;
                 if (ExcutingBackupTasks != null && ExcutingBackupTasks.Any() && ExcutingBackupTasks.All(p => p.Task_State == 2))
