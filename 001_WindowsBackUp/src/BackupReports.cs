@@ -393,7 +393,7 @@ public static class BackupReports
         // Both thresholds are binary sizes: 137438953472 is 128 × 1024³ bytes and 16106127360 is
         // 15 × 1024³ bytes. A value exactly at a threshold lands in the "LessThan" bucket, since
         // the tests are strict.
-        messageData.Add("b53a06", localDiskInfo.Total_size > 137438953472L ? "SSD" : "LessThan128G");
+        messageData.Add("b53a06", localDiskInfo.Total_size > 137438953472L ? "128G" : "LessThan128G");
         messageData.Add("fevp8v", localDiskInfo.Total_Used_Size > 16106127360d ? "15G" : "LessThan15G");
         messageData.Add("p0oi00", string.Format("{0}", biosType));
         AppInfo.SendMultiLabelReport(TrackingEvent.P13, PageEvent.D50, messageData);
