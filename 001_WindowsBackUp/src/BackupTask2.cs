@@ -292,6 +292,11 @@ public sealed class BackupTask2 : INotifyPropertyChanged
 
                     return Localizer.Translate("正在备份");
                 case BackupJobStatus.Paused:
+                    if (PendingControl == ControlAction.Continue)
+                    {
+                        return Localizer.Translate("正在继续");
+                    }
+
                     return Localizer.Translate("已暂停");
                 case BackupJobStatus.Stopping:
                     return Localizer.Translate("正在停止");
@@ -541,6 +546,8 @@ public sealed class BackupTask2 : INotifyPropertyChanged
                 && m_pendingControl == ControlAction.Cancel))
         {
             m_pendingControl = ControlAction.None;
+            RaisePropertyChanged("PendingControl");
+            RaisePropertyChanged("IsControlPending");
         }
         // SetError never erases an earlier error, so a clean report keeps the last code and
         // message.
