@@ -41,18 +41,17 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             int backerrhz = BackupTasks.Count(t => t.BackupTask.TaskStatus == (int)BackupTaskStatus.ExecuteFailWithVSSError);
 
             int tempBackupTask = BackupTasks.Count; 
-            // Tasks in Common status count here together with Executeing, so idle tasks also
-            // switch the combo box to Excuting.
-            int Excuting = type + excuteingType;
+            // Tasks in WaitToExecute or Executeing status, and tasks whose model is Running or
+            // Paused (the stored TaskStatus stays 0 while a task runs), switch the combo box to Excuting.
+            int Excuting = outType + excuteingType + BackupTasks.Count(t => t.BackupTaskExcuteType == TaskStatus2.Running || t.BackupTaskExcuteType == TaskStatus2.Paused);
             int Faild = backhaveerr + backerrhz + bakminus;
 
 
             AppLogger3.LogInfo(string.Format(ExecutionGuard.GetString(249338776),type,outType,excuteingType,bakminus,backhaveerr,backerrhz));
 
-            // Reaches AllComplete only when nothing is Common or Executeing, no MinusOne or
-            // OtherInfo failures exist, and every task that is not WaitToExecute failed with a VSS
-            // error. For example, 3 tasks with 1 WaitToExecute and 2 VSS failures match. 2
-            // WaitToExecute tasks alone also match, because 0 == 2 - 2.
+            // Reaches AllComplete only when nothing is WaitToExecute, Executeing, Running or Paused,
+            // no MinusOne or OtherInfo failures exist, and every task failed with a VSS error. For
+            // example, 2 tasks with 2 VSS failures match.
             if (Excuting == 0 && Faild - backerrhz == 0 && Faild == (tempBackupTask - outType))
             {
                 TaskComboxStatu = TaskRunState.AllComplete;
@@ -257,7 +256,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 AppLogger3.LogInfo( ExecutionGuard.GetString(249337651));
             }
             // 一次性拿到全部日志
-            BackupLogManager.Instance.RefreshAsync().GetAwaiter();
+            BackupLogManager.Instance.RefreshAsync().ConfigureAwait(false).GetAwaiter().GetResult();
             var logs = BackupLogManager.Instance.LogCollection;
 
             if (logs != null && logs.Any())
