@@ -375,6 +375,11 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 				}
 				}
 			}
+			if (baseLibCommunicationSendInfo == null)
+			{
+				AppLogger3.LogWarn("[BackupTaskList] [ExcuteTaskModel]: no send info for task " + a);
+				return false;
+			}
 			// The model is marked Running and its counters are cleared before the pipe command is
 			// sent, so the list shows the new state even if sending then returns false.
 			this.StartBaseLibrary();
