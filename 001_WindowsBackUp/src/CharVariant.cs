@@ -43,7 +43,7 @@ internal sealed class CharVariant : ValueWrapper
         switch (value.GetKind())
         {
             case ValueKind.Boolean:
-                this.SetValue(Convert.ToChar(((BoolValue)value).Value()));
+                this.SetValue((char)(((BoolValue)value).Value() ? 1 : 0));
                 break;
             // The (char) casts below keep only the low 16 bits when compiled unchecked.
             case ValueKind.Int16:
@@ -71,7 +71,7 @@ internal sealed class CharVariant : ValueWrapper
                 this.SetValue((char)(uint)((UIntPtrValue)value).GetValue2());
                 break;
             case ValueKind.Single:
-                this.SetValue(Convert.ToChar(((AngleSetting)value).ajy()));
+                this.SetValue((char)((AngleSetting)value).ajy());
                 break;
             case ValueKind.SByte:
                 this.SetValue((char)((SByteValue)value).GetValue7());
@@ -83,7 +83,7 @@ internal sealed class CharVariant : ValueWrapper
                 this.SetValue(((CharVariant)value).GetValue4());
                 break;
             case ValueKind.Double:
-                this.SetValue(Convert.ToChar((object)((EnumWrapper)value).ckn()));
+                this.SetValue((char)((EnumWrapper)value).ckn());
                 break;
             // Kinds not listed, for example any new ValueKind member, are rejected.
             default:
