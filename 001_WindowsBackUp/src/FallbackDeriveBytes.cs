@@ -63,7 +63,10 @@ internal sealed class FallbackDeriveBytes : DeriveBytes
         // since the derivation above might have failed
         if (found == null)
         {
-            deriveBytes = new ManagedPbkdf2(key, salt, iterations);
+            if (!(deriveBytes is ManagedPbkdf2))
+            {
+                deriveBytes = new ManagedPbkdf2(key, salt, iterations);
+            }
             found = deriveBytes.GetBytes(count);
         }
 
