@@ -123,7 +123,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             TaskId = backupTaskId,
             PlanType = (int)FileBackupPlanType,
             CreateTime = TimeConverter.GetNativeTimestampFromDateTime(DateTime.UtcNow),
-            IsDeleted = true,
+            IsDeleted = false,
             IsOpenAutoClean = FileBackupPlanAutoClean,
             CleanRetainMaxCount = result3
         };
