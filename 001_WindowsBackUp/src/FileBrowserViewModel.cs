@@ -416,7 +416,7 @@ public sealed class FileBrowserViewModel : ViewModelBase
         // reacts to the close already sees true.
         if (obj is Window view)
         {
-            if (this.IsSelectFolder == true && string.IsNullOrEmpty(Current_Path) && string.IsNullOrEmpty(selectedPath))
+            if (this.IsSelectFolder == true && !string.IsNullOrEmpty(Current_Path) && string.IsNullOrEmpty(selectedPath))
             {
                 selectedPath = Current_Path;
             }
