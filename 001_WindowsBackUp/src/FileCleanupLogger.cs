@@ -18,7 +18,7 @@ public static class FileCleanupLogger {
             // rest. The outer catch covers a folder that cannot be read or a missing entry
             // assembly.
             if (runLogfiles != null && runLogfiles.Length > 0)
-                foreach (var runLogfile in runLogfiles.Where(x => File.GetAttributes(x).HasFlag(FileAttributes.ReadOnly)))
+                foreach (var runLogfile in runLogfiles.Where(x => !File.GetAttributes(x).HasFlag(FileAttributes.ReadOnly)))
                     try {
                         File.Delete(runLogfile);
                     }
