@@ -81,6 +81,8 @@ public static partial class FileSearch
             if (findFile == IntPtr.Zero && Marshal.GetLastWin32Error() == Task_Constant.ERROR_ACCESS_DENIED)
                 continue;
 
+            try
+            {
             do
             {
                 // Entries named FILE_PERSONAL or FILE_INFO are neither returned nor descended
@@ -102,8 +104,11 @@ public static partial class FileSearch
                 }
             }
             while (FindNextFile(findFile, out FindFileData));
-
-            FindClose(findFile);
+            }
+            finally
+            {
+                FindClose(findFile);
+            }
         }
     }
 
