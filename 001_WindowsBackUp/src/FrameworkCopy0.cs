@@ -240,7 +240,14 @@ public sealed class SharedMemoryStream
 
     public SharedMemoryStream(string mapName, long capacity = 3686424L)
     {
-        mappedFile = MemoryMappedFile.OpenExisting(mapName, MemoryMappedFileRights.ReadWrite);
+        try
+        {
+            mappedFile = MemoryMappedFile.OpenExisting(mapName, MemoryMappedFileRights.ReadWrite);
+        }
+        catch (FileNotFoundException)
+        {
+            mappedFile = null;
+        }
         if (mappedFile == null)
         {
             Thread.Sleep(1000);
@@ -450,8 +457,12 @@ public static partial class BackupDiscovery
                             }
                         }
 
-                        // Runs when the ID did not match, or when the config was null, and looks
-                        // for the marker file on any drive.
+                        // Runs when the ID did not match, and looks for the marker file on any
+                        // drive. A null config moves on to the next drive.
+                        if (GetConfig() == null)
+                        {
+                            continue;
+                        }
                         foreach (string candidate in drives)
                         {
                             string guidFile = Path.Combine(candidate, StringResources.eco(1380018708), StringResources.eco(1380009968), StringResources.eco(1380009953), GetConfig().GuidFileName);
