@@ -1,8 +1,8 @@
 /*
  * Wraps a Dictionary behind one private lock, so a check and its change happen together in TryAdd,
- * AddOrUpdate and TryRemove. Count, the indexer getter and enumeration read the dictionary without
- * taking the lock. Keys and Values return the dictionary's live views, which are read after the
- * lock is released. The store has no removal without an out value except Clear, and it exposes the
+ * AddOrUpdate and TryRemove. Count reads the dictionary without taking the lock. Keys, Values and
+ * enumeration return copies taken under the lock.
+ * The store has no removal without an out value except Clear, and it exposes the
  * read-only dictionary interface to consumers.
  */
 using System.Collections.Generic;
@@ -51,7 +51,10 @@ public sealed class LockedDictionary<TKey, TValue> : IReadOnlyDictionary<TKey, T
         {
             // Throws KeyNotFoundException for a missing key; TryGetValue is the non-throwing
             // lookup.
-            return _dictionary[key];
+            lock (_lock)
+            {
+                return _dictionary[key];
+            }
         }
         set
         {
@@ -69,7 +72,7 @@ public sealed class LockedDictionary<TKey, TValue> : IReadOnlyDictionary<TKey, T
         {
             lock (_lock)
             {
-                return _dictionary.Keys;
+                return new List<TKey>(_dictionary.Keys);
             }
         }
     }
@@ -80,7 +83,7 @@ public sealed class LockedDictionary<TKey, TValue> : IReadOnlyDictionary<TKey, T
         {
             lock (_lock)
             {
-                return _dictionary.Values;
+                return new List<TValue>(_dictionary.Values);
             }
         }
     }
@@ -155,14 +158,16 @@ public sealed class LockedDictionary<TKey, TValue> : IReadOnlyDictionary<TKey, T
 
     public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator()
     {
-        // Changing the dictionary while this enumerator is in use makes its next MoveNext throw
-        // InvalidOperationException.
-        return ((IEnumerable<KeyValuePair<TKey, TValue>>)_dictionary).GetEnumerator();
+        // Enumerates a copy taken under the lock, so later changes to the dictionary are not seen.
+        lock (_lock)
+        {
+            return new List<KeyValuePair<TKey, TValue>>(_dictionary).GetEnumerator();
+        }
     }
 
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
     {
-        return ((System.Collections.IEnumerable)_dictionary).GetEnumerator();
+        return GetEnumerator();
     }
 
     public void Clear()
