@@ -423,13 +423,13 @@ public sealed class LogReportWriter
     public static bool ExportFilteredLogs(string filePath)
     {
         // Same flow and failure handling as ExportAllLogs, but only entries whose operate type is
-        // ExecuteBackupTaskFailed are kept. Filtering, sorting and copying happen before the file
+        // UserImport are kept. Filtering, sorting and copying happen before the file
         // is opened, so an empty result never touches the disk.
         try
         {
             // 筛选并排序日志
             var sortedLogs = BackupLogManager.Instance.LogCollection?
-                .Where(log => log.ExcuteStatus == BackupLogType.ExecuteBackupTaskFailed)
+                .Where(log => log.ExcuteStatus == BackupLogType.UserImport)
                 .OrderByDescending(log => log.OperateTime)
                 .ToList();
 
@@ -437,7 +437,7 @@ public sealed class LogReportWriter
             if (sortedLogs == null || sortedLogs.Count == 0)
             {
                 // Reached both when the manager has no collection, since the null-conditional
-                // yields null, and when no entry is a failed backup; neither case creates a file.
+                // yields null, and when no entry is a user import; neither case creates a file.
                 return true; // 没有日志可导出,视为成功
             }
 
