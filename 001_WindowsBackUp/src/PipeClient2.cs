@@ -215,6 +215,7 @@ public sealed class PipeClient2 : PipeServiceClient
             // Setup and send both run under _lock, so the shared memory and background tasks are
             // set up once and sends do not interleave on the pipes.
             lock (_lock)
+            lock (syncLock)
             {
                 if (!EnsureServiceRunning())
                 {
@@ -243,6 +244,20 @@ public sealed class PipeClient2 : PipeServiceClient
                     // the send reports false.
                     if (_readThreadReadyEventHandle == IntPtr.Zero || _writeThreadReadyEventHandle == IntPtr.Zero)
                     {
+                        if (_readThreadReadyEventHandle != IntPtr.Zero)
+                        {
+                            NativeMethods.CloseHandle(_readThreadReadyEventHandle);
+                        }
+                        if (_writeThreadReadyEventHandle != IntPtr.Zero)
+                        {
+                            NativeMethods.CloseHandle(_writeThreadReadyEventHandle);
+                        }
+                        _readThreadReadyEventHandle = IntPtr.Zero;
+                        _writeThreadReadyEventHandle = IntPtr.Zero;
+                        _memoryStream.Dispose();
+                        _sharedMemory.Dispose();
+                        _memoryStream = null;
+                        _sharedMemory = null;
                         return false;
                     }
 
