@@ -610,11 +610,11 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 			PE2Backup7zFilePath = Path.GetFileNameWithoutExtension(pEDownLoadConfig.FileName) + ExecutionGuard.aup(249326136) + pEDownLoadConfig.Version + ExecutionGuard.aup(249381266);
 			string[] array = Directory.GetFiles(instance.Folder, Path.GetFileNameWithoutExtension(pEDownLoadConfig.FileName) + ExecutionGuard.aup(249322692));
 			// Every match that does not end with the current name is treated as outdated and
-			// passed to ProcessHelper.OpenFile.
+			// deleted.
 			foreach (string PE2Path in array.Where(IsOutdatedPackage).ToList())
 			{
 				Logger.Info(ExecutionGuard.aup(249360602));
-				ProcessHelper.OpenFile(PE2Path);
+				ShellCommands.DeletePath(PE2Path);
 			}
 			instance.AutoReconnectTimes = 30;
 			instance.DownloadFileCompleted += PEConfigDownloadFileCompleted;
@@ -675,7 +675,7 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 			string fileMD = SystemInfo.ComputeFileMd5(instance.FilePath);
 			if (string.IsNullOrWhiteSpace(key) || string.IsNullOrWhiteSpace(fileMD) || !fileMD.Equals(key, StringComparison.OrdinalIgnoreCase))
 			{
-				ProcessHelper.OpenFile(instance.FilePath);
+				ShellCommands.DeletePath(instance.FilePath);
 				DealMakeRescuePEFaildResult(ErrorCode.Failed_DownloadFail);
 				return;
 			}
