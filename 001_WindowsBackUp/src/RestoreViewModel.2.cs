@@ -534,7 +534,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
                         // source sum. For example, with an 80 GB sum and an MBR source, a 100 GB
                         // partition on a 500 GB GPT disk is enabled, and it is marked extendable
                         // because the table types differ.
-                        partition.IsEnabled = ((isSameDiskType || canHoldSource) && partition.Total_size >= SourceItemSize);
+                        partition.IsEnabled = ((isSameDiskType || diskInfo.Total_size >= sourceItemSize) && partition.Total_size >= SourceItemSize);
                         partition.IsCanExtend = !isSameDiskType;
                         partition.IsChecked = false;
                     }
