@@ -81,8 +81,8 @@ public sealed partial class RestoreViewModel : ViewModelBase2
                             // An extended container exists, so a logical partition only fits if no
                             // primary partition separates the target from the run of extended
                             // partitions.
-                            var firstExtendedPartition = diskInfo.Partitions.FirstOrDefault(p => p.Partition_type == PartitionType.Normal && p.Origin_partition_type == OriginPartitionType.EXTENDED);
-                            var lastExtendedPartition = diskInfo.Partitions.LastOrDefault(p => p.Partition_type == PartitionType.Normal && p.Origin_partition_type == OriginPartitionType.EXTENDED);
+                            var firstExtendedPartition = diskInfo.Partitions.FirstOrDefault(p => p.Origin_partition_type == OriginPartitionType.EXTENDED);
+                            var lastExtendedPartition = diskInfo.Partitions.LastOrDefault(p => p.Origin_partition_type == OriginPartitionType.EXTENDED);
                             // Index is compared here, but the scans below walk list positions
                             // found with IndexOf.
                             if (partitionInfo.Index > lastExtendedPartition.Index)
@@ -159,9 +159,9 @@ public sealed partial class RestoreViewModel : ViewModelBase2
             prePartInfo = diskInfo.Partitions[partitionIndex - 1];
         }
 
-        if(prePartInfo == null)
+        if(prePartInfo == null && partitionInfo.Disk_offset < 1048576L)
         {
-            // The partition has no predecessor, so the full restoredPartCount MiB is needed. For
+            // The partition has no predecessor and starts within the first MiB, so the full restoredPartCount MiB is needed. For
             // example, 3 restored partitions need 3145728 bytes.
             return restoredPartCount * 1048576L;
         }
