@@ -91,6 +91,9 @@ public sealed partial class RestoreViewModel : DiskViewModel
                     else
                     {
                         Logger.Info("目标磁盘分区达到上限，恢复退出");
+                        diskRestoreSendInfo = null;
+                        RestoreViewProcessStateType = RestoreViewProcessType.DiskPartRestoreProcessFailed;
+                        return;
                     }
                 }
                 else
@@ -294,7 +297,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
         try
         {
             double ProgressValue = Math.Round(((double)e.ProgressPercentage) / 100, 2);
-            RestoreProgressValue = RestoreProgressValue > 0.98 ? 0.98 : ProgressValue;
+            RestoreProgressValue = ProgressValue > 0.98 ? 0.98 : ProgressValue;
             ConsumedTime = DateTime.UtcNow - restoreStartTime;
         }
         catch
@@ -383,7 +386,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
             foreach (var file in Directory.GetFiles(synclient.Folder, Path.GetFileNameWithoutExtension(peDownConfig.FileName) + "*").Where(IsNotMatchingBackupFile).ToList())
             {
                 Logger.Info("删除PE缓存文件");
-                ProcessHelper.OpenFile(file);
+                FileRemover.bvg(file);
             }
 
             synclient.AutoReconnectTimes = 30;
@@ -451,7 +454,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
             }
             else
             {
-                ProcessHelper.OpenFile(synclient.FilePath);
+                FileRemover.bvg(synclient.FilePath);
                 ReportErrorOnUI(ErrorCode.Failed_DownloadFail);
             }
 
