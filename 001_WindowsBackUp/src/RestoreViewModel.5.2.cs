@@ -148,6 +148,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
                                       .CloneDisks()
                                       ?.Where(a => !a.Is_System)
                                       .ToList();
+            if (list != null)
             foreach (var diskInfoItem in list)
             {
                 var diskIdMatcher = new DiskIdMatcher();
