@@ -225,7 +225,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 		{
 			List<DiskInfo> selectedDisks = this.owner.DiskPartInfoItemCollection.Where(PredicateCache.Instance.MatchDiskFilterTwelve).ToList<DiskInfo>();
 			List<DiskInfo> disks = PipeClient.GetInstance().CloneDisks();
-			List<DiskInfo> radioRestoreDisks = (disks == null) ? null : disks.Where(PredicateCache.Instance.MatchDiskFilterThirteen).ToList<DiskInfo>();
+			List<DiskInfo> radioRestoreDisks = (disks == null) ? new List<DiskInfo>() : disks.Where(PredicateCache.Instance.MatchDiskFilterThirteen).ToList<DiskInfo>();
 			foreach (DiskInfo disk in radioRestoreDisks)
 			{
 				DiskIdMatcher diskMatcher = new DiskIdMatcher();
