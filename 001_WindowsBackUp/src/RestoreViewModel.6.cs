@@ -54,7 +54,7 @@ public sealed partial class RestoreViewModel
                 IEnumerable<DiskInfo> ie = diskInfos.Where<DiskInfo>(PredicateCache.DiskFilterEleven ?? (PredicateCache.DiskFilterEleven = PredicateCache.Instance.MatchesDiskFilterEleven));
                 enumerable = ie == null? null : ie.ToList<DiskInfo>();
             }
-            List<DiskInfo> list2 = enumerable;
+            List<DiskInfo> list2 = enumerable ?? new List<DiskInfo>();
             using (List<DiskInfo>.Enumerator enumerator = list2.GetEnumerator())
             {
                 while (enumerator.MoveNext())
