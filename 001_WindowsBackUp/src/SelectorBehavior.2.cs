@@ -31,7 +31,9 @@ public sealed class SelectorBehavior : Behavior<Selector>
     /// </summary>
     protected override void OnDetaching()
     {
-        // Only the SelectionChanged handler is removed here.
+        // All three handlers are removed here.
+        AssociatedObject.Loaded -= OnLoaded;
+        AssociatedObject.Unloaded -= OnUnloaded;
         AssociatedObject.SelectionChanged -= OnSelectionChanged;
     }
 
