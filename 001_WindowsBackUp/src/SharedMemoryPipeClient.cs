@@ -203,9 +203,9 @@ public sealed class SharedMemoryPipeClient : PipeServiceClient
     {
         // The output stays null when the service is not running or sending throws.
         messageResult = null;
-        // Takes syncLock, not pipeLock, and never builds the shared-memory receiver; it only does
-        // the pipe round trip.
-        lock (syncLock)
+        // Takes pipeLock, like SendMessage, and never builds the shared-memory receiver; it only
+        // does the pipe round trip.
+        lock (pipeLock)
         {
             if (!EnsureServiceRunning())
             {
