@@ -182,7 +182,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
                 {
                     // The count covers checked partitions on the first checked disk, against all
                     // partitions across every disk.
-                    GetAllDiskPartitionTipsMap.Add("restore_sum_partition_num", string.Format("DisplayAllDiskPartitiontip", SelectedDiskPartitionManagerItem.PartitionManagerItems?.Count(x => x.IsChecked) ?? 0, DiskPartManagerItemCollection.SelectMany(x => x.PartitionManagerItems).Count()));
+                    GetAllDiskPartitionTipsMap.Add("restore_sum_partition_num", string.Format("{0}/{1}", SelectedDiskPartitionManagerItem.PartitionManagerItems?.Count(x => x.IsChecked) ?? 0, DiskPartManagerItemCollection.SelectMany(x => x.PartitionManagerItems).Count()));
                 }
             }
             AppInfo.SendMultiLabelReport(TrackingEvent.DiskRestore, PageEvent.DiskAndSystemRestoreSelectDisk, GetAllDiskPartitionTipsMap);
