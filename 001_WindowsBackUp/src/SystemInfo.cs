@@ -99,7 +99,7 @@ public static class SystemInfo
     {
         object dataValue = null;
         var seconds = 0;
-        using (var key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\Setup\Source OS (Updated on 2)"))
+        using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion"))
         {
             if (key != null)
             {
@@ -304,7 +304,7 @@ public static class SystemInfo
                 return drives[0].Name;
             }
 
-            // 步骤1：获取所有物理磁盘和SSD的PNPDeviceID
+            // 步骤1：获取所有物理磁盘和SSD上逻辑磁盘的DeviceID
             var physicalDeviceIds = GetPhysicalDeviceIds();
 
             // 步骤2：筛选出本地固定磁盘（排除USB、网络驱动器、光驱等）
@@ -365,16 +365,15 @@ public static class SystemInfo
     }
 
     /// <summary>
-    /// 获取所有物理磁盘（HDD + SSD）的PNPDeviceID列表。
+    /// 获取所有物理磁盘（HDD + SSD）上逻辑磁盘的DeviceID列表。
     /// </summary>
-    /// <returns>包含所有物理磁盘/SSD的PNPDeviceID的列表。</returns>
+    /// <returns>包含所有物理磁盘/SSD上逻辑磁盘DeviceID的列表。</returns>
     private static List<string> GetPhysicalDeviceIds()
     {
         try
         {
-            // The chain goes from physical disk to partitions to logical disks. Any exception,
-            // such as a logical disk with no PNPDeviceID, discards the whole list. Without the
-            // list, no drive qualifies.
+            // The chain goes from physical disk to partitions to logical disks. Any exception
+            // discards the whole list. Without the list, no drive qualifies.
             var searcher = new ManagementClass("Win32_DiskDrive");
 
             // 查询所有物理磁盘（无论容量和类型）
@@ -383,7 +382,7 @@ public static class SystemInfo
                 .Where(disk => disk["PNPDeviceID"] != null) // 确保有设备ID
                 .SelectMany(disk => disk.GetRelated("Win32_DiskPartition").Cast<ManagementObject>())
                 .SelectMany(partition => partition.GetRelated("Win32_LogicalDisk").Cast<ManagementBaseObject>())
-                .Select(logicalDisk => logicalDisk["PNPDeviceID"].ToString())
+                .Select(logicalDisk => logicalDisk["DeviceID"].ToString())
                 .ToList();
 
             return physicalDeviceIds;
@@ -519,9 +518,9 @@ public static class SystemInfo
                 {
                     if (long.TryParse(disk[ExecutionGuard.aup(249301733)]?.ToString(), out var size))
                     {
-                        // Bytes are converted to GiB and 0.5 is added before formatting. For
-                        // example, 500107862016 bytes is 465.76, which becomes 466.26.
-                        var sizeGb = size / 1024d / 1024d / 1024d + 0.5;
+                        // Bytes are converted to GiB before formatting. For
+                        // example, 500107862016 bytes is 465.76.
+                        var sizeGb = size / 1024d / 1024d / 1024d;
                         diskSize = sizeGb.ToString(ExecutionGuard.aup(249322360));
                         diskType = disk[ExecutionGuard.aup(249301170)].ToString();
                     }
