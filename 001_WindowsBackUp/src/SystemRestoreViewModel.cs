@@ -916,6 +916,9 @@ public sealed partial class SystemRestoreViewModel : DiskViewModel
         Logger.Info("enter-->ExecuteRestoreFailedRetryCommandAction");
         this.RestoreErrorCode = ErrorCode.Failed_Unkonow;
         SystemRestorePEViewType = PESystemBackupRestoreViewType.SystemBackupRestoring;
+        this.restoreStartTime = DateTime.UtcNow;
+        this.ConsumedTime = TimeSpan.Zero;
+        this.RestoreProgressValue = 0f;
         // Retry resends the plan from the last restore attempt. If no plan was ever built, the
         // view shows failure with ERROR_PARA.
         if (restorePipeInfo == null)
