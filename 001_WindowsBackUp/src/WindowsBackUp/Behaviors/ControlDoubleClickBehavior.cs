@@ -210,7 +210,7 @@ namespace WindowsBackUp.Behaviors
         static void Control_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             var tb = sender as ToggleButton;
-            if (tb == null)
+            if (tb == null || e.ChangedButton != MouseButton.Left)
             {
                 return;
             }
