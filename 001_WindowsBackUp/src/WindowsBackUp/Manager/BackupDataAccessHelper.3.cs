@@ -31,9 +31,9 @@ namespace WindowsBackUp.Manager
             }
             catch (Exception)
             {
-                // Any failure also returns 0, so callers cannot tell a failed read from an empty
-                // table.
-                return 0;
+                // Any failure propagates to the caller, so a failed read is not mistaken for an
+                // empty table.
+                throw;
             }
         }
 
@@ -50,7 +50,7 @@ namespace WindowsBackUp.Manager
             }
             catch (Exception)
             {
-                return 0;
+                throw;
             }
         }
 
@@ -168,7 +168,7 @@ namespace WindowsBackUp.Manager
             // Only the deleted flag is written; all other columns keep their values.
             var data = new Dictionary<string, object>
             {
-                { ExecutionGuard.aup(249309035), 1 }
+                { ExecutionGuard.aup(249309035), 0 }
             };
 
             var affectedRows = await _dbManager.UpdateAsync(
