@@ -74,7 +74,7 @@ namespace WindowsBackUp.Manager
             // Checking for an existing row for this task decides between update and insert, so
             // each task keeps a single plan row.
             var scalar = await _dbManager.ExecuteScalarAsync(
-                $@"SELECT task_id FROM TaskExecutePlanInfo WHERE task_id = @id",
+                $@"SELECT TaskId FROM TaskExecutePlanInfo WHERE TaskId = @id",
                 new SQLiteParameter("@id", info.TaskId)
             );
 
@@ -83,7 +83,7 @@ namespace WindowsBackUp.Manager
                  await _dbManager.UpdateAsync(
                         nameof(TaskExecutePlanInfo),
                         parameters,
-                        $"task_id = @id",
+                        $"TaskId = @id",
                         new SQLiteParameter("@id", info.TaskId)
                     );
 
@@ -246,8 +246,8 @@ namespace WindowsBackUp.Manager
                 // 更新计划
                 await _dbManager.ExecuteNonQueryAsync($@"
                     UPDATE TaskExecutePlanInfo 
-                    SET is_deleted = 1 
-                    WHERE task_id = {taskId}");
+                    SET IsDeleted = 0 
+                    WHERE TaskId = {taskId}");
 
                 // 更新自动清理记录
                 await _dbManager.ExecuteNonQueryAsync($@"
