@@ -262,7 +262,7 @@ namespace WindowsBackUp.Manager
 
             var parameters = new[]
             {
-        new SQLiteParameter("@enabled", 0),
+        new SQLiteParameter("@enabled", 1),
         new SQLiteParameter("@other", 0)
     };
 
