@@ -86,6 +86,7 @@ namespace WindowsBackUp.Manager
 			return await _dbManager.InsertAsync("BackupTaskInfos", new Dictionary<string, object>
 			{
 				{ "TaskId", backupDiskOrPartInfo.TaskId },
+				{ "TaskType", 3 },
 				{ "TotalItemSize", backupDiskOrPartInfo.TotalItemSize },
 				{ "TotalSelectCount", backupDiskOrPartInfo.TotalSelectCount },
 				{ "TargetDirPath", backupDiskOrPartInfo.TargetDirPath },
