@@ -603,7 +603,8 @@ namespace WindowsBackUp.Manager
                        (TaskId, TotalItemSize, TotalSelectCount, TargetDirPath, WindowsVersion, 
                         IsOnlyCheckSystem, BackupMsgSendInfo) 
                        VALUES (@taskId, @totalItemSize, @totalSelectCount, @targetDirPath, @windowsVersion, 
-                               @isOnlyCheckSystem, @backupMsgSendInfo)";
+                               @isOnlyCheckSystem, @backupMsgSendInfo);
+                       SELECT last_insert_rowid();";
 
             var parameters = new[]
             {
@@ -695,7 +696,8 @@ namespace WindowsBackUp.Manager
             // and inserted again, and Id is not taken from it.
             var sql = @"INSERT OR REPLACE INTO BackupFileTaskInfoTable 
                        (TaskId, TotalItemSize, TotalSelectCount, TargetDirPath, BackupMsgSendInfo) 
-                       VALUES (@taskId, @totalItemSize, @totalSelectCount, @targetDirPath, @backupMsgSendInfo)";
+                       VALUES (@taskId, @totalItemSize, @totalSelectCount, @targetDirPath, @backupMsgSendInfo);
+                       SELECT last_insert_rowid();";
 
             var parameters = new[]
             {
@@ -782,7 +784,8 @@ namespace WindowsBackUp.Manager
             // removed and inserted again, without its old Id.
             var sql = @"INSERT OR REPLACE INTO BackupDiskTaskInfoTable 
                        (TaskId, TotalItemSize, TotalSelectCount, TargetDirPath, BackupMsgSendInfo) 
-                       VALUES (@taskId, @totalItemSize, @totalSelectCount, @targetDirPath, @backupMsgSendInfo)";
+                       VALUES (@taskId, @totalItemSize, @totalSelectCount, @targetDirPath, @backupMsgSendInfo);
+                       SELECT last_insert_rowid();";
 
             var parameters = new[]
             {
