@@ -132,7 +132,7 @@ namespace WindowsBackUp.Manager
                     _logCollection.Clear();
                     
                     // 加载数据库日志记录到内存集合
-                    var logs = LoadAllLogsFromDatabase().GetAwaiter().GetResult();
+                    var logs = Task.Run(() => LoadAllLogsFromDatabase()).GetAwaiter().GetResult();
                     foreach (var log in logs)
                     {
                         _logCollection.Add(log);
@@ -574,10 +574,13 @@ namespace WindowsBackUp.Manager
             EnsureInitialized();
             // Queries read only the in-memory list. They see database changes made outside this
             // manager only after RefreshAsync.
-            return _logCollection
-                .Where(log => log.TaskId == taskId)
-                .OrderByDescending(log => log.OperateTime)
-                .ToList();
+            lock (_lockObject)
+            {
+                return _logCollection
+                    .Where(log => log.TaskId == taskId)
+                    .OrderByDescending(log => log.OperateTime)
+                    .ToList();
+            }
         }
 
         /// <summary>
@@ -642,9 +645,9 @@ namespace WindowsBackUp.Manager
         /// <returns>删除的日志数量</returns>
         public async Task<int> CleanupLogsBeforeAsync(DateTime cutoffTime)
         {
-            // Candidates come from the in-memory list without calling EnsureInitialized. Before
-            // initialization this finds nothing and returns 0. Database rows that are not in the
-            // list are never deleted here.
+            // Candidates come from the in-memory list, which is loaded first if needed. Database
+            // rows that are not in the list are never deleted here.
+            await InitializeAsync();
             long cutoffTimestamp = ConvertToUnixTimestamp(cutoffTime);
             var logsToRemove = _logCollection.Where(l => l.OperateTime < cutoffTimestamp).ToList();
             
@@ -799,8 +802,8 @@ namespace WindowsBackUp.Manager
             try
             {
                 // The ids come from the in-memory list only, so rows of this kind that are not in
-                // the list stay in the database. Reading the list here does not trigger
-                // initialization.
+                // the list stay in the database. The list is loaded first if needed.
+                await InitializeAsync();
                 var logsToDelete = _logCollection.Where(log => log.ExcuteStatus == status).ToList();
                 var idsToDelete = logsToDelete.Select(log => log.Id).ToList();
                 if (idsToDelete.Count == 0)
