@@ -126,7 +126,7 @@ namespace WindowsBackUp.Manager
                     _logCollection.Clear();
                     // Blocks the calling thread until the asynchronous load finishes, because a
                     // property getter can't await.
-                    var logs = LoadAllLogsFromDatabase().GetAwaiter().GetResult();
+                    var logs = Task.Run(() => LoadAllLogsFromDatabase()).GetAwaiter().GetResult();
                     foreach (var log in logs)
                     {
                         _logCollection.Add(log);
@@ -788,7 +788,7 @@ namespace WindowsBackUp.Manager
             var endTimestamp = ConvertToUnixTimestamp(endTime);
 
             return _logCollection
-                .Where(l => l.Id >= startTimestamp && l.Id <= endTimestamp)
+                .Where(l => l.OperateTime >= startTimestamp && l.OperateTime <= endTimestamp)
                 .OrderByDescending(l => l.Id)
                 .ToList();
         }
@@ -821,7 +821,7 @@ namespace WindowsBackUp.Manager
             // Copied to a list first, because the loop below removes items from the collection
             // being filtered.
             var expiredLogs = _logCollection
-                .Where(l => l.Id < cutoffTimestamp)
+                .Where(l => l.OperateTime < cutoffTimestamp)
                 .ToList();
 
             int deletedCount = 0;
