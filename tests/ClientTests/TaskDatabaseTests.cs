@@ -12,8 +12,9 @@ namespace ClientTests
 {
     /// <summary>
     /// The client's task database through BackupDataAccessHelper.Instance. SqliteWalDatabaseManager
-    /// creates the file and its tables at first use, in Configures beside the client assembly; the
-    /// folder is removed once before the first test so the tables come from that first use.
+    /// creates the tables at first use, in Configures beside the client assembly; the folder is
+    /// emptied once before the first test and left holding a database file without tables, as an
+    /// earlier start that failed before its tables would leave it.
     /// </summary>
     public class TaskDatabaseTests
     {
@@ -26,6 +27,8 @@ namespace ClientTests
             {
                 Directory.Delete(dir, true);
             }
+            Directory.CreateDirectory(dir);
+            File.WriteAllBytes(Path.Combine(dir, "backup.db"), new byte[0]);
             return BackupDataAccessHelper.Instance;
         }
 

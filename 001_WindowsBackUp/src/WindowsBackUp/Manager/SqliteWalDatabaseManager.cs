@@ -81,9 +81,9 @@ namespace WindowsBackUp.Manager
                     Directory.CreateDirectory(_dirPath);
                 }
 
-                // This is checked before CreateFile, so only a file that was absent gets
-                // CreateAllTables. An existing file gets only what UpgradeDatabaseSchema adds: the
-                // TaskType column, BackupSystemTaskInfo and BackupTaskLogInfo.
+                // This is checked before CreateFile. Every start runs CreateAllTables, whose
+                // statements skip tables that already exist. UpgradeDatabaseSchema then adds the
+                // TaskType column, BackupSystemTaskInfo and BackupTaskLogInfo where missing.
                 bool isFirstInit = !File.Exists(_dbPath);
 
                 if (isFirstInit)
@@ -102,13 +102,10 @@ namespace WindowsBackUp.Manager
                     SetupPerformanceOptimizations(connection);
 
                     // 初始化时创建所有表
-                    if (isFirstInit)
-                    {
-                        // Tables are created before UpgradeDatabaseSchema runs because the
-                        // upgrade's ALTER TABLE needs BackupTask to exist. On a new file the
-                        // upgrade then finds everything present and changes nothing.
-                        CreateAllTables(connection);
-                    }
+                    // Tables are created before UpgradeDatabaseSchema runs because the
+                    // upgrade's ALTER TABLE needs BackupTask to exist. On a new file the
+                    // upgrade then finds everything present and changes nothing.
+                    CreateAllTables(connection);
 
                     // 升级现有数据库结构
                     UpgradeDatabaseSchema(connection);
@@ -850,12 +847,12 @@ namespace WindowsBackUp.Manager
                 int walPages = 0;
                 try
                 {
-                    using (var command = new SQLiteCommand("PRAGMA database_list;", connection))
+                    using (var command = new SQLiteCommand("PRAGMA wal_checkpoint(PASSIVE);", connection))
                     using (var reader = await command.ExecuteReaderAsync())
                     {
                         if (await reader.ReadAsync() && reader.FieldCount >= 3)
                         {
-                            walPages = reader.GetInt32(2);
+                            walPages = reader.GetInt32(1);
                         }
                     }
                 }
