@@ -113,7 +113,7 @@ namespace WindowsBackUp.Models.BackupBindingData
                     this._backupedSize = value;
                     // Progress follows BackupedSize only. Changing TotalSize alone does not
                     // recompute it.
-                    RaisePropertyChanged("_backupedSize");
+                    RaisePropertyChanged("BackupedSize");
 
                     //每次更新后都重新计算进度和时间
                     UpdateProgressAndTime();
@@ -130,7 +130,7 @@ namespace WindowsBackUp.Models.BackupBindingData
                 if (this._totalSize != value)
                 {
                     this._totalSize = value;
-                    RaisePropertyChanged("_totalSize");
+                    RaisePropertyChanged("TotalSize");
                 }
             }
         }
@@ -143,7 +143,7 @@ namespace WindowsBackUp.Models.BackupBindingData
                 if (this._backup_Guid != value)
                 {
                     this._backup_Guid = value;
-                    RaisePropertyChanged("_backup_Guid");
+                    RaisePropertyChanged("Backup_Guid");
                 }
             }
         }
@@ -434,6 +434,9 @@ namespace WindowsBackUp.Models.BackupBindingData
             _startTime = null;
             ElapsedTime = TimeSpan.Zero;
             RemainingTime = TimeSpan.Zero;
+            _speedSamples.Clear();
+            _lastUpdateTime = default(DateTime);
+            _lastBackupedSize = 0;
         }
         #endregion
         #endregion
