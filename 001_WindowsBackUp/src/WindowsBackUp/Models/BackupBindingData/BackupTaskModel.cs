@@ -586,10 +586,12 @@ namespace WindowsBackUp.Models.BackupBindingData
         /// </summary>
         public void ResetTimeInfo()
         {
-            // The field is set directly, so no StartTime notification is raised. Only the start
-            // time and the two spans are cleared; the speed-sample queue and its baseline stay as
-            // they are.
+            // The field is set directly, so no StartTime notification is raised. The start time,
+            // the two spans, the speed-sample queue and its baseline are all cleared.
             _startTime = null;
+            _speedSamples.Clear();
+            _lastUpdateTime = default(DateTime);
+            _lastBackupedSize = 0;
             ElapsedTime = TimeSpan.Zero;
             RemainingTime = TimeSpan.Zero;
         }
