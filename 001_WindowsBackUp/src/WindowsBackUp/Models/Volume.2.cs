@@ -374,6 +374,7 @@ namespace WindowsBackUp.Models
                 IsEnabled = IsEnabled,
                 IsExist = IsExist,
                 IsHealthy = IsHealthy,
+                IsMainPartition = IsMainPartition,
                 IsSelected = IsSelected,
                 Is_external = Is_external,
                 Is_lost_partition = Is_lost_partition,
