@@ -371,6 +371,7 @@ namespace WindowsBackUp.Models
             tempVolume.IsEnabled = IsEnabled;
             tempVolume.IsExist = IsExist;
             tempVolume.IsHealthy = IsHealthy;
+            tempVolume.IsMainPartition = IsMainPartition;
             tempVolume.IsSelected = IsSelected;
             tempVolume.Is_external = Is_external;
             tempVolume.Is_lost_partition = Is_lost_partition;
