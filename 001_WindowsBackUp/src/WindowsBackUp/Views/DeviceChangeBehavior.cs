@@ -146,7 +146,7 @@ namespace WindowsBackUp.Views
                             DeviceStatus deviceready;
                             // The wParam event code is turned into a DeviceStatus through its
                             // numeric text.
-                            if (Enum.TryParse(str2, out deviceready))
+                            if (Enum.TryParse(str2, out deviceready) && Enum.IsDefined(typeof(DeviceStatus), deviceready))
                             {
                                 var s = (DeviceBroadcastHeader)Marshal.PtrToStructure(lParam, typeof(DeviceBroadcastHeader));
                                 // Only the device type this code reads as a VolumeBroadcast
@@ -291,7 +291,7 @@ namespace WindowsBackUp.Views
                         {
                             if (UpdateDriveStates(item.DriveMask))
                             {
-                                DispatcherHelper.AsyncRunOnUI(() =>
+                                DispatcherHelper.SyncRunOnUI(() =>
                                 {
                                     SetStatus(item.Status);
                                 });
