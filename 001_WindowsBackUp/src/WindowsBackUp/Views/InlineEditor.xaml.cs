@@ -446,7 +446,7 @@ namespace WindowsBackUp.Views
 
                     // Paths of 260 characters or more are rejected, so at most 259 characters are
                     // accepted.
-                    if (full_path.Length >= 260)
+                    if (parent_path.Length >= 260)
                     {
                         AppLogger3.LogInfo("输入的Word文档路径长度不符合要求");
                         return false;
