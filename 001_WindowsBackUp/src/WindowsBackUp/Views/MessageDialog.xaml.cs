@@ -160,15 +160,15 @@ namespace WindowsBackUp.Views
             // XAML parameters usually arrive as strings, so the parameter is converted to the
             // value's type with the invariant culture: an int value 3 with parameter "3" becomes 3
             // == 3, so the result is false.
-            return !value.Equals(System.Convert.ChangeType(parameter, value.GetType(), System.Globalization.CultureInfo.InvariantCulture));
+            return !value.Equals(value is Enum && parameter is string ? Enum.Parse(value.GetType(), (string)parameter) : System.Convert.ChangeType(parameter, value.GetType(), System.Globalization.CultureInfo.InvariantCulture));
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (value == null || parameter == null) { return Binding.DoNothing; }
-            // value must be a bool, or the cast throws; false writes nothing back, and only true
+            // value must be a bool, or the cast throws; true writes nothing back, and only false
             // pushes the parameter into the source.
-            if (!(bool)value) { return Binding.DoNothing; }
+            if ((bool)value) { return Binding.DoNothing; }
             if (parameter.GetType() == targetType) { return parameter; }
             return System.Convert.ChangeType(parameter, targetType, System.Globalization.CultureInfo.InvariantCulture);
         }
