@@ -3,8 +3,8 @@ using System.Windows.Data;
 namespace WindowsBackUp.Views
 {
     /// <summary>
-    /// Returns true when value does not equal parameter, e.g. value 3 with parameter "3" converts
-    /// the string to int and yields false.
+    /// Returns true when value equals parameter, e.g. value 3 with parameter "3" converts
+    /// the string to int and yields true.
     /// </summary>
     public sealed class BoolEqualityConverter : IValueConverter
     {
@@ -17,9 +17,9 @@ namespace WindowsBackUp.Views
             }
             if (value.GetType() == parameter.GetType())
             {
-                return (!value.Equals(parameter));
+                return (value.Equals(parameter));
             }
-            return (!value.Equals(System.Convert.ChangeType(parameter, value.GetType(), System.Globalization.CultureInfo.InvariantCulture)));
+            return (value.Equals(System.Convert.ChangeType(parameter, value.GetType(), System.Globalization.CultureInfo.InvariantCulture)));
         }
 
         /// <summary>
