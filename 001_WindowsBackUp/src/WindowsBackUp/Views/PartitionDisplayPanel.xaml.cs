@@ -90,7 +90,7 @@ namespace WindowsBackUp.Views
 
             // The shared slider is shown only if either list overflows horizontally; this is
             // decided once, at Loaded.
-            if ( topScrollViewer.ScrollableWidth > 0 || bottomScrollViewer.ScrollableWidth > 0)
+            if ((topScrollViewer != null && topScrollViewer.ScrollableWidth > 0) || (bottomScrollViewer != null && bottomScrollViewer.ScrollableWidth > 0))
             {
                 syncSlider.Visibility = Visibility.Visible;
             }
