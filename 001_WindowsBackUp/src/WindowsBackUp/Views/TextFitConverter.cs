@@ -108,7 +108,7 @@ public sealed class TextFitConverter : IMultiValueConverter {
                 }
             }
 
-            return ellipsis;
+            return length <= 1 ? ellipsis : text.Substring(0, length - 1) + ellipsis;
         }
 
         var head = text.Substring(0, leftCount);
