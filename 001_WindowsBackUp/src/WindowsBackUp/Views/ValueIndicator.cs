@@ -195,13 +195,13 @@ namespace WindowsBackUp.Views
                 return;
             }
 
-            // A Value above the range width keeps the last drawn scale.
-            if (Value > valueSize)
+            // A Value above Maximum keeps the last drawn scale.
+            if (Value - Minimum > valueSize)
             {
                 return; // 如果值超出范围，则不更新
             }
 
-            ScaleTransform.ScaleX = Value / valueSize;
+            ScaleTransform.ScaleX = (Value - Minimum) / valueSize;
 
 
             // The 0.03 floor keeps a sliver visible and the divisor below non-zero. Value 1 of 100
