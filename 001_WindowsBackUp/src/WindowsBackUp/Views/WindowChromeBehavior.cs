@@ -12,23 +12,30 @@ namespace WindowsBackUp.Views
 {
     public sealed class WindowChromeBehavior : Behavior<Window>
     {
+        private CommandBinding closeBinding, minimizeBinding, maximizeBinding;
+
         protected override void OnAttached()
         {
             // Commands raised by elements inside the window route up to these bindings.
-            this.AssociatedObject.CommandBindings.Add(new CommandBinding(SystemCommands.CloseWindowCommand, new ExecutedRoutedEventHandler(OnCloseWindow)));
-            this
-                .AssociatedObject.CommandBindings.Add(new
+            closeBinding = new CommandBinding(SystemCommands.CloseWindowCommand, new ExecutedRoutedEventHandler(OnCloseWindow));
+            this.AssociatedObject.CommandBindings.Add(closeBinding);
+            minimizeBinding = new
                     CommandBinding(SystemCommands.MinimizeWindowCommand, new
-                        ExecutedRoutedEventHandler(OnMinimizeWindow)));
+                        ExecutedRoutedEventHandler(OnMinimizeWindow));
             this
-                .AssociatedObject.CommandBindings.Add(new CommandBinding(SystemCommands
-                    .MaximizeWindowCommand, new ExecutedRoutedEventHandler(OnMaximizeWindow)));
+                .AssociatedObject.CommandBindings.Add(minimizeBinding);
+            maximizeBinding = new CommandBinding(SystemCommands
+                    .MaximizeWindowCommand, new ExecutedRoutedEventHandler(OnMaximizeWindow));
+            this
+                .AssociatedObject.CommandBindings.Add(maximizeBinding);
         }
 
         protected override void OnDetaching()
         {
+            this.AssociatedObject.CommandBindings.Remove(closeBinding);
+            this.AssociatedObject.CommandBindings.Remove(minimizeBinding);
             this
-                .AssociatedObject.CommandBindings.Clear();
+                .AssociatedObject.CommandBindings.Remove(maximizeBinding);
         }
 
         static void OnCloseWindow(object sender, ExecutedRoutedEventArgs e)
