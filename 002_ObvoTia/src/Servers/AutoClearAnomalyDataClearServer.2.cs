@@ -196,7 +196,7 @@ namespace ObvoTia.Servers
                             LoggerHelper.Info("Dir Path Not Exists: " + dirPath);
                         }
 
-                        BackupDataAccessHelper.Instance.UpdateAutoClearSuccessDataAsync(id).ConfigureAwait(false).GetAwaiter();
+                        BackupDataAccessHelper.Instance.UpdateAutoClearSuccessDataAsync(id).ConfigureAwait(false).GetAwaiter().GetResult();
                         result = true;
                         break;
                     }
