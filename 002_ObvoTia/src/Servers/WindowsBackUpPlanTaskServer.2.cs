@@ -162,10 +162,10 @@ namespace ObvoTia.Servers
                     }
                     else if (item.PlanType == 2)
                     {
-                        // Fires when exactly BehavePlanCount boots have passed since the stored
+                        // Fires once at least BehavePlanCount boots have passed since the stored
                         // count. Storing the current count restarts the cycle: stored 10 with
                         // count 3 fires at boot 13, then at 16.
-                        if (item.BehavePlanCount + item.CreatedWindowsStartCount == bootCount)
+                        if (item.BehavePlanCount + item.CreatedWindowsStartCount <= bootCount)
                         {
                             _planIds.Add(item.TaskId);
                             item.CreatedWindowsStartCount = bootCount;
@@ -304,9 +304,11 @@ namespace ObvoTia.Servers
                                 LoggerHelper.Info($"Plan Task Value:{text}");
                                 byte[] bytes = Encoding.UTF8.GetBytes(text + Environment.NewLine);
                                 // Write and flush each wait up to 5 seconds.
-                                client.WriteAsync(bytes, 0, bytes.Length).Wait(5000);
-                                client.FlushAsync().Wait(5000);
-                                return true;
+                                if (client.WriteAsync(bytes, 0, bytes.Length).Wait(5000) && client.FlushAsync().Wait(5000))
+                                {
+                                    return true;
+                                }
+                                LoggerHelper.Info($"Pipe Write Timeout");
                             }
                         }
                     }
