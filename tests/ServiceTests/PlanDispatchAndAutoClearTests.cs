@@ -83,17 +83,19 @@ namespace ServiceTests
             var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             var timed = AddPlan(101, 1, now - 7200, timedPlanTime: 1, timedTimeType: 1);
             var boot = AddPlan(103, 2, now - 60, behavePlanCount: 3, createdStartCount: 10);
+            var missed = AddPlan(104, 2, now - 60, behavePlanCount: 3, createdStartCount: 9); // due at boot 12, which had no check
 
             var received = ListenOnce();
             new WindowsBackUpPlanTaskServer().StartCheckDistributePlanTask();
 
             Assert.True(received.Wait(10000));
-            Assert.Equal(new long[] { 101, 103 }, JsonConvert.DeserializeObject<List<long>>(received.Result).OrderBy(id => id));
+            Assert.Equal(new long[] { 101, 103, 104 }, JsonConvert.DeserializeObject<List<long>>(received.Result).OrderBy(id => id));
             var timedRow = Plan(timed);
             Assert.Equal(0L, timedRow["plan_type"]);
             Assert.Equal(0L, timedRow["timed_plan_time"]);
             Assert.Equal(1L, timedRow["is_deleted"]);
             Assert.Equal(13L, Plan(boot)["created_windows_start_count"]);
+            Assert.Equal(13L, Plan(missed)["created_windows_start_count"]);
             Assert.Equal(0L, Plan(boot)["is_deleted"]);
         }
 

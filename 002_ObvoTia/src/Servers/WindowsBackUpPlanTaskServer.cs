@@ -60,6 +60,8 @@ public class WindowsBackUpPlanTaskServer
     {
         try
         {
+            _isStopServer = false;
+
             if (_timerCheckPlanTask == null)
             {
                 LoggerHelper.Info("BackUp Plan Task Monitor Start Normal");
@@ -172,10 +174,10 @@ public class WindowsBackUpPlanTaskServer
                 }
                 else if (item.PlanType == 2)
                 {
-                    // Matches only when the boot count equals the sum exactly. A plan created at
-                    // count 10 with BehavePlanCount 3 fires at 13; storing 13 as the new base
-                    // makes the next run due at 16.
-                    if ((item.BehavePlanCount + item.CreatedWindowsStartCount) == wsbCOunt) //行为+创建
+                    // Matches once the boot count reaches the sum, also when the due boot ended
+                    // before a check ran. A plan created at count 10 with BehavePlanCount 3 fires
+                    // at 13; storing 13 as the new base makes the next run due at 16.
+                    if ((item.BehavePlanCount + item.CreatedWindowsStartCount) <= wsbCOunt) //行为+创建
                     {
                         _planIds.Add(item.TaskId);
                         item.CreatedWindowsStartCount = wsbCOunt;
@@ -326,9 +328,11 @@ public class WindowsBackUpPlanTaskServer
                             // The message is the serialized id list plus a newline, encoded as
                             // UTF-8.
                             var msgBytes = Encoding.UTF8.GetBytes(data + Environment.NewLine);
-                            pipeClient.WriteAsync(msgBytes, 0, msgBytes.Length).Wait(5000);
-                            pipeClient.FlushAsync().Wait(5000);
-                            return true;
+                            if (pipeClient.WriteAsync(msgBytes, 0, msgBytes.Length).Wait(5000) && pipeClient.FlushAsync().Wait(5000))
+                            {
+                                return true;
+                            }
+                            LoggerHelper.Info($"Pipe Write Timeout");
                         }
                     }
                 }
