@@ -165,9 +165,9 @@ public sealed partial class AutoClearWorker : IDisposable
 					{
 						AppLogger3.LogInfo(ExecutionGuard.GetString(249354570) + path);
 					}
-					// The database update is started but not awaited. Its outcome is not observed,
-					// and a folder already gone is still recorded as cleared.
-					BackupDataAccessHelper.Instance.UpdateAutoClearSuccessDataAsync(id).ConfigureAwait(continueOnCapturedContext: false).GetAwaiter();
+					// The database update is awaited, so its failure is seen here. A folder already
+					// gone is still recorded as cleared.
+					BackupDataAccessHelper.Instance.UpdateAutoClearSuccessDataAsync(id).ConfigureAwait(continueOnCapturedContext: false).GetAwaiter().GetResult();
 					result = true;
 					break;
 				}
