@@ -183,11 +183,11 @@ public static class ArchiveHelper
                 {
                     try
                     {
-                        // Copies overwrite existing files, and a file that fails to copy is
-                        // skipped with no log entry, so true does not mean every file arrived.
+                        // Copies overwrite existing files, and a file that fails to copy stops
+                        // the copy, so true means every file arrived.
                         File.Copy(item, item.Replace(sourceDirectory, destFile), true);
                     }
-                    catch { }
+                    catch { throw; }
                 }
             }
             return true;
