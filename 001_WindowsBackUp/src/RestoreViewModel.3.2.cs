@@ -467,7 +467,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
                     {
                         // Every other pair needs the single partition to hold the whole
                         // SourceItemSize.
-                        item1.IsEnabled = (isMBr || isEnoughSize) && (item1.Total_size >= SourceItemSize);
+                        item1.IsEnabled = (isMBr || diskInfoitem.Total_size >= needLen) && (item1.Total_size >= SourceItemSize);
                         item1.IsCanExtend = isMBr ? false : true;
                         item1.IsChecked = false;
                     }
@@ -617,9 +617,9 @@ public sealed partial class RestoreViewModel : DiskViewModel
         {
             p = diskInfoitem.Partitions[currentIndex - 1];
         }
-        if (p is null)//如果是第一分区，则考虑头部偏移1M
+        if (p is null && partitionInfoitem.Disk_offset < 1 * 1024 * 1024)//如果是第一分区，则考虑头部偏移1M
         {
-            // There is no preceding entry, so the target is first on the disk and every new
+            // There is no preceding entry and the target starts within the first MiB, so every new
             // partition, the first included, gets a 1 MiB gap. 2 partitions need 2,097,152 bytes.
             return needPartCount * 1L * 1024 * 1024;
         }
