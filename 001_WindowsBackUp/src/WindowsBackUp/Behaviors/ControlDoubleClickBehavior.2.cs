@@ -189,7 +189,7 @@ namespace WindowsBackUp.Behaviors
         private static void DisableToggleDoubleClick(object sender, MouseButtonEventArgs e)
         {
             ToggleButton button = sender as ToggleButton;
-            if (button == null)
+            if (button == null || e.ChangedButton != MouseButton.Left)
                 return;
             bool? isChecked = button.IsChecked;
             // An indeterminate (null) state stays null. true becomes false and false becomes true.
