@@ -295,7 +295,7 @@ namespace WindowsBackUp.Views
 
                             // The event code in wParam is turned into a DeviceStatus through its
                             // decimal string.
-                            if (!Enum.TryParse(eventCode.ToString(), out status))
+                            if (!Enum.TryParse(eventCode.ToString(), out status) || !Enum.IsDefined(typeof(DeviceStatus), status))
                             {
                                 return IntPtr.Zero;
                             }
