@@ -266,8 +266,8 @@ public class WindowsBackUpPlanTaskServer
     /// <summary>
     /// First makes sure the app process is running, trying to start it up to five times with 20
     /// seconds after each try (at most 100 seconds). It then connects to the local pipe as a
-    /// write-only client and sends the ids. Returns true once the write and flush have been issued
-    /// on a connected pipe; a stop request, a failed app start or three failed connects give false.
+    /// write-only client and sends the ids. Returns true once the write and flush have finished within
+    /// five seconds each; a stop request, a failed app start or three failed tries give false.
     /// </summary>
     private bool ConnectPipeWithRetry(string pipeName, int timeoutMs, int maxRetry, string wpfExePath, string wpfProcessName)
     {
