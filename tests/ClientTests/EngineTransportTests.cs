@@ -1,4 +1,4 @@
-// Issue 10: the client's own pipe clients (SharedMemoryPipeClient, BackUpPipeClient) against the engine
+// The client's own pipe clients (SharedMemoryPipeClient, BackUpPipeClient) against the engine
 // stand-in (stubs/Engine). Under Mono named shared memory and named events are seen inside one process
 // only, so the stand-in's EngineHost serves in this process under the names the client computes, while the
 // client starts the launcher at its own engine path (idle, BASELIB_STANDIN_IDLE=1) and finds it by name.

@@ -1,4 +1,4 @@
-// Issue 17: the rescue media's download (address from AppConfig, the download client, the config and the
+// The rescue media's download (address from AppConfig, the download client, the config and the
 // MD5 check as RescueUsbViewModel runs them) and its format and burn steps through PipeClient against the
 // engine stand-in. RescueUsbViewModel reports its results through the WPF dispatcher, which does not load
 // under Mono, so the tests stop at the client's non-WPF classes it calls.
