@@ -243,7 +243,7 @@ public sealed class FileBrowserViewModel : ViewModelBase
         // The trailing backslash makes Path.Combine build each entry's full path as "D:\name".
         path = !path.EndsWith(@"\") ? path + @"\" : path;
         var findPath = Path.Combine(path, @"*.*");
-        var flieHandle = NativeMethods.avu(findPath, ref aa);
+        var flieHandle = NativeMethods.FindFirstFile(findPath, ref aa);
         // A handle of -1 means nothing was returned, so the list stays empty.
         if (flieHandle != new IntPtr(-1))
         {
@@ -300,10 +300,10 @@ public sealed class FileBrowserViewModel : ViewModelBase
                     this.FileOrFolderInfos.Add(fileOrFolder);
                 }
             }
-            while (NativeMethods.avu(flieHandle, ref aa));
-            // awb is called on the handle once the loop ends, and only when avu returned a valid
+            while (NativeMethods.FindNextFile(flieHandle, ref aa));
+            // FindClose is called on the handle once the loop ends, and only when FindFirstFile returned a valid
             // handle.
-            NativeMethods.awb(flieHandle);
+            NativeMethods.FindClose(flieHandle);
         }
 
         // Sorts with FileOrFolderComparer and replaces the whole collection, which raises
@@ -467,12 +467,12 @@ public sealed class FileBrowserViewModel : ViewModelBase
 
 
     /// <summary>
-    /// Returns true only when hxp does not return 0xFFFFFFFF and bit 16 is set, which is the value
+    /// Returns true only when GetFileAttributes does not return 0xFFFFFFFF and bit 16 is set, which is the value
     /// of FileAttributes.Directory.
     /// </summary>
     public static bool IsDirectoryPath(string path)
     {
-        var attr = NativeMethods.hxp(path);
+        var attr = NativeMethods.GetFileAttributes(path);
         const uint INVALID_FILE_ATTRIBUTES = 0xFFFFFFFF;
         return attr != INVALID_FILE_ATTRIBUTES && (attr & 16u) != 0;
     }

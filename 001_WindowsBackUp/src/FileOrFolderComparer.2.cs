@@ -10,7 +10,7 @@ public sealed class FileOrFolderComparer : IComparer<FileOrFolderInfo>
         if (x.IsDirectory != y.IsDirectory)
             return y.IsDirectory.CompareTo(x.IsDirectory);
 
-        return NativeMethods.gsb(x.Name, y.Name);
+        return NativeMethods.StrCmpLogicalW(x.Name, y.Name);
     }
     #endregion
 }

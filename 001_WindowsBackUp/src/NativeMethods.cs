@@ -1,6 +1,5 @@
 /*
  * The client's Win32 calls (kernel32, shlwapi, user32) and the identity of this client process.
- * avu/awb/gsb/hxm/hxp are the obfuscated names some callers still use for the same calls.
  */
 using System;
 using System.Collections.Concurrent;
@@ -74,16 +73,16 @@ public static class NativeMethods
     private static extern bool CloseNativeHandle(IntPtr hObject);
 
     [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode, EntryPoint = "FindFirstFileW")]
-    public static extern IntPtr avu(string lpFileName, ref FindFileData lpFindFileData);
+    public static extern IntPtr FindFirstFile(string lpFileName, ref FindFileData lpFindFileData);
 
     [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode, EntryPoint = "FindNextFileW")]
-    public static extern bool avu(IntPtr hFindFile, ref FindFileData lpFindFileData);
+    public static extern bool FindNextFile(IntPtr hFindFile, ref FindFileData lpFindFileData);
 
     [DllImport("kernel32.dll", SetLastError = true, EntryPoint = "FindClose")]
-    public static extern bool awb(IntPtr hFindFile);
+    public static extern bool FindClose(IntPtr hFindFile);
 
     [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode, EntryPoint = "GetFileAttributesW")]
-    public static extern uint hxp(string lpFileName);
+    public static extern uint GetFileAttributes(string lpFileName);
 
     [DllImport("kernel32.dll", SetLastError = true, EntryPoint = "GlobalMemoryStatusEx")]
     private static extern bool GlobalMemoryStatusEx(ref SystemMemoryInfo lpBuffer);
@@ -94,20 +93,11 @@ public static class NativeMethods
     [DllImport("shlwapi.dll", CharSet = CharSet.Unicode)]
     public static extern int StrCmpLogicalW(string psz1, string psz2);
 
-    [DllImport("shlwapi.dll", CharSet = CharSet.Unicode, EntryPoint = "StrCmpLogicalW")]
-    public static extern int gsb(string psz1, string psz2);
-
     [DllImport("user32.dll")]
     public static extern IntPtr MonitorFromWindow(IntPtr hwnd, uint dwFlags);
 
-    [DllImport("user32.dll", EntryPoint = "MonitorFromWindow")]
-    public static extern IntPtr hxm(IntPtr hwnd, uint dwFlags);
-
     [DllImport("user32.dll", CharSet = CharSet.Auto)]
     public static extern bool GetMonitorInfo(IntPtr hMonitor, [In, Out] MONITORINFO lpmi);
-
-    [DllImport("user32.dll", CharSet = CharSet.Auto, EntryPoint = "GetMonitorInfo")]
-    public static extern bool avu(IntPtr hMonitor, [In, Out] MONITORINFO lpmi);
 
     /// <summary>
     /// Physical memory and page file of the system, in bytes.
@@ -137,14 +127,6 @@ public static class NativeMethods
     public static bool IsErrorExitCode(int exitCode)
     {
         return exitCode != 0;
-    }
-
-    /// <summary>
-    /// The obfuscated name under which PipeClient2 calls IsErrorExitCode.
-    /// </summary>
-    public static bool PathFileExists(int exitCode)
-    {
-        return IsErrorExitCode(exitCode);
     }
 
     /// <summary>

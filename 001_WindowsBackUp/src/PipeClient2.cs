@@ -310,9 +310,9 @@ public sealed class PipeClient2 : PipeServiceClient
                 // Blocks with no timeout until the helper exits.
                 serviceProcess.WaitForExit();
                 AppLogger3.LogInfo($@"当前队列清理工具进程退出，退出码为:{serviceProcess?.ExitCode}");
-                // result is true only when NativeMethods.PathFileExists returns false for the exit
+                // result is true only when NativeMethods.IsErrorExitCode returns false for the exit
                 // code; -2 is passed if serviceProcess has become null.
-                if (!NativeMethods.PathFileExists(serviceProcess?.ExitCode ?? -2))
+                if (!NativeMethods.IsErrorExitCode(serviceProcess?.ExitCode ?? -2))
                 {
                     result = true;
                 }

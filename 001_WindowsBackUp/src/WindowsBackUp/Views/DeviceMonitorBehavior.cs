@@ -234,12 +234,12 @@ namespace WindowsBackUp.Views
                 MINMAXINFO mmi = (MINMAXINFO) Marshal.PtrToStructure(lParam, typeof(MINMAXINFO));
 
                 // 获取用于安置窗口的最接近矩形的句柄
-                IntPtr monitorHandle = NativeMethods.hxm(hwnd, 2);
+                IntPtr monitorHandle = NativeMethods.MonitorFromWindow(hwnd, 2);
 
                 if (monitorHandle != IntPtr.Zero)
                 {
                     MONITORINFO monitorInfo = new MONITORINFO();
-                    NativeMethods.avu(monitorHandle, monitorInfo);
+                    NativeMethods.GetMonitorInfo(monitorHandle, monitorInfo);
                     RECT rcWorkArea = monitorInfo.rcWork;
                     RECT rcMonitorArea = monitorInfo.rcMonitor;
                     // Position is the work area's offset inside the monitor, and size is the work
