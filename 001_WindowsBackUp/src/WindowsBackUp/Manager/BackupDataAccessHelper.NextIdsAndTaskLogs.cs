@@ -54,7 +54,7 @@ namespace WindowsBackUp.Manager
             }
         }
 
-#if false // repeats the built copy in BackupDataAccessHelper.cs / .2.cs (README, "Left out of the build")
+#if false // repeats the built copy in BackupDataAccessHelper.cs / .LogsPlansAndClearPaths.cs (README, "Left out of the build")
         /// <summary>根据类型获取备份任务</summary>
         public async Task<List<BackupTask>> GetBackupTasksByTypeAsync(BackupType backupType)
         {
@@ -118,7 +118,7 @@ namespace WindowsBackUp.Manager
             return dataTable.Rows.Count;
         }
 
-#if false // repeats the built copy in BackupDataAccessHelper.cs / .2.cs (README, "Left out of the build")
+#if false // repeats the built copy in BackupDataAccessHelper.cs / .LogsPlansAndClearPaths.cs (README, "Left out of the build")
         /// <summary>根据任务ID删除日志</summary>
         public async Task<int> DeleteTaskLogsByTaskIdAsync(long taskId)
         {
@@ -131,7 +131,7 @@ namespace WindowsBackUp.Manager
         #endregion
 
         #region 计划任务执行信息相关
-#if false // repeats the built copy in BackupDataAccessHelper.cs / .2.cs (README, "Left out of the build")
+#if false // repeats the built copy in BackupDataAccessHelper.cs / .LogsPlansAndClearPaths.cs (README, "Left out of the build")
         /// <summary>更新计划任务</summary>
         public async Task<bool> UpdateTaskExecutePlanAsync(TaskExecutePlanInfo plan)
         {
@@ -161,7 +161,7 @@ namespace WindowsBackUp.Manager
         }
 #endif
 
-#if false // repeats the built copy in BackupDataAccessHelper.cs / .2.cs (README, "Left out of the build")
+#if false // repeats the built copy in BackupDataAccessHelper.cs / .LogsPlansAndClearPaths.cs (README, "Left out of the build")
         /// <summary>逻辑删除计划任务</summary>
         public async Task<bool> SoftDeleteTaskExecutePlanAsync(long taskExecutePlanId)
         {
