@@ -1,4 +1,4 @@
-// The client's own pipe server (PipeServer, NamedPipeService.cs) receives the line that the
+// The client's own pipe server (PipeServer, PipeServer.cs) receives the line that the
 // service's own sending code (WindowsBackUpPlanTaskServer.ConnectPipeWithRetry) writes and hands the ids
 // to ScheduledTaskRunner, the last class on that path without WPF (README, "From the service's pipe to a
 // running backup"). The client's pipe name is hidden by the string table, so the service's code is
