@@ -11,10 +11,6 @@ using WindowsBackUp.Helper;
 
 public static class AppLogger2
 {
-    public static void clq(UsageEventType category, UiEventType action, string label) => Report(category, action, label, false);
-
-    public static void clq(UsageEventType category, UiEventType action, Dictionary<string, string> labels) => Report(category, action, labels);
-
     public static void LogEvent(UsageEventType category, UiEventType action, string label) => Report(category, action, label, false);
 
     public static void LogEvent(UsageEventType category, UiEventType action, Dictionary<string, string> labels) => Report(category, action, labels);

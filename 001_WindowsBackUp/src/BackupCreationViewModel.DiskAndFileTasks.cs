@@ -47,7 +47,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             // isLoaded was set, and the flag is then cleared so later attempts do not repeat it.
             if (isLoaded)
             {
-                AppLogger2.clq(UsageEventType.Backup, UiEventType.DiskSizeRefresh, StringResources.eco(1379940852));
+                AppLogger2.LogEvent(UsageEventType.Backup, UiEventType.DiskSizeRefresh, StringResources.eco(1379940852));
                 isLoaded = false;
             }
             #endregion
@@ -64,7 +64,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                 // An empty save path stops the attempt before the confirm dialog is shown; passing
                 // null for the second button leaves the message with a single button.
                 AppLogger3.LogError(StringResources.eco(1379942297));
-                DialogService.ShowConfirmDialog(Localizer.fwb(StringResources.eco(1379939818)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Info);
+                DialogService.ShowConfirmDialog(Localizer.Translate(StringResources.eco(1379939818)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Info);
                 return;
             }
             else if (DiskPartitionInfoCollection == null || DiskPartitionInfoCollection.All((a) => a.IsSelectedCheck == false))
@@ -73,7 +73,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                 // the same way. This check is per disk, while the counts below are per child
                 // partition.
                 AppLogger3.LogError(StringResources.eco(1379942309));
-                DialogService.ShowConfirmDialog(Localizer.fwb(StringResources.eco(1379939818)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Info);
+                DialogService.ShowConfirmDialog(Localizer.Translate(StringResources.eco(1379939818)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Info);
                 return;
             }
             #endregion
@@ -81,34 +81,34 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             // The confirmation text is filled from three values: the selected child partitions
             // across all disks, the destination, and the default task name. For example, two disks
             // with 1 and 2 selected children give a count of 3.
-            string planname = string.Format(Localizer.fwb(StringResources.eco(1379942256)),
+            string planname = string.Format(Localizer.Translate(StringResources.eco(1379942256)),
                 DiskPartitionInfoCollection.SelectMany(a => a.Partitions).Count(a => a.IsSelected),
                 DiskbackupStorageLocation,
                 BackupDataAccessHelper.Instance.GenerateDefaultTaskName(BackupType.Disk, DiskBackupName));
             // If the user declines, the method returns with nothing stored; only the outcome of
             // the confirm event is logged.
-            if (!DialogService.ShowConfirmDialog(planname, Localizer.fwb(StringResources.eco(1379994538)), Localizer.fwb(StringResources.eco(1379993552)), MessageLevel.Info))
+            if (!DialogService.ShowConfirmDialog(planname, Localizer.Translate(StringResources.eco(1379994538)), Localizer.Translate(StringResources.eco(1379993552)), MessageLevel.Info))
             {
-                AppLogger2.clq(UsageEventType.Backup, UiEventType.DiskBackupConfirm, StringResources.eco(1380031773));
+                AppLogger2.LogEvent(UsageEventType.Backup, UiEventType.DiskBackupConfirm, StringResources.eco(1380031773));
                 return;
             }
-            AppLogger2.clq(UsageEventType.Backup, UiEventType.DiskBackupConfirm, StringResources.eco(1380023432));
+            AppLogger2.LogEvent(UsageEventType.Backup, UiEventType.DiskBackupConfirm, StringResources.eco(1380023432));
 
             // Registration is checked only after the user has confirmed, with
             // ActionSource.CreateDisk formatted into the tag. A false result ends the attempt.
             if (!CheckRegistration(string.Format(StringResources.eco(1380007575), ActionSource.CreateDisk)))
             {
-                AppLogger2.clq(UsageEventType.Backup, UiEventType.ProcessCheck, StringResources.eco(1379993568));
+                AppLogger2.LogEvent(UsageEventType.Backup, UiEventType.ProcessCheck, StringResources.eco(1379993568));
                 return;
             }
-            AppLogger2.clq(UsageEventType.Backup, UiEventType.ProcessCheck, StringResources.eco(1379993581));
+            AppLogger2.LogEvent(UsageEventType.Backup, UiEventType.ProcessCheck, StringResources.eco(1379993581));
 
             #region 验证路径
             // The destination is validated after registration. A false result ends the attempt,
             // and only a usage event is logged here.
             if (!ValidateDestinationPath(DiskbackupStorageLocation))
             {
-                AppLogger2.clq(UsageEventType.Backup, UiEventType.StorageLocationCheck, StringResources.eco(1380004812));
+                AppLogger2.LogEvent(UsageEventType.Backup, UiEventType.StorageLocationCheck, StringResources.eco(1380004812));
                 return;
             }
             #endregion
@@ -138,7 +138,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                 // false, a message is shown and nothing is stored.
                 if (!FileEnumeration.cnm(targetFilePath))
                 {
-                    DialogService.ShowConfirmDialog(Localizer.fwb(StringResources.eco(1379940688)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Info);
+                    DialogService.ShowConfirmDialog(Localizer.Translate(StringResources.eco(1379940688)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Info);
                     return;
                 }
 
@@ -225,7 +225,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                 // The dialog text is the localized error plus a separator and the exception
                 // message.
                 AppLogger3.LogError(StringResources.eco(1379940636) + ex.Message);
-                DialogService.ShowAsyncMessage(Localizer.fwb(StringResources.eco(1380056258)) + StringResources.eco(1380052337) + ex.Message, Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Info);
+                DialogService.ShowAsyncMessage(Localizer.Translate(StringResources.eco(1380056258)) + StringResources.eco(1380052337) + ex.Message, Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Info);
             }
 
             #endregion
@@ -354,7 +354,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                 if (!File.Exists(tempPath) && !Directory.Exists(tempPath))
                 {
                     addErrors.Add(CopyErrorKind.PathNotExist);
-                    DialogService.ShowConfirmDialog(string.Format(Localizer.fwb(StringResources.eco(1380028011)), Path.GetFileName(tempPath)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Info);
+                    DialogService.ShowConfirmDialog(string.Format(Localizer.Translate(StringResources.eco(1380028011)), Path.GetFileName(tempPath)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Info);
                     continue;
                 }
 
@@ -388,13 +388,13 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                 // show the same dialog as a missing path, and the loop continues.
                 addErrors.Add(CopyErrorKind.NoPermission);
                 AppLogger3.LogWarn(StringResources.eco(1380027912) + tempPath + StringResources.eco(1380028375) + notAuth.Message);
-                DialogService.ShowConfirmDialog(string.Format(Localizer.fwb(StringResources.eco(1380028011)), Path.GetFileName(tempPath)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Info);
+                DialogService.ShowConfirmDialog(string.Format(Localizer.Translate(StringResources.eco(1380028011)), Path.GetFileName(tempPath)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Info);
             }
             catch (Exception ex)
             {
                 addErrors.Add(CopyErrorKind.Unknown);
                 AppLogger3.LogWarn(StringResources.eco(1380027912) + tempPath + StringResources.eco(1380028375) + ex.Message);
-                DialogService.ShowConfirmDialog(string.Format(Localizer.fwb(StringResources.eco(1380028011)), Path.GetFileName(tempPath)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Info);
+                DialogService.ShowConfirmDialog(string.Format(Localizer.Translate(StringResources.eco(1380028011)), Path.GetFileName(tempPath)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Info);
             }
         }
 
@@ -432,7 +432,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             file.CheckFileExists = true;
             file.CheckPathExists = true;
             //加入文件过滤器
-            file.Filter = Localizer.fwb(StringResources.eco(1380028071));
+            file.Filter = Localizer.Translate(StringResources.eco(1380028071));
             if (file.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 // All chosen files are sent in one batch with LoadMode.Files.
@@ -451,7 +451,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         // LoadMode.Folder.
         using (FolderBrowserDialog dlg = new FolderBrowserDialog())
         {
-            dlg.Description = Localizer.fwb(StringResources.eco(1380027975));
+            dlg.Description = Localizer.Translate(StringResources.eco(1380027975));
             dlg.ShowNewFolderButton = false;
             if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
@@ -480,7 +480,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
 
         using (FolderBrowserDialog dlg = new FolderBrowserDialog())
         {
-            dlg.Description = Localizer.fwb(StringResources.eco(1379939818));
+            dlg.Description = Localizer.Translate(StringResources.eco(1379939818));
             dlg.ShowNewFolderButton = true;
             // The folder is stored only if it passes ValidateDestinationPath.
             // FileBackupStorageLocation is then derived from it by GetBackupTargetPath, so the two
@@ -502,8 +502,8 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         {
             return;
         }
-        if (!DialogService.ShowConfirmDialog(string.Format(Localizer.fwb(StringResources.eco(1379926046)), pathInstance.Name),
-            Localizer.fwb(StringResources.eco(1379994538)), Localizer.fwb(StringResources.eco(1379993552)), MessageLevel.Info))
+        if (!DialogService.ShowConfirmDialog(string.Format(Localizer.Translate(StringResources.eco(1379926046)), pathInstance.Name),
+            Localizer.Translate(StringResources.eco(1379994538)), Localizer.Translate(StringResources.eco(1379993552)), MessageLevel.Info))
         {
             return;
         }
@@ -569,7 +569,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         // An empty source list is rejected before any path or size work.
         if (FileBackupSources.Count == 0)
         {
-            DialogService.ShowConfirmDialog(Localizer.fwb(StringResources.eco(1379926470)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Info);
+            DialogService.ShowConfirmDialog(Localizer.Translate(StringResources.eco(1379926470)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Info);
             return;
         }
         // An empty location is first filled from GetBackupTargetPath. Only if it is still empty
@@ -580,7 +580,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         }
         if (string.IsNullOrWhiteSpace(FileBackupStorageLocation))
         {
-            DialogService.ShowConfirmDialog(Localizer.fwb(StringResources.eco(1379939818)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Info);
+            DialogService.ShowConfirmDialog(Localizer.Translate(StringResources.eco(1379939818)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Info);
             return;
         }
 
@@ -618,14 +618,14 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         // FileEnumeration.cnn gates the target path, and its own message is shown when it fails.
         if (!FileEnumeration.cnn(targetDirPath))
         {
-            DialogService.ShowConfirmDialog(Localizer.fwb(StringResources.eco(1380025122)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Info);
+            DialogService.ShowConfirmDialog(Localizer.Translate(StringResources.eco(1380025122)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Info);
             return;
         }
 
         // The three-way dialog shows the raw byte sum even when some sizes are unknown. Any choice
         // other than Confirm ends the attempt.
         DialogChoice choice = DialogService.ShowOptionDialog(
-            string.Format(Localizer.fwb(StringResources.eco(1379926507)),
+            string.Format(Localizer.Translate(StringResources.eco(1379926507)),
             FormatByteSize(estimatedBackupSize),
             FileBackupStorageLocation,
             backupName));
@@ -653,7 +653,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
 
         // The extra confirmation is asked only when IsStorageOffSystemDisk is true, and declining
         // it ends the attempt.
-        if (IsStorageOffSystemDisk() && !DialogService.ShowConfirmDialog(Localizer.fwb(StringResources.eco(1379926415)), Localizer.fwb(StringResources.eco(1379994538)), Localizer.fwb(StringResources.eco(1379993552)), MessageLevel.Info))
+        if (IsStorageOffSystemDisk() && !DialogService.ShowConfirmDialog(Localizer.Translate(StringResources.eco(1379926415)), Localizer.Translate(StringResources.eco(1379994538)), Localizer.Translate(StringResources.eco(1379993552)), MessageLevel.Info))
         {
             return;
         }
@@ -768,7 +768,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             // Any failure during storage is logged and shown with its message. Rows written before
             // the failure stay in place.
             AppLogger3.LogError(StringResources.eco(1379926377) + ex.Message);
-            DialogService.ShowAsyncMessage(Localizer.fwb(StringResources.eco(1380056258)) + StringResources.eco(1380052337) + ex.Message, Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Info);
+            DialogService.ShowAsyncMessage(Localizer.Translate(StringResources.eco(1380056258)) + StringResources.eco(1380052337) + ex.Message, Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Info);
         }
     }
     #endregion private methods

@@ -41,7 +41,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         {
             if (isLoaded)
             {
-                AppLogger2.clq(UsageEventType.BackupCreate, UiEventType.FirstOperation, StringResources.eco(1379940852));
+                AppLogger2.LogEvent(UsageEventType.BackupCreate, UiEventType.FirstOperation, StringResources.eco(1379940852));
                 isLoaded = false;
             }
             AppLogger3.LogInfo(StringResources.eco(1379940842));
@@ -51,24 +51,24 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             // confirmation is asked or logged.
             if (string.IsNullOrEmpty(BackupStorageLocation))
             {
-                DialogService.ShowConfirmDialog(Localizer.fwb(StringResources.eco(1379939818)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Warning);
+                DialogService.ShowConfirmDialog(Localizer.Translate(StringResources.eco(1379939818)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Warning);
                 return;
             }
             // A false result means the user declined: the decline is logged and nothing is
             // created.
-            if (!DialogService.ShowConfirmDialog(Localizer.fwb(StringResources.eco(1379940749)), Localizer.fwb(StringResources.eco(1379994538)), Localizer.fwb(StringResources.eco(1379993552)), MessageLevel.Warning))
+            if (!DialogService.ShowConfirmDialog(Localizer.Translate(StringResources.eco(1379940749)), Localizer.Translate(StringResources.eco(1379994538)), Localizer.Translate(StringResources.eco(1379993552)), MessageLevel.Warning))
             {
-                AppLogger2.clq(UsageEventType.BackupCreate, UiEventType.ConfirmBackup, StringResources.eco(1380031773));
+                AppLogger2.LogEvent(UsageEventType.BackupCreate, UiEventType.ConfirmBackup, StringResources.eco(1380031773));
                 return;
             }
-            AppLogger2.clq(UsageEventType.BackupCreate, UiEventType.ConfirmBackup, StringResources.eco(1380023432));
+            AppLogger2.LogEvent(UsageEventType.BackupCreate, UiEventType.ConfirmBackup, StringResources.eco(1380023432));
             // The prompt text is a resource format string filled with ActionSource.Create.
             if (!CheckRegistration(string.Format(StringResources.eco(1380007575), ActionSource.Create)))
             {
-                AppLogger2.clq(UsageEventType.BackupCreate, UiEventType.RegisterCheck, StringResources.eco(1379993568));
+                AppLogger2.LogEvent(UsageEventType.BackupCreate, UiEventType.RegisterCheck, StringResources.eco(1379993568));
                 return;
             }
-            AppLogger2.clq(UsageEventType.BackupCreate, UiEventType.RegisterCheck, StringResources.eco(1379993581));
+            AppLogger2.LogEvent(UsageEventType.BackupCreate, UiEventType.RegisterCheck, StringResources.eco(1379993581));
             // Registration must pass before the path and free-space checks run; each of these
             // simply returns on failure, with no further logging here.
             if (!ValidateDestinationPath(DiskbackupStorageLocation))
@@ -82,7 +82,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             {
                 return;
             }
-            AppLogger2.clq(UsageEventType.BackupCreate, UiEventType.RegisterCheck, StringResources.eco(1379993581));
+            AppLogger2.LogEvent(UsageEventType.BackupCreate, UiEventType.RegisterCheck, StringResources.eco(1379993581));
 
             try
             {
@@ -101,7 +101,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                 // nothing is recorded.
                 if (!FileEnumeration.cnm(totalStorageAddress))
                 {
-                    DialogService.ShowConfirmDialog(Localizer.fwb(StringResources.eco(1379940688)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Warning);
+                    DialogService.ShowConfirmDialog(Localizer.Translate(StringResources.eco(1379940688)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Warning);
                     return;
                 }
                 if (!Directory.Exists(totalStorageAddress))
@@ -173,7 +173,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                 // The task row may already exist here if the failure came after
                 // CreateBackupTaskAsync. The exception message is appended to the dialog text.
                 AppLogger3.LogError(StringResources.eco(1379940636) + ex.Message);
-                DialogService.ShowAsyncMessage(Localizer.fwb(StringResources.eco(1380056258)) + StringResources.eco(1380052337) + ex.Message, Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Warning);
+                DialogService.ShowAsyncMessage(Localizer.Translate(StringResources.eco(1380056258)) + StringResources.eco(1380052337) + ex.Message, Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Warning);
             }
         }
         catch (Exception ex)
@@ -295,7 +295,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             return;
         if (isLoaded)
         {
-            AppLogger2.clq(UsageEventType.BackupCreate, UiEventType.FirstOperation, StringResources.eco(1379939226));
+            AppLogger2.LogEvent(UsageEventType.BackupCreate, UiEventType.FirstOperation, StringResources.eco(1379939226));
             isLoaded = false;
         }
 
@@ -349,7 +349,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             return;
         if (isLoaded)
         {
-            AppLogger2.clq(UsageEventType.BackupCreate, UiEventType.FirstOperation, StringResources.eco(1379939226));
+            AppLogger2.LogEvent(UsageEventType.BackupCreate, UiEventType.FirstOperation, StringResources.eco(1379939226));
             isLoaded = false;
         }
 
@@ -433,14 +433,14 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         {
             if (isLoaded)
             {
-                AppLogger2.clq(UsageEventType.BackupCreate, UiEventType.FirstOperation, StringResources.eco(1379939795));
+                AppLogger2.LogEvent(UsageEventType.BackupCreate, UiEventType.FirstOperation, StringResources.eco(1379939795));
                 isLoaded = false;
             }
             AppLogger3.LogInfo(StringResources.eco(1379941641));
             // The using block disposes the dialog whether or not a folder is chosen.
             using (var btrfbd = new FolderBrowserDialog())
             {
-                btrfbd.Description = Localizer.fwb(StringResources.eco(1379939818));
+                btrfbd.Description = Localizer.Translate(StringResources.eco(1379939818));
                 btrfbd.ShowNewFolderButton = true;
                 if (btrfbd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
@@ -458,7 +458,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                     if (!IsDestinationOutsideSourceDisks(DiskPartitionInfoCollection, selectPath))
                     {
                         AppLogger3.LogWarn(StringResources.eco(1379939744) + selectPath);
-                        if (!DialogService.ShowConfirmDialog(Localizer.fwb(StringResources.eco(1379939656)), Localizer.fwb(StringResources.eco(1379994538)), Localizer.fwb(StringResources.eco(1379993552)), MessageLevel.Warning))
+                        if (!DialogService.ShowConfirmDialog(Localizer.Translate(StringResources.eco(1379939656)), Localizer.Translate(StringResources.eco(1379994538)), Localizer.Translate(StringResources.eco(1379993552)), MessageLevel.Warning))
                         {
                             AppLogger3.LogInfo(StringResources.eco(1379942045));
                             return;

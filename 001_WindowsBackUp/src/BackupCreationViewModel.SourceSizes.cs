@@ -177,12 +177,12 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             }
 
             SizeBytes = 0;
-            SizeText = Localizer.fwb("FileSelectionItemSizeCalculating");
+            SizeText = Localizer.Translate("FileSelectionItemSizeCalculating");
             DisplayPath = ShortenPathForDisplay(FullPath);
 
             // Unsubscribe and MarkDetached pass a new delegate for the same OnLanguageChanged
-            // handler to fwc.
-            Localizer.l1lIll1iIIiii.fwb(new EventHandler<LanguageChangedEventArgs>(OnLanguageChanged));
+            // handler to RemoveChangedHandler.
+            Localizer.LanguageEvents.AddChangedHandler(new EventHandler<LanguageChangedEventArgs>(OnLanguageChanged));
         }
 
         public string FullPath
@@ -231,14 +231,14 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             // not depend on the language.
             if (IsCalculating)
             {
-                SizeText = Localizer.fwb("FileSelectionItemSizeCalculating");
+                SizeText = Localizer.Translate("FileSelectionItemSizeCalculating");
                 RaisePropertyChanged(nameof(SizeText));
             }
         }
 
         internal void Unsubscribe()
         {
-            Localizer.l1lIll1iIIiii.fwc(new EventHandler<LanguageChangedEventArgs>(OnLanguageChanged));
+            Localizer.LanguageEvents.RemoveChangedHandler(new EventHandler<LanguageChangedEventArgs>(OnLanguageChanged));
 
             // A detached item keeps its running calculation; only an attached one is cancelled
             // here.
@@ -266,7 +266,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         internal void MarkDetached()
         {
             isDetached = true;
-            Localizer.l1lIll1iIIiii.fwc(new EventHandler<LanguageChangedEventArgs>(OnLanguageChanged));
+            Localizer.LanguageEvents.RemoveChangedHandler(new EventHandler<LanguageChangedEventArgs>(OnLanguageChanged));
         }
 
         public bool IsCalculating
@@ -293,7 +293,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
 
             IsFolder = Directory.Exists(FullPath);
             SizeBytes = 0;
-            SizeText = Localizer.fwb("FileSelectionItemSizeCalculating");
+            SizeText = Localizer.Translate("FileSelectionItemSizeCalculating");
             IsCalculating = true;
 
             // The token handed out belongs to this run only; a later cancel or completion disposes

@@ -100,7 +100,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
 
     private bool isDropActive;
 
-    private string fileBackupSourceSummary = Localizer.fwb(StringResources.eco(1379936005));
+    private string fileBackupSourceSummary = Localizer.Translate(StringResources.eco(1379936005));
 
     private string diskSourceLabel = StringResources.eco(1380017763);
 
@@ -130,7 +130,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
 
                 if (isLoaded)
                 {
-                    AppLogger2.clq(UsageEventType.options, UiEventType.info,
+                    AppLogger2.LogEvent(UsageEventType.options, UiEventType.info,
                         StringResources.eco(1379936034));
                     isLoaded = false;
                 }
@@ -262,7 +262,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             {
                 if (isLoaded)
                 {
-                    AppLogger2.clq(UsageEventType.options, UiEventType.info,
+                    AppLogger2.LogEvent(UsageEventType.options, UiEventType.info,
                         StringResources.eco(1379936600));
                     isLoaded = false;
                 }
@@ -374,7 +374,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
             {
                 if (isLoaded)
                 {
-                    AppLogger2.clq(UsageEventType.options, UiEventType.info,
+                    AppLogger2.LogEvent(UsageEventType.options, UiEventType.info,
                         StringResources.eco(1379936600));
                     isLoaded = false;
                 }

@@ -1,6 +1,6 @@
 /*
  * Builds usage-statistics records for backup and restore events and passes each one to
- * AppLogger2.clq with a numeric usage category and UI event. Most of the older methods fill a
+ * AppLogger2.LogEvent with a numeric usage category and UI event. Most of the older methods fill a
  * dictionary whose keys are resource strings fetched through StringResources.eco. The newer
  * methods join text fields with a shared separator or a format string instead. Disk details come
  * from PipeClient.GetInstance().CloneDisks(), and task history comes from BackupDataAccessHelper through
@@ -26,7 +26,7 @@ using WindowsBackUp.Views;
 
 /// <summary>
 /// Holds no state apart from the static fields below. Each public method builds one record and
-/// calls AppLogger2.clq once, or returns without logging when a guard fails.
+/// calls AppLogger2.LogEvent once, or returns without logging when a guard fails.
 /// </summary>
 public static class BackupEventLogger
 {
@@ -83,7 +83,7 @@ public static class BackupEventLogger
             // distinct resource key.
             extra.Add(StringResources.eco(1379992417), usedSize + StringResources.eco(1380022215) + totalSize + StringResources.eco(1379993592) + disk_type);
             extra.Add(StringResources.eco(1379994331), string.Format(StringResources.eco(1380007575), SystemInfo.CountInstalledPrograms()));
-            AppLogger2.clq((UsageEventType)1, (UiEventType)3, extra);
+            AppLogger2.LogEvent((UsageEventType)1, (UiEventType)3, extra);
         }
     }
 
@@ -106,7 +106,7 @@ public static class BackupEventLogger
 
         extra.Add(StringResources.eco(1379992438), processingTimeStr);
         extra.Add(StringResources.eco(1379992417), AppConfig.dlk().iej() ? StringResources.eco(1380022241) : StringResources.eco(1380022267));
-        AppLogger2.clq((UsageEventType)2, (UiEventType)6, extra);
+        AppLogger2.LogEvent((UsageEventType)2, (UiEventType)6, extra);
     }
 
     /// <summary>
@@ -139,7 +139,7 @@ public static class BackupEventLogger
             // Fourth value: Backup type
             extra.Add(StringResources.eco(1379994310), GetBackupTypeName(backupType));
 
-            AppLogger2.clq((UsageEventType)5, (UiEventType)15, extra);
+            AppLogger2.LogEvent((UsageEventType)5, (UiEventType)15, extra);
         }
     }
 
@@ -270,7 +270,7 @@ public static class BackupEventLogger
 
         }
 
-        AppLogger2.clq((UsageEventType)5, (UiEventType)17, extra);
+        AppLogger2.LogEvent((UsageEventType)5, (UiEventType)17, extra);
     }
     /// <summary>
     /// Same record shape as LogBackupPlan, but for disk backups: it counts BackupType.Disk tasks,
@@ -355,7 +355,7 @@ public static class BackupEventLogger
             extra.Add(StringResources.eco(1380022145), StringResources.eco(1380022085));
         }
 
-        AppLogger2.clq((UsageEventType)5, (UiEventType)58, extra);
+        AppLogger2.LogEvent((UsageEventType)5, (UiEventType)58, extra);
     }
     /// <summary>
     /// Logs a recovery choice for one disk: whether a file name was given, the system-partition
@@ -379,7 +379,7 @@ public static class BackupEventLogger
         extra.Add(StringResources.eco(1379994331), string.IsNullOrEmpty(fileName) ? StringResources.eco(1380004812) : fileName);
 
         // Send statistical message
-        AppLogger2.clq((UsageEventType)5, (UiEventType)20, extra);
+        AppLogger2.LogEvent((UsageEventType)5, (UiEventType)20, extra);
     }
 
     /// <summary>
@@ -407,7 +407,7 @@ public static class BackupEventLogger
         extra.Add(StringResources.eco(1379994331), string.IsNullOrEmpty(fileName) ? StringResources.eco(1380004812) : fileName);
 
         // 发送统计信息
-        AppLogger2.clq((UsageEventType)5, (UiEventType)61, extra);
+        AppLogger2.LogEvent((UsageEventType)5, (UiEventType)61, extra);
     }
 
     /// <summary>
@@ -444,9 +444,9 @@ public static class BackupEventLogger
 
         // 发送统计信息
         if (isImmediate)
-            AppLogger2.clq((UsageEventType)5, (UiEventType)62, extra);
+            AppLogger2.LogEvent((UsageEventType)5, (UiEventType)62, extra);
         else
-            AppLogger2.clq((UsageEventType)7, (UiEventType)68, extra);
+            AppLogger2.LogEvent((UsageEventType)7, (UiEventType)68, extra);
     }
     /// <summary>
     /// Logs how many documents succeeded (0 when the list is null) and the minutes since the
@@ -476,7 +476,7 @@ public static class BackupEventLogger
             }
         }
         extra.Add(StringResources.eco(1379992417), time);
-        AppLogger2.clq((UsageEventType)6, (UiEventType)24, extra);
+        AppLogger2.LogEvent((UsageEventType)6, (UiEventType)24, extra);
     }
 
     /// <summary>
@@ -519,7 +519,7 @@ public static class BackupEventLogger
             extra.Add(StringResources.eco(1379994331), (targetDisk.Is_external ? StringResources.eco(1380022488) : StringResources.eco(1380022060)) ?? string.Empty);
 
         // 发送统计信息
-        AppLogger2.clq((UsageEventType)7, (UiEventType)25, extra);
+        AppLogger2.LogEvent((UsageEventType)7, (UiEventType)25, extra);
     }
 
     /// <summary>
@@ -565,7 +565,7 @@ public static class BackupEventLogger
                 disks.Where(q => q.Partitions?.Any(p => p.Is_system_partion) == true)?.Count()));
         }
         extra.Add(StringResources.eco(1379994331), isExternal ? StringResources.eco(1380004812) : task.BackupTaskCompleteInfo.Task.TaskName);
-        AppLogger2.clq((UsageEventType)7, (UiEventType)67, extra);
+        AppLogger2.LogEvent((UsageEventType)7, (UiEventType)67, extra);
     }
 
     /// <summary>
@@ -587,7 +587,7 @@ public static class BackupEventLogger
         extra.Add(StringResources.eco(1379992417), string.Format(StringResources.eco(1380007575), errorType));
 
         // 发送统计信息
-        AppLogger2.clq((UsageEventType)14, (UiEventType)80, extra);
+        AppLogger2.LogEvent((UsageEventType)14, (UiEventType)80, extra);
     }
     /// <summary>
     /// Logs the current page and whether the page before it equals the text formatted from
@@ -617,7 +617,7 @@ public static class BackupEventLogger
         extra.Add(StringResources.eco(1379992417), jumpstate);
 
         // 发送统计信息
-        AppLogger2.clq((UsageEventType)4, (UiEventType)13, extra);
+        AppLogger2.LogEvent((UsageEventType)4, (UiEventType)13, extra);
     }
 
     /// <summary>
@@ -628,7 +628,7 @@ public static class BackupEventLogger
     {
         if (AppConfig.dlk().iej())
         {
-            AppLogger2.clq((UsageEventType)4, (UiEventType)14, uid);
+            AppLogger2.LogEvent((UsageEventType)4, (UiEventType)14, uid);
         }
     }
 
@@ -640,7 +640,7 @@ public static class BackupEventLogger
     {
         if ((DateTime.Now - LastCheckTime).TotalSeconds < 60d)
         {
-            AppLogger2.clq((UsageEventType)2, (UiEventType)8, LastCheckResult ? StringResources.eco(1379999854) : StringResources.eco(1379999764));
+            AppLogger2.LogEvent((UsageEventType)2, (UiEventType)8, LastCheckResult ? StringResources.eco(1379999854) : StringResources.eco(1379999764));
         }
     }
 
@@ -666,7 +666,7 @@ public static class BackupEventLogger
         extra.Add(StringResources.eco(1379994331), string.Format(StringResources.eco(1380007575), currentBios));
 
         // 发送统计信息
-        AppLogger2.clq((UsageEventType)13, (UiEventType)50, extra);
+        AppLogger2.LogEvent((UsageEventType)13, (UiEventType)50, extra);
     }
 
     /// <summary>
@@ -687,7 +687,7 @@ public static class BackupEventLogger
         extra.Add(StringResources.eco(1379992417), v ? StringResources.eco(1380004812) : string.Format(StringResources.eco(1380007575), (int)errorType));
 
         // 发送统计信息
-        AppLogger2.clq((UsageEventType)13, (UiEventType)54, extra);
+        AppLogger2.LogEvent((UsageEventType)13, (UiEventType)54, extra);
     }
 
     /// <summary>
@@ -733,7 +733,7 @@ public static class BackupEventLogger
     /// </summary>
     public static void LogThreeCounts(int diskCount, int selectedCount, int totalCount)
     {
-        AppLogger2.clq((UsageEventType)5, (UiEventType)81, string.Format(StringResources.eco(1380023249),
+        AppLogger2.LogEvent((UsageEventType)5, (UiEventType)81, string.Format(StringResources.eco(1380023249),
             ClampToZero(diskCount),
             ClampToZero(selectedCount),
             ClampToZero(totalCount)));
@@ -764,7 +764,7 @@ public static class BackupEventLogger
                 ? StringResources.eco(1380023291)
                 : StringResources.eco(1380004812);
 
-        AppLogger2.clq((UsageEventType)5, (UiEventType)83, string.Format(StringResources.eco(1380023277),
+        AppLogger2.LogEvent((UsageEventType)5, (UiEventType)83, string.Format(StringResources.eco(1380023277),
             source ? StringResources.eco(1380022267) : StringResources.eco(1380022241),
             ClampToZero(totalCount),
             ClampToZero(selectedCount),
@@ -780,7 +780,7 @@ public static class BackupEventLogger
     /// </summary>
     public static void LogTriState(DialogChoice value)
     {
-        AppLogger2.clq((UsageEventType)5, (UiEventType)84, DescribeChoice(value));
+        AppLogger2.LogEvent((UsageEventType)5, (UiEventType)84, DescribeChoice(value));
     }
 
     public static void LogEnabledState(bool userChoice)
@@ -793,7 +793,7 @@ public static class BackupEventLogger
     /// </summary>
     public static void LogFlag(bool userChoice)
     {
-        AppLogger2.clq((UsageEventType)5, (UiEventType)19, userChoice ? StringResources.eco(1379993581) : StringResources.eco(1379993568));
+        AppLogger2.LogEvent((UsageEventType)5, (UiEventType)19, userChoice ? StringResources.eco(1379993581) : StringResources.eco(1379993568));
     }
 
     /// <summary>
@@ -846,7 +846,7 @@ public static class BackupEventLogger
         string planJson)
     {
         TaskProgress matchedTask = ResolveTaskProgress(backupTaskId, addedCount, totalSize, planJson);
-        string duration = string.Format(StringResources.eco(1379994257), Localizer.fwb(StringResources.eco(1380023219)), durationMs);
+        string duration = string.Format(StringResources.eco(1379994257), Localizer.Translate(StringResources.eco(1380023219)), durationMs);
         // A count of -1 in the resolved snapshot prints as FormatCount's negative-value string
         // instead of a number.
         string message = StatusFormatter.CompareStrings(backupIdentifier, duration) + StringResources.eco(1379993592) +
@@ -854,7 +854,7 @@ public static class BackupEventLogger
                          FormatCount(matchedTask.GetFailed()) + StringResources.eco(1379993592) +
                          FormatMegabytes(matchedTask.GetSize());
 
-        AppLogger2.clq(
+        AppLogger2.LogEvent(
             bypassPipe ? UsageEventType.Create : UsageEventType.TaskBackup,
             bypassPipe ? UiEventType.IntoTaskAndBackupFile : UiEventType.InnerTaskBackupFile,
             message);
@@ -893,7 +893,7 @@ public static class BackupEventLogger
         // errorCode was set.
         string failureReason = DescribeFailure(errorCode, resultState == StringResources.eco(1379993581));
 
-        AppLogger2.clq(
+        AppLogger2.LogEvent(
             bypassPipe ? UsageEventType.Create : UsageEventType.TaskBackup,
             bypassPipe ? UiEventType.FinishFirstFileBackup : UiEventType.FinishFileBackup,
             resultState + StringResources.eco(1379993592) +
@@ -911,12 +911,12 @@ public static class BackupEventLogger
     /// </summary>
     public static void LogPhase(ManageEntryPoint extra)
     {
-        AppLogger2.clq((UsageEventType)15, (UiEventType)87, extra.ToString());
+        AppLogger2.LogEvent((UsageEventType)15, (UiEventType)87, extra.ToString());
     }
 
     public static void LogCounts(int diskCount, int selectedCount, int totalCount)
     {
-        AppLogger2.clq((UsageEventType)15, (UiEventType)88, string.Format(StringResources.eco(1380023249),
+        AppLogger2.LogEvent((UsageEventType)15, (UiEventType)88, string.Format(StringResources.eco(1380023249),
             ClampToZero(diskCount),
             ClampToZero(selectedCount),
             ClampToZero(totalCount)));
@@ -935,7 +935,7 @@ public static class BackupEventLogger
     /// </summary>
     public static void LogStateAndCount(bool source, DialogChoice decryptionState, int totalCount)
     {
-        AppLogger2.clq((UsageEventType)15, (UiEventType)90, string.Format(StringResources.eco(1380022078),
+        AppLogger2.LogEvent((UsageEventType)15, (UiEventType)90, string.Format(StringResources.eco(1380022078),
             source ? StringResources.eco(1380019185) : StringResources.eco(1380022837),
             DescribeChoice(decryptionState),
             ClampToZero(totalCount)));
@@ -954,7 +954,7 @@ public static class BackupEventLogger
     {
         TaskProgress matchedTask = ResolveTaskProgress(backupTaskId, totalCount, totalSize, userChoice);
 
-        AppLogger2.clq((UsageEventType)7, (UiEventType)91, FormatMinutesSince(restoreTaskId) + StringResources.eco(1379993592) +
+        AppLogger2.LogEvent((UsageEventType)7, (UiEventType)91, FormatMinutesSince(restoreTaskId) + StringResources.eco(1379993592) +
             FormatCount(matchedTask.GetProcessed()) + StringResources.eco(1379993592) +
             FormatCount(matchedTask.GetFailed()) + StringResources.eco(1379993592) +
             FormatMegabytes(matchedTask.GetSize()) + StringResources.eco(1379993592) +
@@ -963,7 +963,7 @@ public static class BackupEventLogger
 
     public static void LogTriStateValue(DialogChoice value)
     {
-        AppLogger2.clq((UsageEventType)7, (UiEventType)92, DescribeChoice(value));
+        AppLogger2.LogEvent((UsageEventType)7, (UiEventType)92, DescribeChoice(value));
     }
 
     public static void LogBoolState(bool userChoice)
@@ -973,7 +973,7 @@ public static class BackupEventLogger
 
     public static void LogYesNo(bool userChoice)
     {
-        AppLogger2.clq((UsageEventType)7, (UiEventType)93, userChoice ? StringResources.eco(1379993581) : StringResources.eco(1379993568));
+        AppLogger2.LogEvent((UsageEventType)7, (UiEventType)93, userChoice ? StringResources.eco(1379993581) : StringResources.eco(1379993568));
     }
 
     /// <summary>
@@ -998,7 +998,7 @@ public static class BackupEventLogger
                 return;
         }
 
-        AppLogger2.clq((UsageEventType)8, compatibilityAction,
+        AppLogger2.LogEvent((UsageEventType)8, compatibilityAction,
             FormatMegabytes(restoreTaskId) + StringResources.eco(1379993592) +
             FormatMegabytes(backupTaskId) + StringResources.eco(1379993592) +
             FormatMinutes(elapsedTime));
@@ -1028,7 +1028,7 @@ public static class BackupEventLogger
         }
 
         string extra = backupTypeString;
-        AppLogger2.clq((UsageEventType)9, (UiEventType)37, extra);
+        AppLogger2.LogEvent((UsageEventType)9, (UiEventType)37, extra);
     }
 
     /// <summary>
@@ -1054,7 +1054,7 @@ public static class BackupEventLogger
         }
 
         string failureReason = resultType == ReportKind.Success || resultType == ReportKind.Cancelled ? StringResources.eco(1380004812) : DescribeFailure(error, false);
-        AppLogger2.clq((UsageEventType)9, (UiEventType)96, statusString + StringResources.eco(1379993592) + FormatMinutes(DateTime.UtcNow - startTime) + StringResources.eco(1379993592) + failureReason);
+        AppLogger2.LogEvent((UsageEventType)9, (UiEventType)96, statusString + StringResources.eco(1379993592) + FormatMinutes(DateTime.UtcNow - startTime) + StringResources.eco(1379993592) + failureReason);
     }
 
     /// <summary>
@@ -1062,7 +1062,7 @@ public static class BackupEventLogger
     /// </summary>
     public static void LogStage(ArchiveSource state)
     {
-        AppLogger2.clq((UsageEventType)17, (UiEventType)97, state.ToString());
+        AppLogger2.LogEvent((UsageEventType)17, (UiEventType)97, state.ToString());
     }
 
     /// <summary>
@@ -1075,7 +1075,7 @@ public static class BackupEventLogger
         {
             if (string.IsNullOrWhiteSpace(path) || !File.Exists(path))
             {
-                AppLogger2.clq((UsageEventType)17, (UiEventType)98, string.Format(StringResources.eco(1380023135), state));
+                AppLogger2.LogEvent((UsageEventType)17, (UiEventType)98, string.Format(StringResources.eco(1380023135), state));
                 return;
             }
 
@@ -1085,14 +1085,14 @@ public static class BackupEventLogger
             // old. Math.Max with 0 turns a future write date into 0.
             int reportedDaysOld = Math.Max(daysOld, (int)Math.Floor((DateTime.UtcNow.Date - fileInfo.LastWriteTimeUtc.Date).TotalDays));
 
-            AppLogger2.clq((UsageEventType)17, (UiEventType)98, string.Format(StringResources.eco(1380022078),
+            AppLogger2.LogEvent((UsageEventType)17, (UiEventType)98, string.Format(StringResources.eco(1380022078),
                 state,
                 reportedDaysOld,
                 FormatMegabytes(fileInfo.Length)));
         }
         catch
         {
-            AppLogger2.clq((UsageEventType)17, (UiEventType)98, string.Format(StringResources.eco(1380023135), state));
+            AppLogger2.LogEvent((UsageEventType)17, (UiEventType)98, string.Format(StringResources.eco(1380023135), state));
         }
     }
 
@@ -1101,7 +1101,7 @@ public static class BackupEventLogger
     /// </summary>
     public static void LogFourValues(int totalCount, int selectedCount, int sourceProviderCount, long totalItemSize)
     {
-        AppLogger2.clq((UsageEventType)17, (UiEventType)99, string.Format(StringResources.eco(1380023157), ClampToZero(totalCount), ClampToZero(selectedCount), ClampToZero(sourceProviderCount), FormatMegabytes(totalItemSize)));
+        AppLogger2.LogEvent((UsageEventType)17, (UiEventType)99, string.Format(StringResources.eco(1380023157), ClampToZero(totalCount), ClampToZero(selectedCount), ClampToZero(sourceProviderCount), FormatMegabytes(totalItemSize)));
     }
 
     /// <summary>
@@ -1110,12 +1110,12 @@ public static class BackupEventLogger
     /// </summary>
     public static void LogStageDetails(ArchiveSource state, bool observedTerminal, int queueCount, long residualBytes)
     {
-        AppLogger2.clq((UsageEventType)17, (UiEventType)100, string.Format(StringResources.eco(1380023157), state, observedTerminal ? StringResources.eco(1380023067) : StringResources.eco(1380023151), ClampToZero(queueCount), FormatMegabytes(residualBytes)));
+        AppLogger2.LogEvent((UsageEventType)17, (UiEventType)100, string.Format(StringResources.eco(1380023157), state, observedTerminal ? StringResources.eco(1380023067) : StringResources.eco(1380023151), ClampToZero(queueCount), FormatMegabytes(residualBytes)));
     }
 
     public static void LogTriStateOnly(DialogChoice value)
     {
-        AppLogger2.clq((UsageEventType)17, (UiEventType)101, DescribeChoice(value));
+        AppLogger2.LogEvent((UsageEventType)17, (UiEventType)101, DescribeChoice(value));
     }
 
     public static void LogBoolFlag(bool userChoice)
@@ -1129,7 +1129,7 @@ public static class BackupEventLogger
     /// </summary>
     public static void LogStageWithPath(ArchiveSource state, string strategy, int queueCount, long residualBytes)
     {
-        AppLogger2.clq((UsageEventType)17, (UiEventType)102, string.Format(StringResources.eco(1380023157), state, DescribeTargetDrive(strategy), ClampToZero(queueCount), FormatMegabytes(residualBytes)));
+        AppLogger2.LogEvent((UsageEventType)17, (UiEventType)102, string.Format(StringResources.eco(1380023157), state, DescribeTargetDrive(strategy), ClampToZero(queueCount), FormatMegabytes(residualBytes)));
     }
 
     /// <summary>
@@ -1155,7 +1155,7 @@ public static class BackupEventLogger
         // negative-value string and other values print as invariant integers. Processed and
         // remaining go into the format as raw byte counts, not MiB.
         string interval = result == StringResources.eco(1379993581) ? StringResources.eco(1380004812) : (elapsedSeconds == 0 ? StringResources.eco(1380023089) : elapsedSeconds.ToString(CultureInfo.InvariantCulture));
-        AppLogger2.clq((UsageEventType)17, (UiEventType)103, string.Format(StringResources.eco(1380023277),
+        AppLogger2.LogEvent((UsageEventType)17, (UiEventType)103, string.Format(StringResources.eco(1380023277),
             result,
             safeTargetProcessedBytes,
             safeTargetRemainingBytes,
@@ -1171,7 +1171,7 @@ public static class BackupEventLogger
     /// </summary>
     public static void LogStateDetail(bool beforeUserChoice, DialogChoice value)
     {
-        AppLogger2.clq((UsageEventType)17, (UiEventType)104, (beforeUserChoice ? StringResources.eco(1380023075) : StringResources.eco(1380022065)) + StringResources.eco(1379993592) + DescribeChoice(value));
+        AppLogger2.LogEvent((UsageEventType)17, (UiEventType)104, (beforeUserChoice ? StringResources.eco(1380023075) : StringResources.eco(1380022065)) + StringResources.eco(1379993592) + DescribeChoice(value));
     }
 
     public static void LogBoolPair(bool beforeUserChoice, bool value)
@@ -1184,7 +1184,7 @@ public static class BackupEventLogger
     /// </summary>
     public static void LogSimpleEvent()
     {
-        AppLogger2.clq((UsageEventType)10, (UiEventType)38, StringResources.eco(1380023087));
+        AppLogger2.LogEvent((UsageEventType)10, (UiEventType)38, StringResources.eco(1380023087));
     }
 
     /// <summary>
@@ -1197,7 +1197,7 @@ public static class BackupEventLogger
         string addedString = succeeded ? FormatCount(addedCount) : StringResources.eco(1380004812);
         string skippedString = succeeded ? FormatCount(skippedCount) : StringResources.eco(1380004812);
         string residualString = succeeded ? FormatMegabytes(residualBytes) : StringResources.eco(1380004812);
-        AppLogger2.clq((UsageEventType)10, (UiEventType)105, (succeeded ? StringResources.eco(1379993581) : StringResources.eco(1379993568)) +
+        AppLogger2.LogEvent((UsageEventType)10, (UiEventType)105, (succeeded ? StringResources.eco(1379993581) : StringResources.eco(1379993568)) +
             StringResources.eco(1379993592) +
             FormatMinutes(DateTime.UtcNow - startTime) +
             StringResources.eco(1379993592) +
@@ -1216,12 +1216,12 @@ public static class BackupEventLogger
     /// </summary>
     public static void LogElapsedSince(DateTime startTime)
     {
-        AppLogger2.clq((UsageEventType)10, (UiEventType)105, StringResources.eco(1380023490) + FormatMinutes(DateTime.UtcNow - startTime) + StringResources.eco(1380023502));
+        AppLogger2.LogEvent((UsageEventType)10, (UiEventType)105, StringResources.eco(1380023490) + FormatMinutes(DateTime.UtcNow - startTime) + StringResources.eco(1380023502));
     }
 
     public static void LogTriStateEvent(DialogChoice value)
     {
-        AppLogger2.clq((UsageEventType)10, (UiEventType)106, DescribeChoice(value));
+        AppLogger2.LogEvent((UsageEventType)10, (UiEventType)106, DescribeChoice(value));
     }
 
     public static void LogBoolEvent(bool userChoice)
@@ -1234,7 +1234,7 @@ public static class BackupEventLogger
     /// </summary>
     public static void LogSeverity(TaskFilter strategy)
     {
-        AppLogger2.clq((UsageEventType)18, (UiEventType)107, strategy.ToString());
+        AppLogger2.LogEvent((UsageEventType)18, (UiEventType)107, strategy.ToString());
     }
 
     /// <summary>
@@ -1258,7 +1258,7 @@ public static class BackupEventLogger
         }
 
         string failureReason = statusString == StringResources.eco(1379993581) || statusString == StringResources.eco(1380023212) ? StringResources.eco(1380004812) : DescribeFailure(error, false);
-        AppLogger2.clq((UsageEventType)18, (UiEventType)108, string.Format(StringResources.eco(1380023157),
+        AppLogger2.LogEvent((UsageEventType)18, (UiEventType)108, string.Format(StringResources.eco(1380023157),
             statusString,
             ClampToZero(targetEntryCount),
             FormatMinutes(DateTime.UtcNow - startTime),
@@ -1289,7 +1289,7 @@ public static class BackupEventLogger
                 stringBuilder.Append('_').Append(category).Append('_').Append(categoryList.Count(new Func<CopyErrorKind, bool>(q => q == category)));
             }
         }
-        AppLogger2.clq(extra, extra2, stringBuilder.ToString());
+        AppLogger2.LogEvent(extra, extra2, stringBuilder.ToString());
     }
 
     /// <summary>

@@ -26,7 +26,7 @@ public static class BackupLogCommon
         {
             return false;
         }
-        AppLogger2.clq(UsageEventType.TaskBackup, succeeded ? UiEventType.FinishOSBackup : UiEventType.InnerTaskBackup,
+        AppLogger2.LogEvent(UsageEventType.TaskBackup, succeeded ? UiEventType.FinishOSBackup : UiEventType.InnerTaskBackup,
             $"{task.TaskId},{linkedTaskId},{(succeeded ? "Success" : "Fail")}");
         return true;
     }

@@ -454,7 +454,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
     {
         Logger.Info("导入备份历史文件执行任务,选择导入的文件路径");
 
-        AppLogger2.clq(UsageEventType.ArchiveImport, UiEventType.ImportBackupFile, "CreateBackupTask");
+        AppLogger2.LogEvent(UsageEventType.ArchiveImport, UiEventType.ImportBackupFile, "CreateBackupTask");
 
 
         #region 打开文件夹对话框
@@ -477,7 +477,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
         // Paths of 260 characters or more are refused with a warning, and nothing further happens.
         if (backupHistoryFilePath.Length >= 260)
         {
-            DialogService.ShowAsyncMessage(Localizer.fwb(StringResources.eco(1380025122)), Localizer.fwb(StringResources.eco(1380025591)), null, MessageLevel.Warning);
+            DialogService.ShowAsyncMessage(Localizer.Translate(StringResources.eco(1380025122)), Localizer.Translate(StringResources.eco(1380025591)), null, MessageLevel.Warning);
             return;
         }
         #endregion 打开文件夹对话框
@@ -487,7 +487,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
         // whatever its result.
         Messenger.Default.Unregister<BaseLibCommunicationInfo<string>>(this, BackupScenario.BackUpAndRestore);
 
-        AppLogger2.clq(UsageEventType.ArchiveImport, UiEventType.OpenRestoreConfirm, "打开恢复确认窗口");
+        AppLogger2.LogEvent(UsageEventType.ArchiveImport, UiEventType.OpenRestoreConfirm, "打开恢复确认窗口");
 
         CustomDialogResult backupHistoryCheckResult = DialogService.ShowCustomDialog(backupHistoryFilePath, false);
 
@@ -646,7 +646,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
         {
             if (backupHistoryData == null) return;
 
-            if (!DialogService.ShowConfirmDialog(Localizer.fwb(StringResources.eco(1380025844)), Localizer.fwb(StringResources.eco(1379994538)), Localizer.fwb(StringResources.eco(1379993552)), MessageLevel.Warning))
+            if (!DialogService.ShowConfirmDialog(Localizer.Translate(StringResources.eco(1380025844)), Localizer.Translate(StringResources.eco(1379994538)), Localizer.Translate(StringResources.eco(1379993552)), MessageLevel.Warning))
             {
                 return;
             }
@@ -662,7 +662,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
                     .FirstOrDefault();
 
                 var isLatest = latestDocument != null && latestDocument.Archive_Id == backupHistoryData.Archive_Id;
-                AppLogger2.clq(UsageEventType.ArchiveDelete, UiEventType.DeleteArchive, isLatest ? StringResources.eco(1379999854) : StringResources.eco(1379999764));
+                AppLogger2.LogEvent(UsageEventType.ArchiveDelete, UiEventType.DeleteArchive, isLatest ? StringResources.eco(1379999854) : StringResources.eco(1379999764));
             }
 
             // Looks up the bound item by Archive_Id; if none matches, nothing is removed, deleted
@@ -797,7 +797,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
             openFileDialog.Multiselect = true;
             openFileDialog.CheckFileExists = true;
             openFileDialog.CheckPathExists = true;
-            openFileDialog.Filter = Localizer.fwb("FileBackupContent_FileDialogAllFileFilter");
+            openFileDialog.Filter = Localizer.Translate("FileBackupContent_FileDialogAllFileFilter");
 
             if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
@@ -810,7 +810,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
     {
         using (var folderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog())
         {
-            folderBrowserDialog.Description = Localizer.fwb("FileBackupContent_FolderDialogDescription");
+            folderBrowserDialog.Description = Localizer.Translate("FileBackupContent_FolderDialogDescription");
             folderBrowserDialog.ShowNewFolderButton = false;
 
             if (folderBrowserDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -853,8 +853,8 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
                     fileBackupContentUpdates.Add(CopyErrorKind.PathNotExist);
 
                     DialogService.ShowAsyncMessage(
-                        string.Format(Localizer.fwb(StringResources.eco(1380028011)), Path.GetFileName(fullPath)),
-                        Localizer.fwb(StringResources.eco(1379994538)),
+                        string.Format(Localizer.Translate(StringResources.eco(1380028011)), Path.GetFileName(fullPath)),
+                        Localizer.Translate(StringResources.eco(1379994538)),
                         null,
                         MessageLevel.Warning);
 
@@ -891,8 +891,8 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
                 fileBackupContentUpdates.Add(CopyErrorKind.NoPermission);
                 Logger.Warn("添加备份项目失败(" + rawPath + ")：" + ex.Message);
                 DialogService.ShowAsyncMessage(
-                    string.Format(Localizer.fwb(StringResources.eco(1380028011)), Path.GetFileName(rawPath)),
-                    Localizer.fwb(StringResources.eco(1379994538)),
+                    string.Format(Localizer.Translate(StringResources.eco(1380028011)), Path.GetFileName(rawPath)),
+                    Localizer.Translate(StringResources.eco(1379994538)),
                     null,
                     MessageLevel.Warning);
             }
@@ -901,8 +901,8 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
                 fileBackupContentUpdates.Add(CopyErrorKind.Unknown);
                 Logger.Warn("添加备份项目失败(" + rawPath + ")：" + ex.Message);
                 DialogService.ShowAsyncMessage(
-                    string.Format(Localizer.fwb(StringResources.eco(1380028011)), Path.GetFileName(rawPath)),
-                    Localizer.fwb(StringResources.eco(1379994538)),
+                    string.Format(Localizer.Translate(StringResources.eco(1380028011)), Path.GetFileName(rawPath)),
+                    Localizer.Translate(StringResources.eco(1379994538)),
                     null,
                     MessageLevel.Warning);
             }
@@ -935,9 +935,9 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
         var isFolder = item.IsFolder;
 
         var dialogResult = DialogService.ShowChoiceDialog(
-            Localizer.fwb(StringResources.eco(1380028381)),
-            Localizer.fwb(StringResources.eco(1379994538)),
-            Localizer.fwb(StringResources.eco(1379993552)),
+            Localizer.Translate(StringResources.eco(1380028381)),
+            Localizer.Translate(StringResources.eco(1379994538)),
+            Localizer.Translate(StringResources.eco(1379993552)),
             MessageLevel.Warning);
 
         // Any answer other than Confirm leaves the list untouched and logs the choice with the
@@ -984,8 +984,8 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
             else
             {
                 DialogService.ShowAsyncMessage(
-                    string.Format(Localizer.fwb(StringResources.eco(1380028011)), item.Name),
-                    Localizer.fwb(StringResources.eco(1379994538)),
+                    string.Format(Localizer.Translate(StringResources.eco(1380028011)), item.Name),
+                    Localizer.Translate(StringResources.eco(1379994538)),
                     null,
                     MessageLevel.Warning);
             }
@@ -1402,7 +1402,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
 
         // Declining the confirmation logs a cancelled completion directly, because no report is
         // pending yet.
-        if (!DialogService.ShowConfirmDialog(Localizer.fwb(StringResources.eco(1380026135)), Localizer.fwb(StringResources.eco(1379994538)), Localizer.fwb(StringResources.eco(1379993552)), MessageLevel.Warning))
+        if (!DialogService.ShowConfirmDialog(Localizer.Translate(StringResources.eco(1380026135)), Localizer.Translate(StringResources.eco(1379994538)), Localizer.Translate(StringResources.eco(1379993552)), MessageLevel.Warning))
         {
             if (isFilesTask)
             {
@@ -1447,7 +1447,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
         // Paths of 260 characters or more are refused and reported as a failed import.
         if (filePath.Length >= 260)
         {
-            DialogService.ShowAsyncMessage(Localizer.fwb(StringResources.eco(1380025122)), Localizer.fwb(StringResources.eco(1380025591)), null, MessageLevel.Warning);
+            DialogService.ShowAsyncMessage(Localizer.Translate(StringResources.eco(1380025122)), Localizer.Translate(StringResources.eco(1380025591)), null, MessageLevel.Warning);
             ReportImportResult(ReportKind.Failed, ErrorCode.Failed_Unkonow);
             return;
         }
@@ -1598,7 +1598,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
             {
                 Logger.Info(StringResources.eco(1380026779));
                 ReportImportResult(ReportKind.Failed, ErrorCode.Failed_Unkonow);
-                DialogService.ShowAsyncMessage(Localizer.fwb(StringResources.eco(1380026785)), Localizer.fwb(StringResources.eco(1379994538)), string.Empty, MessageLevel.Error);
+                DialogService.ShowAsyncMessage(Localizer.Translate(StringResources.eco(1380026785)), Localizer.Translate(StringResources.eco(1379994538)), string.Empty, MessageLevel.Error);
                 return;
             }
 
@@ -1623,7 +1623,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
                 }
 
                 ReportImportResult(ReportKind.Success, ErrorCode.None);
-                DialogService.ShowAsyncMessage(Localizer.fwb(StringResources.eco(1380026485)), Localizer.fwb(StringResources.eco(1379994538)), string.Empty, MessageLevel.Success);
+                DialogService.ShowAsyncMessage(Localizer.Translate(StringResources.eco(1380026485)), Localizer.Translate(StringResources.eco(1379994538)), string.Empty, MessageLevel.Success);
                 return;
             }
 
@@ -1631,13 +1631,13 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
             // changes nothing.
             Logger.Info(StringResources.eco(1380026376) + backupGuid);
             ReportImportResult(ReportKind.Failed, ErrorCode.Failed_Unkonow);
-            DialogService.ShowAsyncMessage(Localizer.fwb(StringResources.eco(1380026871)), Localizer.fwb(StringResources.eco(1379994538)), string.Empty, MessageLevel.Error);
+            DialogService.ShowAsyncMessage(Localizer.Translate(StringResources.eco(1380026871)), Localizer.Translate(StringResources.eco(1379994538)), string.Empty, MessageLevel.Error);
         }
         catch (Exception ex)
         {
             Logger.Info(StringResources.eco(1380026741) + ex.Message);
             ReportImportResult(ReportKind.Failed, ErrorCode.Failed_Unkonow);
-            DialogService.ShowAsyncMessage(Localizer.fwb(StringResources.eco(1380026785)), Localizer.fwb(StringResources.eco(1379994538)), string.Empty, MessageLevel.Error);
+            DialogService.ShowAsyncMessage(Localizer.Translate(StringResources.eco(1380026785)), Localizer.Translate(StringResources.eco(1379994538)), string.Empty, MessageLevel.Error);
         }
     }
 
@@ -2277,7 +2277,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
             // placeholder and a background calculation starts, while a knownSize of 2048 shows
             // formatted text at once.
             SizeBytes = Math.Max(0L, knownSize ?? 0L);
-            SizeText = knownSize.HasValue ? FormatSize(SizeBytes) : Localizer.fwb(StringResources.eco(1380025052));
+            SizeText = knownSize.HasValue ? FormatSize(SizeBytes) : Localizer.Translate(StringResources.eco(1380025052));
 
             if (!knownSize.HasValue)
             {

@@ -39,7 +39,7 @@ public sealed partial class BackupManager : ViewModelBase2
         if (sendBaseInfo?.Data == null)
         {
             AppLogger3.LogError(string.Format(StringResources.eco(1380056035), taskId));
-            DialogService.ShowAsyncMessage(Localizer.fwb(StringResources.eco(1380055449)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Warning);
+            DialogService.ShowAsyncMessage(Localizer.Translate(StringResources.eco(1380055449)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Warning);
             return null;
         }
         var sourcePaths = sendBaseInfo.Data.Selected_source_paths;
@@ -53,7 +53,7 @@ public sealed partial class BackupManager : ViewModelBase2
         if (flatSources.Count == 0)
         {
             AppLogger3.LogWarn(string.Format(StringResources.eco(1380055992), taskId));
-            DialogService.ShowAsyncMessage(Localizer.fwb(StringResources.eco(1380055449)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Warning);
+            DialogService.ShowAsyncMessage(Localizer.Translate(StringResources.eco(1380055449)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Warning);
             return null;
         }
         // The header fields and the compression and threading values are fixed here.
@@ -130,7 +130,7 @@ public sealed partial class BackupManager : ViewModelBase2
             // Rolls the job back to the status it had before this call.
             this.ResetBackupTask(backupTask, previousExcuteType);
             AppLogger3.LogError(string.Format(StringResources.eco(1380055858), taskId, ex.Message));
-            DialogService.ShowAsyncMessage(Localizer.fwb(StringResources.eco(1380056258)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Warning);
+            DialogService.ShowAsyncMessage(Localizer.Translate(StringResources.eco(1380056258)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Warning);
             return false;
         }
     }
@@ -231,7 +231,7 @@ public sealed partial class BackupManager : ViewModelBase2
             AppLogger3.LogError(string.Format(StringResources.eco(1380056146), taskId, reason));
             // The message shown depends on isPathTooLong; every other cause shares one generic
             // message.
-            DialogService.ShowAsyncMessage(Localizer.fwb(isPathTooLong ? StringResources.eco(1380025122) : StringResources.eco(1380056258)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Warning);
+            DialogService.ShowAsyncMessage(Localizer.Translate(isPathTooLong ? StringResources.eco(1380025122) : StringResources.eco(1380056258)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Warning);
             return;
         }
         // Each successful task id is added to ReportedTaskIds at most once.
@@ -270,7 +270,7 @@ public sealed partial class BackupManager : ViewModelBase2
     {
         // A blank name falls back to a localized default. Every character that is not valid in a
         // file name becomes '_', so "a:b" becomes "a_b".
-        string oldValue = string.IsNullOrWhiteSpace(taskName) ? Localizer.fwb(StringResources.eco(1380023219)) : taskName;
+        string oldValue = string.IsNullOrWhiteSpace(taskName) ? Localizer.Translate(StringResources.eco(1380023219)) : taskName;
         foreach (char invalidFileNameChar in Path.GetInvalidFileNameChars())
             oldValue = oldValue.Replace(invalidFileNameChar, '_');
         // The whole search runs under stateLock, so two tasks cannot both pick the same free
@@ -361,11 +361,11 @@ public sealed partial class BackupManager : ViewModelBase2
         {
             // Opening the view records a usage event and reloads the logs. Closing it only records
             // the event.
-            AppLogger2.clq(UsageEventType.Open, UiEventType.BackupLog, StringResources.eco(1380004812));
+            AppLogger2.LogEvent(UsageEventType.Open, UiEventType.BackupLog, StringResources.eco(1380004812));
             RefreshBackupLogs();
             return;
         }
-        AppLogger2.clq(UsageEventType.Close, UiEventType.BackupLog, StringResources.eco(1380004812));
+        AppLogger2.LogEvent(UsageEventType.Close, UiEventType.BackupLog, StringResources.eco(1380004812));
     }
 
     /// <summary>
@@ -431,26 +431,26 @@ public sealed partial class BackupManager : ViewModelBase2
                     catch (PathTooLongException)
                     {
                         // The path is too long, so a warning is shown and the job is not started.
-                        DialogService.ShowConfirmDialog(Localizer.fwb(StringResources.eco(1380025122)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Warning);
+                        DialogService.ShowConfirmDialog(Localizer.Translate(StringResources.eco(1380025122)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Warning);
                         return;
                     }
                 }
             }
 
-            DialogChoice choice = DialogService.ShowChoiceDialog(Localizer.fwb(StringResources.eco(1380056515)), Localizer.fwb(StringResources.eco(1379994538)), Localizer.fwb(StringResources.eco(1379993552)), MessageLevel.Warning);
+            DialogChoice choice = DialogService.ShowChoiceDialog(Localizer.Translate(StringResources.eco(1380056515)), Localizer.Translate(StringResources.eco(1379994538)), Localizer.Translate(StringResources.eco(1379993552)), MessageLevel.Warning);
             // Only Yes starts the job; every other choice goes to the decline logging below.
             if (choice == DialogChoice.Yes)
             {
                 switch (task.BackupTaskCompleteInfo.Task.TaskType)
                 {
                     case BackupType.Disk:
-                        AppLogger2.clq(UsageEventType.Click, UiEventType.DiskBackup, StringResources.eco(1380023432));
+                        AppLogger2.LogEvent(UsageEventType.Click, UiEventType.DiskBackup, StringResources.eco(1380023432));
                         break;
                     case BackupType.Files:
                         BackupEventLogger.LogTriStateValue(choice);
                         break;
                     case BackupType.System:
-                        AppLogger2.clq(UsageEventType.Click, UiEventType.SystemBackup, StringResources.eco(1380023432));
+                        AppLogger2.LogEvent(UsageEventType.Click, UiEventType.SystemBackup, StringResources.eco(1380023432));
                         break;
                 }
                 // Saves the status from before the reset so it can be put back if the start fails.
@@ -479,13 +479,13 @@ public sealed partial class BackupManager : ViewModelBase2
             switch (task.BackupTaskCompleteInfo.Task.TaskType)
             {
                 case BackupType.Disk:
-                    AppLogger2.clq(UsageEventType.Click, UiEventType.DiskBackup, StringResources.eco(1380031773));
+                    AppLogger2.LogEvent(UsageEventType.Click, UiEventType.DiskBackup, StringResources.eco(1380031773));
                     break;
                 case BackupType.Files:
                     BackupEventLogger.LogTriStateValue(choice);
                     break;
                 case BackupType.System:
-                    AppLogger2.clq(UsageEventType.Click, UiEventType.SystemBackup, StringResources.eco(1380031773));
+                    AppLogger2.LogEvent(UsageEventType.Click, UiEventType.SystemBackup, StringResources.eco(1380031773));
                     break;
             }
         }

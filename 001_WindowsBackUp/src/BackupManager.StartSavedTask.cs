@@ -75,7 +75,7 @@ public sealed partial class BackupManager : ViewModelBase2
     {
         // The localized default name is used for every fallback result below, including when an
         // exception is thrown.
-        string defaultName = Localizer.fwb(StringResources.eco(1380033231));
+        string defaultName = Localizer.Translate(StringResources.eco(1380033231));
         try
         {
             //先替换任务输入框内的非法字符
@@ -146,7 +146,7 @@ public sealed partial class BackupManager : ViewModelBase2
         if (string.IsNullOrEmpty(kind))
         {
             AppLogger3.LogInfo("校验任务名：任务名不存在！");
-            return Localizer.fwb(StringResources.eco(1380033231));
+            return Localizer.Translate(StringResources.eco(1380033231));
         }
         try
         {
@@ -163,7 +163,7 @@ public sealed partial class BackupManager : ViewModelBase2
 
             if(string.IsNullOrEmpty(kind))
             {
-                kind = Localizer.fwb(StringResources.eco(1380033231));
+                kind = Localizer.Translate(StringResources.eco(1380033231));
                 AppLogger3.LogInfo("校验任务名：校验任务名后，任务名为空，使用默认任务名！");
             }
             return kind;
@@ -171,7 +171,7 @@ public sealed partial class BackupManager : ViewModelBase2
         catch (Exception ex)
         {
             AppLogger3.LogError("校验任务名:出现异常，" + ex.Message);
-            return Localizer.fwb(StringResources.eco(1380033231));
+            return Localizer.Translate(StringResources.eco(1380033231));
         }
     }
 
@@ -393,13 +393,13 @@ public sealed partial class BackupManager : ViewModelBase2
                     switch (curType)
                     {
                         case BackupType.Disk:
-                            AppLogger2.clq(UsageEventType.Backup, UiEventType.DiskBackup, StringResources.eco(1379993568));
+                            AppLogger2.LogEvent(UsageEventType.Backup, UiEventType.DiskBackup, StringResources.eco(1379993568));
                             break;
                         case BackupType.Files:
                             BackupEventLogger.LogYesNo(false);
                             break;
                         case BackupType.System:
-                            AppLogger2.clq(UsageEventType.Backup, UiEventType.SystemBackup, StringResources.eco(1379993568));
+                            AppLogger2.LogEvent(UsageEventType.Backup, UiEventType.SystemBackup, StringResources.eco(1379993568));
                             break;
                     }
                     //2019-12-12 在任务列表中启动的任务，不影响其他任务执行中状态，
@@ -415,13 +415,13 @@ public sealed partial class BackupManager : ViewModelBase2
                     switch (curType)
                     {
                         case BackupType.Disk:
-                            AppLogger2.clq(UsageEventType.Backup, UiEventType.DiskBackup, StringResources.eco(1379993581));
+                            AppLogger2.LogEvent(UsageEventType.Backup, UiEventType.DiskBackup, StringResources.eco(1379993581));
                             break;
                         case BackupType.Files:
                             BackupEventLogger.LogYesNo(true);
                             break;
                         case BackupType.System:
-                            AppLogger2.clq(UsageEventType.Backup, UiEventType.SystemBackup, StringResources.eco(1379993581));
+                            AppLogger2.LogEvent(UsageEventType.Backup, UiEventType.SystemBackup, StringResources.eco(1379993581));
                             break;
                     }
                 }
@@ -448,7 +448,7 @@ public sealed partial class BackupManager : ViewModelBase2
                         return false;
                     }
                     //2019年12月19日 目标目录临时不可用，收到发送任务异常通知，会对任务进行制空，导致任务状态提醒疲劳
-                    DialogService.ShowAsyncMessage(Localizer.fwb(StringResources.eco(1380055287)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Warning);
+                    DialogService.ShowAsyncMessage(Localizer.Translate(StringResources.eco(1380055287)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Warning);
                     // 启动检测目标路径异常：目录丢失或路径太长
                     AppLogger3.LogError("启动检测目标路径异常：目录丢失或路径太长" + savePath);
                     return false;
@@ -463,7 +463,7 @@ public sealed partial class BackupManager : ViewModelBase2
                         return false;
                     }
                     //2019年12月19日 目标目录临时不可用，收到发送任务异常通知，会对任务进行制空，导致任务状态提醒疲劳
-                    DialogService.ShowAsyncMessage(Localizer.fwb(StringResources.eco(1380055229)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Warning);
+                    DialogService.ShowAsyncMessage(Localizer.Translate(StringResources.eco(1380055229)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Warning);
                     AppLogger3.LogError("启动检测目标路径异常：空间不足，或者没有写权限" + savePath);
                     return false;
                 }
@@ -481,7 +481,7 @@ public sealed partial class BackupManager : ViewModelBase2
                     }
 
                     //2019年12月19日 目标目录临时不可用，收到发送任务异常通知，会对任务进行制空，导致任务状态提醒疲劳
-                    DialogService.ShowAsyncMessage(Localizer.fwb(StringResources.eco(1380055144)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Warning);
+                    DialogService.ShowAsyncMessage(Localizer.Translate(StringResources.eco(1380055144)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Warning);
                     AppLogger3.LogError($"开始备份任务，执行中的任务数{ExcutingBackupTasks.Count}");
                     return false;
                 }
@@ -522,8 +522,8 @@ public sealed partial class BackupManager : ViewModelBase2
                                     TaskTipTaskIds.Remove(taskId);
                                     return false;
                                 }
-                                AppLogger2.clq(UsageEventType.Error, UiEventType.BackupFailed, StringResources.eco(1380022792));
-                                DialogService.ShowAsyncMessage(Localizer.fwb(StringResources.eco(1380055551)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Warning);
+                                AppLogger2.LogEvent(UsageEventType.Error, UiEventType.BackupFailed, StringResources.eco(1380022792));
+                                DialogService.ShowAsyncMessage(Localizer.Translate(StringResources.eco(1380055551)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Warning);
                                 return false;
                             }
                             diskPara = BuildDiskBackupParam(task, sysPara);
@@ -543,8 +543,8 @@ public sealed partial class BackupManager : ViewModelBase2
                             TaskTipTaskIds.Remove(taskId);
                             return false;
                         }
-                        AppLogger2.clq(UsageEventType.Error, UiEventType.BackupFailed, StringResources.eco(1380023205));
-                        DialogService.ShowAsyncMessage(Localizer.fwb(StringResources.eco(1380055449)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Warning);
+                        AppLogger2.LogEvent(UsageEventType.Error, UiEventType.BackupFailed, StringResources.eco(1380023205));
+                        DialogService.ShowAsyncMessage(Localizer.Translate(StringResources.eco(1380055449)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Warning);
                         AppLogger3.LogWarn("开始任务：备份任务的参数被修改，请重新创建备份任务");
                         return false;
                     }
@@ -722,7 +722,7 @@ public sealed partial class BackupManager : ViewModelBase2
         if (string.IsNullOrWhiteSpace(task?.BackupTaskCompleteInfo?.FileTaskInfo?.TargetDirPath))
         {
             AppLogger3.LogError(string.Format(StringResources.eco(1380055599), task?.BackupTaskCompleteInfo?.Task?.TaskId));
-            DialogService.ShowAsyncMessage(Localizer.fwb(StringResources.eco(1380055287)), Localizer.fwb(StringResources.eco(1379994538)), null, MessageLevel.Warning);
+            DialogService.ShowAsyncMessage(Localizer.Translate(StringResources.eco(1380055287)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Warning);
             return false;
         }
         return true;

@@ -1,5 +1,5 @@
 /*
- * Sets the flow direction of an element from Localizer.l1lIll1iIIiii.IsArab when its AttachArab
+ * Sets the flow direction of an element from Localizer.LanguageEvents.IsArab when its AttachArab
  * flag becomes true.
  */
 using System.ComponentModel;
@@ -34,7 +34,7 @@ namespace WindowsBackUp.Behaviors
             // A false value changes nothing, and the language flag is read only at this moment.
             if ((bool)e.NewValue)
             {
-                ((FrameworkElement)d).FlowDirection = Localizer.l1lIll1iIIiii.IsArab ? FlowDirection.RightToLeft : FlowDirection.LeftToRight;
+                ((FrameworkElement)d).FlowDirection = Localizer.LanguageEvents.IsArab ? FlowDirection.RightToLeft : FlowDirection.LeftToRight;
             }
         }
     }

@@ -54,23 +54,21 @@ namespace WindowsBackUp.Views
 
         public static string FindLanguageValueByKey(string key) => LanguageManager.Translate(key);
 
-        public static string fwb(string key) => LanguageManager.Translate(key);
-
         /// <summary>
         /// Null when the resource has no text for the key.
         /// </summary>
         public static string GetText(string key) => LanguageManager.GetText(key);
 
         /// <summary>
-        /// The language flag and change notification, under their obfuscated names.
+        /// The language flag and change notification.
         /// </summary>
-        public static class l1lIll1iIIiii
+        public static class LanguageEvents
         {
             public static bool IsArab => LanguageManager.ArabAttachProperty2.IsArab;
 
-            public static void fwb(EventHandler<LanguageChangedEventArgs> handler) => LanguageManager.Instance.AddLanguageChangedHandler(handler);
+            public static void AddChangedHandler(EventHandler<LanguageChangedEventArgs> handler) => LanguageManager.Instance.AddLanguageChangedHandler(handler);
 
-            public static void fwc(EventHandler<LanguageChangedEventArgs> handler) => LanguageManager.Instance.RemoveLanguageChangedHandler(handler);
+            public static void RemoveChangedHandler(EventHandler<LanguageChangedEventArgs> handler) => LanguageManager.Instance.RemoveLanguageChangedHandler(handler);
         }
     }
 }

@@ -24,11 +24,11 @@ namespace WindowsBackUp.Views
                 return string.Format(StringResources.eco(1379991588), new object[]
                 {
                     hours,
-                    Localizer.fwb(StringResources.eco(1379992008)),
+                    Localizer.Translate(StringResources.eco(1379992008)),
                     minutes,
-                    Localizer.fwb(StringResources.eco(1379992047)),
+                    Localizer.Translate(StringResources.eco(1379992047)),
                     seconds,
-                    Localizer.fwb(StringResources.eco(1379991948))
+                    Localizer.Translate(StringResources.eco(1379991948))
                 });
             }
             // Any value that is not a TimeSpan, null included, yields this fixed resource text.
