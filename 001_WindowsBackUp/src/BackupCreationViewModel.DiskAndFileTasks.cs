@@ -165,7 +165,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                     FileSavePath = DiskbackupStorageLocation,
                     LastSuccessTime = 0,
                     BackupDiskPartData = SerializeDiskSelection(DiskPartitionInfoCollection),
-                    CreateTime = TimeConverter.ars(),
+                    CreateTime = TimeConverter.GetNow(),
                     IsDeleted = 0
                 };
                 // Blocks until the insert returns the new id. The sub-record, the log entry, the
@@ -708,7 +708,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                 TaskStatus = 0,
                 FileSavePath = FileBackupStorageLocation,
                 LastSuccessTime = 0,
-                CreateTime = TimeConverter.ars(),
+                CreateTime = TimeConverter.GetNow(),
                 IsDeleted = 0
             };
             // Blocks until the new id is returned, because the sub-record, the plan and the log

@@ -126,7 +126,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                     TaskStatus = 0,
                     FileSavePath = BackupStorageLocation,
                     LastSuccessTime = 0L,
-                    CreateTime = TimeConverter.ars(),
+                    CreateTime = TimeConverter.GetNow(),
                     IsDeleted = 0
                 };
                 // The async calls are blocked on with GetAwaiter().GetResult(), so they run in

@@ -1657,7 +1657,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
     }
 
     /// <summary>
-    /// Validates a rename without touching the disk: TimeConverter.ars derives newSavePath from the
+    /// Validates a rename without touching the disk: TimeConverter.ReplaceLast derives newSavePath from the
     /// committed path, the committed name and the new name, and false is returned if the target
     /// folder exists, any resulting path reaches 260 characters, or any archive's new directory
     /// already exists.
@@ -1668,9 +1668,9 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
 
         try
         {
-            // The one-argument TimeConverter.ars overload must accept the new name before anything
+            // TimeConverter.IsValidFileName must accept the new name before anything
             // else is checked.
-            if (!TimeConverter.ars(newTaskName))
+            if (!TimeConverter.IsValidFileName(newTaskName))
             {
                 return false;
             }
@@ -1683,7 +1683,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
                 return false;
             }
 
-            newSavePath = TimeConverter.ars(s_backupTaskFileSavePath, s_backupTaskNameStr, newTaskName);
+            newSavePath = TimeConverter.ReplaceLast(s_backupTaskFileSavePath, s_backupTaskNameStr, newTaskName);
             if (string.IsNullOrEmpty(newSavePath))
             {
                 Logger.Info(StringResources.eco(1380027078));

@@ -271,7 +271,7 @@ namespace WindowsBackUp.Manager
                 TaskId = taskId,
                 BackupFilePath = backupFilePath,
                 BackupFileSize = backupFileSize,
-                OperateTime = TimeConverter.ars(),
+                OperateTime = TimeConverter.GetNow(),
                 ExcuteStatus = BackupLogType.CreateBackupTask
             };
 
@@ -298,7 +298,7 @@ namespace WindowsBackUp.Manager
                 DocumentId = documentId,
                 BackupFilePath = backupFilePath,
                 BackupFileSize = backupFileSize,
-                OperateTime = TimeConverter.ars(),
+                OperateTime = TimeConverter.GetNow(),
                 ExcuteStatus = BackupLogType.ExecuteBackupTaskSuccess,
                 BackupOrRestoreCompleteness = backupCompleteness,
                 FailedFilePath_Collection = ConvertFailedPathsToDict(failedPaths)
@@ -324,7 +324,7 @@ namespace WindowsBackUp.Manager
                 TaskId = taskId,
                 BackupFilePath = backupFilePath,
                 BackupFileSize = backupFileSize,
-                OperateTime = TimeConverter.ars(),
+                OperateTime = TimeConverter.GetNow(),
                 ExcuteStatus = BackupLogType.ExecuteBackupTaskFailed,
                 FailedCause = failedCause,
                 FailedFilePath_Collection = ConvertFailedPathsToDict(failedPaths)
@@ -355,7 +355,7 @@ namespace WindowsBackUp.Manager
                 RestorePath = restorePath,
                 BackupOrRestoreCompleteness = restoreCompleteness,
                 BackupFilePath = backupFilePath,
-                OperateTime = TimeConverter.ars(),
+                OperateTime = TimeConverter.GetNow(),
                 ExcuteStatus = BackupLogType.ExecuteRestoreTaskSuccess,
                 FailedFilePath_Collection = ConvertFailedPathsToDict(failedPaths)
             };
@@ -384,7 +384,7 @@ namespace WindowsBackUp.Manager
                 RestorePath = restorePath,
                 BackupFilePath = backupFilePath,
                 FailedCause = failedCause,
-                OperateTime = TimeConverter.ars(),
+                OperateTime = TimeConverter.GetNow(),
                 ExcuteStatus = BackupLogType.ExecuteRestoreTaskFailed,
                 FailedFilePath_Collection = ConvertFailedPathsToDict(failedPaths)
             };
@@ -409,7 +409,7 @@ namespace WindowsBackUp.Manager
                 DocumentId = documentId,
                 BackupFilePath = file_path,
                 BackupFileSize = file_size,
-                OperateTime = TimeConverter.ars(),
+                OperateTime = TimeConverter.GetNow(),
                 ExcuteStatus = BackupLogType.DeleteBackupSuccessDoccument
             };
 
@@ -431,7 +431,7 @@ namespace WindowsBackUp.Manager
                 TaskId = taskId,
                 DocumentId = documentId,
                 FailedCause = failedCause,
-                OperateTime = TimeConverter.ars(),
+                OperateTime = TimeConverter.GetNow(),
                 ExcuteStatus = BackupLogType.DeleteBackupFailDoccument
             };
 
@@ -458,7 +458,7 @@ namespace WindowsBackUp.Manager
                 RestoreType = restoreType,
                 RestorePath = restorePath,
                 FailedCause = failedCause,
-                OperateTime = TimeConverter.ars(),
+                OperateTime = TimeConverter.GetNow(),
                 ExcuteStatus = BackupLogType.UserImport
             };
 
