@@ -134,9 +134,9 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                 // example, folder Backup1 under D:\B gives D:\B\Backup1\Backup1 plus that suffix.
                 string targetFilePath = Path.Combine(newBackupFolder, folderName + StringResources.eco(1380054734));
 
-                // The FileEnumeration.cnm result for the target path gates creation. When it is
+                // The FileEnumeration.IsValidFilePath result for the target path gates creation. When it is
                 // false, a message is shown and nothing is stored.
-                if (!FileEnumeration.cnm(targetFilePath))
+                if (!FileEnumeration.IsValidFilePath(targetFilePath))
                 {
                     DialogService.ShowConfirmDialog(Localizer.Translate(StringResources.eco(1379940688)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Info);
                     return;
@@ -615,8 +615,8 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
 
         #endregion
 
-        // FileEnumeration.cnn gates the target path, and its own message is shown when it fails.
-        if (!FileEnumeration.cnn(targetDirPath))
+        // FileEnumeration.IsValidDirectoryPath gates the target path, and its own message is shown when it fails.
+        if (!FileEnumeration.IsValidDirectoryPath(targetDirPath))
         {
             DialogService.ShowConfirmDialog(Localizer.Translate(StringResources.eco(1380025122)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Info);
             return;

@@ -97,9 +97,9 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                 string storageAddress = Path.Combine(BackupStorageLocation, backupFolderName);
                 string totalStorageAddress = Path.Combine(storageAddress, backupFolderName + StringResources.eco(1380054734));
 
-                // If the FileEnumeration.cnm check on the full path fails, a warning is shown and
+                // If the FileEnumeration.IsValidFilePath check on the full path fails, a warning is shown and
                 // nothing is recorded.
-                if (!FileEnumeration.cnm(totalStorageAddress))
+                if (!FileEnumeration.IsValidFilePath(totalStorageAddress))
                 {
                     DialogService.ShowConfirmDialog(Localizer.Translate(StringResources.eco(1379940688)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Warning);
                     return;

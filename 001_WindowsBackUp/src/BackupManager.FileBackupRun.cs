@@ -291,9 +291,9 @@ public sealed partial class BackupManager : ViewModelBase2
                 // return its current path.
                 if (!Directory.Exists(fullPath) && !File.Exists(destFilePath) && !bit.Where(pair => pair.Key != taskId).Any(pair => string.Equals(pair.Value, destFilePath, StringComparison.OrdinalIgnoreCase)))
                 {
-                    // The first free candidate that cnn rejects throws at once; no later suffix is
+                    // The first free candidate that IsValidDirectoryPath rejects throws at once; no later suffix is
                     // tried.
-                    if (!FileEnumeration.cnn(destFilePath))
+                    if (!FileEnumeration.IsValidDirectoryPath(destFilePath))
                         throw new PathTooLongException(StringResources.eco(1380052683) + destFilePath);
                     // Only when isCreateQuickFolder is true is the folder created and the path
                     // reserved in bit. Otherwise the path is just computed and returned.

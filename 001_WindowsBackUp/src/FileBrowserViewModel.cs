@@ -364,16 +364,16 @@ public sealed class FileBrowserViewModel : ViewModelBase
     /// </summary>
     private void Back()
     {
-        // When cno returns the path unchanged, the code falls back to ibv; if ibv also returns the
-        // same path, the view goes back to the partition list.
+        // When GetParentDirectory returns the path unchanged, the code falls back to GetPathRoot; if
+        // that also returns the same path, the view goes back to the partition list.
         if (this.Current_Path == string.Empty)
         {
             return;
         }
-        var result = FileEnumeration.cno(this.Current_Path);
+        var result = FileEnumeration.GetParentDirectory(this.Current_Path);
         if (this.Current_Path == result)
         {
-            var disk = FileEnumeration.ibv(this.Current_Path);
+            var disk = FileEnumeration.GetPathRoot(this.Current_Path);
             if (disk == this.Current_Path)
             {
                 this.BackMain();
@@ -452,7 +452,7 @@ public sealed class FileBrowserViewModel : ViewModelBase
             {
                 if (this.IsSelectFolder != true && file.IsDirectory != true)
                 {
-                    Current_FileOrFolderName = FileEnumeration.cnp(file.FullPath);
+                    Current_FileOrFolderName = FileEnumeration.GetFileName(file.FullPath);
                     this.selectedPath = file.FullPath;
                 }
                 else

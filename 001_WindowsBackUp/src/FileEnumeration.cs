@@ -2,7 +2,7 @@ using System;
 using System.IO;
 
 /// <summary>
-/// Path checks and path parts (cnm/cnn/cno/ibv/cnp are the obfuscated names the callers use).
+/// Path checks and path parts.
 /// </summary>
 public static class FileEnumeration
 {
@@ -19,7 +19,7 @@ public static class FileEnumeration
     /// <summary>
     /// Whether a file can be created at the path: not blank and not too long.
     /// </summary>
-    public static bool cnm(string filePath)
+    public static bool IsValidFilePath(string filePath)
     {
         return !string.IsNullOrWhiteSpace(filePath) && filePath.Length <= MaxFilePath;
     }
@@ -27,7 +27,7 @@ public static class FileEnumeration
     /// <summary>
     /// Whether a folder can be created at the path: not blank and not too long.
     /// </summary>
-    public static bool cnn(string directoryPath)
+    public static bool IsValidDirectoryPath(string directoryPath)
     {
         return !string.IsNullOrWhiteSpace(directoryPath) && directoryPath.Length <= MaxDirectoryPath;
     }
@@ -35,7 +35,7 @@ public static class FileEnumeration
     /// <summary>
     /// The parent folder of the path, or the path itself when it has none.
     /// </summary>
-    public static string cno(string path)
+    public static string GetParentDirectory(string path)
     {
         if (string.IsNullOrEmpty(path))
         {
@@ -54,7 +54,7 @@ public static class FileEnumeration
     /// <summary>
     /// The root (drive) of the path, or the path itself when it has none.
     /// </summary>
-    public static string ibv(string path)
+    public static string GetPathRoot(string path)
     {
         if (string.IsNullOrEmpty(path))
         {
@@ -74,7 +74,7 @@ public static class FileEnumeration
     /// <summary>
     /// The file name part of the path.
     /// </summary>
-    public static string cnp(string path)
+    public static string GetFileName(string path)
     {
         return Path.GetFileName(path);
     }

@@ -50,7 +50,7 @@ public static class FileRemover
     /// <summary>
     /// Deletes the file if it exists; a failure is logged.
     /// </summary>
-    public static void bvg(string filePath)
+    public static void DeleteFileIfExists(string filePath)
     {
         try
         {

@@ -386,7 +386,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
             foreach (var file in Directory.GetFiles(synclient.Folder, Path.GetFileNameWithoutExtension(peDownConfig.FileName) + "*").Where(IsNotMatchingBackupFile).ToList())
             {
                 Logger.Info("删除PE缓存文件");
-                FileRemover.bvg(file);
+                FileRemover.DeleteFileIfExists(file);
             }
 
             synclient.AutoReconnectTimes = 30;
@@ -454,7 +454,7 @@ public sealed partial class RestoreViewModel : DiskViewModel
             }
             else
             {
-                FileRemover.bvg(synclient.FilePath);
+                FileRemover.DeleteFileIfExists(synclient.FilePath);
                 ReportErrorOnUI(ErrorCode.Failed_DownloadFail);
             }
 

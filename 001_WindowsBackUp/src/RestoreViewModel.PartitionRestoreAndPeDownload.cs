@@ -339,7 +339,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
             foreach (var file in deleteFiles)
             {
                 Logger.Info($"移除指定文件");
-                FileRemover.bvg(file);
+                FileRemover.DeleteFileIfExists(file);
             }
 
             dc.AutoReconnectTimes = 30;
@@ -391,7 +391,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
                 RunRestore();
             else
             {
-                FileRemover.bvg(dc.FilePath);
+                FileRemover.DeleteFileIfExists(dc.FilePath);
                 DownloadPartition(ErrorCode.Failed_DownloadFail);
             }
         }
