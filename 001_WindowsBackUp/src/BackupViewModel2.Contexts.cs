@@ -13,7 +13,7 @@ using WindowsBackUp.Models.PipeMsgModels;
 public sealed partial class BackupViewModel2
 {
     /// <summary>
-    /// Sends the stop request (aai). When the base library does not take it, the loading
+    /// Sends the stop request. When the base library does not take it, the loading
     /// indicator raised for the request is cleared.
     /// </summary>
     private sealed class BackupStopContext
@@ -21,21 +21,21 @@ public sealed partial class BackupViewModel2
         public BackupViewModel2 Owner;
         public BaseLibCommunicationSendInfo<StopMessage> StopInfo;
 
-        internal void aai()
+        internal void SendStop()
         {
             SendControl(StopInfo, "[BackupTaskList] [BtnBackupTaskOperation_BackgroundRenewClick]");
         }
     }
 
     /// <summary>
-    /// Sends the resume request (abg), in the same way as BackupStopContext.
+    /// Sends the resume request, in the same way as BackupStopContext.
     /// </summary>
     private sealed class BackupResumeContext
     {
         public BackupViewModel2 Owner;
         public BaseLibCommunicationSendInfo<StopMessage> StopInfo;
 
-        internal void abg()
+        internal void SendResume()
         {
             SendControl(StopInfo, "[BackupTaskList] [BtnBackupTaskOperation_BackgroundSuspendClick]");
         }

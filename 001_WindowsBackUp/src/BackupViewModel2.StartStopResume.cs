@@ -334,11 +334,11 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 						DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.aup(249332934)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), null, MessageLevel.Warning);
 						return false;
 					}
-					baseLibCommunicationSendInfo = this.zf(backupTaskModel, storedSendInfo);
+					baseLibCommunicationSendInfo = this.PrepareDiskRequest(backupTaskModel, storedSendInfo);
 					break;
 				}
 				case BackupType.System:
-					baseLibCommunicationSendInfo = this.ze(backupTaskModel, storedSendInfo);
+					baseLibCommunicationSendInfo = this.PrepareSystemRequest(backupTaskModel, storedSendInfo);
 					break;
 				}
 				bool flag13 = baseLibCommunicationSendInfo == null;
@@ -448,28 +448,28 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 	/// Rebuilds a stored disk request for a new run: new backup and session guids, the start
 	/// command. A request without data gives null.
 	/// </summary>
-	private BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo> zf(BackupTaskModel a, BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo> b)
+	private BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo> PrepareDiskRequest(BackupTaskModel task, BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo> stored)
 	{
-		if (b?.Data == null)
+		if (stored?.Data == null)
 		{
 			return null;
 		}
-		b.Control_cmd = ControlCommand.Start;
-		b.Data.Backup_guid = Guid.NewGuid().ToString();
-		b.Data.Session_guid = Guid.NewGuid().ToString();
-		return b;
+		stored.Control_cmd = ControlCommand.Start;
+		stored.Data.Backup_guid = Guid.NewGuid().ToString();
+		stored.Data.Session_guid = Guid.NewGuid().ToString();
+		return stored;
 	}
 
 	/// <summary>
-	/// As zf for a system request; one whose disk list is missing or empty gives null.
+	/// As PrepareDiskRequest for a system request; one whose disk list is missing or empty gives null.
 	/// </summary>
-	private BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo> ze(BackupTaskModel a, BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo> b)
+	private BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo> PrepareSystemRequest(BackupTaskModel task, BaseLibCommunicationSendInfo<DiskBackUpPipeMsgSendInfo> stored)
 	{
-		if (b?.Data?.Disk_infos == null || b.Data.Disk_infos.Count == 0)
+		if (stored?.Data?.Disk_infos == null || stored.Data.Disk_infos.Count == 0)
 		{
 			return null;
 		}
-		return this.zf(a, b);
+		return this.PrepareDiskRequest(task, stored);
 	}
 
 	/// <summary>
@@ -631,7 +631,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			{
 				// Trigger_control 2 here versus 3 in ResumeBackupTask is the only field that
 				// differs between the two messages.
-				Task.Run(new Action(context.aai));
+				Task.Run(new Action(context.SendStop));
 			}
 			else
 			{
@@ -686,7 +686,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			bool flag3 = model.BackupTaskExcuteType == TaskStatus2.Paused;
 			if (flag3)
 			{
-				Task.Run(new Action(context.abg));
+				Task.Run(new Action(context.SendResume));
 			}
 			else
 			{
