@@ -595,7 +595,7 @@ public sealed partial class BackupManager : ViewModelBase2
         {
             // The flag stays on for the whole import, and the finally block clears it on every
             // exit, including cancel and early returns.
-            FeatureFlags.SetThirdFlag(true);
+            FeatureFlags.SetImporting(true);
             Logger.Info("点击导入按钮");
             AppLogger2.TrackEvent(UsageEventType.ImportImage, UiEventType.OpenLocalImage, "打开本地备份镜像");
             string openBackUpFilePath = string.Empty;
@@ -658,7 +658,7 @@ public sealed partial class BackupManager : ViewModelBase2
                 }
             }
         }
-        finally { FeatureFlags.SetThirdFlag(false); }
+        finally { FeatureFlags.SetImporting(false); }
     }
 
     private void ToggleShutDown()

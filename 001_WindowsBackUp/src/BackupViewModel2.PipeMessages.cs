@@ -439,7 +439,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
         {
             // The flag is set for the whole import and cleared in finally, even on cancel, early
             // return or exception.
-            FeatureFlags.ThirdFlag(true);
+            FeatureFlags.SetImporting(true);
             Logger.Info(ExecutionGuard.aup(249353466));
             AppInfo.SendReport(TrackingEvent.ImportBackup, PageEvent.ImportClick, ExecutionGuard.aup(249338408));
             string filePath = string.Empty;
@@ -498,7 +498,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
         }
         finally
         {
-            FeatureFlags.ThirdFlag(false);
+            FeatureFlags.SetImporting(false);
         }
     }
 

@@ -3,8 +3,8 @@ using System.Linq;
 
 /// <summary>
 /// Flags of this client process. FirstFlag: the client was started by the backup service
-/// (/servicestart), so it starts hidden in the tray. SecondFlag: the automatic update check has
-/// run. ThirdFlag: an image import is in progress.
+/// (/servicestart), so it starts hidden in the tray. IsUpdateChecked: the automatic update check
+/// has run. IsImporting: an image import is in progress.
 /// </summary>
 public static class FeatureFlags
 {
@@ -16,13 +16,11 @@ public static class FeatureFlags
 
     public static bool FirstFlag() => startedByService;
 
-    public static bool SecondFlag() => updateChecked;
+    public static bool IsUpdateChecked() => updateChecked;
 
-    public static void SecondFlag(bool value) => updateChecked = value;
+    public static void SetUpdateChecked(bool value) => updateChecked = value;
 
-    public static bool GetThirdFlag() => importing;
+    public static bool IsImporting() => importing;
 
-    public static void SetThirdFlag(bool value) => importing = value;
-
-    public static void ThirdFlag(bool value) => importing = value;
+    public static void SetImporting(bool value) => importing = value;
 }

@@ -950,7 +950,7 @@ public sealed partial class MainViewModel : ViewModelBase
 		}
 		// FirstFlag is the same condition that hid the window at load in OnWindowLoaded. When it
 		// is set, the automatic update check is skipped here and runs instead when the window is
-		// first restored on open or from the program, while SecondFlag is still false.
+		// first restored on open or from the program, while IsUpdateChecked is still false.
 		if (!FeatureFlags.FirstFlag())
 		{
 			try
@@ -961,7 +961,7 @@ public sealed partial class MainViewModel : ViewModelBase
 				CEventManager.Instance().UpdaterInstallWillRelanchHandler += this.OnUpdaterWillRelaunch;
 				UpdateHelper.CheckUpdateAutomatically();
 				// Marks the automatic check as done so the restore paths skip it.
-				FeatureFlags.SecondFlag(true);
+				FeatureFlags.SetUpdateChecked(true);
 			}
 			catch
 			{
@@ -1143,16 +1143,16 @@ public sealed partial class MainViewModel : ViewModelBase
 		{
 			AppLogger3.LogInfo(ExecutionGuard.GetString(249382128) + ex.Message);
 		}
-		// Runs the automatic update check that startup deferred. SecondFlag(true) below stops the
+		// Runs the automatic update check that startup deferred. SetUpdateChecked(true) below stops the
 		// next restore from repeating it.
-		if (!FeatureFlags.SecondFlag())
+		if (!FeatureFlags.IsUpdateChecked())
 		{
 			try
 			{
 				CEventManager.Instance().UpdaterInstallWillRelanchHandler -= this.OnUpdaterWillRelaunch;
 				CEventManager.Instance().UpdaterInstallWillRelanchHandler += this.OnUpdaterWillRelaunch;
 				UpdateHelper.CheckUpdateAutomatically();
-				FeatureFlags.SecondFlag(true);
+				FeatureFlags.SetUpdateChecked(true);
 			}
 			catch
 			{
@@ -1189,14 +1189,14 @@ public sealed partial class MainViewModel : ViewModelBase
 		{
 			AppLogger3.LogInfo(ExecutionGuard.GetString(249382030) + ex.Message);
 		}
-		if (!FeatureFlags.SecondFlag())
+		if (!FeatureFlags.IsUpdateChecked())
 		{
 			try
 			{
 				CEventManager.Instance().UpdaterInstallWillRelanchHandler -= this.OnUpdaterWillRelaunch;
 				CEventManager.Instance().UpdaterInstallWillRelanchHandler += this.OnUpdaterWillRelaunch;
 				UpdateHelper.CheckUpdateAutomatically();
-				FeatureFlags.SecondFlag(true);
+				FeatureFlags.SetUpdateChecked(true);
 			}
 			catch
 			{

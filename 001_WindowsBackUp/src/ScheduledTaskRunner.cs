@@ -285,7 +285,7 @@ public sealed class ScheduledTaskRunner
                 // On the task list the flag decides: when it is off the task is sent at once; when
                 // it is on, the event is logged first and the call then waits for the flag to
                 // clear.
-                if (!FeatureFlags.GetThirdFlag())
+                if (!FeatureFlags.IsImporting())
                 {
                     Messenger.Default.Send<long>(taskId, MsgType.AddScheduledTask);
                     isScheduled = true;
@@ -342,7 +342,7 @@ public sealed class ScheduledTaskRunner
         // then sends once and returns true. Cancellation through Stop ends the loop with false.
         while (!_cts.IsCancellationRequested)
         {
-            if (resources.Main.ViewType == MainWindowViewType.BackupTaskList && !FeatureFlags.GetThirdFlag())
+            if (resources.Main.ViewType == MainWindowViewType.BackupTaskList && !FeatureFlags.IsImporting())
             {
                 Messenger.Default.Send<long>(taskId, MsgType.AddScheduledTask);
                 return true;
