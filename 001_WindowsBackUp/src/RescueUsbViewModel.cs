@@ -464,7 +464,7 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 		state.owner = this;
 		// Runs synchronously on the UI thread, so callers on download or timer threads wait for
 		// it.
-		DispatcherHelper.SyncRunOnUI(state.bsn);
+		DispatcherHelper.SyncRunOnUI(state.ShowFailure);
 	}
 
 	private void DownLoadConfig()
@@ -706,9 +706,9 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 		state.onSuccess = ShowMakeSuccess;
 		state.onFailure = () => DealMakeRescuePEFaildResult(state.errorCode);
 		Logger.Info(ExecutionGuard.aup(249381255));
-		// Set before the format task starts, and the task's completion runs state.gsk.
+		// Set before the format task starts, and the task's completion runs state.FinishBurn.
 		PipeClient.GetInstance().IsExcuting = true;
-		Task.Factory.StartNew<bool>(state.bsf).GetAwaiter().OnCompleted(state.gsk);
+		Task.Factory.StartNew<bool>(state.FormatAndBurn).GetAwaiter().OnCompleted(state.FinishBurn);
 	}
 
 	private void UpdateSitePEOSPathToConfigFile(DiskInfo diskInfo)
@@ -820,7 +820,7 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 		/// Formats the selected device through the disk service, writes the PE config onto the system
 		/// disk's OS partition and burns the image; a failed format stops before the config and the burn.
 		/// </summary>
-		internal bool bsf()
+		internal bool FormatAndBurn()
 		{
 			PipeStringState format = new PipeStringState { formatState = this };
 			format.pipeResult = PipeClient.GetInstance().FormatDisk(new FormatMsg { Disk_info_old = owner.SelectDiskInfo, Is_quick = true }).Result;
@@ -839,7 +839,7 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 			return owner.IsBurnSuccess;
 		}
 
-		internal void gsk()
+		internal void FinishBurn()
 		{
 			PipeClient.GetInstance().IsExcuting = false;
 			(owner.IsBurnSuccess ? onSuccess : onFailure)?.Invoke();
@@ -859,7 +859,7 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 
 		public RescueUsbViewModel owner;
 
-		internal void bsn()
+		internal void ShowFailure()
 		{
 			owner.FailReslut = errorCode;
 			owner.PageViewType = MakeRescueUSBViewType.RescueUSBMakeFailed;
