@@ -76,10 +76,10 @@ public static partial class StatusFormatter
         int first = Math.Max(0, firstCount);
         int second = Math.Max(0, secondCount);
         SizeReport report = new SizeReport();
-        report.ceg(skipped ? 0 : first);
-        report.ceh(skipped ? 0 : second);
-        report.cei(skipped ? first + second : 0);
-        report.cej(BytesToMegabytes(sizeInBytes));
+        report.SetFileCount(skipped ? 0 : first);
+        report.SetDirCount(skipped ? 0 : second);
+        report.SetFailedCount(skipped ? first + second : 0);
+        report.SetSizeInMegabytes(BytesToMegabytes(sizeInBytes));
         return report;
     }
 

@@ -8,10 +8,9 @@ public static class BackupLogCommon
 {
     /// <summary>
     /// The task a backup continues from: an incremental backup (one with a base backup file)
-    /// continues the chain of its own task; a full backup continues nothing (-1). aux is the
-    /// obfuscated name the callers use.
+    /// continues the chain of its own task; a full backup continues nothing (-1).
     /// </summary>
-    public static long aux(long taskId, string baseBackupFilePath, int chainDepth)
+    public static long GetLinkedTaskId(long taskId, string baseBackupFilePath, int chainDepth)
     {
         return string.IsNullOrWhiteSpace(baseBackupFilePath) || chainDepth <= 0 ? -1L : taskId;
     }
@@ -29,10 +28,5 @@ public static class BackupLogCommon
         AppLogger2.LogEvent(UsageEventType.TaskBackup, succeeded ? UiEventType.FinishOSBackup : UiEventType.InnerTaskBackup,
             $"{task.TaskId},{linkedTaskId},{(succeeded ? "Success" : "Fail")}");
         return true;
-    }
-
-    public static bool aux(bool succeeded, BackupTaskModel task, Dictionary<long, long> linkedTaskIds)
-    {
-        return TrySendEventMessage(succeeded, task, linkedTaskIds);
     }
 }

@@ -224,8 +224,8 @@ public sealed partial class BackupManager : ViewModelBase2
         {
             RemoveReservedPath(taskId);
             // The failure is logged with the linked ids before this task's link is removed,
-            // because aux receives the whole LinkedTaskIds map.
-            BackupLogCommon.aux(false, backupTask, LinkedTaskIds);
+            // because TrySendEventMessage receives the whole LinkedTaskIds map.
+            BackupLogCommon.TrySendEventMessage(false, backupTask, LinkedTaskIds);
             LinkedTaskIds.Remove(taskId);
             this.ResetBackupTask(backupTask, previousExcuteType);
             AppLogger3.LogError(string.Format(StringResources.eco(1380056146), taskId, reason));

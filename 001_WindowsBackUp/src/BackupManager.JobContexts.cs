@@ -423,8 +423,8 @@ public sealed partial class BackupManager : ViewModelBase2
 
         internal bool MatchesRawPartition(Pair<long, long> item)
         {
-            // Compares the pair's dmc() value to Offset and its dmd() value to Total_size.
-            return item.dmc() == Partition.Offset && item.dmd() == Partition.Total_size;
+            // Compares the pair's First() value to Offset and its Second() value to Total_size.
+            return item.First() == Partition.Offset && item.Second() == Partition.Total_size;
         }
     }
 

@@ -600,7 +600,7 @@ public sealed partial class BackupManager : ViewModelBase2
                 {
                     // The task id is mapped to the value computed from the base backup file path.
                     // An existing entry is overwritten so a restarted task keeps one link.
-                    var taskFrom = BackupLogCommon.aux(taskId, diskPara.Data.Base_backup_file_path, 1);
+                    var taskFrom = BackupLogCommon.GetLinkedTaskId(taskId, diskPara.Data.Base_backup_file_path, 1);
 
                     if (!LinkedTaskIds.ContainsKey(taskId))
                     {

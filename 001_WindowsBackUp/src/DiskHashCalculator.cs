@@ -25,7 +25,7 @@ public static class DiskHashCalculator
         }
     }
 
-    public static string iak(long sectorSize, long totalSize, PartitionTableType tableType, string name, string vendorName, string serialNumber, string productName, string uuid)
+    public static string ComputeDiskMd5(long sectorSize, long totalSize, PartitionTableType tableType, string name, string vendorName, string serialNumber, string productName, string uuid)
     {
         return ComputeDiskMd5((ulong)sectorSize, (ulong)totalSize, tableType, name, vendorName, serialNumber, productName, uuid);
     }

@@ -10,7 +10,7 @@ public static class LetterAllocator
     /// The first letter from D: to Z: that is neither in use on this computer nor among the
     /// letters already given ("E:" or "E"); empty when none is left.
     /// </summary>
-    public static string ckl(List<string> usedLetters)
+    public static string GetFreeDriveLetter(List<string> usedLetters)
     {
         HashSet<char> used = new HashSet<char>();
         foreach (string letter in usedLetters ?? new List<string>())

@@ -1,5 +1,5 @@
 /// <summary>
-/// Two values; dmc() reads the first and dmd() the second.
+/// Two values; First() reads the first and Second() the second.
 /// </summary>
 public sealed class Pair<T1, T2>
 {
@@ -12,7 +12,7 @@ public sealed class Pair<T1, T2>
         this.second = second;
     }
 
-    public T1 dmc() => first;
+    public T1 First() => first;
 
-    public T2 dmd() => second;
+    public T2 Second() => second;
 }

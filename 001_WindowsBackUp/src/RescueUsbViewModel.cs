@@ -720,7 +720,7 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 		if (partitionInfo != null)
 		{
 			Logger.Info(ExecutionGuard.aup(249381426) + partitionInfo.Mount_point);
-			PEConfigInfo pEConfigInfo = RestoreConfigHelper.gpu(partitionInfo.Mount_point);
+			PEConfigInfo pEConfigInfo = RestoreConfigHelper.CreateNewConfig(partitionInfo.Mount_point);
 			if (pEConfigInfo == null)
 			{
 				return;

@@ -17,7 +17,7 @@ public static class RestoreConfigHelper
     /// <summary>
     /// A new configuration for the Windows partition with the given mount point.
     /// </summary>
-    public static PEConfigInfo gpu(string mountPoint)
+    public static PEConfigInfo CreateNewConfig(string mountPoint)
     {
         return BackupDiscovery.CreateNewConfig(mountPoint);
     }

@@ -68,7 +68,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
                 Source_volume_name = item.PartName,
                 Source_letter = $"{item.DriveLetter}:",
                 Source_part_offset = item.PartOffset,
-                Target_letter = LetterAllocator.ckl(diskItem.Part_infos.Select(a => a.Target_letter).ToList()),
+                Target_letter = LetterAllocator.GetFreeDriveLetter(diskItem.Part_infos.Select(a => a.Target_letter).ToList()),
             };
             if (diskItem.Init_disk_type == InitDiskTableState.NONE)
             {

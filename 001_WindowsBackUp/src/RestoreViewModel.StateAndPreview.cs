@@ -312,7 +312,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
         // disk's sector size, total size, table type and identity fields.
         bool flag = preData.Count((PreviewPartitionInfoItem p) => StrLib.Contains(p.Drive_letter, SystemVariable.SystemDiskLetter)) > 0;
         string disk_md = previewDisk.Disk_md5;
-        string text = DiskHashCalculator.iak(diskInfo.Sector_size, diskInfo.Total_size, diskInfo.Dpt_type, diskInfo.Name, diskInfo.Vendor_name, diskInfo.Serial_number, diskInfo.Product_name, diskInfo.Uuid);
+        string text = DiskHashCalculator.ComputeDiskMd5(diskInfo.Sector_size, diskInfo.Total_size, diskInfo.Dpt_type, diskInfo.Name, diskInfo.Vendor_name, diskInfo.Serial_number, diskInfo.Product_name, diskInfo.Uuid);
         bool flag2 = disk_md == text;
         // This branch covers a backup that is not of the running system but was taken from this
         // same disk. Each non-system partition must match a live partition on offset, size, file

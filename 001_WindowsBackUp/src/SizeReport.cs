@@ -1,6 +1,6 @@
 /// <summary>
 /// File and folder counts of a restore selection, the count of entries that were skipped, and
-/// the size in whole megabytes. ceg/ceh/cei/cej set them in that order.
+/// the size in whole megabytes. Each has its setter.
 /// </summary>
 public sealed class SizeReport
 {
@@ -9,8 +9,8 @@ public sealed class SizeReport
     public int FailedCount { get; private set; }
     public int SizeInMegabytes { get; private set; }
 
-    public void ceg(int value) => FileCount = value;
-    public void ceh(int value) => DirCount = value;
-    public void cei(int value) => FailedCount = value;
-    public void cej(int value) => SizeInMegabytes = value;
+    public void SetFileCount(int value) => FileCount = value;
+    public void SetDirCount(int value) => DirCount = value;
+    public void SetFailedCount(int value) => FailedCount = value;
+    public void SetSizeInMegabytes(int value) => SizeInMegabytes = value;
 }
