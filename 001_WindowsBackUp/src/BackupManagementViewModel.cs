@@ -2296,7 +2296,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
         public string SizeText { get; private set; }
 
         /// <summary>
-        /// Queues SizeRequest.chv on the thread pool with this item and the path captured now; the
+        /// Queues SizeRequest.UpdateItemSize on the thread pool with this item and the path captured now; the
         /// call returns at once.
         /// </summary>
         public void RefreshSizeInBackground()
@@ -2307,7 +2307,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
                 targetPath = FullPath
             };
 
-            Task.Run(new Action(request.chv));
+            Task.Run(new Action(request.UpdateItemSize));
         }
 
         /// <summary>
@@ -2415,7 +2415,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
             public string targetPath;
             public FileBackupItem item;
 
-            public void chv()
+            public void UpdateItemSize()
             {
                 var bytes = CalculateSize(targetPath, item.IsFolder);
                 item.SizeBytes = bytes;

@@ -229,7 +229,7 @@ namespace WindowsBackUp.Views
         {
             DispatchState state = new DispatchState();
             state.Owner = this;
-            state.Keyword2 = keyword;
+            state.Keyword = keyword;
             Dispatcher.InvokeAsync(new Action(state.Run));
         }
 
@@ -318,11 +318,11 @@ namespace WindowsBackUp.Views
         private sealed partial class DispatchState
         {
             public KeywordTextBlock Owner;
-            public string Keyword2;
+            public string Keyword;
 
             internal void Run()
             {
-                Owner.HighlightKeyword(Keyword2);
+                Owner.HighlightKeyword(Keyword);
             }
         }
     }
