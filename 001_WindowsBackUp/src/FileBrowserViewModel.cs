@@ -238,20 +238,20 @@ public sealed class FileBrowserViewModel : ViewModelBase
     {
         this.FileOrFolderInfos.Clear();
         this.Current_Path = path;
-        FindFileData aa = new FindFileData();
+        FindFileData findData = new FindFileData();
 
         // The trailing backslash makes Path.Combine build each entry's full path as "D:\name".
         path = !path.EndsWith(@"\") ? path + @"\" : path;
         var findPath = Path.Combine(path, @"*.*");
-        var flieHandle = NativeMethods.FindFirstFile(findPath, ref aa);
+        var findHandle = NativeMethods.FindFirstFile(findPath, ref findData);
         // A handle of -1 means nothing was returned, so the list stays empty.
-        if (flieHandle != new IntPtr(-1))
+        if (findHandle != new IntPtr(-1))
         {
             do
             {
                 // In a do-while loop, continue jumps to the while condition, so the next entry is
                 // still fetched after "." or "..".
-                if (aa.fileName == "." || aa.fileName == "..")
+                if (findData.fileName == "." || findData.fileName == "..")
                 {
                     continue;
                 }
@@ -259,10 +259,10 @@ public sealed class FileBrowserViewModel : ViewModelBase
                 // 4294967301 bytes.
                 var fileOrFolder = new FileOrFolderInfo()
                 {
-                    Name = aa.fileName,
-                    FullPath = Path.Combine(path, aa.fileName),
-                    IsDirectory = (aa.attributes & System.IO.FileAttributes.Directory) != 0,
-                    Size = unchecked((long)aa.fileSizeHigh << 32 | aa.fileSizeLow) ,
+                    Name = findData.fileName,
+                    FullPath = Path.Combine(path, findData.fileName),
+                    IsDirectory = (findData.attributes & System.IO.FileAttributes.Directory) != 0,
+                    Size = unchecked((long)findData.fileSizeHigh << 32 | findData.fileSizeLow) ,
                 };
                 if(!fileOrFolder.IsDirectory)
                 {
@@ -290,8 +290,8 @@ public sealed class FileBrowserViewModel : ViewModelBase
 
                 if (isImport)
                 {
-                    var modifyLow = aa.lastWriteTimeLow;
-                    var modifyHigh = aa.lastWriteTimeHigh;
+                    var modifyLow = findData.lastWriteTimeLow;
+                    var modifyHigh = findData.lastWriteTimeHigh;
                     // The two 32-bit write-time halves are joined into one file-time value and
                     // read as UTC.
                     var modifyFileTime = DateTime.FromFileTimeUtc(unchecked((long)modifyHigh << 32 | modifyLow));
@@ -300,10 +300,10 @@ public sealed class FileBrowserViewModel : ViewModelBase
                     this.FileOrFolderInfos.Add(fileOrFolder);
                 }
             }
-            while (NativeMethods.FindNextFile(flieHandle, ref aa));
+            while (NativeMethods.FindNextFile(findHandle, ref findData));
             // FindClose is called on the handle once the loop ends, and only when FindFirstFile returned a valid
             // handle.
-            NativeMethods.FindClose(flieHandle);
+            NativeMethods.FindClose(findHandle);
         }
 
         // Sorts with FileOrFolderComparer and replaces the whole collection, which raises
