@@ -58,7 +58,7 @@ public sealed partial class BackupManager : ViewModelBase2
         }
         // The header fields and the compression and threading values are fixed here.
         // ConvertToWireInfo writes the same header values again when it builds the wire copy.
-        sendBaseInfo.Request_cmd = 4;
+        sendBaseInfo.Request_cmd = (int)RequestCommand.FileBackup;
         sendBaseInfo.Control_cmd = ControlCommand.Start;
         sendBaseInfo.Module_id = BackupScenario.BackUpAndRestore;
         sendBaseInfo.Has_data = true;
@@ -165,7 +165,7 @@ public sealed partial class BackupManager : ViewModelBase2
                 ? null
                 : SerializableHelper.DerializeJson<BaseLibCommunicationSendInfo<FileBackUpPipeMsgSendInfo>>(fileInfo.BackupMsgSendInfo);
             BaseLibCommunicationSendInfo<FileBackUpPipeMsgSendInfo> message = stored?.Data != null ? stored : sendInfo;
-            message.Request_cmd = 4;
+            message.Request_cmd = (int)RequestCommand.FileBackup;
             message.Control_cmd = ControlCommand.Start;
             message.Module_id = BackupScenario.BackUpAndRestore;
             message.Has_data = true;
@@ -329,7 +329,7 @@ public sealed partial class BackupManager : ViewModelBase2
             return null;
         BaseLibCommunicationSendInfo<FileBackUpPipeWireSendInfo> file = new BaseLibCommunicationSendInfo<FileBackUpPipeWireSendInfo>()
         {
-            Request_cmd = 4,
+            Request_cmd = (int)RequestCommand.FileBackup,
             Control_cmd = ControlCommand.Start,
             Module_id = BackupScenario.BackUpAndRestore,
             Has_data = true

@@ -691,7 +691,7 @@ public sealed partial class BackupManager : ViewModelBase2
             Request_cmd = diskPara.Request_cmd,
             Status = ExecutionStage.Finish,
             Error_code = error,
-            Data_type = 8,
+            Data_type = (int)PipeMessageType.Exception,
             Data = data.SerializeJsonCaseName()
         };
 

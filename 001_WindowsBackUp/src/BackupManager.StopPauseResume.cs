@@ -405,7 +405,7 @@ public sealed partial class BackupManager : ViewModelBase2
             Request_cmd = recInfo.Request_cmd,
             Status = ExecutionStage.Finish,
             Error_code = ErrorCode.None,
-            Data_type = 8,
+            Data_type = (int)PipeMessageType.Exception,
             Data = SerializableHelper.SerializeJsonCaseName(backCompleteData),
         };
         AppLogger3.LogInfo(StringResources.Get(1380042121) + backupTask.Backup_Guid + StringResources.Get(1380002520));

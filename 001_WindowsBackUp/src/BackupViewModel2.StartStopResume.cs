@@ -106,7 +106,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			bool flag4 = !string.IsNullOrEmpty(driveFormat) && driveFormat.Equals("\u0011J40k\u000bD tto", StringComparison.OrdinalIgnoreCase);
 			if (flag4)
 			{
-				return 4294967295L;
+				return uint.MaxValue;
 			}
 		}
 		catch (Exception ex)

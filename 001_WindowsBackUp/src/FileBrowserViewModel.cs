@@ -474,7 +474,7 @@ public sealed class FileBrowserViewModel : ViewModelBase
     {
         var attr = NativeMethods.GetFileAttributes(path);
         const uint INVALID_FILE_ATTRIBUTES = 0xFFFFFFFF;
-        return attr != INVALID_FILE_ATTRIBUTES && (attr & 16u) != 0;
+        return attr != INVALID_FILE_ATTRIBUTES && (attr & (uint)FileAttributes.Directory) != 0;
     }
 
     #endregion

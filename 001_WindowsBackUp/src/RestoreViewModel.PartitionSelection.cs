@@ -963,7 +963,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
                     break;
                 case 3:
                     OnReplyArrived();
-                    if (message.Status == ExecutionStage.Excuting && message.Data_type == 2)
+                    if (message.Status == ExecutionStage.Excuting && message.Data_type == (int)PipeMessageType.Notification)
                     {
                         DiskRestorePipeProgressReceiveInfo progress = JsonConvert.DeserializeObject<DiskRestorePipeProgressReceiveInfo>(message.Data, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                         if (progress != null)

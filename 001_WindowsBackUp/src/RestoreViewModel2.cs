@@ -947,7 +947,7 @@ public sealed partial class RestoreViewModel2 : BaseViewModel
 				FileRestoreTaskIdReceiveInfo taskInfo = DeserializePreviewData<FileRestoreTaskIdReceiveInfo>(messageInfo.Data);
 				if (taskInfo != null)
 				{
-					TaskStore.UpdateTask(taskInfo.Task_id, messageInfo.Data_type == 3 ? "paused" : "running", 0, null, 0L, 0L, null);
+					TaskStore.UpdateTask(taskInfo.Task_id, messageInfo.Data_type == (int)PipeMessageType.Pause_or_continue ? "paused" : "running", 0, null, 0L, 0L, null);
 				}
 				break;
 			case 2:
