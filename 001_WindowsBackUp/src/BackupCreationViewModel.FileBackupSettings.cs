@@ -427,35 +427,33 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                 return false;
             }
             string pathRoot = Path.GetPathRoot(sourcePath);
-            string text = pathRoot;
-            if (string.IsNullOrEmpty(text))
+            if (string.IsNullOrEmpty(pathRoot))
             {
                 AppLogger3.LogError("检查备份可行性失败: 无法获取源路径根目录 - " + sourcePath);
                 return false;
             }
-            string text2 = text;
-            DriveInfo driveInfo = new DriveInfo(text2);
+            DriveInfo driveInfo = new DriveInfo(pathRoot);
             if (!driveInfo.IsReady)
             {
-                AppLogger3.LogWarn("驱动器未就绪: " + text2);
+                AppLogger3.LogWarn("驱动器未就绪: " + pathRoot);
                 DialogService.ShowConfirmDialog(Localizer.GetLanguageStr("BACK_UP_SPACE_PROMPT_SOURCEDRIVE_NOTREADY"), Localizer.GetLanguageStr("PROMPT"), null, MessageLevel.Warning);
                 return false;
             }
             long availableFreeSpace = driveInfo.AvailableFreeSpace;
             // The double size is truncated toward zero when cast to long.
-            long num = (long)requiredSize;
+            long requiredBytes = (long)requiredSize;
             // 10 GiB (10 × 1024³ bytes) kept free on top of the required size.
-            long num2 = 10737418240L;
-            AppLogger3.LogInfo("存储空间检查 - 可用空间: " + FormatSize((double)availableFreeSpace) + ", 源文件大小: " + FormatSize((double)num) + ", 预留空间: " + FormatSize((double)num2));
+            long reserveBytes = 10737418240L;
+            AppLogger3.LogInfo("存储空间检查 - 可用空间: " + FormatSize(availableFreeSpace) + ", 源文件大小: " + FormatSize(requiredBytes) + ", 预留空间: " + FormatSize(reserveBytes));
             // With 50 GiB free and 45 GiB required, 45 + 10 = 55 exceeds 50, so the check fails
             // and the space warning is shown.
-            bool flag = num + num2 <= availableFreeSpace;
-            if (!flag)
+            bool hasSpace = requiredBytes + reserveBytes <= availableFreeSpace;
+            if (!hasSpace)
             {
                 DialogService.ShowConfirmDialog(Localizer.GetLanguageStr("BACK_UP_SPACE_PROMPT_NEW"), Localizer.GetLanguageStr("PROMPT"), null, MessageLevel.Warning);
-                AppLogger3.LogWarn("可用空间不足: 需要 " + sourcePath + ", 源文件大小: " + FormatSize((double)num) + ", 可用 " + FormatSize((double)availableFreeSpace));
+                AppLogger3.LogWarn("可用空间不足: 需要 " + sourcePath + ", 源文件大小: " + FormatSize(requiredBytes) + ", 可用 " + FormatSize(availableFreeSpace));
             }
-            return flag;
+            return hasSpace;
         }
         catch (Exception ex)
         {
