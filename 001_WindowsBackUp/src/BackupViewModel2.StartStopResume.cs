@@ -262,11 +262,9 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 				AppLogger3.LogError("[BackupTaskList] [(\u0005E<#.K\n4Td]K9o\u0004\u0016祶塍渧呎佔挃⒘垡夯e" + text);
 				return false;
 			}
-			bool flag6 = !this.HasEnoughDiskSpace(text, backupTaskModel);
-			if (flag6)
+			if (!this.HasEnoughDiskSpace(text, backupTaskModel))
 			{
-				bool flag7 = this.completedTaskIds.Contains(a);
-				if (flag7)
+				if (this.completedTaskIds.Contains(a))
 				{
 					DialogService.ShowTaskTip(backupTaskModel.BackupTaskCompleteInfo.Task.TaskName, TaskTipEnum.TargetSpaceUnEnough);
 					this.completedTaskIds.Remove(a);
@@ -279,11 +277,9 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			// Paused and BeingCompressed tasks do not count toward the limit. With 4 logical
 			// processors and 4 other tasks in any other state, the start is refused; with 3 it
 			// goes ahead.
-			bool flag8 = this.ExcutingBackupTasks != null && this.ExcutingBackupTasks.Count((BackupTaskModel x) => x.BackupTaskExcuteType != TaskStatus2.Paused && x.BackupTaskExcuteType != TaskStatus2.BeingCompressed) >= Environment.ProcessorCount;
-			if (flag8)
+			if (this.ExcutingBackupTasks != null && this.ExcutingBackupTasks.Count((BackupTaskModel x) => x.BackupTaskExcuteType != TaskStatus2.Paused && x.BackupTaskExcuteType != TaskStatus2.BeingCompressed) >= Environment.ProcessorCount)
 			{
-				bool flag9 = this.completedTaskIds.Contains(a);
-				if (flag9)
+				if (this.completedTaskIds.Contains(a))
 				{
 					DialogService.ShowTaskTip(backupTaskModel.BackupTaskCompleteInfo.Task.TaskName, TaskTipEnum.TaskCountLimit);
 					this.completedTaskIds.Remove(a);
@@ -310,8 +306,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 				break;
 			}
 			}
-			bool flag10 = storedSendInfo != null;
-			if (flag10)
+			if (storedSendInfo != null)
 			{
 				// Only disk tasks are checked against the current disk layout before their send
 				// info is rebuilt. System tasks are rebuilt directly, and only a null result
@@ -320,11 +315,9 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 				{
 				case BackupType.Disk:
 				{
-					bool flag11 = !this.TryBuildBackupContent(PipeClient.GetInstance().CloneDisks(), storedSendInfo, backupTaskModel.BackupTaskCompleteInfo.Task.TaskId);
-					if (flag11)
+					if (!this.TryBuildBackupContent(PipeClient.GetInstance().CloneDisks(), storedSendInfo, backupTaskModel.BackupTaskCompleteInfo.Task.TaskId))
 					{
-						bool flag12 = this.completedTaskIds.Contains(a);
-						if (flag12)
+						if (this.completedTaskIds.Contains(a))
 						{
 							DialogService.ShowTaskTip(backupTaskModel.BackupTaskCompleteInfo.Task.TaskName, TaskTipEnum.SourceLayoutChanged);
 							this.completedTaskIds.Remove(a);
@@ -341,11 +334,9 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 					baseLibCommunicationSendInfo = this.PrepareSystemRequest(backupTaskModel, storedSendInfo);
 					break;
 				}
-				bool flag13 = baseLibCommunicationSendInfo == null;
-				if (flag13)
+				if (baseLibCommunicationSendInfo == null)
 				{
-					bool flag14 = this.completedTaskIds.Contains(a);
-					if (flag14)
+					if (this.completedTaskIds.Contains(a))
 					{
 						DialogService.ShowTaskTip(backupTaskModel.BackupTaskCompleteInfo.Task.TaskName, TaskTipEnum.SourceLayoutChanged);
 						this.completedTaskIds.Remove(a);
@@ -391,14 +382,12 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			this.RefreshBackupTaskList();
 			this.UpdateTaskComboxStatus();
 			AppLogger3.LogInfo(string.Format(ExecutionGuard.aup(249333050), a));
-			bool flag15 = baseLibCommunicationSendInfo != null;
-			if (flag15)
+			if (baseLibCommunicationSendInfo != null)
 			{
 				long num = AutoClearHelper.CreateAutoClearPath(a, baseLibCommunicationSendInfo.Data.Base_backup_file_path, 1);
 				// Adds or overwrites, so restarting the same task id keeps only the newest
 				// auto-clear id.
-				bool flag16 = !this.taskBackupIds.ContainsKey(a);
-				if (flag16)
+				if (!this.taskBackupIds.ContainsKey(a))
 				{
 					this.taskBackupIds.Add(a, num);
 				}
@@ -423,8 +412,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 				}
 				else
 				{
-					bool flag17 = !this.pendingTaskIds.Contains(a);
-					if (flag17)
+					if (!this.pendingTaskIds.Contains(a))
 					{
 						this.pendingTaskIds.Add(a);
 					}

@@ -107,8 +107,7 @@ namespace WindowsBackUp.Views
                     {
                         this.isDragging = grid.CaptureMouse();
                         bool flag9 = this.isDragging;
-                        bool flag10 = flag9;
-                        if (flag10)
+                        if (flag9)
                         {
                             grid.Cursor = Cursors.SizeAll;
                         }
