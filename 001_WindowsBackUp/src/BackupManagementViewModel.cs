@@ -28,8 +28,6 @@ using WindowsBackUp.Models.Enums;
 using WindowsBackUp.Models.PageInvokeParameter;
 using WindowsBackUp.Models.PipeMsgModels;
 using WindowsBackUp.Views;
-using TimerX = System.Timers.Timer;
-using ElapsedEventArgsX = System.Timers.ElapsedEventArgs;
 
 public sealed partial class BackupManagementViewModel : ViewModelBase2
 {
@@ -49,7 +47,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
     /// <summary>
     /// Created on the first toast and reused afterwards; each start fires once and hides the toast.
     /// </summary>
-    private TimerX fileBackupContentToastTimer;
+    private System.Timers.Timer fileBackupContentToastTimer;
     /// <summary>
     /// Per-visit counters of add operations by source, raised once per AddSelectedPaths call rather
     /// than once per path; reported and zeroed when the page unloads.
@@ -1157,7 +1155,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
         // The timer is created once with AutoReset off, so it fires a single time per start.
         if (fileBackupContentToastTimer == null)
         {
-            fileBackupContentToastTimer = new TimerX(5000)
+            fileBackupContentToastTimer = new System.Timers.Timer(5000)
             {
                 AutoReset = false
             };
@@ -1177,7 +1175,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
     /// System.Timers.Timer raises Elapsed on a thread-pool thread here, so this setter runs off the
     /// UI thread.
     /// </summary>
-    private void HideFileBackupContentToast(object sender, ElapsedEventArgsX e)
+    private void HideFileBackupContentToast(object sender, System.Timers.ElapsedEventArgs e)
     {
         IsFileBackupContentToastVisible = false;
     }
