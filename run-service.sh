@@ -5,9 +5,9 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 root="$(mkdir -p "${1:-run}" && cd "${1:-run}" && pwd)"
-dotnet build 002_ObvoTia/ObvoTia.csproj -nologo -v:q >/dev/null
+dotnet build ObvoTia/ObvoTia.csproj -nologo -v:q >/dev/null
 mkdir -p "$root/Service" "$root/Configures"
-cp -r 002_ObvoTia/bin/Debug/net48/. "$root/Service/"
+cp -r ObvoTia/bin/Debug/net48/. "$root/Service/"
 [ -f "$root/lanconfig.ini" ] || printf '[Settings]\nAutoStart=True\n' > "$root/lanconfig.ini"
 [ -e "$root/telriRel Windows Backup.exe" ] || touch "$root/telriRel Windows Backup.exe"
 export PATH="$PWD/stubs/host:$PATH" MONO_IOMAP=all
