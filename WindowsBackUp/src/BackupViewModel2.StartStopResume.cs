@@ -51,8 +51,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 				});
 				// A name made only of dots or spaces, such as "...", ends up empty and falls back
 				// to the translated default.
-				bool flag2 = string.IsNullOrEmpty(a);
-				if (flag2)
+				if (string.IsNullOrEmpty(a))
 				{
 					a = text;
 					AppLogger3.LogInfo("[BackupTaskList] [(\u0004\u0004E<4i+K>a\u000ef-\u000b[n6牷ｋ嚍夥塑。");
@@ -76,14 +75,12 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 	{
 		try
 		{
-			bool flag = string.IsNullOrWhiteSpace(a);
-			if (flag)
+			if (string.IsNullOrWhiteSpace(a))
 			{
 				return long.MaxValue;
 			}
 			string text = Path.GetPathRoot(a);
-			bool flag2 = string.IsNullOrEmpty(text);
-			if (flag2)
+			if (string.IsNullOrEmpty(text))
 			{
 				// A relative path has no root, so it is resolved against the process's current
 				// directory before the root is read again.
@@ -91,8 +88,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 				a = fullPath;
 				text = Path.GetPathRoot(a);
 			}
-			bool flag3 = string.IsNullOrEmpty(text);
-			if (flag3)
+			if (string.IsNullOrEmpty(text))
 			{
 				return long.MaxValue;
 			}
@@ -103,8 +99,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			// When the drive format matches this name (compared ignoring case), files are capped
 			// at 4294967295 bytes, which is 2^32 - 1, one byte under 4 GiB. Any other format, or a
 			// blank format, falls through to no limit.
-			bool flag4 = !string.IsNullOrEmpty(driveFormat) && driveFormat.Equals("\u0011J40k\u000bD tto", StringComparison.OrdinalIgnoreCase);
-			if (flag4)
+			if (!string.IsNullOrEmpty(driveFormat) && driveFormat.Equals("\u0011J40k\u000bD tto", StringComparison.OrdinalIgnoreCase))
 			{
 				return uint.MaxValue;
 			}
@@ -152,15 +147,13 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 		}
 		else
 		{
-			bool flag2 = a != null && a.Task?.TaskType == BackupType.Files && a.FileTaskInfo != null;
-			if (flag2)
+			if (a != null && a.Task?.TaskType == BackupType.Files && a.FileTaskInfo != null)
 			{
 				result = (long)a.FileTaskInfo.TotalItemSize;
 			}
 			else
 			{
-				bool flag3 = a != null && a.Task?.TaskType == BackupType.Disk && a.DiskTaskInfo != null;
-				if (flag3)
+				if (a != null && a.Task?.TaskType == BackupType.Disk && a.DiskTaskInfo != null)
 				{
 					result = (long)a.DiskTaskInfo.TotalItemSize;
 				}
@@ -206,15 +199,13 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 		bool result;
 		try
 		{
-			bool flag = this.ExcutingBackupTasks == null;
-			if (flag)
+			if (this.ExcutingBackupTasks == null)
 			{
 				this.ExcutingBackupTasks = new ObservableCollection<BackupTaskModel>();
 			}
 			// An unknown id, or a null task list, is logged and refused without any dialog.
 			backupTaskModel = (this.BackupTasks == null) ? null : Enumerable.FirstOrDefault<BackupTaskModel>(this.BackupTasks, (BackupTaskModel x) => x.BackupTaskCompleteInfo.Task.TaskId == a);
-			bool flag2 = backupTaskModel == null;
-			if (flag2)
+			if (backupTaskModel == null)
 			{
 				AppLogger3.LogError(string.Format(ExecutionGuard.aup(249333017), a));
 				return false;
@@ -245,14 +236,12 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 				break;
 			}
 			string text = backupTaskModel.BackupTaskCompleteInfo.Task.FileSavePath;
-			bool flag4 = !this.IsValidBackupPath(text);
-			if (flag4)
+			if (!this.IsValidBackupPath(text))
 			{
 				// A task id in completedTaskIds gets a per-task tip instead of the modal warning,
 				// and the id is removed, so the tip shows only once. Every refusal below follows
 				// the same rule.
-				bool flag5 = this.completedTaskIds.Contains(a);
-				if (flag5)
+				if (this.completedTaskIds.Contains(a))
 				{
 					DialogService.ShowTaskTip(backupTaskModel.BackupTaskCompleteInfo.Task.TaskName, TaskTipEnum.TargetUnEnable);
 					this.completedTaskIds.Remove(a);
@@ -468,8 +457,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 	private void SetBackupLogFlag(object a)
 	{
 		string text = a as string;
-		bool flag = text != null;
-		if (flag)
+		if (text != null)
 		{
 			// IsBackupLog is true only for this exact string. Any other string turns logging off,
 			// and a non-string argument changes nothing.
@@ -489,14 +477,12 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 		try
 		{
 			BackupTaskModel backupTaskModel = a as BackupTaskModel;
-			bool flag = backupTaskModel == null;
-			if (flag)
+			if (backupTaskModel == null)
 			{
 				AppLogger3.LogError("[BackupTaskList] [BtnBackupTaskOperation_PreventBackgroundCancelClick]: a is not an BackupTaskModel type");
 				return;
 			}
-			bool flag2 = backupTaskModel.BackupTaskCompleteInfo?.Task == null;
-			if (flag2)
+			if (backupTaskModel.BackupTaskCompleteInfo?.Task == null)
 			{
 				AppLogger3.LogError(ExecutionGuard.aup(249333195));
 				return;
@@ -513,8 +499,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			}
 			// Declining still sends a retry report, using a different value from the one sent when
 			// accepting.
-			bool flag3 = DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249333366)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), LanguageManager.Translate(ExecutionGuard.aup(249326176)), MessageLevel.Warning);
-			if (flag3)
+			if (DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249333366)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), LanguageManager.Translate(ExecutionGuard.aup(249326176)), MessageLevel.Warning))
 			{
 				switch (backupTaskModel.BackupTaskCompleteInfo.Task.TaskType)
 				{
@@ -528,8 +513,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 				TaskStatus2 backupTaskExcuteType = backupTaskModel.BackupTaskExcuteType;
 				// Only Failed or Cancelled tasks are reset to Ready with cleared progress, size,
 				// time and error. Other states go to StartBackupTask unchanged.
-				bool flag4 = backupTaskModel.BackupTaskExcuteType == TaskStatus2.Failed || backupTaskModel.BackupTaskExcuteType == TaskStatus2.Cancelled;
-				if (flag4)
+				if (backupTaskModel.BackupTaskExcuteType == TaskStatus2.Failed || backupTaskModel.BackupTaskExcuteType == TaskStatus2.Cancelled)
 				{
 					AppLogger3.LogInfo(string.Format(ExecutionGuard.aup(249333335), backupTaskExcuteType));
 					backupTaskModel.BackupTaskExcuteType = TaskStatus2.Ready;
@@ -540,8 +524,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 				}
 				// On a refused start the state captured before the reset is restored, so a failed
 				// retry does not leave the task shown as Ready.
-				bool flag5 = !this.StartBackupTask(backupTaskModel.BackupTaskCompleteInfo.Task.TaskId, false);
-				if (flag5)
+				if (!this.StartBackupTask(backupTaskModel.BackupTaskCompleteInfo.Task.TaskId, false))
 				{
 					AppLogger3.LogWarn(string.Format(ExecutionGuard.aup(249333290), backupTaskExcuteType));
 					backupTaskModel.BackupTaskExcuteType = backupTaskExcuteType;
@@ -569,23 +552,20 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 	{
 		try
 		{
-			bool flag = DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249333589)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), LanguageManager.Translate(ExecutionGuard.aup(249326176)), MessageLevel.Warning);
-			if (!flag)
+			if (!(DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249333589)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), LanguageManager.Translate(ExecutionGuard.aup(249326176)), MessageLevel.Warning)))
 			{
 				AppLogger3.LogInfo("[BackupTaskList] [BtnBackupTaskOperation_BackgroundRenewClick]: 取消备份任务");
 				return;
 			}
 			BackupTaskModel model = a as BackupTaskModel;
-			bool flag2 = model == null;
-			if (flag2)
+			if (model == null)
 			{
 				AppLogger3.LogError("[BackupTaskList] [BtnBackupTaskOperation_BackgroundRenewClick]: a is not an BackupTaskModel type");
 				return;
 			}
 			BackupStopContext context = new BackupStopContext();
 			context.Owner = this;
-			bool flag3 = string.IsNullOrEmpty(model.Backup_Guid);
-			if (flag3)
+			if (string.IsNullOrEmpty(model.Backup_Guid))
 			{
 				AppLogger3.LogError("[TaskManager] [BtnBackupTaskOperation_BackgroundRenewClick]: model.Backup_Guid没有值");
 				return;
@@ -614,8 +594,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			Thread.Sleep(200);
 			// A stop is sent only for a Running task. Otherwise the loading indicator is cleared
 			// and nothing is sent.
-			bool flag4 = model.BackupTaskExcuteType == TaskStatus2.Running;
-			if (flag4)
+			if (model.BackupTaskExcuteType == TaskStatus2.Running)
 			{
 				// Trigger_control 2 here versus 3 in ResumeBackupTask is the only field that
 				// differs between the two messages.
@@ -639,16 +618,14 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 		try
 		{
 			BackupTaskModel model = a as BackupTaskModel;
-			bool flag = model == null;
-			if (flag)
+			if (model == null)
 			{
 				AppLogger3.LogError("[BackupTaskList] [BtnBackupTaskOperation_BackgroundSuspendClick]: a is not an BackupTaskModel type");
 				return;
 			}
 			BackupResumeContext context = new BackupResumeContext();
 			context.Owner = this;
-			bool flag2 = string.IsNullOrEmpty(model.Backup_Guid);
-			if (flag2)
+			if (string.IsNullOrEmpty(model.Backup_Guid))
 			{
 				AppLogger3.LogError("[TaskManager] [BtnBackupTaskOperation_BackgroundSuspendClick]: model.Backup_Guid没有值");
 				return;
@@ -671,8 +648,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			context.StopInfo.Data = stopMessage;
 			// A resume is sent only for a Paused task. Unlike stop, there is no confirmation
 			// dialog and no loading indicator is raised first.
-			bool flag3 = model.BackupTaskExcuteType == TaskStatus2.Paused;
-			if (flag3)
+			if (model.BackupTaskExcuteType == TaskStatus2.Paused)
 			{
 				Task.Run(new Action(context.SendResume));
 			}

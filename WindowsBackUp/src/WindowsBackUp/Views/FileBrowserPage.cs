@@ -49,28 +49,21 @@ namespace WindowsBackUp.Views
             DataGrid dataGrid = sender as DataGrid;
             DataGrid grid = dataGrid;
             DependencyObject source = e.OriginalSource as DependencyObject;
-            bool flag = grid == null;
-            if (flag)
+            if (grid == null)
             {
                 return;
             }
-            bool flag4 = FileBrowserPage.IsInsideButton(source);
-            bool flag5 = flag4;
-            if (flag5)
+            if (FileBrowserPage.IsInsideButton(source))
             {
                 return;
             }
             DataGridRow dataGridRow = (ItemsControl.ContainerFromElement(grid, source) as DataGridRow);
-            bool flag6 = dataGridRow == null;
-            bool flag7 = flag6;
-            if (flag7)
+            if (dataGridRow == null)
             {
                 return;
             }
             FileTreeNode node = dataGridRow.DataContext as FileTreeNode;
-            bool flag8 = node == null;
-            bool flag9 = flag8;
-            if (flag9)
+            if (node == null)
             {
                 return;
             }
@@ -82,32 +75,23 @@ namespace WindowsBackUp.Views
         {
             DataGrid dataGrid = sender as DataGrid;
             DataGrid grid = dataGrid;
-            bool flag = grid == null || !this.dragStartPoint.HasValue || this.dragNode == null;
-            bool flag2 = flag;
-            if (flag2)
+            if (grid == null || !this.dragStartPoint.HasValue || this.dragNode == null)
             {
                 return;
             }
-            bool flag3 = e.LeftButton != MouseButtonState.Pressed;
-            bool flag4 = flag3;
-            if (flag4)
+            if (e.LeftButton != MouseButtonState.Pressed)
             {
                 this.ResetDrag(grid);
             }
             else
             {
                 Point position = e.GetPosition(grid);
-                bool flag5 = Math.Abs(position.X - this.dragStartPoint.Value.X) < SystemParameters.MinimumHorizontalDragDistance && Math.Abs(position.Y - this.dragStartPoint.Value.Y) < SystemParameters.MinimumVerticalDragDistance;
-                bool flag6 = flag5;
-                if (!flag6)
+                if (!(Math.Abs(position.X - this.dragStartPoint.Value.X) < SystemParameters.MinimumHorizontalDragDistance && Math.Abs(position.Y - this.dragStartPoint.Value.Y) < SystemParameters.MinimumVerticalDragDistance))
                 {
-                    bool flag7 = this.isDragging;
-                    bool flag8 = !flag7;
-                    if (flag8)
+                    if (!this.isDragging)
                     {
                         this.isDragging = grid.CaptureMouse();
-                        bool flag9 = this.isDragging;
-                        if (flag9)
+                        if (this.isDragging)
                         {
                             grid.Cursor = Cursors.SizeAll;
                         }
@@ -120,9 +104,7 @@ namespace WindowsBackUp.Views
         {
             DataGrid dataGrid = sender as DataGrid;
             DataGrid grid = dataGrid;
-            bool flag = grid == null || !this.isDragging;
-            bool flag2 = flag;
-            if (flag2)
+            if (grid == null || !this.isDragging)
             {
                 this.ResetDrag(grid);
             }
@@ -132,16 +114,12 @@ namespace WindowsBackUp.Views
                 {
                     RestoreViewModel2 restoreViewModel = this.GetRestoreWorkspace();
                     RestoreViewModel2 TaskListItemViewModel = restoreViewModel;
-                    bool flag3 = TaskListItemViewModel == null;
-                    bool flag4 = flag3;
-                    if (flag4)
+                    if (TaskListItemViewModel == null)
                     {
                         return;
                     }
                     string str;
-                    bool flag5 = TryPickFolder(out str);
-                    bool flag6 = !flag5;
-                    if (flag6)
+                    if (!(TryPickFolder(out str)))
                     {
                         TaskListItemViewModel.ShowReadyStatus();
                         return;
@@ -178,9 +156,7 @@ namespace WindowsBackUp.Views
         {
             for (DependencyObject current = element; current != null; current = VisualTreeHelper.GetParent(current))
             {
-                bool flag = current is ButtonBase;
-                bool flag2 = flag;
-                if (flag2)
+                if (current is ButtonBase)
                 {
                     return true;
                 }
@@ -190,13 +166,9 @@ namespace WindowsBackUp.Views
 
         private void ResetDrag(DataGrid grid)
         {
-            bool flag = grid != null;
-            bool flag2 = flag;
-            if (flag2)
+            if (grid != null)
             {
-                bool flag3 = Mouse.Captured == grid;
-                bool flag4 = flag3;
-                if (flag4)
+                if (Mouse.Captured == grid)
                 {
                     Mouse.Capture(null);
                 }
@@ -246,9 +218,7 @@ namespace WindowsBackUp.Views
         private void OnCloseTimerTick(object sender, EventArgs e)
         {
             this.closeTimer.Stop();
-            bool flag = this.isOverTaskButton || this.isOverTaskPanel;
-            bool flag2 = !flag;
-            if (flag2)
+            if (!(this.isOverTaskButton || this.isOverTaskPanel))
             {
                 this.SetTaskListOpen(false);
             }
@@ -257,8 +227,7 @@ namespace WindowsBackUp.Views
         private void SetTaskListOpen(bool isOpen)
         {
             RestoreViewModel2 TaskListItemViewModel = this.GetRestoreWorkspace();
-            bool flag = TaskListItemViewModel != null;
-            if (flag)
+            if (TaskListItemViewModel != null)
             {
                 TaskListItemViewModel.IsTaskListOpen = isOpen;
             }
@@ -266,9 +235,7 @@ namespace WindowsBackUp.Views
 
         private void OnTaskPopupOpened(object sender, EventArgs e)
         {
-            bool flag = this.isOverTaskButton || this.isOverTaskPanel;
-            bool flag2 = !flag;
-            if (flag2)
+            if (!(this.isOverTaskButton || this.isOverTaskPanel))
             {
                 this.RestartCloseTimer();
             }
@@ -283,8 +250,7 @@ namespace WindowsBackUp.Views
         {
             RestoreViewModel restoreViewModel = this.DataContext as RestoreViewModel;
             RestoreViewModel TaskViewModel = restoreViewModel;
-            bool flag = TaskViewModel != null;
-            if (flag)
+            if (TaskViewModel != null)
             {
                 return TaskViewModel.FileRestoreWorkspace;
             }
