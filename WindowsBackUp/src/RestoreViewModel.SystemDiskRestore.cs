@@ -86,8 +86,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 			SerializableHelper.ObjToJsonAndWriteJsonFile(peMetaData, "PEConfigInfo", mountPointMatcher.MountPoint + "\\PEConfigInfo");
 			// If copying the recovery_dism tree to the system drive fails, the run ends as an
 			// unzip failure before any boot setting changes.
-			bool flag2 = !ArchiveHelper.CopyDirectoryTree(Path.Combine(Environment.CurrentDirectory, "recovery_dism"), Environment.GetEnvironmentVariable("SystemDrive") + "\\recovery_dism.exe");
-			if (flag2)
+			if (!ArchiveHelper.CopyDirectoryTree(Path.Combine(Environment.CurrentDirectory, "recovery_dism"), Environment.GetEnvironmentVariable("SystemDrive") + "\\recovery_dism.exe"))
 			{
 				this.DownloadPartition(ErrorCode.Failed_UnzipError);
 				return;
@@ -108,8 +107,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 			}
 			// The dialog's boolean result chooses between restarting and stopping. The title,
 			// message and button texts are looked up through Localizer.
-			bool flag3 = DialogService.ShowConfirmDialog(Localizer.GetString(StringResources.Decode(1380051933)), Localizer.GetString(StringResources.Decode(1379994538)), Localizer.GetString(StringResources.Decode(1379993552)), MessageLevel.Warning);
-			if (flag3)
+			if (DialogService.ShowConfirmDialog(Localizer.GetString(StringResources.Decode(1380051933)), Localizer.GetString(StringResources.Decode(1379994538)), Localizer.GetString(StringResources.Decode(1379993552)), MessageLevel.Warning))
 			{
 				// Boot settings are written for the system drive, with the GPT flag taken from
 				// disk_partition_type, before "shutdown -r -t 3" schedules a restart three seconds
@@ -245,16 +243,14 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 					// without a match add nothing, so the list can be empty.
 					List<long> target_del_part_offsets = new List<long>();
 					DiskInfo item = selectedDisks.FirstOrDefault(diskMatcher.MatchesDeviceId);
-					bool flag2 = item != null;
-					if (flag2)
+					if (item != null)
 					{
 						foreach (PartitionInfo source in item.Partitions.Where(PredicateCache.Instance.MatchPartitionFilterTwentyOne).ToList<PartitionInfo>())
 						{
 							OriginPartitionMatcher partitionMatcher = new OriginPartitionMatcher();
 							partitionMatcher.Partition = source;
 							PartitionInfo item2 = disk.Partitions.FirstOrDefault(partitionMatcher.MatchesOriginType);
-							bool flag3 = item2 != null;
-							if (flag3)
+							if (item2 != null)
 							{
 								target_del_part_offsets.Add(item2.Disk_offset);
 							}
@@ -301,8 +297,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 		/// </summary>
 		internal void Cleanup()
 		{
-			bool flag = this.errorCode != ErrorCode.Stop;
-			if (flag)
+			if (this.errorCode != ErrorCode.Stop)
 			{
 				string code = string.Format("(EO-{0})", (int)this.errorCode);
 				this.owner.ReportSelectedBackup("e88f2198d9e58179e4babbe4bba4", code);
@@ -405,8 +400,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
 					string code = string.Format("(EO-{0})", (int)this.response.Error_code);
 					this.owner.ReportSelectedBackup("e88f2198d9e58179e4babbe4bba4", code);
 					DiskBackUpPipeFailReceiveInfo info = new DiskBackUpPipeFailReceiveInfo();
-					bool flag4 = !string.IsNullOrEmpty(this.response.Data);
-					if (flag4)
+					if (!string.IsNullOrEmpty(this.response.Data))
 					{
 						info = JsonConvert.DeserializeObject<DiskBackUpPipeFailReceiveInfo>(this.response.Data, settings);
 					}

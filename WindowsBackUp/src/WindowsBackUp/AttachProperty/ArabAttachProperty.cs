@@ -22,8 +22,7 @@ namespace WindowsBackUp.AttachProperty
 		private static void OnAttachArabChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			bool flag = DesignerProperties.GetIsInDesignMode(d);
-			bool flag2 = flag;
-			if (flag2)
+			if (flag)
 			{
 				return;
 			}

@@ -33,8 +33,7 @@ namespace WindowsBackUp.Views
         public static DialogChoice ShowConfirmation(string message, string declineText, string confirmText)
         {
             ConfirmationDialog dialog = new ConfirmationDialog();
-            bool flag = Application.Current.MainWindow != null && Application.Current.MainWindow != dialog;
-            if (flag)
+            if (Application.Current.MainWindow != null && Application.Current.MainWindow != dialog)
             {
                 dialog.Owner = Application.Current.MainWindow;
             }

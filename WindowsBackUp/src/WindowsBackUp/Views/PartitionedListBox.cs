@@ -43,9 +43,7 @@ namespace WindowsBackUp.Views
 		{
 			// With three or fewer children there is a single row; two children still leave the
 			// third column reserved at its minimum width.
-			bool flag = grid.Children.Count <= 3;
-			bool flag2 = flag;
-			if (flag2)
+			if (grid.Children.Count <= 3)
 			{
 				grid.ColumnDefinitions.Clear();
 				for (int i = 0; i < 3; i++)
@@ -72,9 +70,7 @@ namespace WindowsBackUp.Views
 				// The row count is the child count divided by three, rounded up: 7 children give 2
 				// + 1 = 3 rows.
 				int num = grid.Children.Count / 3 + ((grid.Children.Count % 3 > 0) ? 1 : 0);
-				bool flag3 = num > 1;
-				bool flag4 = flag3;
-				if (flag4)
+				if (num > 1)
 				{
 					for (int k = 0; k < num; k++)
 					{
@@ -87,9 +83,7 @@ namespace WindowsBackUp.Views
 			}
 			for (int l = grid.Children.Count - 1; l >= 0; l--)
 			{
-				bool flag5 = grid.Children.Count <= 3;
-				bool flag6 = flag5;
-				if (flag6)
+				if (grid.Children.Count <= 3)
 				{
 					Grid.SetColumn(grid.Children[l], l);
 				}

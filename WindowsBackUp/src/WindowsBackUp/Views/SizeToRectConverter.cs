@@ -21,13 +21,9 @@ namespace WindowsBackUp.Views
                 // all pass through; a value that does not parse stays 0.
                 double.TryParse(string.Format("{0}", values[0]), out _Width);
                 double.TryParse(string.Format("{0}", values[1]), out _Height);
-                bool flag = _Height > 0.0;
-                bool flag2 = flag;
-                if (flag2)
+                if (_Height > 0.0)
                 {
-                    bool flag3 = _Width > 0.0;
-                    bool flag4 = flag3;
-                    if (flag4)
+                    if (_Width > 0.0)
                     {
                         return new Rect(0.0, 0.0, _Width, _Height);
                     }

@@ -12,8 +12,7 @@ namespace WindowsBackUp.Views
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            bool flag = value is TimeSpan;
-            if (flag)
+            if (value is TimeSpan)
             {
                 TimeSpan timeSpan = (TimeSpan)value;
                 // Hours come from the truncated TotalHours, so whole days fold in: 1 day 2 h 3 min
