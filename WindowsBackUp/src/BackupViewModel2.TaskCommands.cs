@@ -184,7 +184,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             var task = obj as BackupTaskModel;
             if (task?.BackupTaskCompleteInfo?.Task != null)
             {
-                long taskId = (long)task.BackupTaskCompleteInfo.Task.TaskId;
+                long taskId = task.BackupTaskCompleteInfo.Task.TaskId;
                 // Only Failed or Cancelled tasks may be resubmitted. Any other state is refused
                 // with a warning.
                 if (task.BackupTaskExcuteType == TaskStatus2.Failed || task.BackupTaskExcuteType == TaskStatus2.Cancelled)
@@ -235,7 +235,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
             var deleteTask = obj as BackupTaskModel;
             if (deleteTask?.BackupTaskCompleteInfo?.Task != null)
             {
-                var taskId = (long)deleteTask.BackupTaskCompleteInfo.Task.TaskId;
+                var taskId = deleteTask.BackupTaskCompleteInfo.Task.TaskId;
                 string name = deleteTask.BackupTaskCompleteInfo.Task.TaskName;
                 if (!DialogService.ShowSyncBoolDialog(string.Format(LanguageManager.Translate(ExecutionGuard.GetString(249339020)), name), LanguageManager.Translate(ExecutionGuard.GetString(249312246)), LanguageManager.Translate(ExecutionGuard.GetString(249326176)), MessageLevel.Warning))
                 {

@@ -481,7 +481,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel {
                         ResetBackupState();
                         // A Task_ID of -1 or below means no task to start. The state is still
                         // reset and the overview still loaded.
-                        if (backupSystemParamer1.Task_ID <= (long)-1) {
+                        if (backupSystemParamer1.Task_ID <= -1) {
                             AppLogger3.LogWarn(ExecutionGuard.aup(249335198));
                         } else {
                             AppLogger3.LogInfo(string.Format(ExecutionGuard.aup(249335229), backupSystemParamer1.Task_ID));
@@ -496,7 +496,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel {
                         AppLogger3.LogInfo(ExecutionGuard.aup(249335413));
                         ViewType = WindowsBackUp.Models.Enums.SystemBackupViewType.TaskList;
                         ResetBackupState();
-                        if (backupSystemParamer1.Task_ID <= (long)-1) {
+                        if (backupSystemParamer1.Task_ID <= -1) {
                             AppLogger3.LogWarn(ExecutionGuard.aup(249335325));
                         } else {
                             AppLogger3.LogInfo(string.Format(ExecutionGuard.aup(249335360), backupSystemParamer1.Task_ID));
