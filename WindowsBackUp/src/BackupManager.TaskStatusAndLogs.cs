@@ -499,7 +499,7 @@ public sealed partial class BackupManager : ViewModelBase2
     /// 打开日志文件夹
     /// </summary>
     /// <param name="obj"></param>
-    private void OpenBackupFolder2(object obj)
+    private void OpenLogFileFolder(object obj)
     {
         // Ignores null and any argument that is not a BackupLogModel, as well as models without a
         // backup file path.

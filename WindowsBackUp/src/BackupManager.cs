@@ -451,7 +451,7 @@ public sealed partial class BackupManager : ViewModelBase2
     }
     public DelegateCommand<object> ExecuteOpenFloderPathBackupSucCommand
     {
-        get { return new DelegateCommand<object>(this.OpenBackupFolder2); }
+        get { return new DelegateCommand<object>(this.OpenLogFileFolder); }
     }
     public DelegateCommand DeleteCurrentTaskLogsCommand
     {

@@ -161,12 +161,12 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                                 }
 
                                 // The tip is shown at most once per task, because the id is
-                                // removed from completedTaskIds right after it is shown.
-                                if (completedTaskIds.Contains(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskId))
+                                // removed from taskTipTaskIds right after it is shown.
+                                if (taskTipTaskIds.Contains(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskId))
                                 {
                                     BackupReports.ReportErrorCode(msgInfo.Error_code);
                                     DialogService.ShowTaskTip(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskName, TaskTipEnum.Failed);
-                                    completedTaskIds.Remove(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskId);
+                                    taskTipTaskIds.Remove(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskId);
                                 }
 
                                 // Retry or reset runs before the list refresh, so the refreshed
@@ -291,11 +291,11 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                                 IsWaitCheck = true;
                                 needSetProgressTask.IsContainDocument = true;
                                 AutoClearHelper.HandleTaskCompletion(true, needSetProgressTask, taskBackupIds);
-                                if (completedTaskIds.Contains(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskId))
+                                if (taskTipTaskIds.Contains(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskId))
                                 {
                                     BackupReports.ReportErrorCode(msgInfo.Error_code);
                                     DialogService.ShowTaskTip(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskName, TaskTipEnum.Success);
-                                    completedTaskIds.Remove(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskId);
+                                    taskTipTaskIds.Remove(needSetProgressTask.BackupTaskCompleteInfo.Task.TaskId);
                                 }
                                 // On success the id leaves taskBackupIds before RetryOrResetTask.
                                 // On failure it leaves after CleanUpTaskTarget.

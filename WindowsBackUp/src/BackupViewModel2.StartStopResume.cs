@@ -111,7 +111,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 		return long.MaxValue;
 	}
 
-	private void NotifyTotalSizeOnUi(long a)
+	private void StartScheduledTaskOnUi(long a)
 	{
 		try
 		{
@@ -120,9 +120,9 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			// does. A failure to post is only logged, and the task is not started.
 			DispatcherHelper.AsyncRunOnUI(() =>
 			{
-				if (!this.completedTaskIds.Contains(a))
+				if (!this.taskTipTaskIds.Contains(a))
 				{
-					this.completedTaskIds.Add(a);
+					this.taskTipTaskIds.Add(a);
 				}
 				this.StartBackupTask(a, false);
 			});
@@ -238,13 +238,13 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			string text = backupTaskModel.BackupTaskCompleteInfo.Task.FileSavePath;
 			if (!this.IsValidBackupPath(text))
 			{
-				// A task id in completedTaskIds gets a per-task tip instead of the modal warning,
+				// A task id in taskTipTaskIds gets a per-task tip instead of the modal warning,
 				// and the id is removed, so the tip shows only once. Every refusal below follows
 				// the same rule.
-				if (this.completedTaskIds.Contains(a))
+				if (this.taskTipTaskIds.Contains(a))
 				{
 					DialogService.ShowTaskTip(backupTaskModel.BackupTaskCompleteInfo.Task.TaskName, TaskTipEnum.TargetUnEnable);
-					this.completedTaskIds.Remove(a);
+					this.taskTipTaskIds.Remove(a);
 					return false;
 				}
 				DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.aup(249334734)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), null, MessageLevel.Warning);
@@ -253,10 +253,10 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			}
 			if (!this.HasEnoughDiskSpace(text, backupTaskModel))
 			{
-				if (this.completedTaskIds.Contains(a))
+				if (this.taskTipTaskIds.Contains(a))
 				{
 					DialogService.ShowTaskTip(backupTaskModel.BackupTaskCompleteInfo.Task.TaskName, TaskTipEnum.TargetSpaceUnEnough);
-					this.completedTaskIds.Remove(a);
+					this.taskTipTaskIds.Remove(a);
 					return false;
 				}
 				DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.aup(249334660)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), null, MessageLevel.Warning);
@@ -268,10 +268,10 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 			// goes ahead.
 			if (this.ExcutingBackupTasks != null && this.ExcutingBackupTasks.Count((BackupTaskModel x) => x.BackupTaskExcuteType != TaskStatus2.Paused && x.BackupTaskExcuteType != TaskStatus2.BeingCompressed) >= Environment.ProcessorCount)
 			{
-				if (this.completedTaskIds.Contains(a))
+				if (this.taskTipTaskIds.Contains(a))
 				{
 					DialogService.ShowTaskTip(backupTaskModel.BackupTaskCompleteInfo.Task.TaskName, TaskTipEnum.TaskCountLimit);
-					this.completedTaskIds.Remove(a);
+					this.taskTipTaskIds.Remove(a);
 					return false;
 				}
 				DialogService.StartAsyncDialog(LanguageManager.Translate(ExecutionGuard.aup(249332791)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), null, MessageLevel.Warning);
@@ -306,10 +306,10 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 				{
 					if (!this.TryBuildBackupContent(PipeClient.GetInstance().CloneDisks(), storedSendInfo, backupTaskModel.BackupTaskCompleteInfo.Task.TaskId))
 					{
-						if (this.completedTaskIds.Contains(a))
+						if (this.taskTipTaskIds.Contains(a))
 						{
 							DialogService.ShowTaskTip(backupTaskModel.BackupTaskCompleteInfo.Task.TaskName, TaskTipEnum.SourceLayoutChanged);
-							this.completedTaskIds.Remove(a);
+							this.taskTipTaskIds.Remove(a);
 							return false;
 						}
 						AppInfo.SendReport(TrackingEvent.Error, PageEvent.SourceLayoutChanged, ExecutionGuard.aup(249362913));
@@ -325,10 +325,10 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 				}
 				if (baseLibCommunicationSendInfo == null)
 				{
-					if (this.completedTaskIds.Contains(a))
+					if (this.taskTipTaskIds.Contains(a))
 					{
 						DialogService.ShowTaskTip(backupTaskModel.BackupTaskCompleteInfo.Task.TaskName, TaskTipEnum.SourceLayoutChanged);
-						this.completedTaskIds.Remove(a);
+						this.taskTipTaskIds.Remove(a);
 						return false;
 					}
 					AppInfo.SendReport(TrackingEvent.Error, PageEvent.SourceLayoutChanged, ExecutionGuard.aup(249362891));

@@ -198,9 +198,9 @@ public sealed partial class BackupViewModel2 : DiskViewModel
         OnPipeMessageReceived(message);
     }
 
-    private void HandleLongMessage(long value)
+    private void OnScheduledTaskAdded(long value)
     {
-        NotifyTotalSizeOnUi(value);
+        StartScheduledTaskOnUi(value);
     }
 
     private void ReloadBackupTasks()

@@ -70,7 +70,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel {
 
     private System.Collections.Generic.Dictionary<long, long> taskBackupIds = new System.Collections.Generic.Dictionary<long, long>();
 
-    private System.Collections.Generic.List<long> completedTaskIds = new System.Collections.Generic.List<long>();
+    private System.Collections.Generic.List<long> taskTipTaskIds = new System.Collections.Generic.List<long>();
 
     private string currentScrollingTaskName = string.Empty;
 
@@ -459,7 +459,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel {
             PipeClient diskScanService = PipeClient.GetInstance();
             diskScanService.LoadDisksAsync();
             TS.MvvmLight.Messaging.Messenger.Default.Register<WindowsBackUp.Models.PipeMsgModels.BaseLibCommunicationInfo<string>>(this, BackupScenario.BackUpAndRestore, new System.Action<WindowsBackUp.Models.PipeMsgModels.BaseLibCommunicationInfo<string>>(HandleStringMessage), true);
-            TS.MvvmLight.Messaging.Messenger.Default.Register<long>(this, WindowsBackUp.Models.Enums.MsgType.AddScheduledTask, new System.Action<long>(HandleLongMessage), true);
+            TS.MvvmLight.Messaging.Messenger.Default.Register<long>(this, WindowsBackUp.Models.Enums.MsgType.AddScheduledTask, new System.Action<long>(OnScheduledTaskAdded), true);
             WindowsBackUp.Models.PageInvokeParameter.BackupSystemParamer backupSystemParamer1 = obj as WindowsBackUp.Models.PageInvokeParameter.BackupSystemParamer;
             // Without a BackupSystemParamer the view type and task list are left as they were, but
             // the refresh timer still starts.

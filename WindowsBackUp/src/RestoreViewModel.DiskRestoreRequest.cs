@@ -615,7 +615,7 @@ public sealed partial class RestoreViewModel
         }
 
         /// <summary>
-        /// Target disks: online, with a known partition table and writable (as RefreshDiskList2).
+        /// Target disks: online, with a known partition table and writable (as ReloadTargetDisks).
         /// </summary>
         internal bool IsDiskIncluded(DiskInfo d)
         {

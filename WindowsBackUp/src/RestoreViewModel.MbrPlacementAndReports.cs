@@ -238,7 +238,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
     /// Rebuilds DiskPartInfoItemCollection from PipeClient after clearing the manager selections.
     /// It replaces the whole collection instead of editing it in place.
     /// </summary>
-    private void RefreshDiskList2()
+    private void ReloadTargetDisks()
     {
         ResetPartitionManagerItems();
 

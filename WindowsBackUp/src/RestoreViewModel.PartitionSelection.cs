@@ -723,7 +723,7 @@ public sealed partial class RestoreViewModel : ViewModelBase2
     protected override void UpdateDiskAndPartAsync()
     {
         base.UpdateDiskAndPartAsync();
-        RefreshDiskList2();
+        ReloadTargetDisks();
         UpdateDiskPartNextButton();
         SuccessDocument document = BackupSuccessDocuments.FirstOrDefault(IsSelectedArchive);
         if (!IsImportRestoreProccess && RestoreViewProcessStateType == GetSelectState() && document != null && document.FilePath != backUpFilePath)
