@@ -603,8 +603,7 @@ namespace WindowsBackUp.Manager
                        (TaskId, TotalItemSize, TotalSelectCount, TargetDirPath, WindowsVersion, 
                         IsOnlyCheckSystem, BackupMsgSendInfo) 
                        VALUES (@taskId, @totalItemSize, @totalSelectCount, @targetDirPath, @windowsVersion, 
-                               @isOnlyCheckSystem, @backupMsgSendInfo);
-                       SELECT last_insert_rowid();";
+                               @isOnlyCheckSystem, @backupMsgSendInfo)";
 
             var parameters = new[]
             {
@@ -617,7 +616,8 @@ namespace WindowsBackUp.Manager
                 new System.Data.SQLite.SQLiteParameter("@backupMsgSendInfo", taskInfo.BackupMsgSendInfo)
             };
 
-            var result = await _dbManager.ExecuteScalarAsync(sql, parameters);
+            // The INSERT yields no value of its own, so the new row id is selected after it.
+            var result = await _dbManager.ExecuteScalarAsync(sql + "; SELECT last_insert_rowid();", parameters);
             return Convert.ToInt64(result);
         }
 
@@ -696,8 +696,7 @@ namespace WindowsBackUp.Manager
             // and inserted again, and Id is not taken from it.
             var sql = @"INSERT OR REPLACE INTO BackupFileTaskInfoTable 
                        (TaskId, TotalItemSize, TotalSelectCount, TargetDirPath, BackupMsgSendInfo) 
-                       VALUES (@taskId, @totalItemSize, @totalSelectCount, @targetDirPath, @backupMsgSendInfo);
-                       SELECT last_insert_rowid();";
+                       VALUES (@taskId, @totalItemSize, @totalSelectCount, @targetDirPath, @backupMsgSendInfo)";
 
             var parameters = new[]
             {
@@ -708,7 +707,8 @@ namespace WindowsBackUp.Manager
                 new System.Data.SQLite.SQLiteParameter("@backupMsgSendInfo", taskInfo.BackupMsgSendInfo)
             };
 
-            var result = await _dbManager.ExecuteScalarAsync(sql, parameters);
+            // The INSERT yields no value of its own, so the new row id is selected after it.
+            var result = await _dbManager.ExecuteScalarAsync(sql + "; SELECT last_insert_rowid();", parameters);
             return Convert.ToInt64(result);
         }
 
@@ -784,8 +784,7 @@ namespace WindowsBackUp.Manager
             // removed and inserted again, without its old Id.
             var sql = @"INSERT OR REPLACE INTO BackupDiskTaskInfoTable 
                        (TaskId, TotalItemSize, TotalSelectCount, TargetDirPath, BackupMsgSendInfo) 
-                       VALUES (@taskId, @totalItemSize, @totalSelectCount, @targetDirPath, @backupMsgSendInfo);
-                       SELECT last_insert_rowid();";
+                       VALUES (@taskId, @totalItemSize, @totalSelectCount, @targetDirPath, @backupMsgSendInfo)";
 
             var parameters = new[]
             {
@@ -796,7 +795,8 @@ namespace WindowsBackUp.Manager
                 new System.Data.SQLite.SQLiteParameter("@backupMsgSendInfo", taskInfo.BackupMsgSendInfo)
             };
 
-            var result = await _dbManager.ExecuteScalarAsync(sql, parameters);
+            // The INSERT yields no value of its own, so the new row id is selected after it.
+            var result = await _dbManager.ExecuteScalarAsync(sql + "; SELECT last_insert_rowid();", parameters);
             return Convert.ToInt64(result);
         }
 
