@@ -268,7 +268,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                 }
 
                 // A blank or whitespace name is stored as an empty string, never null, and it is
-                // accepted without the TimeConverter.IsValidFileName check.
+                // accepted without the FileNameValidator.IsValidFileName check.
                 if (string.IsNullOrWhiteSpace(value))
                 {
                     AppLogger3.LogInfo(StringResources.eco(1379936580));
@@ -280,9 +280,9 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                     return;
                 }
 
-                // A non-blank name is accepted only when TimeConverter.IsValidFileName returns true; otherwise
+                // A non-blank name is accepted only when FileNameValidator.IsValidFileName returns true; otherwise
                 // a warning is logged and both the name and the location stay as they were.
-                if (TimeConverter.IsValidFileName(value))
+                if (FileNameValidator.IsValidFileName(value))
                 {
                     AppLogger3.LogInfo(StringResources.eco(1379936537) + value);
                     backupName = value;
@@ -390,7 +390,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                     return;
                 }
 
-                if (TimeConverter.IsValidFileName(value))
+                if (FileNameValidator.IsValidFileName(value))
                 {
                     AppLogger3.LogInfo(StringResources.eco(1379937042) + value);
                     diskBackupName = value;
@@ -457,7 +457,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         {
             if (fileBackupName != value)
             {
-                if (string.IsNullOrWhiteSpace(value) || TimeConverter.IsValidFileName(value))
+                if (string.IsNullOrWhiteSpace(value) || FileNameValidator.IsValidFileName(value))
                 {
                     fileBackupName = value ?? string.Empty;
                     // The one-time usage log is written only when the Files view is active and the

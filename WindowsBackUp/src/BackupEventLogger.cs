@@ -466,7 +466,7 @@ public static class BackupEventLogger
             var model = success.BackupTaskCompleteInfo.SuccessDocuments.OrderBy(q => q.SuccessTime).First();
             if (model.SuccessTime > 0)
             {
-                DateTime bakuptime = TimeConverter.FromUnixSeconds(model.SuccessTime);
+                DateTime bakuptime = FileNameValidator.FromUnixSeconds(model.SuccessTime);
                 TimeSpan intervaltime = DateTime.Now - bakuptime;
                 if (intervaltime.TotalMinutes > 0)
                 {
@@ -498,7 +498,7 @@ public static class BackupEventLogger
         // non-positive time or a future time keeps the default string.
         if (task.BackupTaskCompleteInfo.Task.LastSuccessTime > 0)
         {
-            DateTime bakuptime = TimeConverter.FromUnixSeconds(task.BackupTaskCompleteInfo.Task.LastSuccessTime);
+            DateTime bakuptime = FileNameValidator.FromUnixSeconds(task.BackupTaskCompleteInfo.Task.LastSuccessTime);
             TimeSpan ts = DateTime.Now - bakuptime;
             if (ts.TotalMinutes > 0)
             {
@@ -1412,7 +1412,7 @@ public static class BackupEventLogger
     }
 
     /// <summary>
-    /// Whole minutes between now and the time TimeConverter.FromUnixSeconds returns for the value, floored;
+    /// Whole minutes between now and the time FileNameValidator.FromUnixSeconds returns for the value, floored;
     /// 90.7 minutes gives 90. Non-positive input, an exception during conversion, or a non-positive
     /// interval returns the default string.
     /// </summary>
@@ -1423,7 +1423,7 @@ public static class BackupEventLogger
 
         try
         {
-            var interval = DateTime.Now - TimeConverter.FromUnixSeconds(backupTaskId);
+            var interval = DateTime.Now - FileNameValidator.FromUnixSeconds(backupTaskId);
             if (interval.TotalMinutes <= 0)
                 return StringResources.eco(1380001782);
             return Math.Floor(interval.TotalMinutes).ToString(CultureInfo.InvariantCulture);

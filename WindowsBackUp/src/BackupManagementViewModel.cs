@@ -1655,7 +1655,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
     }
 
     /// <summary>
-    /// Validates a rename without touching the disk: TimeConverter.ReplaceLast derives newSavePath from the
+    /// Validates a rename without touching the disk: FileNameValidator.ReplaceLast derives newSavePath from the
     /// committed path, the committed name and the new name, and false is returned if the target
     /// folder exists, any resulting path reaches 260 characters, or any archive's new directory
     /// already exists.
@@ -1666,9 +1666,9 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
 
         try
         {
-            // TimeConverter.IsValidFileName must accept the new name before anything
+            // FileNameValidator.IsValidFileName must accept the new name before anything
             // else is checked.
-            if (!TimeConverter.IsValidFileName(newTaskName))
+            if (!FileNameValidator.IsValidFileName(newTaskName))
             {
                 return false;
             }
@@ -1681,7 +1681,7 @@ public sealed partial class BackupManagementViewModel : ViewModelBase2
                 return false;
             }
 
-            newSavePath = TimeConverter.ReplaceLast(s_backupTaskFileSavePath, s_backupTaskNameStr, newTaskName);
+            newSavePath = FileNameValidator.ReplaceLast(s_backupTaskFileSavePath, s_backupTaskNameStr, newTaskName);
             if (string.IsNullOrEmpty(newSavePath))
             {
                 Logger.Info(StringResources.eco(1380027078));
