@@ -176,6 +176,37 @@ namespace ServiceTests
         }
 
         [Fact]
+        public void AutoClearRunsQueuedCallbacksOneAtATimeWhenStartedTwice()
+        {
+            int running = 0, mostRunning = 0, finished = 0;
+            Func<bool> callback = () =>
+            {
+                var now = Interlocked.Increment(ref running);
+                lock (LayoutLock) { mostRunning = Math.Max(mostRunning, now); }
+                Thread.Sleep(300);
+                Interlocked.Decrement(ref running);
+                Interlocked.Increment(ref finished);
+                return true;
+            };
+
+            using (var server = new AutoClearAnomalyDataClearServer())
+            {
+                server.EnqueueTask(callback);
+                server.EnqueueTask(callback);
+                server.StartTimer();
+                server.StartTimer();
+                var deadline = DateTime.UtcNow.AddSeconds(10);
+                while (DateTime.UtcNow < deadline && Volatile.Read(ref finished) < 2)
+                {
+                    Thread.Sleep(50);
+                }
+            }
+
+            Assert.Equal(2, finished);
+            Assert.Equal(1, mostRunning);
+        }
+
+        [Fact]
         public void AutoClearMarksARowWhosePathIsAlreadyGone()
         {
             var missing = Path.Combine(Path.GetTempPath(), "h5-missing-" + Guid.NewGuid().ToString("N"));

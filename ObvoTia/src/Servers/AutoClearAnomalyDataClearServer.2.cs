@@ -50,6 +50,8 @@ namespace ObvoTia.Servers
                         GetAutoClearPathDataAllots();
                     };
                     _clearFileDirTimer.Start(); //启动定时器
+                    // 启动执行线程
+                    Task.Run(() => ProcessQueueCommand(_cts.Token));
                 }
                 else
                 {
@@ -58,8 +60,6 @@ namespace ObvoTia.Servers
                     _clearFileDirTimer.Interval = 4 * 60 * 60 * 1000;
                     _clearFileDirTimer.Start(); //启动定时器
                 }
-                // 启动执行线程
-                Task.Run(() => ProcessQueueCommand(_cts.Token));
             }
             catch (Exception ex)
             {

@@ -53,20 +53,19 @@ public class AutoClearAnomalyDataClearServer : IDisposable
                     GetAutoClearPathDataAllots();
                 };
                 _clearFileDirTimer.Start();
+                // Runs the consumer loop on a pool thread, once per new timer. The loop reads
+                // _cts.Token, so cancelling _cts ends it.
+                Task.Run(() => ProcessQueueCommand(_cts.Token));
             }
             else
             {
                 LoggerHelper.Info("Clear File Dir Start Repeat");
                 // A repeated call only restarts the four-hour countdown and adds no second Elapsed
-                // handler.
+                // handler or consumer loop.
                 _clearFileDirTimer.Stop();
                 _clearFileDirTimer.Interval = 1000d * 60 * 60 * 4;
                 _clearFileDirTimer.Start();
             }
-
-            // Runs the consumer loop on a pool thread. The loop reads _cts.Token, so cancelling
-            // _cts ends it.
-            Task.Run(() => ProcessQueueCommand(_cts.Token));
         }
         catch (Exception ex)
         {
