@@ -70,10 +70,14 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 if (taskModel.BackupTaskExcuteType == TaskStatus2.Paused || taskModel.BackupTaskExcuteType == TaskStatus2.Running)
                 {
                     // The model shows Cancelled as soon as the command goes out, even though the
-                    // control command is Pause. The result of SendCommand does not change this
-                    // state.
+                    // control command is Pause. A send that fails puts the previous state back.
+                    var previousState = taskModel.BackupTaskExcuteType;
                     taskModel.BackupTaskExcuteType = TaskStatus2.Cancelled;
-                    SharedMemoryPipeClient.GetInstance().SendSucceeded(communicationSend);
+                    if (!SharedMemoryPipeClient.GetInstance().SendSucceeded(communicationSend))
+                    {
+                        taskModel.BackupTaskExcuteType = previousState;
+                        Messenger.Default.Send(false, MsgType.Load);
+                    }
                 }
                 else
                 {
@@ -245,11 +249,15 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                 // Reported before any deletion, while the task still exists.
                 BackupReports.ReportSuccessAge(deleteTask);
                 // Running or Paused tasks are stopped first. CancelBackupTask asks for its own
-                // confirmation. Declining it skips the stop command, but the deletion below still
-                // goes ahead.
+                // confirmation. Declining it, or a stop command that is not sent, leaves the task
+                // running, and then it is not deleted.
                 if (deleteTask.BackupTaskExcuteType == TaskStatus2.Running || deleteTask.BackupTaskExcuteType == TaskStatus2.Paused)
                 {
                     CancelBackupTask(obj);
+                    if (deleteTask.BackupTaskExcuteType == TaskStatus2.Running || deleteTask.BackupTaskExcuteType == TaskStatus2.Paused)
+                    {
+                        return;
+                    }
                     AppLogger3.LogInfo(ExecutionGuard.GetString(249339182).Length >= 0 ? string.Format(ExecutionGuard.GetString(249339182), taskId) : string.Empty);
                 }
                 // Blocks the calling thread until the soft delete finishes. Nothing else changes
