@@ -196,6 +196,9 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                                     IsDeleted = 0,//未删除
                                     SuccessTime = FileNameValidator.UnixTimeNow()
                                 };
+                                // The upload below starts before the insert and waits here for the
+                                // document id that the insert returns.
+                                var documentIdSource = new TaskCompletionSource<long>();
 
                                 switch (needSetProgressTask.BackupTaskCompleteInfo.Task.TaskType)
                                 {
@@ -214,7 +217,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
                                                 try
                                                 {
 
-                                                    long document_id = successDocument.Archive_Id;
+                                                    long document_id = await documentIdSource.Task;
                                                     ErrorCode errorCode = ErrorCode.SystemUnknow;
                                                     // The existing backup GUID is reused only when quick
                                                     // upload is allowed and the file size exceeds
@@ -259,6 +262,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 
                                 //调用数据库插入语句
                                 long needSetDocId = BackupDataAccessHelper.Instance.CreateSuccessDocumentAsync(successDocument).ConfigureAwait(false).GetAwaiter().GetResult();
+                                documentIdSource.SetResult(needSetDocId);
                                 Logger.Info($"插入成功文档ID - {needSetDocId}");
 
                                 //更新上次成功备份的时间
