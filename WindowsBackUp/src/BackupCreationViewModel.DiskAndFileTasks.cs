@@ -142,10 +142,10 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                     return;
                 }
 
-                if (!Directory.Exists(targetFilePath))
+                if (!Directory.Exists(newBackupFolder))
                 {
-                    Directory.CreateDirectory(DiskbackupStorageLocation);
-                    AppLogger3.LogInfo(StringResources.eco(1379934975) + DiskbackupStorageLocation);
+                    Directory.CreateDirectory(newBackupFolder);
+                    AppLogger3.LogInfo(StringResources.eco(1379934975) + newBackupFolder);
                 }
 
                 // Two fresh GUIDs are created per task and passed, with the target path, into the

@@ -104,10 +104,10 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
                     DialogService.ShowConfirmDialog(Localizer.Translate(StringResources.eco(1379940688)), Localizer.Translate(StringResources.eco(1379994538)), null, MessageLevel.Warning);
                     return;
                 }
-                if (!Directory.Exists(totalStorageAddress))
+                if (!Directory.Exists(storageAddress))
                 {
-                    Directory.CreateDirectory(BackupStorageLocation);
-                    AppLogger3.LogInfo(StringResources.eco(1379934975) + BackupStorageLocation);
+                    Directory.CreateDirectory(storageAddress);
+                    AppLogger3.LogInfo(StringResources.eco(1379934975) + storageAddress);
                 }
 
                 // Two fresh GUIDs are made on every start and go into the engine request. The

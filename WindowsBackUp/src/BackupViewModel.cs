@@ -34,7 +34,7 @@ public sealed class BackupViewModel : DiskViewModel
     private string backupStorageLocation = string.Empty;
     private string backupName;
     private string taskExecutePlanInfo = string.Empty;
-    private ObservableCollection<DiskInfo> diskPartitionInfoCollection = new ObservableCollection<DiskInfo>(PipeClient.GetInstance().CloneDisks());
+    private ObservableCollection<DiskInfo> diskPartitionInfoCollection = new ObservableCollection<DiskInfo>(PipeClient.GetInstance().CloneDisks() ?? new List<DiskInfo>());
     private double diskEstimatedSize = 0;
     private string diskBackupBaseFolder = string.Empty;
     private string diskbackupStorageLocation = string.Empty;
@@ -1117,10 +1117,10 @@ public sealed class BackupViewModel : DiskViewModel
                 }
 
                 // 确保目标目录存在
-                if (!Directory.Exists(fullFileName))
+                if (!Directory.Exists(backupStorageLocation))
                 {
-                    Directory.CreateDirectory(BackupStorageLocation);
-                    AppLogger3.LogInfo($"The target directory is ensured: {BackupStorageLocation}");
+                    Directory.CreateDirectory(backupStorageLocation);
+                    AppLogger3.LogInfo($"The target directory is ensured: {backupStorageLocation}");
                 }
 
                 // 创建备份任务
@@ -2147,10 +2147,10 @@ public sealed class BackupViewModel : DiskViewModel
                 }
 
                 // 确保目标目录存在
-                if (!Directory.Exists(fullFileName))
+                if (!Directory.Exists(backupStorageLocation))
                 {
-                    Directory.CreateDirectory(DiskbackupStorageLocation);
-                    AppLogger3.LogInfo($"The target directory is ensured: {DiskbackupStorageLocation}");
+                    Directory.CreateDirectory(backupStorageLocation);
+                    AppLogger3.LogInfo($"The target directory is ensured: {backupStorageLocation}");
                 }
 
                 // 创建备份任务
