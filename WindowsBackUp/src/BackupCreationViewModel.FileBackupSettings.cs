@@ -628,14 +628,14 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
         ObservableCollection<DiskInfo> diskInfoCollection2 = DiskPartitionInfoCollection;
         List<PartitionInfo> old_partitions = diskInfoCollection2?.SelectMany((DiskInfo d) => d.Partitions).Where((PartitionInfo p) => !string.IsNullOrEmpty(p.Mount_point) && p.Mount_point != StringResources.Get(1379995105)).ToList() ?? new List<PartitionInfo>();
         Logger.Info($"保存旧状态 - 磁盘数: {old_disks.Count}, 分区数: {old_partitions.Count}");
-        DiskPartitionInfoCollection = new ObservableCollection<DiskInfo>((from p in PipeClient.GetInstance().CloneDisks()
+        DiskPartitionInfoCollection = new ObservableCollection<DiskInfo>((from p in PipeClient.GetInstance().CloneDisks() ?? new List<DiskInfo>()
                                                                           where p != null
                                                                           select p).Select(delegate (DiskInfo disk)
                                                                           {
-                                                                              // True when no previous disk has the same non-empty
+                                                                              // True when a previous disk has the same non-empty
                                                                               // Device_id, compared case-insensitively, so disks
-                                                                              // that are new to the list are returned unchanged.
-                                                                              if (old_disks.All((DiskInfo m) => !StringComparer.OrdinalIgnoreCase.Equals(m.Device_id, disk.Device_id) || string.IsNullOrEmpty(m.Device_id)))
+                                                                              // already in the list are returned unchanged.
+                                                                              if (!old_disks.All((DiskInfo m) => !StringComparer.OrdinalIgnoreCase.Equals(m.Device_id, disk.Device_id) || string.IsNullOrEmpty(m.Device_id)))
                                                                               {
                                                                                   Logger.Info("磁盘 " + (disk.Device_id ?? "null") + " 的设备 ID 与路径信息匹配，保持原状态");
                                                                                   return disk;

@@ -58,7 +58,7 @@ public sealed partial class BackupCreationViewModel : ViewModelBase2
     /// runs.
     /// </summary>
     private ObservableCollection<DiskInfo> diskPartitionInfos =
-        new ObservableCollection<DiskInfo>(PipeClient.GetInstance().CloneDisks());
+        new ObservableCollection<DiskInfo>(PipeClient.GetInstance().CloneDisks() ?? new List<DiskInfo>());
 
     private double diskEstimatedSize;
 

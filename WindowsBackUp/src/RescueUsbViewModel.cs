@@ -401,7 +401,7 @@ public sealed partial class RescueUsbViewModel : DiskViewModel
 		// Keeps the same disk selected after a rescan by Device_id. If that disk is gone, or
 		// nothing was selected, it falls back to the system disk.
 		string selectDiskID = SelectDiskInfo?.Device_id ?? string.Empty;
-		DiskInfoCollection = new ObservableCollection<DiskInfo>(PipeClient.GetInstance().CloneDisks());
+		DiskInfoCollection = new ObservableCollection<DiskInfo>(PipeClient.GetInstance().CloneDisks() ?? new List<DiskInfo>());
 		foreach (DiskInfo item in DiskInfoCollection)
 		{
 			DiskInfo diskInfo = item;
