@@ -233,33 +233,46 @@ namespace WindowsBackUp.Manager
         /// </summary>
         public async Task<bool> SoftDeleteTaskTree_Collection(long taskId)
         {
-            // All four tables are marked inside one transaction callback. Rows are kept rather
-            // than removed. The task id is a long, so it is interpolated directly into the SQL.
+            // All four tables are marked inside one transaction callback, each command on its
+            // connection and transaction. Rows are kept rather than removed. The task id is a
+            // long, so it is interpolated directly into the SQL.
             return await _dbManager.ExecuteTransactionAsync(async (conn, transaction) =>
             {
                 // 更新主任务
-                await _dbManager.ExecuteNonQueryAsync($@"
+                using (var command = new SQLiteCommand($@"
                     UPDATE BackupTask 
                     SET is_deleted = 1 
-                    WHERE id = {taskId}");
+                    WHERE id = {taskId}", conn, transaction))
+                {
+                    await command.ExecuteNonQueryAsync();
+                }
 
                 // 更新计划
-                await _dbManager.ExecuteNonQueryAsync($@"
+                using (var command = new SQLiteCommand($@"
                     UPDATE TaskExecutePlanInfo 
                     SET IsDeleted = 0 
-                    WHERE TaskId = {taskId}");
+                    WHERE TaskId = {taskId}", conn, transaction))
+                {
+                    await command.ExecuteNonQueryAsync();
+                }
 
                 // 更新自动清理记录
-                await _dbManager.ExecuteNonQueryAsync($@"
+                using (var command = new SQLiteCommand($@"
                     UPDATE AutoClearPathInfo 
                     SET is_deleted = 1 
-                    WHERE task_id = {taskId}");
+                    WHERE task_id = {taskId}", conn, transaction))
+                {
+                    await command.ExecuteNonQueryAsync();
+                }
 
                 // 更新执行状态
-                await _dbManager.ExecuteNonQueryAsync($@"
+                using (var command = new SQLiteCommand($@"
                     UPDATE BackupTaskLogInfo 
                     SET excute_status = 4 
-                    WHERE task_id = {taskId}");
+                    WHERE task_id = {taskId}", conn, transaction))
+                {
+                    await command.ExecuteNonQueryAsync();
+                }
                 // The callback itself always reports success, so the result depends on how
                 // ExecuteTransactionAsync finishes.
                 return true;
