@@ -10,17 +10,17 @@ public struct FindFileData
 {
 	public FileAttributes Attributes;
 
-	public uint CreationTimeHigh;
-
 	public uint CreationTimeLow;
 
-	public uint LastAccessTimeHigh;
+	public uint CreationTimeHigh;
 
 	public uint LastAccessTimeLow;
 
-	public uint LastWriteTimeHigh;
+	public uint LastAccessTimeHigh;
 
 	public uint LastWriteTimeLow;
+
+	public uint LastWriteTimeHigh;
 
 	/// <summary>
 	/// The full size is FileSizeHigh * 2^32 + FileSizeLow. For example, high 1 and low 5 give

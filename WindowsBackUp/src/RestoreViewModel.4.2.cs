@@ -326,17 +326,17 @@ public sealed partial class RestoreViewModel : DiskViewModel
             return;
         }
 
-        if (SingleDownloadClient.Instance.FileName.EndsWith(".zip"))
+        if (SingleDownloadClient.Instance.FileName.EndsWith(".7z"))
         {
             Logger.Info("PE下载完成");
 
-            LoadPeConfigAndDownload();
+            VerifyDownloadedFile();
         }
         else
         {
             Logger.Info("PE链接文件下载完成");
 
-            VerifyDownloadedFile();
+            LoadPeConfigAndDownload();
         }
     }
 
