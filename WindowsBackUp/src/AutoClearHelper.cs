@@ -40,8 +40,7 @@ public static class AutoClearHelper
 	public static void HandleTaskCompletion(bool isSuccess, BackupTaskModel task, Dictionary<long, long> autoClearIdDic)
 	{
 		long taskId = task.BackupTaskCompleteInfo.Task.TaskId;
-		long value = -1L;
-		if (!autoClearIdDic.TryGetValue(taskId, out value))
+		if (!autoClearIdDic.TryGetValue(taskId, out long value))
 		{
 			value = -1L;
 		}
