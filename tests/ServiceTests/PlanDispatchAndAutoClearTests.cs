@@ -179,10 +179,11 @@ namespace ServiceTests
         public void AutoClearRunsQueuedCallbacksOneAtATimeWhenStartedTwice()
         {
             int running = 0, mostRunning = 0, finished = 0;
+            var mostRunningLock = new object();
             Func<bool> callback = () =>
             {
                 var now = Interlocked.Increment(ref running);
-                lock (LayoutLock) { mostRunning = Math.Max(mostRunning, now); }
+                lock (mostRunningLock) { mostRunning = Math.Max(mostRunning, now); }
                 Thread.Sleep(300);
                 Interlocked.Decrement(ref running);
                 Interlocked.Increment(ref finished);
