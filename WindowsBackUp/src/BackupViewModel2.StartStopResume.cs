@@ -552,7 +552,7 @@ public sealed partial class BackupViewModel2 : DiskViewModel
 	{
 		try
 		{
-			if (!(DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249333589)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), LanguageManager.Translate(ExecutionGuard.aup(249326176)), MessageLevel.Warning)))
+			if (!DialogService.ShowSyncBoolDialog(LanguageManager.Translate(ExecutionGuard.aup(249333589)), LanguageManager.Translate(ExecutionGuard.aup(249312246)), LanguageManager.Translate(ExecutionGuard.aup(249326176)), MessageLevel.Warning))
 			{
 				AppLogger3.LogInfo("[BackupTaskList] [BtnBackupTaskOperation_BackgroundRenewClick]: 取消备份任务");
 				return;

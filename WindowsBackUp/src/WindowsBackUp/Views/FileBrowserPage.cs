@@ -119,7 +119,7 @@ namespace WindowsBackUp.Views
                         return;
                     }
                     string str;
-                    if (!(TryPickFolder(out str)))
+                    if (!TryPickFolder(out str))
                     {
                         TaskListItemViewModel.ShowReadyStatus();
                         return;
